@@ -1,0 +1,37 @@
+using ESRI.ArcGIS.Controls;
+using ESRI.ArcGIS.SystemUI;
+using System;
+
+namespace WelleNo.Arcgis.Core.Tool
+{
+    /// <summary>
+    /// 缩放至全图范围
+    /// </summary>
+    public class FullExtentLayoutTool : GisTool<AxPageLayoutControl>
+    {
+        public override string Name
+        {
+            get
+            {
+                return "缩放至全图";
+            }
+        }
+
+        protected override bool OnCanExecute(AxPageLayoutControl control)
+        {
+            return true;
+        }
+
+        protected override bool OnExecute(AxPageLayoutControl control)
+        {
+            // This runs the full-extent command once, without making it the current tool.
+            control.CurrentTool = null;
+            ControlsMapFullExtentCommandClass cmd = new ControlsMapFullExtentCommandClass();
+            cmd.OnCreate(control.Object);
+            cmd.OnClick();
+            return true;
+        }
+
+        public override string Icon { get; set; } = "\uE1A3";
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using PWMIS.DataMap.Entity;
+using WelleNo.DbModels;
+using WelleNo.Utility.Db;
+
+namespace WelleNo.Business.Service
+{
+    /// <summary>
+    /// 备份目录相关服务
+    /// </summary>
+    public class DataSourceService
+    {
+        /// <summary>
+        /// 获取备份目录设置
+        /// </summary>
+        /// <returns></returns>
+        public static async Task<IReadOnlyList<SysDatasource>> GetInfoAsync()
+        {
+            // The query runs on a thread-pool thread so the UI thread is not blocked.
+            return await Task.Run(() =>
+            {
+                var sqlBackroot = new SysDatasource();
+                var oql = OQL.From(sqlBackroot)
+                    .Select()
+                    .OrderBy(sqlBackroot.Sortvalue, "DESC")
+                    .END;
+                var result = DbHelper.QueryList<SysDatasource>(oql);
+                return result;
+            });
+        }
+    }
+}
