@@ -1,0 +1,2 @@
+using Xunit;
+namespace WelleNo.Tests.Smoke { public class SmokeTests { [Fact] public void Runs() => Assert.True(true); } }
