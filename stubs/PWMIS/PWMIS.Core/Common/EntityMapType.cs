@@ -9,6 +9,8 @@ namespace PWMIS.Common
         /// <summary>表</summary>
         Table,
         /// <summary>行映射（表或视图的行）</summary>
-        RowMap
+        RowMap,
+        /// <summary>默认（按表映射）</summary>
+        Default
     }
 }
