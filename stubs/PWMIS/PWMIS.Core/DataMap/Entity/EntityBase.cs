@@ -103,7 +103,7 @@ namespace PWMIS.DataMap.Entity
         }
 
         /// <summary>
-        /// 将本实体中同名属性的值复制到目标对象
+        /// 将本实体中同名属性的非空值复制到目标对象
         /// </summary>
         public void MapToPOCO(object pocoObject)
         {
@@ -115,7 +115,7 @@ namespace PWMIS.DataMap.Entity
                 if (target == null || !target.CanWrite || target.DeclaringType == typeof(EntityBase))
                     continue;
                 var v = p.GetValue(this);
-                if (v == null || target.PropertyType.IsInstanceOfType(v))
+                if (v != null && target.PropertyType.IsInstanceOfType(v))
                     target.SetValue(pocoObject, v);
             }
         }
