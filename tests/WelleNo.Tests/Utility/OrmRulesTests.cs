@@ -20,14 +20,16 @@ namespace WelleNo.Tests.Utility
         }
 
         [Fact]
-        public void ListsAreInsertedUpdatedAndDeletedWithTheirRowCount()
+        public void ListsAndOqlDeletesReportTheirRowCount()
         {
             var logs = Enumerable.Range(1, 3).Select(i => DbTestSupport.Log("id" + i, "u" + i, "t", i)).ToList();
             Assert.Equal(3, DbHelper.Insert(logs, db));
             logs.ForEach(l => l.Operationtype = "changed");
             Assert.Equal(3, DbHelper.Update(logs, db));
             Assert.Equal(3, Query(q => OQL.From(q).Select().Where(p => p.Property(q.Operationtype) == "changed").END).Count);
-            Assert.Equal(3, DbHelper.Delete(logs, db));
+            var d = new SysLoginfo();
+            Assert.True(DbHelper.ExecuteOql<SysLoginfo>(new OQL(d).Delete().Where(p => p.Property(d.Id) == "id1").END, db));
+            Assert.Equal(2, DbHelper.Delete(logs, db));
             Assert.Equal(0, DbHelper.Insert(new List<SysLoginfo>(), db));
         }
 
