@@ -100,6 +100,8 @@ namespace PWMIS.DataMap.Entity
             var list = new List<T>();
             using (reader)
             {
+                var prototype = new T();
+                var columns = Enumerable.Range(0, reader.FieldCount).Select(i => prototype.ColumnOf(reader.GetName(i))).ToArray();
                 while ((take < 0 || list.Count < take) && reader.Read())
                 {
                     if (skip-- > 0)
@@ -107,8 +109,8 @@ namespace PWMIS.DataMap.Entity
                     var entity = new T();
                     if (tableName != null)
                         entity.TableName = tableName;
-                    for (int i = 0; i < reader.FieldCount; i++)
-                        entity.SetValue(entity.ColumnOf(reader.GetName(i)), reader.IsDBNull(i) ? null : reader.GetValue(i));
+                    for (int i = 0; i < columns.Length; i++)
+                        entity.SetValue(columns[i], reader.IsDBNull(i) ? null : reader.GetValue(i));
                     list.Add(entity);
                 }
             }
