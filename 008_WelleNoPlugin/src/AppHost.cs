@@ -48,6 +48,11 @@ namespace WelleNo.Plugin
         public event EventHandler Loading;
         public event EventHandler Loaded;
         public event EventHandler<int> ProgressChanged;
+        public event EventHandler Initialized;
+        public event EventHandler Inited;
+        public event EventHandler Running;
+        public event EventHandler AppStarted;
+        public event EventHandler Stopping;
 
         /// <summary>
         /// With exactly one registered host it is returned on any thread. With several, the calling
@@ -99,6 +104,11 @@ namespace WelleNo.Plugin
             SetInstance();
 
             PrintHostInfo();
+            Initialized?.Invoke(this, EventArgs.Empty);
+            // Initialized handlers may replace PluginConfig (e.g. filtered by the user's rights);
+            // the build below uses that config.
+            uiConfig = PluginConfig;
+            Inited?.Invoke(this, EventArgs.Empty);
             Loading?.Invoke(this, EventArgs.Empty);
 
             var startTimer = new Stopwatch();
@@ -148,6 +158,7 @@ namespace WelleNo.Plugin
             this.propertyHandlers = null;
             this.eventHandlers = null;
             startTimer.Stop();
+            this.Running?.Invoke(this, EventArgs.Empty);
             this.Loaded?.Invoke(this, EventArgs.Empty);
             // If the counted total was never reached, one final 100 is reported so listeners
             // always see completion.
@@ -160,6 +171,7 @@ namespace WelleNo.Plugin
             {
                 HostOptions.Current.Log($"[{DateTime.Now}][AppHost][Run] Completed in {startTimer.ElapsedMilliseconds} ms");
             }
+            this.AppStarted?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>
@@ -223,6 +235,7 @@ namespace WelleNo.Plugin
                 {
                     window.Closed += (s, e) =>
                     {
+                        Stopping?.Invoke(this, EventArgs.Empty);
                         mutilThreadInstanses.TryRemove(threadId, out AppHost value);
                     };
                     return;
@@ -236,6 +249,7 @@ namespace WelleNo.Plugin
                 {
                     window.Closed += (s, e) =>
                     {
+                        Stopping?.Invoke(this, EventArgs.Empty);
                         mutilThreadInstanses.TryRemove(threadId, out AppHost value);
                     };
                     return;
@@ -249,6 +263,7 @@ namespace WelleNo.Plugin
                 {
                     window.Closed += (s, e) =>
                     {
+                        Stopping?.Invoke(this, EventArgs.Empty);
                         mutilThreadInstanses.TryRemove(threadId, out AppHost value);
                     };
                     return;

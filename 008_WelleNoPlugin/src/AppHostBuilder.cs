@@ -37,6 +37,7 @@ namespace WelleNo.Plugin
         /// </summary>
         private readonly List<Action<object, EventArgs>> hostCompletedEvents = new List<Action<object, EventArgs>>();
         private readonly List<Action<object, EventArgs>> hostStartEvents = new List<Action<object, EventArgs>>();
+        private readonly List<KeyValuePair<HostRunStatus, Action<object, EventArgs>>> hostStatusEvents = new List<KeyValuePair<HostRunStatus, Action<object, EventArgs>>>();
         private readonly MiddlewareEngine middlewareEngine = new MiddlewareEngine();
         /// <summary>
         /// 插件建造者
@@ -139,6 +140,18 @@ namespace WelleNo.Plugin
             {
                 host.Loaded += (s, e) => { p(s, e); };
             });
+            this.hostStatusEvents.ForEach(p =>
+            {
+                EventHandler handler = (s, e) => { p.Value(s, e); };
+                switch (p.Key)
+                {
+                    case HostRunStatus.Initialized: host.Initialized += handler; break;
+                    case HostRunStatus.Inited: host.Inited += handler; break;
+                    case HostRunStatus.Running: host.Running += handler; break;
+                    case HostRunStatus.AppStarted: host.AppStarted += handler; break;
+                    case HostRunStatus.Stopping: host.Stopping += handler; break;
+                }
+            });
             #endregion
             return host;
         }
@@ -186,7 +199,6 @@ namespace WelleNo.Plugin
         /// <returns></returns>
         public IAppHostBuilder ConfigHost(HostRunStatus hostRunStatus, Action<object, EventArgs> action)
         {
-            // Status values other than Start and Completed are ignored without error.
             switch (hostRunStatus)
             {
                 case HostRunStatus.Start:
@@ -194,6 +206,9 @@ namespace WelleNo.Plugin
                     break;
                 case HostRunStatus.Completed:
                     this.hostCompletedEvents.Add(action);
+                    break;
+                default:
+                    this.hostStatusEvents.Add(new KeyValuePair<HostRunStatus, Action<object, EventArgs>>(hostRunStatus, action));
                     break;
             }
             return this;

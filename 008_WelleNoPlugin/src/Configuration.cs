@@ -1,4 +1,3 @@
-using WelleNo.Plugin.Essentials.Interfaces;
 using WelleNo.Plugin.Extension;
 using WelleNo.Plugin.Models;
 using System;

@@ -58,6 +58,7 @@ namespace WelleNo.Plugin
         Office2019ColorfulTouch,
         Office2019HighContrastTouch,
         Office2019BlackTouch,
+        VisualStudio2013Light,
         /// <summary>
         /// Default is kept last; inserting members before it shifts the numeric values of later
         /// members.

@@ -329,7 +329,7 @@ namespace WelleNo.Plugin
             setting.Sources.Add(appConfigSetting);
             // Command-line arguments are read as name/value pairs and added after the file-based
             // sources.
-            setting.AddCommandLine(Environment.GetCommandLineArgs(), useNameValueMode: true);
+            setting.AddCommandLine(Environment.GetCommandLineArgs(), convertKey: true);
 
             plugins.AddSingleton(typeof(ISetting), setting);
             plugins.AddSingleton<IPluginProvider, PluginProvider>();

@@ -24,7 +24,7 @@ namespace WelleNo.Plugin
         {
             if (services is HashMapPluginCollection p)
             {
-                this.pluginDescriptors = this.PluginDescriptors = p;
+                this.PluginDescriptors = this.pluginDescriptors = p;
             }
             else
             {
@@ -33,7 +33,7 @@ namespace WelleNo.Plugin
                 {
                     map.Add(item);
                 }
-                this.pluginDescriptors = this.PluginDescriptors = map;
+                this.PluginDescriptors = this.pluginDescriptors = map;
             }
             this.activator = new DIReflection.DependencyInjectionActivator(this);
         }
@@ -88,10 +88,10 @@ namespace WelleNo.Plugin
                     }
 
                     // With the option off, a failed construction returns null instead of throwing.
-                    object instance = Models.DependencyInjectionOption.Current.ThrowExceptionIfCreateInstanceFailed
+                    object instance = DependencyInjectionOption.Current.ThrowExceptionIfCreateInstanceFailed
                         ? this.activator.CreateTypeInstance(type) ?? throw new InvalidOperationException($"无法创建{type}类实例，因为所需依赖无法完全构造")
                         : this.activator.CreateTypeInstance(type);
-                    if (interfaceDes.Lifetime == PluginLifetime.Singleton)
+                    if (interfaceDes.Lifetime == Lifetime.Singleton)
                     {
                         interfaceDes.ImplementationInstance = instance;
                     }
@@ -141,7 +141,7 @@ namespace WelleNo.Plugin
                             continue;
                         }
 
-                        if (des.Lifetime == PluginLifetime.Singleton)
+                        if (des.Lifetime == Lifetime.Singleton)
                         {
                             des.ImplementationInstance = resultObj;
                         }
@@ -191,7 +191,7 @@ namespace WelleNo.Plugin
                 else if (item.ImplementationFactory != null)
                 {
                     object instance = item.ImplementationFactory(this);
-                    if (item.Lifetime == PluginLifetime.Singleton)
+                    if (item.Lifetime == Lifetime.Singleton)
                     {
                         item.ImplementationInstance = instance;
                     }
@@ -201,7 +201,7 @@ namespace WelleNo.Plugin
                 else
                 {
                     object instance = this.activator.CreateTypeInstance(item.ImplementationType);
-                    if (item.Lifetime == PluginLifetime.Singleton)
+                    if (item.Lifetime == Lifetime.Singleton)
                     {
                         item.ImplementationInstance = instance;
                     }

@@ -71,7 +71,7 @@ namespace WelleNo.Plugin.Aspect
                     // otherwise null is returned.
                     var obj = DependencyInjectionOption.Current.ThrowExceptionIfCreateInstanceFailed
                         ? activator.CreateTypeInstance(type) ?? throw new InvalidOperationException($"无法创建{type}类实例，因为所需依赖无法完全构造") : activator.CreateTypeInstance(type);
-                    if (descriptor.Lifetime == PluginLifetime.Singleton)
+                    if (descriptor.Lifetime == Lifetime.Singleton)
                         descriptor.ImplementationInstance = obj;
                     return obj;
                 }
@@ -103,7 +103,7 @@ namespace WelleNo.Plugin.Aspect
                             var resultObj = TryBuildProxyIntance(instanceType);
                             if (resultObj != null)
                             {
-                                if (descriptor.Lifetime == PluginLifetime.Singleton)
+                                if (descriptor.Lifetime == Lifetime.Singleton)
                                     descriptor.ImplementationInstance = resultObj;
                                 // Only one instance of each concrete type is added, so duplicate
                                 // registrations do not yield duplicate elements.
@@ -153,7 +153,7 @@ namespace WelleNo.Plugin.Aspect
                         {
                             // A factory takes precedence over building the implementation type.
                             var implementationInstance = descriptor.ImplementationFactory(this);
-                            if (descriptor.Lifetime == PluginLifetime.Singleton)
+                            if (descriptor.Lifetime == Lifetime.Singleton)
                                 descriptor.ImplementationInstance = implementationInstance;
                             yield return implementationInstance;
                         }
@@ -162,7 +162,7 @@ namespace WelleNo.Plugin.Aspect
                             var implementationInstance = TryBuildProxyIntance(descriptor.ImplementationType);
                             // A null result is still stored on a singleton descriptor, so the next
                             // call builds the instance again.
-                            if (descriptor.Lifetime == PluginLifetime.Singleton)
+                            if (descriptor.Lifetime == Lifetime.Singleton)
                                 descriptor.ImplementationInstance = implementationInstance;
                             yield return implementationInstance;
                         }

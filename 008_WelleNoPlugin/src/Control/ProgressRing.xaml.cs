@@ -58,6 +58,17 @@ namespace WelleNo.Plugin.Control
             set { SetValue(MinimumProperty, value); }
         }
 
+        public static readonly DependencyProperty SmallStepProperty = DependencyProperty.Register(
+            nameof(SmallStep),
+            typeof(double),
+            typeof(ProgressRing), new PropertyMetadata((double)1));
+
+        public double SmallStep
+        {
+            get { return (double)GetValue(SmallStepProperty); }
+            set { SetValue(SmallStepProperty, value); }
+        }
+
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(
             nameof(Value),
             typeof(double),

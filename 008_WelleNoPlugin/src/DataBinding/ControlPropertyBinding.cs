@@ -21,6 +21,10 @@ namespace WelleNo.Plugin.DataBinding
     internal class ControlPropertyBinding : IPropertyHandler
     {
         private IEnumerable<IControlBuilder> provider;
+        /// <summary>
+        /// Without control builders; used where no builder-specific property applies (Mapper).
+        /// </summary>
+        public ControlPropertyBinding() : this(null) { }
         public ControlPropertyBinding(IEnumerable<IControlBuilder> provider)
         {
             this.provider = provider;

@@ -62,7 +62,7 @@ namespace WelleNo.Plugin.DataBinding
                                     // With ParseEventArgsToCommand, EventArgsSource picks the
                                     // event args or the sender as the parameter; otherwise
                                     // CommandParameter is passed.
-                                    await asyncCommand.ExecuteAsync(this.ParseEventArgsToCommand ? (this.EventArgsSource == EventArgsSource.SenderSource ? e : s) : CommandParameter);
+                                    await asyncCommand.ExecuteAsync(this.ParseEventArgsToCommand ? (this.EventArgsSource == EventArgsSource.FromArgs ? e : s) : CommandParameter);
                                     if (ui != null)
                                     {
                                         ui.IsEnabled = true;
@@ -76,7 +76,7 @@ namespace WelleNo.Plugin.DataBinding
                             }
                             // Synchronous commands, and async ones when auto status is off, are
                             // executed without awaiting.
-                            command.Execute(this.ParseEventArgsToCommand ? (this.EventArgsSource == EventArgsSource.SenderSource ? e : s) : CommandParameter);
+                            command.Execute(this.ParseEventArgsToCommand ? (this.EventArgsSource == EventArgsSource.FromArgs ? e : s) : CommandParameter);
                         }
                         else
                             throw new InvalidOperationException(string.Format("不支持在{0}类型中使用EventToCommandBinding：{1}", s, commandName));

@@ -15,7 +15,7 @@ namespace WelleNo.Plugin.DataBinding
 
         private static Dictionary<string, Func<object, object>> GetExpressionCache { get; } = new Dictionary<string, Func<object, object>>();
 
-        public static void SetValue(object ins, string propertyName, object value)
+        public static void SetValue(this object ins, string propertyName, object value)
         {
             if (ins == null)
             {
@@ -53,13 +53,13 @@ namespace WelleNo.Plugin.DataBinding
         }
 
 
-        public static void SetValue<TPropertyValue>(object ins, string propertyName, TPropertyValue value)
+        public static void SetValue<TPropertyValue>(this object ins, string propertyName, TPropertyValue value)
         {
             ExpressionAccessorGen<TPropertyValue>.SetValue(ins, propertyName, value);
         }
 
 
-        public static object GetValue(object ins, string propertyName)
+        public static object GetValue(this object ins, string propertyName)
         {
             if (ins == null)
             {

@@ -52,24 +52,24 @@ namespace WelleNo.Plugin.Models
         public ButtonItem(string content, string imageFile, GlyphSize size, string itemClickHandler) :
             this(content)
         {
-            ControlEvents.Add(new ControlEvent(nameof(BarButtonItem.GlyphSize), Enum.GetName(typeof(GlyphSize), size)));
+            ControlProperties.Add(new ControlProperty(nameof(BarButtonItem.GlyphSize), Enum.GetName(typeof(GlyphSize), size)));
 
             switch (size)
             {
-                case GlyphSize.Default:
-                    ControlEvents.Add(new ControlEvent(nameof(BarButtonItem.LargeGlyph), imageFile));
+                case DevExpress.Xpf.Bars.GlyphSize.Default:
+                    ControlProperties.Add(new ControlProperty(nameof(BarButtonItem.LargeGlyph), imageFile));
                     break;
-                case GlyphSize.Small:
-                    ControlEvents.Add(new ControlEvent(nameof(BarButtonItem.Glyph), imageFile));
+                case DevExpress.Xpf.Bars.GlyphSize.Small:
+                    ControlProperties.Add(new ControlProperty(nameof(BarButtonItem.Glyph), imageFile));
                     break;
-                case GlyphSize.Medium:
-                    ControlEvents.Add(new ControlEvent(nameof(BarButtonItem.MediumGlyph), imageFile));
+                case DevExpress.Xpf.Bars.GlyphSize.Medium:
+                    ControlProperties.Add(new ControlProperty(nameof(BarButtonItem.MediumGlyph), imageFile));
                     break;
-                case GlyphSize.Large:
-                    ControlEvents.Add(new ControlEvent(nameof(BarButtonItem.LargeGlyph), imageFile));
+                case DevExpress.Xpf.Bars.GlyphSize.Large:
+                    ControlProperties.Add(new ControlProperty(nameof(BarButtonItem.LargeGlyph), imageFile));
                     break;
-                case GlyphSize.Custom:
-                    ControlEvents.Add(new ControlEvent(nameof(BarButtonItem.LargeGlyph), imageFile));
+                case DevExpress.Xpf.Bars.GlyphSize.Custom:
+                    ControlProperties.Add(new ControlProperty(nameof(BarButtonItem.LargeGlyph), imageFile));
                     break;
             }
             ControlEvents.Add(new ControlEvent(nameof(BarButtonItem.ItemClick), itemClickHandler));

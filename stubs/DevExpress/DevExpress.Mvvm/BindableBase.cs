@@ -1,0 +1,114 @@
+// Stand-in for DevExpress.Mvvm.BindableBase (DevExpress MVVM library): property storage and change notification.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq.Expressions;
+using System.Runtime.CompilerServices;
+
+namespace DevExpress.Mvvm
+{
+    public abstract class BindableBase : INotifyPropertyChanged
+    {
+        private readonly Dictionary<string, object> propertyBag = new Dictionary<string, object>();
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public static string GetPropertyName<T>(Expression<Func<T>> expression)
+        {
+            var body = expression.Body as MemberExpression ?? (expression.Body as UnaryExpression)?.Operand as MemberExpression;
+            if (body == null)
+                throw new ArgumentException("The expression must be a property access", nameof(expression));
+            return body.Member.Name;
+        }
+
+        protected T GetProperty<T>(Expression<Func<T>> expression)
+        {
+            return GetValue<T>(GetPropertyName(expression));
+        }
+
+        protected T GetValue<T>([CallerMemberName] string propertyName = null)
+        {
+            return propertyBag.TryGetValue(propertyName, out var value) && value is T t ? t : default;
+        }
+
+        protected bool SetProperty<T>(Expression<Func<T>> expression, T value)
+        {
+            return SetValue(value, GetPropertyName(expression));
+        }
+
+        protected bool SetProperty<T>(Expression<Func<T>> expression, T value, Action changedCallback)
+        {
+            var changed = SetValue(value, GetPropertyName(expression));
+            if (changed)
+                changedCallback?.Invoke();
+            return changed;
+        }
+
+        protected bool SetValue<T>(T value, [CallerMemberName] string propertyName = null)
+        {
+            if (propertyBag.TryGetValue(propertyName, out var old) && EqualityComparer<T>.Default.Equals(old is T o ? o : default, value))
+                return false;
+            if (!propertyBag.ContainsKey(propertyName) && EqualityComparer<T>.Default.Equals(default, value))
+                return false;
+            propertyBag[propertyName] = value;
+            RaisePropertyChanged(propertyName);
+            return true;
+        }
+
+        protected bool SetProperty<T>(ref T storage, T value, [CallerMemberName] string propertyName = null)
+        {
+            return SetProperty(ref storage, value, propertyName, null);
+        }
+
+        protected bool SetProperty<T>(ref T storage, T value, string propertyName, Action changedCallback)
+        {
+            if (EqualityComparer<T>.Default.Equals(storage, value))
+                return false;
+            storage = value;
+            RaisePropertyChanged(propertyName);
+            changedCallback?.Invoke();
+            return true;
+        }
+
+        protected bool SetProperty<T>(ref T storage, T value, Action changedCallback, [CallerMemberName] string propertyName = null)
+        {
+            return SetProperty(ref storage, value, propertyName, changedCallback);
+        }
+
+        protected bool SetProperty<T>(ref T storage, T value, Expression<Func<T>> expression)
+        {
+            return SetProperty(ref storage, value, GetPropertyName(expression), null);
+        }
+
+        protected bool SetProperty<T>(ref T storage, T value, Expression<Func<T>> expression, Action changedCallback)
+        {
+            return SetProperty(ref storage, value, GetPropertyName(expression), changedCallback);
+        }
+
+        protected void RaisePropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
+        }
+
+        protected void RaisePropertyChanged<T>(Expression<Func<T>> expression)
+        {
+            RaisePropertyChanged(GetPropertyName(expression));
+        }
+
+        protected void RaisePropertiesChanged(params string[] propertyNames)
+        {
+            if (propertyNames == null || propertyNames.Length == 0)
+            {
+                RaisePropertyChanged(string.Empty);
+                return;
+            }
+            foreach (var name in propertyNames)
+                RaisePropertyChanged(name);
+        }
+
+        protected virtual void OnPropertyChanged(PropertyChangedEventArgs e)
+        {
+            PropertyChanged?.Invoke(this, e);
+        }
+    }
+}

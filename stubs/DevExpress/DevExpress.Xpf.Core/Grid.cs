@@ -1,0 +1,31 @@
+// Stand-in for DevExpress.Xpf.Grid (DevExpress WPF grid): the cell data objects a cell editor's
+// DataContext holds.
+using System.Windows;
+
+namespace DevExpress.Xpf.Grid
+{
+    public class ColumnBase : FrameworkContentElement
+    {
+        public static readonly DependencyProperty FieldNameProperty = DependencyProperty.Register(nameof(FieldName), typeof(string), typeof(ColumnBase));
+
+        public string FieldName { get => (string)GetValue(FieldNameProperty); set => SetValue(FieldNameProperty, value); }
+    }
+
+    public class GridColumnData : DependencyObject
+    {
+        public ColumnBase Column { get; set; }
+
+        public object Value { get; set; }
+    }
+
+    public class GridCellData : GridColumnData
+    {
+        public object RowData { get; set; }
+
+        public object Row { get; set; }
+    }
+
+    public class EditGridCellData : GridCellData
+    {
+    }
+}
