@@ -17,24 +17,10 @@ namespace WelleNo.Plugin.Control
   /// <summary>
   /// ContentDialogEx.xaml 的交互逻辑
   /// </summary>
-  public class ContentDialogEx : ThemedWindow, System.Windows.Markup.IComponentConnector {
+  public partial class ContentDialogEx : ThemedWindow {
         // 避免多次关闭
         private bool closing;
 
-        internal System.Windows.Controls.Border RootBorder;
-        internal System.Windows.Controls.TextBlock titleTextBlock;
-        internal System.Windows.Controls.Border closeButton;
-        internal System.Windows.Media.SolidColorBrush closeButtonBrush;
-        internal System.Windows.Controls.Border WindowContentBorder;
-        internal System.Windows.Shapes.Ellipse iconEllipse;
-        internal System.Windows.Controls.TextBlock iconTextBlock;
-        internal System.Windows.Media.RotateTransform iconRotateTransform;
-        internal System.Windows.Controls.TextBlock contentTextBlock;
-        internal System.Windows.Controls.StackPanel ButtonStackPanel;
-        internal System.Windows.Controls.Button okButton;
-        internal System.Windows.Controls.Button cancelButton;
-        internal System.Windows.Controls.Button cancelButton1;
-        private bool _contentLoaded;
 
     private const double MaxHeight = 600;
 
@@ -178,82 +164,6 @@ namespace WelleNo.Plugin.Control
             Info,
             YesNoQuestion,
             YesNoCancelQuestion
-        }
-
-        [DebuggerNonUserCode]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (_contentLoaded)
-            {
-                return;
-            }
-            _contentLoaded = true;
-            Uri resourceLocater = new Uri("/WelleNo.Plugin;component/control/contentdialogex.xaml", UriKind.Relative);
-            Application.LoadComponent(this, resourceLocater);
-        }
-
-        [DebuggerNonUserCode]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    this.RootBorder = (System.Windows.Controls.Border)target;
-                    break;
-                case 2:
-                    ((System.Windows.Controls.Grid)target).MouseMove += new System.Windows.Input.MouseEventHandler(this.Grid_MouseMove);
-                    break;
-                case 3:
-                    this.titleTextBlock = (System.Windows.Controls.TextBlock)target;
-                    break;
-                case 4:
-                    this.closeButton = (System.Windows.Controls.Border)target;
-                    this.closeButton.MouseLeftButtonUp += new System.Windows.Input.MouseButtonEventHandler(this.Border_MouseLeftButtonUp);
-                    break;
-                case 5:
-                    this.closeButtonBrush = (System.Windows.Media.SolidColorBrush)target;
-                    break;
-                case 6:
-                    ((System.Windows.Controls.TextBlock)target).MouseLeftButtonUp += new System.Windows.Input.MouseButtonEventHandler(this.Border_MouseLeftButtonUp);
-                    break;
-                case 7:
-                    this.WindowContentBorder = (System.Windows.Controls.Border)target;
-                    break;
-                case 8:
-                    this.iconEllipse = (System.Windows.Shapes.Ellipse)target;
-                    break;
-                case 9:
-                    this.iconTextBlock = (System.Windows.Controls.TextBlock)target;
-                    break;
-                case 10:
-                    this.iconRotateTransform = (System.Windows.Media.RotateTransform)target;
-                    break;
-                case 11:
-                    this.contentTextBlock = (System.Windows.Controls.TextBlock)target;
-                    this.contentTextBlock.Loaded += new System.Windows.RoutedEventHandler(this.ContentTextBlock_Loaded);
-                    break;
-                case 12:
-                    this.ButtonStackPanel = (System.Windows.Controls.StackPanel)target;
-                    break;
-                case 13:
-                    this.okButton = (System.Windows.Controls.Button)target;
-                    this.okButton.Click += new System.Windows.RoutedEventHandler(this.Button_Click);
-                    break;
-                case 14:
-                    this.cancelButton = (System.Windows.Controls.Button)target;
-                    this.cancelButton.Click += new System.Windows.RoutedEventHandler(this.CancelButton_Click);
-                    break;
-                case 15:
-                    this.cancelButton1 = (System.Windows.Controls.Button)target;
-                    this.cancelButton1.Click += new System.Windows.RoutedEventHandler(this.cancelButton1_Click);
-                    break;
-                default:
-                    this._contentLoaded = true;
-                    break;
-            }
         }
   }
 }

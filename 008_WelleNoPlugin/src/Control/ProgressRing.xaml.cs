@@ -12,13 +12,11 @@ namespace WelleNo.Plugin.Control
     /// <summary>
     /// ProgressRing.xaml 的交互逻辑
     /// </summary>
-    public class ProgressRing : BarButtonItem, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector
+    public partial class ProgressRing : BarButtonItem
     {
         private ProgressBar host;
 
         private TextBlock valueTextBlock;
-
-        private bool _contentLoaded;
 
         public ProgressRing()
         {
@@ -218,49 +216,5 @@ namespace WelleNo.Plugin.Control
             valueTextBlock = (TextBlock)sender;
             valueTextBlock.Visibility=ShowValueText?Visibility.Visible:Visibility.Collapsed;
         }
-
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [DebuggerNonUserCode]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (_contentLoaded)
-            {
-                return;
-            }
-            _contentLoaded = true;
-            Uri resourceLocater = new Uri("/WelleNo.Plugin;component/control/progressring.xaml", UriKind.Relative);
-            Application.LoadComponent(this, resourceLocater);
-        }
-
-        [DebuggerNonUserCode]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
-            this._contentLoaded = true;
-        }
-
-        [DebuggerNonUserCode]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        void System.Windows.Markup.IStyleConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    ((ProgressBar)target).Initialized += new System.EventHandler(ProgressBar_Initialized);
-                    return;
-                case 2:
-                    ((TextBlock)target).Initialized += new System.EventHandler(TextBlock_Initialized);
-                    return;
-                default:
-                    return;
-            }
-        }
-
-
     }
 }
