@@ -310,7 +310,7 @@ internal class DevExpressWordDocumentProcessor<T> : DocumentProcessorBase<T>
 
             var sb = section.BeginUpdateFooter(HeaderFooterType.Primary);
             sb.InsertText(sb.Range.Start, footer);
-            section.EndUpdateHeader(sb);
+            section.EndUpdateFooter(sb);
         }
     }
 
