@@ -82,7 +82,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
         private List<DataDictionaryOther> DataDictionaryOtherDataDictionarysList
         { get; set; }
 
-        public ObservableCollection<Views.ProjectObject> TreeItemsSource { get; set; } = new ObservableCollection<Views.ProjectObject>();
+        public ObservableCollection<ProjectObject> TreeItemsSource { get; set; } = new ObservableCollection<ProjectObject>();
 
 
         private Dictionary<string, DataDictionarySurveyMethods> DataDictionarySurveyMethodsUpdatelist;
@@ -143,7 +143,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 // first appear.
                 DataDictionaryOtherDataDictionarysList.GroupBy(k => k.DDTableName).ForEach(p => {
 
-                    TreeItemsSource.Add(new Views.ProjectObject(TreeItemsSource.Count + 1, 0, p.Key));
+                    TreeItemsSource.Add(new ProjectObject(TreeItemsSource.Count + 1, 0, p.Key));
 
                 });
 
@@ -159,7 +159,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                     // "Survey method" matches. An empty name would also match.
                     if("调查方法Survey method".Contains(TreeItemsSource.ElementAt(i).Name))
                     {
-                        TreeItemsSource.Add(new Views.ProjectObject(TreeItemsSource.Count + 1, 0, TreeItemsSource.ElementAt(i).Name)); 
+                        TreeItemsSource.Add(new ProjectObject(TreeItemsSource.Count + 1, 0, TreeItemsSource.ElementAt(i).Name)); 
                         TreeItemsSource.Remove(TreeItemsSource.ElementAt(i));
                         isSurveyMethodsFirst = true;
                     }
@@ -179,7 +179,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 // from TreeItemsSource, tempRoot stays null.
                 page.treeListView1.Nodes.ForEach(p =>
                 {
-                    if("调查方法Survey method".Contains((p.Content as Views.ProjectObject)?.Name))
+                    if("调查方法Survey method".Contains((p.Content as ProjectObject)?.Name))
                     {
                         tempRoot = p;
                     }
@@ -193,7 +193,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 // renumbering above.
                 DataDictionarySurveyMethodsDataDictionarysList.GroupBy(k => k.DDTableName).ForEach(p =>
                 {
-                    TreeItemsSource.Add(new Views.ProjectObject(TreeItemsSource.Count + 1, otherDDTableNameCount, p.Key));
+                    TreeItemsSource.Add(new ProjectObject(TreeItemsSource.Count + 1, otherDDTableNameCount, p.Key));
                 });
 
                 // Max throws on an empty sequence, so the maximum is only taken when rows exist;
@@ -779,7 +779,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                                 DataDictionarySurveyMethodsDataDictionarysList.Add(newMethod);
                                 // New method tables go under the survey-method root (parent ID
                                 // otherDDTableNameCount) and take the next free ID.
-                                TreeItemsSource.Add(new Views.ProjectObject(TreeItemsSource.Count + 1, otherDDTableNameCount, newMethod.DDTableName));
+                                TreeItemsSource.Add(new ProjectObject(TreeItemsSource.Count + 1, otherDDTableNameCount, newMethod.DDTableName));
                                 TreeListDbClicked(treeControl);
                                 return;
                             }
@@ -810,7 +810,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                                     TreeItemsSource.ElementAt(i).ID += 1;
                                 }
                             }
-                            TreeItemsSource.Add(new Views.ProjectObject(otherDDTableNameCount + 1, 0, newOther.DDTableName));
+                            TreeItemsSource.Add(new ProjectObject(otherDDTableNameCount + 1, 0, newOther.DDTableName));
                             TreeListDbClicked(treeControl);
                             // The count rises only after the tree has been rebuilt. Raising it
                             // earlier would make the IDs above point to the wrong node.
@@ -836,7 +836,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             {
                 return new DelegateCommand<TreeListControl>((treeControl) =>
                 {
-                    var prjobj = page.treeListControl1.SelectedItem as Views.ProjectObject;
+                    var prjobj = page.treeListControl1.SelectedItem as ProjectObject;
                     string targetNodeName = prjobj?.Name;
                     if (targetNodeName == null)
                     {
@@ -933,7 +933,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                                 {
                                     // Matches only the Chinese name column, unlike the lookups
                                     // that also check DDTableName_EN.
-                                    if (p.DDTableName.Equals((page.treeListControl1.SelectedItem as Views.ProjectObject).Name))
+                                    if (p.DDTableName.Equals((page.treeListControl1.SelectedItem as ProjectObject).Name))
                                     {
                                         _APIDataDictionarySurveyMethods.Delete(p);
                                     }
@@ -943,13 +943,13 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                             {
                                 DataDictionaryOtherDataDictionaryTable.ForEach(p =>
                                 {
-                                    if (p.DDTableName.Equals((page.treeListControl1.SelectedItem as Views.ProjectObject).Name))
+                                    if (p.DDTableName.Equals((page.treeListControl1.SelectedItem as ProjectObject).Name))
                                     {
                                         _APIDataDictionaryOther.Delete(p);
                                     }
                                 });
                             }
-                            TreeItemsSource.Remove(treeControl.SelectedItem as Views.ProjectObject);
+                            TreeItemsSource.Remove(treeControl.SelectedItem as ProjectObject);
                             // Selects the first tree node afterwards; First throws if the tree is
                             // now empty.
                             treeControl.SelectedItem = TreeItemsSource.First();
@@ -987,15 +987,15 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
         /// </summary>
         private void TreeListDbClicked(TreeListControl treeControl)
         {
-            ParentNodeName = (treeControl.GetSelectedNodes().First().ParentNode?.Content as Views.ProjectObject)?.Name;
-            thisNodeName = (treeControl.GetSelectedNodes().First().Content as Views.ProjectObject).Name;
+            ParentNodeName = (treeControl.GetSelectedNodes().First().ParentNode?.Content as ProjectObject)?.Name;
+            thisNodeName = (treeControl.GetSelectedNodes().First().Content as ProjectObject).Name;
             // Must come before the grid collection is replaced, because Savedata checks duplicates
             // against the collection that is currently shown.
             Savedata(null, null);
             if (judgeSurveyMethodsTreeClick())
             {
                 DataDictionarySurveyMethodsDataDictionaryTable = DataDictionarySurveyMethodsDataDictionarysList
-                    .Where(p => p.DDTableName.Equals(((Views.ProjectObject)treeControl.SelectedItem).Name) || p.DDTableName_EN.Equals(((Views.ProjectObject)treeControl.SelectedItem).Name))
+                    .Where(p => p.DDTableName.Equals(((ProjectObject)treeControl.SelectedItem).Name) || p.DDTableName_EN.Equals(((ProjectObject)treeControl.SelectedItem).Name))
                     .OrderBy(p => p.SortValue)
                     .ToObservableCollection();
                 // One shared column switches its binding: IsMain for survey methods, Explain for
@@ -1006,7 +1006,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 return;
             }
             DataDictionaryOtherDataDictionaryTable = DataDictionaryOtherDataDictionarysList
-                .Where(p => p.DDTableName.Equals(((Views.ProjectObject)treeControl.SelectedItem).Name) || p.DDTableName_EN.Equals(((Views.ProjectObject)treeControl.SelectedItem).Name))
+                .Where(p => p.DDTableName.Equals(((ProjectObject)treeControl.SelectedItem).Name) || p.DDTableName_EN.Equals(((ProjectObject)treeControl.SelectedItem).Name))
                 .OrderBy(p => p.SortValue)
                 .ToObservableCollection();
             gridColumn.Binding = new Binding("Explain") { Mode = BindingMode.TwoWay };
