@@ -1,0 +1,303 @@
+// Stand-in for the map, its active view and its graphics container (ESRI.ArcGIS.Carto Map): keeps
+// layers, the extent with a back/forward history, elements, the feature selection and the map units.
+// Nothing is drawn: refreshes only record that they were asked for.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ESRI.ArcGIS.Display;
+using ESRI.ArcGIS.esriSystem;
+using ESRI.ArcGIS.Geodatabase;
+using ESRI.ArcGIS.Geometry;
+
+namespace ESRI.ArcGIS.Carto
+{
+    public interface IActiveView
+    {
+        IEnvelope Extent { get; set; }
+        IEnvelope FullExtent { get; set; }
+        IMap FocusMap { get; set; }
+        IScreenDisplay ScreenDisplay { get; }
+        IExtentStack ExtentStack { get; }
+        tagRECT ExportFrame { get; }
+        IGraphicsContainer GraphicsContainer { get; }
+        void Refresh();
+        void PartialRefresh(esriViewDrawPhase phase, object data, IEnvelope envelope);
+        void Output(int hDC, int dpi, ref tagRECT pixelBounds, IEnvelope visibleBounds, ITrackCancel trackCancel);
+    }
+
+    public interface IExtentStack
+    {
+        bool CanUndo();
+        bool CanRedo();
+        void Undo();
+        void Redo();
+        void Do(IEnvelope extent);
+    }
+
+    public interface IGraphicsContainer
+    {
+        void AddElement(IElement element, int zorder);
+        void DeleteElement(IElement element);
+        void DeleteAllElements();
+        void Reset();
+        IElement Next();
+        IFrameElement FindFrame(object frameObject);
+        IEnumElement LocateElements(IPoint point, double tolerance);
+        void UpdateElement(IElement element);
+    }
+
+    public interface IGraphicsContainerSelect
+    {
+        int ElementSelectionCount { get; }
+        void SelectElement(IElement element);
+        void UnselectAllElements();
+        IEnumElement SelectedElements { get; }
+    }
+
+    public interface IEnumElement
+    {
+        void Reset();
+        IElement Next();
+    }
+
+    public interface IEnumLayer
+    {
+        void Reset();
+        ILayer Next();
+    }
+
+    public interface IMap
+    {
+        string Name { get; set; }
+        int LayerCount { get; }
+        ILayer get_Layer(int index);
+        IEnumLayer get_Layers(UID uid, bool recursive);
+        void AddLayer(ILayer layer);
+        void AddLayers(IEnumLayer layers, bool autoArrange);
+        void DeleteLayer(ILayer layer);
+        void ClearLayers();
+        void MoveLayer(ILayer layer, int toIndex);
+        ISpatialReference SpatialReference { get; set; }
+        esriUnits MapUnits { get; set; }
+        esriUnits DistanceUnits { get; set; }
+        double MapScale { get; set; }
+        ISelection FeatureSelection { get; set; }
+        int SelectionCount { get; }
+        void SelectByShape(IGeometry shape, ISelectionEnvironment env, bool justOne);
+        void SelectFeature(ILayer layer, IFeature feature);
+        void ClearSelection();
+    }
+
+    public interface ISelection { }
+    public interface ISelectionEnvironment { }
+    public interface IBasicMap : IMap { }
+
+    public class EnumList<T> : IEnumLayer, IEnumElement where T : class
+    {
+        private readonly List<T> items;
+        private int cursor;
+        public EnumList(IEnumerable<T> items) { this.items = items.ToList(); }
+        public void Reset() => cursor = 0;
+        public T NextItem() => cursor < items.Count ? items[cursor++] : null;
+        ILayer IEnumLayer.Next() => NextItem() as ILayer;
+        IElement IEnumElement.Next() => NextItem() as IElement;
+    }
+
+    /// <summary>Extent history: Do pushes a new extent and drops the redo part.</summary>
+    public class ExtentStack : IExtentStack
+    {
+        private readonly List<IEnvelope> history = new List<IEnvelope>();
+        private int current = -1;
+        private readonly Action<IEnvelope> apply;
+        public ExtentStack(Action<IEnvelope> apply) { this.apply = apply; }
+        public bool CanUndo() => current > 0;
+        public bool CanRedo() => current < history.Count - 1;
+        public void Undo() { if (CanUndo()) apply(history[--current]); }
+        public void Redo() { if (CanRedo()) apply(history[++current]); }
+        public void Do(IEnvelope extent)
+        {
+            if (current < history.Count - 1) history.RemoveRange(current + 1, history.Count - current - 1);
+            history.Add(extent);
+            current = history.Count - 1;
+        }
+    }
+
+    /// <summary>The active view, graphics container and element selection shared by the map and the page layout.</summary>
+    public abstract class ViewBase : IActiveView, IGraphicsContainer, IGraphicsContainerSelect
+    {
+        protected readonly List<IElement> elements = new List<IElement>();
+        private readonly List<IElement> selectedElements = new List<IElement>();
+        private readonly DisplayTransformation transformation;
+        private int cursor;
+        private IEnvelope fullExtent;
+
+        protected ViewBase()
+        {
+            transformation = new DisplayTransformation(() => DeviceFrame);
+            ScreenDisplay = new ScreenDisplay(transformation);
+            ExtentStack = new ExtentStack(e => transformation.VisibleBounds = Copy(e));
+        }
+
+        /// <summary>The pixel frame of the window showing the view; set by the control that hosts it.</summary>
+        public tagRECT DeviceFrame { get; set; } = new tagRECT { right = 800, bottom = 600 };
+        /// <summary>How many refreshes were asked for (nothing is drawn).</summary>
+        public int RefreshCount { get; private set; }
+
+        public IEnvelope Extent
+        {
+            get => Copy(transformation.VisibleBounds);
+            set
+            {
+                if (value == null || value.IsEmpty) return;
+                var e = Copy(value);
+                transformation.VisibleBounds = e;
+                ExtentStack.Do(Copy(e));
+            }
+        }
+
+        public IEnvelope FullExtent
+        {
+            get => Copy(fullExtent ?? DefaultFullExtent() ?? transformation.VisibleBounds);
+            set => fullExtent = Copy(value);
+        }
+
+        protected virtual IEnvelope DefaultFullExtent() => null;
+        public abstract IMap FocusMap { get; set; }
+        public IScreenDisplay ScreenDisplay { get; }
+        public IExtentStack ExtentStack { get; }
+        public tagRECT ExportFrame => DeviceFrame;
+        public IGraphicsContainer GraphicsContainer => this;
+        public void Refresh() => RefreshCount++;
+        public void PartialRefresh(esriViewDrawPhase phase, object data, IEnvelope envelope) => RefreshCount++;
+        /// <summary>No renderer: nothing is drawn into the device context.</summary>
+        public void Output(int hDC, int dpi, ref tagRECT pixelBounds, IEnvelope visibleBounds, ITrackCancel trackCancel) { }
+
+        public void AddElement(IElement element, int zorder) { if (element != null) elements.Add(element); }
+        public void DeleteElement(IElement element) { elements.Remove(element); selectedElements.Remove(element); }
+        public virtual void DeleteAllElements() { elements.Clear(); selectedElements.Clear(); }
+        public void Reset() => cursor = 0;
+        public IElement Next() => cursor < elements.Count ? elements[cursor++] : null;
+        public void UpdateElement(IElement element) { }
+        public virtual IFrameElement FindFrame(object frameObject) =>
+            elements.OfType<IMapFrame>().FirstOrDefault(f => f.Map == frameObject);
+        public IEnumElement LocateElements(IPoint point, double tolerance)
+        {
+            var found = elements.Where(e => e.Geometry != null && !e.Geometry.IsEmpty && Near(e.Geometry.Envelope, point, tolerance)).ToList();
+            return found.Count == 0 ? null : new EnumList<IElement>(found);
+        }
+        public IReadOnlyList<IElement> Elements => elements;
+
+        public int ElementSelectionCount => selectedElements.Count;
+        public void SelectElement(IElement element) { if (!selectedElements.Contains(element)) selectedElements.Add(element); }
+        public void UnselectAllElements() => selectedElements.Clear();
+        public IEnumElement SelectedElements => new EnumList<IElement>(selectedElements);
+
+        private static bool Near(IEnvelope e, IPoint p, double tol) =>
+            p.X >= e.XMin - tol && p.X <= e.XMax + tol && p.Y >= e.YMin - tol && p.Y <= e.YMax + tol;
+
+        internal static IEnvelope Copy(IEnvelope e) =>
+            e == null ? null : new EnvelopeClass(e.XMin, e.YMin, e.XMax, e.YMax) { SpatialReference = e.SpatialReference };
+    }
+
+    public class Map : ViewBase, IMap, IBasicMap
+    {
+        private readonly List<ILayer> layers = new List<ILayer>();
+        private readonly List<(ILayer Layer, IFeature Feature)> selection = new List<(ILayer, IFeature)>();
+
+        public string Name { get; set; } = "Layers";
+        public override IMap FocusMap { get => this; set { } }
+        public int LayerCount => layers.Count;
+        public ILayer get_Layer(int index) => layers[index];
+
+        /// <summary>The uid filters by layer interface name, e.g. "{40A9E885-...}" is not known here: a uid whose value names an interface (IFeatureLayer, IGroupLayer...) filters by it.</summary>
+        public IEnumLayer get_Layers(UID uid, bool recursive)
+        {
+            IEnumerable<ILayer> all = recursive ? layers.SelectMany(Flatten) : layers;
+            string filter = uid?.Value as string;
+            if (!string.IsNullOrEmpty(filter) && filter.StartsWith("I"))
+                all = all.Where(l => l.GetType().GetInterfaces().Any(i => i.Name == filter));
+            return new EnumList<ILayer>(all);
+        }
+
+        private static IEnumerable<ILayer> Flatten(ILayer layer)
+        {
+            yield return layer;
+            if (layer is ICompositeLayer c)
+                for (int i = 0; i < c.Count; i++)
+                    foreach (var l in Flatten(c.get_Layer(i))) yield return l;
+        }
+
+        /// <summary>A new layer goes on top; the first layer gives the map its spatial reference and extent.</summary>
+        public void AddLayer(ILayer layer)
+        {
+            layers.Insert(0, layer);
+            if (layers.Count == 1)
+            {
+                if (SpatialReference == null && layer is IGeoDataset g) SpatialReference = g.SpatialReference;
+                var area = layer.AreaOfInterest;
+                if (area != null && !area.IsEmpty) Extent = area;
+            }
+        }
+
+        public void AddLayers(IEnumLayer layers, bool autoArrange)
+        {
+            layers.Reset();
+            for (var l = layers.Next(); l != null; l = layers.Next()) AddLayer(l);
+        }
+
+        public void DeleteLayer(ILayer layer) => layers.Remove(layer);
+        public void ClearLayers() => layers.Clear();
+        public void MoveLayer(ILayer layer, int toIndex)
+        {
+            if (!layers.Remove(layer)) return;
+            layers.Insert(Math.Max(0, Math.Min(toIndex, layers.Count)), layer);
+        }
+
+        public ISpatialReference SpatialReference { get; set; }
+        public esriUnits MapUnits { get; set; } = esriUnits.esriMeters;
+        public esriUnits DistanceUnits { get; set; } = esriUnits.esriMeters;
+        /// <summary>Kept as set; not derived from the extent.</summary>
+        public double MapScale { get; set; }
+        public ISelection FeatureSelection { get; set; }
+
+        public IReadOnlyList<(ILayer Layer, IFeature Feature)> SelectedFeatures => selection;
+        public int SelectionCount => selection.Count;
+
+        /// <summary>Selects the features of the visible, selectable feature layers that the shape touches.</summary>
+        public void SelectByShape(IGeometry shape, ISelectionEnvironment env, bool justOne)
+        {
+            selection.Clear();
+            foreach (var layer in layers.SelectMany(Flatten).OfType<IFeatureLayer>().Where(l => l.Visible && l.Selectable && l.FeatureClass != null))
+            {
+                var filter = new SpatialFilterClass { Geometry = shape, SpatialRel = esriSpatialRelEnum.esriSpatialRelIntersects };
+                var cursor = layer.FeatureClass.Search(filter, false);
+                for (var f = cursor.NextFeature(); f != null; f = cursor.NextFeature())
+                {
+                    selection.Add((layer, f));
+                    if (justOne) return;
+                }
+            }
+        }
+
+        public void SelectFeature(ILayer layer, IFeature feature) => selection.Add((layer, feature));
+        public void ClearSelection()
+        {
+            selection.Clear();
+            foreach (var l in layers.SelectMany(Flatten).OfType<IFeatureSelection>()) l.Clear();
+        }
+
+        /// <summary>The union of the layers' extents.</summary>
+        protected override IEnvelope DefaultFullExtent()
+        {
+            IEnvelope full = null;
+            foreach (var l in layers)
+            {
+                var a = l.AreaOfInterest;
+                if (a == null || a.IsEmpty) continue;
+                if (full == null) full = Copy(a); else full.Union(a);
+            }
+            return full;
+        }
+    }
+    public class MapClass : Map { }
+}

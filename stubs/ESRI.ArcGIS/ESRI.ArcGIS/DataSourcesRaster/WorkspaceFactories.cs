@@ -1,0 +1,12 @@
+// Stand-in for the raster workspace factory of ESRI.ArcGIS.DataSourcesRaster: a folder whose raster
+// files are named by their datasets; there is no raster reader, so a raster has no cells.
+using ESRI.ArcGIS.Geodatabase;
+
+namespace ESRI.ArcGIS.DataSourcesRaster
+{
+    public class RasterWorkspaceFactory : WorkspaceFactoryBase
+    {
+        public override esriWorkspaceType WorkspaceType => esriWorkspaceType.esriFileSystemWorkspace;
+    }
+    public class RasterWorkspaceFactoryClass : RasterWorkspaceFactory { }
+}

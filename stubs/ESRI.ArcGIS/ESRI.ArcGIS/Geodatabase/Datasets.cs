@@ -1,0 +1,321 @@
+// Stand-in for datasets of ESRI.ArcGIS.Geodatabase: feature classes keep their fields and rows in
+// memory, feature datasets keep their classes, raster datasets only name a file (no raster reader).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ESRI.ArcGIS.esriSystem;
+using ESRI.ArcGIS.Geometry;
+
+namespace ESRI.ArcGIS.Geodatabase
+{
+    public interface IDataset
+    {
+        string Name { get; }
+        string BrowseName { get; set; }
+        string Category { get; }
+        esriDatasetType Type { get; }
+        IWorkspace Workspace { get; }
+        IName FullName { get; }
+        IEnumDataset Subsets { get; }
+        bool CanDelete();
+        void Delete();
+        bool CanRename();
+        void Rename(string name);
+    }
+
+    public interface IGeoDataset
+    {
+        ISpatialReference SpatialReference { get; }
+        IEnvelope Extent { get; }
+    }
+
+    public interface IEnumDataset
+    {
+        void Reset();
+        IDataset Next();
+    }
+
+    public interface IDatasetName
+    {
+        string Name { get; set; }
+        esriDatasetType Type { get; }
+        IWorkspaceName WorkspaceName { get; set; }
+        IEnumDatasetName SubsetNames { get; }
+    }
+
+    public interface IEnumDatasetName
+    {
+        void Reset();
+        IDatasetName Next();
+    }
+
+    public class EnumDataset : IEnumDataset, IEnumDatasetName
+    {
+        private readonly List<DatasetBase> items;
+        private int cursor;
+        public EnumDataset(IEnumerable<DatasetBase> items) { this.items = items.ToList(); }
+        public void Reset() => cursor = 0;
+        public IDataset Next() => cursor < items.Count ? items[cursor++] : null;
+        IDatasetName IEnumDatasetName.Next() => cursor < items.Count ? new DatasetName(items[cursor++]) : null;
+    }
+
+    public class DatasetName : IDatasetName, IName
+    {
+        private readonly DatasetBase dataset;
+        public DatasetName(DatasetBase dataset) { this.dataset = dataset; Name = dataset.Name; }
+        public string Name { get; set; }
+        public esriDatasetType Type => dataset.Type;
+        public IWorkspaceName WorkspaceName { get; set; }
+        public IEnumDatasetName SubsetNames => (IEnumDatasetName)dataset.Subsets;
+        public string NameString { get => Name; set => Name = value; }
+        public object Open() => dataset;
+    }
+
+    public abstract class DatasetBase : IDataset, IGeoDataset
+    {
+        internal Workspace Owner;
+        internal FeatureDataset Parent;
+        protected DatasetBase(Workspace owner, string name) { Owner = owner; Name = name; BrowseName = name; }
+
+        public string Name { get; private set; }
+        public string BrowseName { get; set; }
+        public virtual string Category => Type.ToString();
+        public abstract esriDatasetType Type { get; }
+        public IWorkspace Workspace => Owner;
+        public IName FullName => new DatasetName(this);
+        public virtual IEnumDataset Subsets => new EnumDataset(Enumerable.Empty<DatasetBase>());
+        public bool CanDelete() => true;
+        public void Delete() => Owner.Remove(this);
+        public bool CanRename() => true;
+        public void Rename(string name) => Name = name;
+        public virtual ISpatialReference SpatialReference { get; internal set; }
+        public virtual IEnvelope Extent => null;
+    }
+
+    public interface IObjectClass
+    {
+        string AliasName { get; }
+        int ObjectClassID { get; }
+        string OIDFieldName { get; }
+        bool HasOID { get; }
+        IFields Fields { get; }
+        int FindField(string name);
+    }
+
+    public interface ITable : IObjectClass
+    {
+        int RowCount(IQueryFilter filter);
+        ICursor Search(IQueryFilter filter, bool recycling);
+        void DeleteSearchedRows(IQueryFilter filter);
+        IRow CreateRow();
+        IRow GetRow(int oid);
+    }
+
+    public interface IFeatureClass : IObjectClass
+    {
+        esriGeometryType ShapeType { get; }
+        string ShapeFieldName { get; }
+        esriFeatureType FeatureType { get; }
+        IFeatureDataset FeatureDataset { get; }
+        int FeatureClassID { get; }
+        int FeatureCount(IQueryFilter filter);
+        IFeatureCursor Search(IQueryFilter filter, bool recycling);
+        IFeatureCursor Update(IQueryFilter filter, bool recycling);
+        IFeatureCursor Insert(bool useBuffering);
+        IFeature CreateFeature();
+        IFeatureBuffer CreateFeatureBuffer();
+        IFeature GetFeature(int oid);
+        void AddField(IField field);
+        void DeleteField(IField field);
+    }
+
+    public class FeatureClass : DatasetBase, IFeatureClass, ITable
+    {
+        private readonly List<Feature> rows = new List<Feature>();
+        private readonly Fields fields;
+        private int nextOid = 1;
+        private static int classIds;
+
+        internal FeatureClass(Workspace owner, string name, IFields fields, esriFeatureType featureType, string shapeFieldName)
+            : base(owner, name)
+        {
+            this.fields = new Fields(Enumerable.Range(0, fields.FieldCount).Select(fields.get_Field));
+            FeatureType = featureType;
+            int shape = this.fields.All.ToList().FindIndex(f => f.Type == esriFieldType.esriFieldTypeGeometry);
+            ShapeFieldName = shape >= 0 ? this.fields.get_Field(shape).Name : shapeFieldName;
+            var oid = this.fields.All.FirstOrDefault(f => f.Type == esriFieldType.esriFieldTypeOID);
+            OIDFieldName = oid?.Name;
+            ObjectClassID = ++classIds;
+            var def = shape >= 0 ? this.fields.get_Field(shape).GeometryDef : null;
+            ShapeType = def?.GeometryType ?? esriGeometryType.esriGeometryNull;
+            SpatialReference = def?.SpatialReference;
+        }
+
+        public override esriDatasetType Type => esriDatasetType.esriDTFeatureClass;
+        public string AliasName => Name;
+        public int ObjectClassID { get; }
+        public int FeatureClassID => ObjectClassID;
+        public string OIDFieldName { get; }
+        public bool HasOID => OIDFieldName != null;
+        public IFields Fields => fields;
+        public int FindField(string name) => fields.FindField(name);
+        public esriGeometryType ShapeType { get; }
+        public string ShapeFieldName { get; }
+        public esriFeatureType FeatureType { get; }
+        public IFeatureDataset FeatureDataset => Parent;
+        internal int ShapeIndex => fields.FindField(ShapeFieldName ?? "");
+
+        public override IEnvelope Extent
+        {
+            get
+            {
+                var env = new EnvelopeClass { SpatialReference = SpatialReference };
+                foreach (var r in rows) if (r.Shape != null && !r.Shape.IsEmpty) env.Union(r.Shape.Envelope);
+                return env;
+            }
+        }
+
+        private IEnumerable<Feature> Select(IQueryFilter filter)
+        {
+            IEnumerable<Feature> found = WhereClause.Filter(fields, rows, filter?.WhereClause);
+            if (filter is SpatialFilter spatial) found = found.Where(r => spatial.Matches(r.Shape));
+            return found;
+        }
+
+        public int FeatureCount(IQueryFilter filter) => Select(filter).Count();
+        public int RowCount(IQueryFilter filter) => FeatureCount(filter);
+        public IFeatureCursor Search(IQueryFilter filter, bool recycling) => new FeatureCursor(this, Select(filter));
+        ICursor ITable.Search(IQueryFilter filter, bool recycling) => new FeatureCursor(this, Select(filter));
+        public IFeatureCursor Update(IQueryFilter filter, bool recycling) => new FeatureCursor(this, Select(filter));
+        public IFeatureCursor Insert(bool useBuffering) => new FeatureCursor(this, Enumerable.Empty<Feature>());
+        public void DeleteSearchedRows(IQueryFilter filter)
+        {
+            foreach (var r in Select(filter).ToList()) DeleteRow(r);
+        }
+
+        public IFeature CreateFeature() => new Feature(this, nextOid++);
+        public IRow CreateRow() => CreateFeature();
+        public IFeatureBuffer CreateFeatureBuffer() => new FeatureBuffer(this);
+        public IFeature GetFeature(int oid) => rows.FirstOrDefault(r => r.OID == oid)
+            ?? throw new System.Runtime.InteropServices.COMException("No feature with object id " + oid);
+        public IRow GetRow(int oid) => GetFeature(oid);
+
+        public void AddField(IField field)
+        {
+            fields.AddField(field);
+            foreach (var r in rows) System.Array.Resize(ref r.Values, fields.FieldCount);
+        }
+
+        public void DeleteField(IField field)
+        {
+            int i = fields.FindField(field.Name);
+            if (i < 0) return;
+            fields.DeleteField(fields.get_Field(i));
+            foreach (var r in rows) r.Values = r.Values.Where((v, k) => k != i).ToArray();
+        }
+
+        internal void StoreRow(Feature row)
+        {
+            if (!rows.Contains(row)) rows.Add(row);
+        }
+
+        internal object InsertBuffer(Feature buffer)
+        {
+            var row = new Feature(this, nextOid++);
+            int oidIndex = fields.FindField(OIDFieldName ?? "");
+            for (int i = 0; i < row.Values.Length && i < buffer.Values.Length; i++)
+                if (i != oidIndex) row.Values[i] = buffer.Values[i];
+            StoreRow(row);
+            return row.OID;
+        }
+
+        internal void DeleteRow(Feature row) => rows.Remove(row);
+        internal IReadOnlyList<Feature> Rows => rows;
+        internal void Restore(IEnumerable<Feature> snapshot)
+        {
+            rows.Clear();
+            rows.AddRange(snapshot);
+        }
+    }
+
+    public interface IFeatureClassContainer
+    {
+        int ClassCount { get; }
+        IFeatureClass get_Class(int index);
+        IFeatureClass get_ClassByName(string name);
+    }
+
+    public interface IFeatureDataset : IDataset, IGeoDataset { }
+
+    public class FeatureDataset : DatasetBase, IFeatureDataset, IFeatureClassContainer
+    {
+        internal readonly List<FeatureClass> Classes = new List<FeatureClass>();
+        internal FeatureDataset(Workspace owner, string name, ISpatialReference sr) : base(owner, name) { SpatialReference = sr; }
+        public override esriDatasetType Type => esriDatasetType.esriDTFeatureDataset;
+        public override IEnumDataset Subsets => new EnumDataset(Classes);
+        public int ClassCount => Classes.Count;
+        public IFeatureClass get_Class(int index) => Classes[index];
+        public IFeatureClass get_ClassByName(string name) => Classes.FirstOrDefault(c => string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase));
+    }
+
+    public interface IRaster
+    {
+        int Width { get; }
+        int Height { get; }
+    }
+
+    public interface IRasterProps
+    {
+        int Width { get; }
+        int Height { get; }
+        IEnvelope Extent { get; }
+        IPnt MeanCellSize();
+        object NoDataValue { get; }
+    }
+
+    public interface IPnt
+    {
+        double X { get; set; }
+        double Y { get; set; }
+    }
+
+    public class Pnt : IPnt
+    {
+        public double X { get; set; }
+        public double Y { get; set; }
+    }
+    public class PntClass : Pnt { }
+
+    public interface IRaster2 : IRaster
+    {
+        object GetPixelValue(int band, int column, int row);
+    }
+
+    public interface IRasterDataset
+    {
+        IRaster CreateDefaultRaster();
+        string Format { get; }
+    }
+
+    /// <summary>There is no raster reader: a raster dataset names its file and has no cells.</summary>
+    public class RasterDataset : DatasetBase, IRasterDataset
+    {
+        internal RasterDataset(Workspace owner, string name) : base(owner, name) { }
+        public override esriDatasetType Type => esriDatasetType.esriDTRasterDataset;
+        public string Format => System.IO.Path.GetExtension(Name).TrimStart('.').ToUpperInvariant();
+        public IRaster CreateDefaultRaster() => new Raster(this);
+    }
+
+    public class Raster : IRaster2, IRasterProps, IGeoDataset
+    {
+        public IPnt MeanCellSize() => new Pnt();
+        public object NoDataValue => null;
+        public object GetPixelValue(int band, int column, int row) => throw new System.ArgumentOutOfRangeException(nameof(column), "The stand-in raster has no cells.");
+        private readonly RasterDataset dataset;
+        internal Raster(RasterDataset dataset) { this.dataset = dataset; }
+        public int Width => 0;
+        public int Height => 0;
+        public IEnvelope Extent => new EnvelopeClass();
+        public ISpatialReference SpatialReference => dataset?.SpatialReference;
+    }
+}

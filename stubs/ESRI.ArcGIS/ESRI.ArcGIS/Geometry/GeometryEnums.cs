@@ -1,0 +1,25 @@
+// Stand-in for the enumerations of ESRI.ArcGIS.Geometry that the code uses.
+namespace ESRI.ArcGIS.Geometry
+{
+    public enum esriGeometryType
+    {
+        esriGeometryNull = 0,
+        esriGeometryPoint = 1,
+        esriGeometryMultipoint = 2,
+        esriGeometryPolyline = 3,
+        esriGeometryPolygon = 4,
+        esriGeometryEnvelope = 5,
+        esriGeometryPath = 6,
+        esriGeometryAny = 7,
+        esriGeometryMultiPatch = 9,
+        esriGeometryRing = 11,
+        esriGeometryLine = 13,
+        esriGeometryCircularArc = 14,
+        esriGeometryBag = 17
+    }
+
+    public enum esriSegmentExtension
+    {
+        esriNoExtension = 0
+    }
+}

@@ -1,0 +1,122 @@
+// Stand-in for the spatial references of ESRI.ArcGIS.Geometry: a spatial reference is kept by its
+// well-known id (WKID), name and linear unit. There is no projection engine; a .prj file is read
+// only for its name and unit.
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+
+namespace ESRI.ArcGIS.Geometry
+{
+    public interface ISpatialReference
+    {
+        string Name { get; }
+        int FactoryCode { get; }
+        string Alias { get; set; }
+        void SetDomain(double xMin, double xMax, double yMin, double yMax);
+        void GetDomain(out double xMin, out double xMax, out double yMin, out double yMax);
+    }
+
+    public interface ILinearUnit
+    {
+        string Name { get; }
+        double MetersPerUnit { get; }
+    }
+
+    public interface IGeographicCoordinateSystem : ISpatialReference { }
+
+    public interface IProjectedCoordinateSystem : ISpatialReference
+    {
+        ILinearUnit CoordinateUnit { get; }
+        IGeographicCoordinateSystem GeographicCoordinateSystem { get; }
+        double FalseEasting { get; set; }
+        double CentralMeridian { get; set; }
+    }
+
+    public interface IUnknownCoordinateSystem : ISpatialReference { }
+
+    public class LinearUnit : ILinearUnit
+    {
+        public string Name { get; set; } = "Meter";
+        public double MetersPerUnit { get; set; } = 1;
+    }
+
+    public class SpatialReferenceBase : ISpatialReference
+    {
+        private double[] domain = { -1e9, 1e9, -1e9, 1e9 };
+        public string Name { get; set; }
+        public int FactoryCode { get; set; }
+        public string Alias { get; set; }
+        public void SetDomain(double xMin, double xMax, double yMin, double yMax) => domain = new[] { xMin, xMax, yMin, yMax };
+        public void GetDomain(out double xMin, out double xMax, out double yMin, out double yMax)
+        {
+            xMin = domain[0]; xMax = domain[1]; yMin = domain[2]; yMax = domain[3];
+        }
+    }
+
+    public class GeographicCoordinateSystem : SpatialReferenceBase, IGeographicCoordinateSystem { }
+    public class GeographicCoordinateSystemClass : GeographicCoordinateSystem { }
+
+    public class ProjectedCoordinateSystem : SpatialReferenceBase, IProjectedCoordinateSystem
+    {
+        public ILinearUnit CoordinateUnit { get; set; } = new LinearUnit();
+        public IGeographicCoordinateSystem GeographicCoordinateSystem { get; set; }
+        public double FalseEasting { get; set; }
+        public double CentralMeridian { get; set; }
+    }
+    public class ProjectedCoordinateSystemClass : ProjectedCoordinateSystem { }
+
+    public class UnknownCoordinateSystem : SpatialReferenceBase, IUnknownCoordinateSystem { }
+    public class UnknownCoordinateSystemClass : UnknownCoordinateSystem { }
+
+    public interface ISpatialReferenceFactory
+    {
+        IGeographicCoordinateSystem CreateGeographicCoordinateSystem(int gcsType);
+        IProjectedCoordinateSystem CreateProjectedCoordinateSystem(int pcsType);
+        ISpatialReference CreateESRISpatialReferenceFromPRJFile(string prjFile);
+    }
+
+    public interface ISpatialReferenceFactory2 : ISpatialReferenceFactory { }
+    public interface ISpatialReferenceFactory3 : ISpatialReferenceFactory2 { }
+
+    public class SpatialReferenceEnvironment : ISpatialReferenceFactory3
+    {
+        /// <summary>Geographic codes lie below 10000 (EPSG 4xxx, ESRI 37xxx/104xxx are accepted too).</summary>
+        public IGeographicCoordinateSystem CreateGeographicCoordinateSystem(int gcsType)
+        {
+            if (gcsType <= 0 || (gcsType >= 5000 && gcsType < 37000) || (gcsType > 38000 && gcsType < 104000) || gcsType > 105000)
+                throw new ArgumentException("The geographic coordinate system code is not known: " + gcsType);
+            return new GeographicCoordinateSystem { FactoryCode = gcsType, Name = "GCS_" + gcsType };
+        }
+
+        public IProjectedCoordinateSystem CreateProjectedCoordinateSystem(int pcsType)
+        {
+            if (pcsType <= 0)
+                throw new ArgumentException("The projected coordinate system code is not known: " + pcsType);
+            return new ProjectedCoordinateSystem { FactoryCode = pcsType, Name = "PCS_" + pcsType };
+        }
+
+        /// <summary>Reads the name, unit and geographic system name of a .prj (WKT) file.</summary>
+        public ISpatialReference CreateESRISpatialReferenceFromPRJFile(string prjFile)
+        {
+            string wkt = File.ReadAllText(prjFile);
+            var name = Regex.Match(wkt, "^\\s*(PROJCS|GEOGCS)\\[\"([^\"]*)\"");
+            if (!name.Success)
+                throw new ArgumentException("Not a coordinate system file: " + prjFile);
+            if (name.Groups[1].Value == "GEOGCS")
+                return new GeographicCoordinateSystem { Name = name.Groups[2].Value };
+            var gcs = Regex.Match(wkt, "GEOGCS\\[\"([^\"]*)\"");
+            var unit = Regex.Match(wkt, "UNIT\\[\"([^\"]*)\",([0-9.eE+-]+)\\]\\s*(,\\s*AUTHORITY[^\\]]*\\])?\\s*\\]\\s*$");
+            var cm = Regex.Match(wkt, "PARAMETER\\[\"Central_Meridian\",([0-9.eE+-]+)\\]");
+            var fe = Regex.Match(wkt, "PARAMETER\\[\"False_Easting\",([0-9.eE+-]+)\\]");
+            return new ProjectedCoordinateSystem
+            {
+                Name = name.Groups[2].Value,
+                GeographicCoordinateSystem = gcs.Success ? new GeographicCoordinateSystem { Name = gcs.Groups[1].Value } : null,
+                CoordinateUnit = unit.Success ? new LinearUnit { Name = unit.Groups[1].Value, MetersPerUnit = double.Parse(unit.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture) } : new LinearUnit(),
+                CentralMeridian = cm.Success ? double.Parse(cm.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) : 0,
+                FalseEasting = fe.Success ? double.Parse(fe.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) : 0
+            };
+        }
+    }
+    public class SpatialReferenceEnvironmentClass : SpatialReferenceEnvironment { }
+}
