@@ -1,9 +1,11 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows;
 using WelleNo.Plugin;
+using WelleNo.Plugin.Protection;
 
 namespace WelleNo.Shell
 {
@@ -27,11 +29,11 @@ namespace WelleNo.Shell
 
             // Loose dictionaries keep a file path as Source, whose last segment is the culture name
             // that Localization reads back.
-            foreach (var language in Languages)
+            foreach (var code in Languages)
             {
                 this.Resources.MergedDictionaries.Add(new ResourceDictionary
                 {
-                    Source = new Uri(Path.Combine(configPath, language + ".xaml"), UriKind.Absolute)
+                    Source = new Uri(Path.Combine(configPath, code + ".xaml"), UriKind.Absolute)
                 });
             }
 
@@ -49,6 +51,17 @@ namespace WelleNo.Shell
                 p.AddSingleton(window.StatusBar);
             });
             IHost host = builder.Build();
+
+            // Build only logs a plugin assembly whose Startup fails (the ArcGIS licence refused, for
+            // one), and Startup registers the key-file licence check late; a start that stopped
+            // before it must not run without that check.
+            if (!host.PluginProvider.PluginDescriptors.Any(p => p.InterfaceType == typeof(IAppProtection)))
+            {
+                MessageBox.Show("程序未能完成启动配置（许可被拒绝或插件加载失败），即将退出。" + Environment.NewLine
+                    + "The program could not be configured (a licence was refused or a plugin failed to load) and will close.", "WelleNo");
+                this.Shutdown();
+                return;
+            }
 
             // Captions in the layout name dictionary keys, which are looked up by the current
             // culture, so the configured language is set before the layout is built.
