@@ -1,5 +1,4 @@
 using DevExpress.Xpf.Editors;
-using DevExpress.Xpf.Editors.Validation;
 using Microsoft.Win32;
 using WelleNo.Controls.Models;
 using WelleNo.Plugin;
@@ -583,7 +582,7 @@ namespace WelleNo.Controls
 
             ps.ForEach((p, i) =>
             {
-                var control = this.CreateControlText(p);
+                FrameworkElement control = this.CreateControlText(p);
                 // The top border is drawn only on the first row, so each neighbouring pair of rows
                 // shares a single line.
                 var border = new Border()

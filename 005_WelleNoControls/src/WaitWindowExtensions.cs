@@ -1,4 +1,3 @@
-using DevExpress.Mvvm.UI.Interactivity;
 using DevExpress.Xpf.Core;
 using WelleNo.Controls.Models;
 using WelleNo.Plugin;
@@ -41,6 +40,20 @@ namespace WelleNo.Controls
                 throw new ArgumentException("图片宽高最大值不能超过160");
             }
             return app;
+        }
+
+        /// <summary>
+        /// 等待窗口健康检查：窗体创建失败或关闭时，关闭仍在显示的等待窗口
+        /// </summary>
+        /// <param name="app"></param>
+        /// <returns></returns>
+        public static IAppHostBuilder UseWaitWindowHealthCheck(this IAppHostBuilder app)
+        {
+            return app.UseControlAutoGenerator(option =>
+            {
+                option.CreateError += (s, e) => WaitHelper.CloseWaiting();
+                option.Closed += (s, e) => WaitHelper.CloseWaiting();
+            });
         }
 
         /// <summary>
