@@ -201,6 +201,40 @@ namespace WelleNo.Arcgis.Core.DataServer
             return ReadMapServer(hostOrUrl, serviceName, isLAN, null);
         }
 
+        /// <summary>
+        /// 读取MapServer服务，图层名为空时以服务名命名
+        /// </summary>
+        /// <param name="hostOrUrl"></param>
+        /// <param name="serviceName"></param>
+        /// <param name="isLAN"></param>
+        /// <param name="layerName"></param>
+        public static ILayerModel ReadMapServer(string hostOrUrl, string serviceName, bool isLAN, string layerName)
+        {
+            ILayerModel layerModel = new ILayerModel();
+            try
+            {
+                IAGSServerObjectName serverObjectName = GetMapServer(hostOrUrl, serviceName, isLAN);
+                if (serverObjectName == null)
+                {
+                    layerModel.ExcuteMeassage = "未找到" + serviceName + "服务";
+                    return layerModel;
+                }
+                IMapServer mapServer = (IMapServer)((IName)serverObjectName).Open();
+                IMapServerLayer mapServerLayer = new MapServerLayerClass();
+                mapServerLayer.ServerConnect(serverObjectName, mapServer.DefaultMapName);
+                ILayer layer = (ILayer)mapServerLayer;
+                layer.Name = string.IsNullOrEmpty(layerName) ? serviceName : layerName;
+                layerModel.Layer = layer;
+                layerModel.ExcuteMeassage = "读取成功！";
+            }
+            catch (Exception ex)
+            {
+                layerModel.Layer = null;
+                layerModel.ExcuteMeassage = ex.Message;
+            }
+            return layerModel;
+        }
+
         #endregion MapServer
 
         #region ImageServer

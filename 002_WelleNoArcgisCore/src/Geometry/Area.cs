@@ -4,7 +4,6 @@ using ESRI.ArcGIS.DataSourcesRaster;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.Geoprocessing;
-using WelleNo.Arcgis.Core.Service;
 using WelleNo.Plugin;
 using WelleNo.Utility.Common;
 using System;

@@ -109,7 +109,7 @@ namespace WelleNo.Arcgis.Core.Geometry
                 pointCollection.AddPoint(new ESRI.ArcGIS.Geometry.Point() { X = dblMinX, Y = e.mapY, SpatialReference = MapControl.SpatialReference });
                 pointCollection.AddPoint(pointCollection.get_Point(0));
                 PubGeometry = pointCollection as PolygonClass;
-                this.DrawGeo(MapControl, PubGeometry);
+                DrawGeo(MapControl, PubGeometry);
                 // A fresh polygon collection is set before the event fires, so handlers never see
                 // the collection being extended.
                 this.pointCollection = new PolygonClass();

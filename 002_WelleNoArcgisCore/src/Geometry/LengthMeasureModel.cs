@@ -4,7 +4,6 @@ using ESRI.ArcGIS.Controls;
 using ESRI.ArcGIS.Display;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geometry;
-using ESRI.ArcGIS.ADF.CATIDs;
 using WelleNo.Arcgis.Core.Tool;
 using System;
 using System.Runtime.InteropServices;

@@ -2,7 +2,6 @@ using ESRI.ArcGIS.Carto;
 using ESRI.ArcGIS.Controls;
 using System;
 using ESRI.ArcGIS.Display;
-using ESRI.ArcGIS.ADF.CATIDs;
 using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.SystemUI;
 

@@ -5,7 +5,6 @@ using ESRI.ArcGIS.GeoprocessingUI;
 using ESRI.ArcGIS.Controls;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.SystemUI;
-using WelleNo.Arcgis.Core.Common;
 using System;
 using System.Threading.Tasks;
 using System.Resources;
@@ -13,7 +12,6 @@ using System.Collections.Generic;
 using WelleNo.Utility.Common;
 using ESRI.ArcGIS.Display;
 using WelleNo.Arcgis.Core.Model;
-using WelleNo.Arcgis.Core.Service;
 using WelleNo.Controls;
 using ESRI.ArcGIS.Carto;
 
