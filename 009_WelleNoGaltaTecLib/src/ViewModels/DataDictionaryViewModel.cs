@@ -12,16 +12,12 @@ using DevExpress.Mvvm;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Printing;
 
-using WelleNo.Document.PdfSharp;
-using WelleNo.Document.Word;
 using WelleNo.Plugin;
 using WelleNo.Plugin.Extension;
 
 using WelleNo.GaltaTec.Lib.DbModels;
 using WelleNo.Business;
 using WelleNo.GaltaTec.Lib.Api;
-using WelleNo.Controls.Dialogs;
-using DevExpress.XtraPrinting.Drawing;
 
 namespace WelleNo.GaltaTec.Lib.ViewModels
 {

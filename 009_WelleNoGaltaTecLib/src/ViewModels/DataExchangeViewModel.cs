@@ -1,4 +1,5 @@
 using DevExpress.Mvvm;
+using WelleNo.DbModels;
 using WelleNo.Document.Abstractions;
 using WelleNo.Plugin;
 using WelleNo.Plugin.Extension;

@@ -3,6 +3,7 @@ using DevExpress.Spreadsheet;
 using WelleNo.Controls;
 using WelleNo.Document;
 using WelleNo.Document.Abstractions;
+using WelleNo.Document.Utility;
 using WelleNo.Plugin;
 using WelleNo.Plugin.Aspect.Attributes;
 using WelleNo.Plugin.Extension;
@@ -1051,14 +1052,14 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
 							if (IsExportWordDocumentEnabled)
 							{
 								string wordFilePath = Path.Combine(OutputPath, templateFileName + DateTime.Now.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture) + ".docx");
-								WordUtility.Merge(mergeFiles, wordFilePath);
+								WordUtil.Merge(mergeFiles, wordFilePath);
 								FileUtility.LaunchFile(wordFilePath);
 							}
 
 							if (IsExportPdfDocumentEnabled)
 							{
 								string pdfFilePath = Path.Combine(OutputPath, templateFileName + DateTime.Now.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture) + ".pdf");
-								WordUtility.Merge(mergeFiles, pdfFilePath);
+								WordUtil.Merge(mergeFiles, pdfFilePath);
 								FileUtility.LaunchFile(pdfFilePath);
 							}
 						}

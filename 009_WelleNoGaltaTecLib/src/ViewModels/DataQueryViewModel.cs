@@ -20,6 +20,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
     using WelleNo.Controls;
     using WelleNo.Document;
     using WelleNo.Document.Abstractions;
+    using WelleNo.Document.Utility;
     using WelleNo.Plugin;
     using WelleNo.Plugin.Aspect.Attributes;
     using WelleNo.Plugin.Extension;
@@ -1782,14 +1783,14 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             if (IsExportWordDocumentEnabled)
             {
                 string _mergeFilePath = Path.Combine(OutputPath, templateFileName + DateTime.Now.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture) + ".docx");
-                WordUtility.Merge(mergeFiles, _mergeFilePath);
+                WordUtil.Merge(mergeFiles, _mergeFilePath);
                 //打开文件存储位置
                 FileUtility.LaunchFile(_mergeFilePath);
             }
             if (IsExportPdfDocumentEnabled)
             {
                 string _mergeFilePath = Path.Combine(OutputPath, templateFileName + DateTime.Now.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture) + ".pdf");
-                WordUtility.Merge(mergeFiles, _mergeFilePath);
+                WordUtil.Merge(mergeFiles, _mergeFilePath);
 
                 //打开文件存储位置
                 FileUtility.LaunchFile(_mergeFilePath);

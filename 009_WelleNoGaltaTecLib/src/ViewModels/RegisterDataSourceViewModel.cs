@@ -1,16 +1,13 @@
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.Native;
-using DevExpress.XtraRichEdit.Model;
 using Ookii.Dialogs.Wpf;
 using PWMIS.DataMap.Entity;
-using Welleno.Model;
 using WelleNo.Business;
 using WelleNo.Business.Model;
 using WelleNo.Business.Service;
 using WelleNo.DbModels;
 using WelleNo.Plugin;
 using WelleNo.Utility.Db;
-using WelleNo.Utility.Helpers.Datasource;
 using WelleNo.GaltaTec.Lib.Views;
 using System;
 using System.Collections.Generic;

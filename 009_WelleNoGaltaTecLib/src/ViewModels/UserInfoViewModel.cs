@@ -58,7 +58,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         MessageService.ShowError(System.Globalization.CultureInfo.CurrentCulture.Name.Contains("zh") ? "密码错误" : "Password Error");
                         return;
                     }
-                    if (ValidationUtility.ValidationModelPropertyNull(UserInfo))
+                    if (DataValidationUtility.Validate(UserInfo).IsValid)
                     {
                         if (long.TryParse(UserInfo.PhoneNumber, out long number) == false)
                         {

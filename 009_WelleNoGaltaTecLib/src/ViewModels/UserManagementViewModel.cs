@@ -1,8 +1,6 @@
 using DevExpress.Mvvm;
 using WelleNo.Plugin;
 using WelleNo.Plugin.Extension;
-using WelleNo.Plugin.Interface;
-using WelleNo.Plugin.Interface.Page;
 using WelleNo.GaltaTec.Lib.Api;
 using WelleNo.GaltaTec.Lib.DbModels;
 using WelleNo.GaltaTec.Lib.Utility;

@@ -3,7 +3,6 @@ using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Grid;
 using WelleNo.GaltaTec.Lib.DbModels;
 using WelleNo.GaltaTec.Lib.ViewModels;
-using WelleNo.GaltaTec.Lib.Views.Tasks;
 using System.Windows;
 using System.Windows.Data;
 

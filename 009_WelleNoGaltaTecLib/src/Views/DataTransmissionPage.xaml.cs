@@ -4,7 +4,6 @@ using WelleNo.GaltaTec.Lib.ViewModels;
 using System.Windows.Input;
 using System.Windows.Controls;
 using WelleNo.GaltaTec.Lib.Services;
-using WelleNo.Plugin.Utility;
 
 namespace WelleNo.GaltaTec.Lib.Views
 {

@@ -1,7 +1,6 @@
 using WelleNo.Plugin;
 using WelleNo.GaltaTec.Lib.DbModels;
 using WelleNo.GaltaTec.Lib.ViewModels;
-using WelleNo.Utility.Extensions;
 using System.Windows;
 using System.Windows.Controls;
 
