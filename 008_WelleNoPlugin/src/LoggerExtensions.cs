@@ -99,10 +99,11 @@ namespace WelleNo.Plugin
         /// <returns></returns>
         public static ILoggerBuilder AddSimpleFileLogger(this ILoggerBuilder builder, string logFolder)
         {
-            AddSimpleFileLogger(builder);
             // LogFolder is a static setting, so it applies to every SimpleFileLogger in the
-            // process, including the instance just registered. The last call wins.
+            // process; it is set first so that the instance registered here writes there too. The
+            // last call wins.
             SimpleFileLogger.LogFolder = logFolder;
+            AddSimpleFileLogger(builder);
             return builder;
         }
         /// <summary>

@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using WelleNo.Plugin;
+using WelleNo.Plugin.Aspect.Attributes;
+using Xunit;
+
+namespace WelleNo.Tests.Plugin
+{
+    /// <summary>Top-level and public: the proxy only subclasses public types.</summary>
+    public class AopSampleService
+    {
+        public int Loads { get; private set; }
+
+        [TryCatch]
+        public virtual string Broken() => throw new InvalidOperationException("broken");
+
+        [Cache(Expire = 60000)]
+        public virtual string LoadDictionary() => "entries " + (++Loads);
+
+        [Diagnosis]
+        public virtual int Add(int a, int b) => a + b;
+    }
+
+    [Collection("WelleNo.Plugin")]
+    public class AspectTests
+    {
+        [Fact]
+        public void InterceptsVirtualMembersByTheirAttributes()
+        {
+            var builder = PluginTestHost.CreateBuilder(out var plugins);
+            plugins.AddAspectIntercept();
+            plugins.AddTransient<AopSampleService>();
+            var log = new List<string>();
+            EventHandler<string> received = (s, e) => log.Add(e);
+            builder.UseHostOptions(o => o.ReceivedLog += received);
+            try
+            {
+                var provider = new PluginProvider(plugins).Get<IPluginProvider>();
+                var service = provider.Get<AopSampleService>();
+
+                Assert.NotEqual(typeof(AopSampleService), service.GetType());
+                Assert.Null(service.Broken());
+                Assert.Contains(log, l => l.Contains("[AOP]") && l.Contains("broken"));
+                Assert.Equal("entries 1", service.LoadDictionary());
+                Assert.Equal("entries 1", service.LoadDictionary());
+                Assert.Equal(5, service.Add(2, 3));
+                Assert.Contains(log, l => l.Contains("[AOP][性能诊断]") && l.Contains("Add(2,3)"));
+            }
+            finally
+            {
+                builder.UseHostOptions(o => o.ReceivedLog -= received);
+            }
+        }
+    }
+}
