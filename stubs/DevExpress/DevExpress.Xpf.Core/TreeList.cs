@@ -55,6 +55,8 @@ namespace DevExpress.Xpf.Grid
         public DataTemplate DataRowTemplate { get => (DataTemplate)GetValue(DataRowTemplateProperty); set => SetValue(DataRowTemplateProperty, value); }
 
         public DataTemplateSelector DataRowTemplateSelector { get => (DataTemplateSelector)GetValue(DataRowTemplateSelectorProperty); set => SetValue(DataRowTemplateSelectorProperty, value); }
+
+        public bool AllowDragDrop { get; set; }
     }
 
     public class TreeListControl : DataControlBase
