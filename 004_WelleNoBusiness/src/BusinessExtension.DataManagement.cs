@@ -4,7 +4,6 @@ using WelleNo.Plugin;
 using WelleNo.Plugin.Extension;
 using WelleNo.Plugin.Models;
 using WelleNo.Utility.Common;
-using WelleNo.Utility.Relational;
 using System;
 using System.Diagnostics;
 using System.IO;

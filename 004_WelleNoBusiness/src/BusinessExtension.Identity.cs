@@ -77,6 +77,8 @@ namespace WelleNo.Business
                             MessageService.ShowMessage(UserIdentityOption.Current.Authorizeinfo ?? "用户没有权限");
                         throw new MiddlewareInterruptException(UserIdentityOption.Current.Authorizeinfo ?? "用户没有权限");
                     }
+                    //不是配置中的控件（没有ControlItem）时不做权限限制
+                    next(control);
                 });
 
 

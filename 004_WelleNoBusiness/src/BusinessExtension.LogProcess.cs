@@ -4,7 +4,6 @@ using WelleNo.Business.Service;
 using WelleNo.Business.View;
 using WelleNo.Plugin;
 using WelleNo.Plugin.Extension;
-using WelleNo.ServiceCollector;
 using WelleNo.Utility.Common;
 using WelleNo.Utility.Db;
 using System.Security.Principal;

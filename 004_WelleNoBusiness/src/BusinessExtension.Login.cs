@@ -7,7 +7,6 @@ using WelleNo.Plugin;
 using WelleNo.Plugin.Extension;
 using WelleNo.Plugin.Middleware;
 using WelleNo.Plugin.Models;
-using WelleNo.ServiceCollector;
 using WelleNo.Utility.Common;
 using WelleNo.Utility.Db;
 using System;

@@ -134,9 +134,8 @@ namespace WelleNo.Business.Service
             strFilds = strFilds.Replace(')', ' ');
             strFilds = strFilds.Replace('\'', ' ');
             // Parentheses and quotes become spaces, so "('a','b')" splits on commas into values
-            // that may keep padding; only the first value is trimmed.
-            var filds = strFilds.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-            filds[0] = filds[0].Trim();
+            // that keep padding; every value is trimmed.
+            var filds = strFilds.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Trim()).ToArray();
             cmp1 = cmp.Comparer<object>(info[fildName], 
                 OQLCompare.CompareType.IN, 
                 filds);

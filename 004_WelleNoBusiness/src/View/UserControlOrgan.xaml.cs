@@ -254,6 +254,15 @@ namespace WelleNo.Business.View
         }
 
         /// <summary>
+        /// 勾选机构节点（节点模板中复选框的点击事件）
+        /// </summary>
+        private void CheckBox_Click(object sender, RoutedEventArgs e)
+        {
+            if ((sender as FrameworkElement)?.Tag is OrganModel organ)
+                SetNodeCheck(this.UserControlTreeView.ItemsSource as ObservableCollection<OrganNode>, organ);
+        }
+
+        /// <summary>
         /// Clears every node in the subtree in single mode only. In multiple mode it does nothing.
         /// </summary>
         private void SetNodeCheckFalse(ObservableCollection<OrganNode> nodes)

@@ -41,7 +41,7 @@ namespace WelleNo.Business.View
                     this.Catalog.ItemsSource = r.Result;
                 }, TaskScheduler.FromCurrentSynchronizationContext());
 
-            ((TreeListControl)((ScrollViewer)this.Catalog.Content).Content).View.AllowDragDrop = false;
+            ((TreeListControl)this.Catalog.Content).View.AllowDragDrop = false;
             ((UserManagementViewModel)DataContext).Window = this;
         }
 

@@ -496,7 +496,7 @@ namespace WelleNo.Business.ViewModel
                     break;
                 case "PostgreSql":
                     var pgSql = obj as PostgreSqlModel;
-                    info.DbType = PWMIS.Common.DBMSType.PostgreSql;
+                    info.DbType = PWMIS.Common.DBMSType.PostgreSQL;
                     info.DbServer = pgSql?.DbServer;
                     info.DbPort = pgSql?.DbPort;
                     info.DbName = pgSql?.DbName;

@@ -1,5 +1,4 @@
 using WelleNo.Business.Model;
-using WelleNo.Business.Resources;
 using WelleNo.Business.Service;
 using WelleNo.DbModels;
 using WelleNo.Plugin;

@@ -57,7 +57,7 @@ namespace WelleNo.Business.ViewModel
                     SqliteInfo.DbPath = ConnectInfo.DbPath;
                     SqliteInfo.DbPwd = ConnectInfo.DbPwd;
                     break;
-                case DBMSType.MySQL:
+                case DBMSType.MySql:
                     MySqlInfo.DbServer = ConnectInfo.DbServer;
                     MySqlInfo.DbPort = ConnectInfo.DbPort;
                     MySqlInfo.DbName = ConnectInfo.DbName;
@@ -271,8 +271,8 @@ namespace WelleNo.Business.ViewModel
                     connectInfo.DbPath = SqliteInfo.DbPath;
                     connectInfo.DbPwd = SqliteInfo.DbPwd;
                     break;
-                case DBMSType.MySQL:
-                    connectInfo.DbType = DBMSType.MySQL;
+                case DBMSType.MySql:
+                    connectInfo.DbType = DBMSType.MySql;
                     connectInfo.DbServer = MySqlInfo.DbServer;
                     connectInfo.DbPort = MySqlInfo.DbPort;
                     connectInfo.DbName = MySqlInfo.DbName;

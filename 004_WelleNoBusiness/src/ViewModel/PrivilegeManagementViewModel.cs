@@ -15,7 +15,6 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
 using static WelleNo.Business.Properties.Resources;
-using static WelleNo.Utility.Appsettings.AppSetting;
 
 namespace WelleNo.Business.ViewModel
 {
@@ -244,7 +243,7 @@ namespace WelleNo.Business.ViewModel
                         // removed and rebuilt from the same checked set so menu configuration and
                         // role permissions stay in step.
                         var oql = OQL.From(role).Select().Where(r => r.Property(role.Roleid) == p.Roleinfo.Id & r.Property(role.Type) == 6).END;
-                        var getMenu = DbHelper.QueryList(oql);
+                        var getMenu = DbHelper.QueryList<RelRoleOpt>(oql);
 
                         DbHelper.Delete(getMenu);
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using DevExpress.Mvvm;
-using DevExpress.Mvvm.Native;
+using WelleNo.Plugin.Extension;
 using PWMIS.Common;
 using PWMIS.DataMap.Entity;
 using PWMIS.DataProvider.Data;
@@ -15,7 +15,6 @@ using WelleNo.Plugin;
 using WelleNo.Utility.Common;
 using WelleNo.Utility.Db;
 using System.Windows.Input;
-using WelleNo.Utility.File;
 
 namespace WelleNo.Business.ViewModel
 {

@@ -1,7 +1,7 @@
 namespace WelleNo.Business.ViewModel
 {
     using DevExpress.Mvvm;
-    using DevExpress.Mvvm.Native;
+    using WelleNo.Plugin.Extension;
     using System.Windows.Input;
     using System.Collections.ObjectModel;
     using WelleNo.Business.Model;

@@ -1,5 +1,4 @@
 using DevExpress.Mvvm;
-using DevExpress.Mvvm.Native;
 using PWMIS.DataMap.Entity;
 using WelleNo.Business.Model;
 using WelleNo.Business.Service;
@@ -231,14 +230,14 @@ namespace WelleNo.Business.ViewModel
                     () =>
                     {
                         RaisePropertiesChanged(nameof(CurrentPage));
-                        // Users is not cleared in this setter, so callers must empty it first or
-                        // the new page is added after the old rows. The skip uses the page number
-                        // times 50, so page "1" starts at the 51st user, and "2" at the 101st.
+                        // The page replaces the rows shown: page "1" starts at the 1st user, and
+                        // "2" at the 51st.
+                        Users.Clear();
                         if (string.IsNullOrEmpty(SearchText))
                             AllUsers
-                                .Skip(int.Parse(value) * 50)
+                                .Skip((int.Parse(value) - 1) * 50)
                                 .Take(50).ForEach(p => Users.Add(p));
-                        else AllUsers.Where(p => p.UserName.Contains(searchText)).Skip(int.Parse(value) * 50).Take(50).ForEach(p => Users.Add(p));
+                        else AllUsers.Where(p => p.UserName.Contains(searchText)).Skip((int.Parse(value) - 1) * 50).Take(50).ForEach(p => Users.Add(p));
                         SetUserDepartment(Users);
                     });
             }
@@ -276,7 +275,7 @@ namespace WelleNo.Business.ViewModel
             Pages.Clear();
             Enumerable.Range(1, AllUsers.Count / 50 + 1).ForEach(p => Pages.Add(p.ToString()));
             // Setting "1" while the page is already "1" does not run the setter's callback; from
-            // any other page it adds a further 50 users to the first page.
+            // any other page it shows the first page again.
             CurrentPage = "1";
             // 部分用户可能属于多个组织
             Checked?.ForEach(p =>
