@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Editors.Settings;
 
 namespace DevExpress.Xpf.Bars
@@ -119,21 +120,6 @@ namespace DevExpress.Xpf.Bars
         public object PopupControl { get => GetValue(PopupControlProperty); set => SetValue(PopupControlProperty, value); }
     }
 
-    public class EditValueChangedEventArgs : RoutedEventArgs
-    {
-        public EditValueChangedEventArgs(object oldValue, object newValue)
-        {
-            OldValue = oldValue;
-            NewValue = newValue;
-        }
-
-        public object OldValue { get; }
-
-        public object NewValue { get; }
-    }
-
-    public delegate void EditValueChangedEventHandler(object sender, EditValueChangedEventArgs e);
-
     public class BarEditItem : BarItem
     {
         public static readonly DependencyProperty EditValueProperty = DependencyProperty.Register(nameof(EditValue), typeof(object), typeof(BarEditItem), new PropertyMetadata(null,
@@ -154,8 +140,10 @@ namespace DevExpress.Xpf.Bars
     {
     }
 
+    [System.Windows.Markup.ContentProperty(nameof(Items))]
     public class ToolBarControl : Control, ILinksHolder
     {
+        public bool ShowDragWidget { get; set; } = true;
         public BarItemCollection Items { get; } = new BarItemCollection();
         public bool AllowQuickCustomization { get; set; } = true;
         public bool AllowCollapse { get; set; } = true;
@@ -168,4 +156,22 @@ namespace DevExpress.Xpf.Bars
     {
         public ObservableCollection<object> Bars { get; } = new ObservableCollection<object>();
     }
+}
+
+namespace DevExpress.Xpf.Editors
+{
+    public class EditValueChangedEventArgs : RoutedEventArgs
+    {
+        public EditValueChangedEventArgs(object oldValue, object newValue)
+        {
+            OldValue = oldValue;
+            NewValue = newValue;
+        }
+
+        public object OldValue { get; }
+
+        public object NewValue { get; }
+    }
+
+    public delegate void EditValueChangedEventHandler(object sender, EditValueChangedEventArgs e);
 }

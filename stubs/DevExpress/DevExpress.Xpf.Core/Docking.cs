@@ -74,6 +74,7 @@ namespace DevExpress.Xpf.Docking
     {
     }
 
+    [System.Windows.Markup.ContentProperty(nameof(Items))]
     public class LayoutGroup : BaseLayoutItem
     {
         public static readonly DependencyProperty OrientationProperty = DependencyProperty.Register(nameof(Orientation), typeof(Orientation), typeof(LayoutGroup), new PropertyMetadata(Orientation.Horizontal));
@@ -85,6 +86,26 @@ namespace DevExpress.Xpf.Docking
 
     public class TabbedGroup : LayoutGroup
     {
+        public static readonly DependencyProperty SelectedTabIndexProperty = DependencyProperty.Register(nameof(SelectedTabIndex), typeof(int), typeof(TabbedGroup), new PropertyMetadata(-1,
+            (d, e) => ((TabbedGroup)d).SelectedItemChanged?.Invoke(d, new Base.SelectedItemChangedEventArgs(((TabbedGroup)d).ItemAt((int)e.OldValue), ((TabbedGroup)d).SelectedItem))));
+
+        public int SelectedTabIndex { get => (int)GetValue(SelectedTabIndexProperty); set => SetValue(SelectedTabIndexProperty, value); }
+
+        public BaseLayoutItem SelectedItem => ItemAt(SelectedTabIndex);
+
+        public int VisiblePagesCount => System.Linq.Enumerable.Count(Items, p => p.Visibility == Visibility.Visible);
+
+        public object ItemsSource { get; set; }
+
+        public void Add(BaseLayoutItem item)
+        {
+            Items.Add(item);
+            item.Parent = this;
+        }
+
+        private BaseLayoutItem ItemAt(int index) => index >= 0 && index < Items.Count ? Items[index] : null;
+
+        public event Base.SelectedItemChangedEventHandler SelectedItemChanged;
     }
 
     public class DocumentGroup : TabbedGroup
@@ -113,6 +134,7 @@ namespace DevExpress.Xpf.Docking
         }
     }
 
+    [System.Windows.Markup.ContentProperty(nameof(LayoutRoot))]
     public class DockLayoutManager : Control
     {
         public static readonly DependencyProperty LayoutRootProperty = DependencyProperty.Register(nameof(LayoutRoot), typeof(LayoutGroup), typeof(DockLayoutManager));
@@ -125,4 +147,22 @@ namespace DevExpress.Xpf.Docking
 
         public bool EnableWin32Compatibility { get; set; }
     }
+}
+
+namespace DevExpress.Xpf.Docking.Base
+{
+    public class SelectedItemChangedEventArgs : System.EventArgs
+    {
+        public SelectedItemChangedEventArgs(BaseLayoutItem oldItem, BaseLayoutItem item)
+        {
+            OldItem = oldItem;
+            Item = item;
+        }
+
+        public BaseLayoutItem OldItem { get; }
+
+        public BaseLayoutItem Item { get; }
+    }
+
+    public delegate void SelectedItemChangedEventHandler(object sender, SelectedItemChangedEventArgs e);
 }

@@ -33,6 +33,11 @@ namespace DevExpress.Xpf.Editors
 
     public class SpinEdit : TextEditBase
     {
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(nameof(Value), typeof(decimal), typeof(SpinEdit),
+            new FrameworkPropertyMetadata(0m, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((SpinEdit)d).EditValue = e.NewValue));
+
+        public decimal Value { get => (decimal)GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
+
         public bool IsFloatValue { get; set; }
 
         public decimal? MinValue { get; set; }
@@ -50,6 +55,16 @@ namespace DevExpress.Xpf.Editors
 
     public class PopupColorEdit : TextEditBase
     {
+        public static readonly DependencyProperty ColorProperty = DependencyProperty.Register(nameof(Color), typeof(System.Windows.Media.Color), typeof(PopupColorEdit),
+            new FrameworkPropertyMetadata(System.Windows.Media.Colors.Black, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) =>
+            {
+                ((PopupColorEdit)d).EditValue = e.NewValue;
+                ((PopupColorEdit)d).ColorChanged?.Invoke(d, new RoutedEventArgs());
+            }));
+
+        public System.Windows.Media.Color Color { get => (System.Windows.Media.Color)GetValue(ColorProperty); set => SetValue(ColorProperty, value); }
+
+        public event RoutedEventHandler ColorChanged;
     }
 
     public class ComboBoxEdit : TextEditBase

@@ -135,8 +135,10 @@ namespace ESRI.ArcGIS.Carto
     }
     public class MapFrameClass : MapFrame { }
 
-    public class MapSurroundFrame : ElementBase, IMapSurroundFrame
+    public class MapSurroundFrame : ElementBase, IMapSurroundFrame, IFrameProperties
     {
+        public IBackground Background { get; set; }
+        public IShadow Shadow { get; set; }
         public IMapSurround MapSurround { get; set; }
         public IMapFrame MapFrame { get; set; }
         public IBorder Border { get; set; }
@@ -154,9 +156,25 @@ namespace ESRI.ArcGIS.Carto
     {
         ITextSymbol TitleSymbol { get; set; }
         bool ShowTitle { get; set; }
+        esriRectanglePosition TitlePosition { get; set; }
+        double TitleGap { get; set; }
+        double GroupGap { get; set; }
+        double HorizontalItemGap { get; set; }
+        double HeadingGap { get; set; }
+        double TextGap { get; set; }
+        double VerticalPatchGap { get; set; }
+        double LayerNameGap { get; set; }
     }
     public class LegendFormat : ILegendFormat
     {
+        public esriRectanglePosition TitlePosition { get; set; }
+        public double TitleGap { get; set; }
+        public double GroupGap { get; set; }
+        public double HorizontalItemGap { get; set; }
+        public double HeadingGap { get; set; }
+        public double TextGap { get; set; }
+        public double VerticalPatchGap { get; set; }
+        public double LayerNameGap { get; set; }
         public ITextSymbol TitleSymbol { get; set; } = new TextSymbol();
         public bool ShowTitle { get; set; } = true;
     }
@@ -167,19 +185,35 @@ namespace ESRI.ArcGIS.Carto
         string Title { get; set; }
         ILegendFormat Format { get; set; }
     }
-    public class Legend : MapSurroundBase, ILegend
+    public class Legend : MapSurroundBase, ILegend2
     {
+        private readonly System.Collections.Generic.List<ILegendItem> items = new System.Collections.Generic.List<ILegendItem>();
+        public bool ScaleSymbols { get; set; }
+        public bool FlowRight { get; set; }
+        public int ItemCount => items.Count;
+        public ILegendItem this[int index] => items[index];
+        public void AddItem(ILegendItem item) => items.Add(item);
+        public void ClearItems() => items.Clear();
+        /// <summary>Every item takes the column count.</summary>
+        public void AdjustColumns(short columns) { foreach (var i in items) i.Columns = columns; }
         public string Title { get; set; } = "Legend";
         public ILegendFormat Format { get; set; } = new LegendFormat();
     }
     public class LegendClass : Legend { }
 
-    public interface INorthArrow : IMapSurround { double Size { get; set; } }
+    public interface INorthArrow : IMapSurround
+    {
+        double Size { get; set; }
+        IColor Color { get; set; }
+        double CalibrationAngle { get; set; }
+    }
     public interface IMarkerNorthArrow : INorthArrow { IMarkerSymbol MarkerSymbol { get; set; } }
     public class MarkerNorthArrow : MapSurroundBase, IMarkerNorthArrow
     {
         public double Size { get; set; } = 24;
         public IMarkerSymbol MarkerSymbol { get; set; } = new SimpleMarkerSymbol();
+        public IColor Color { get; set; } = new RgbColor();
+        public double CalibrationAngle { get; set; }
     }
     public class MarkerNorthArrowClass : MarkerNorthArrow { }
 
@@ -194,9 +228,32 @@ namespace ESRI.ArcGIS.Carto
         double UnitLabelGap { get; set; }
         esriScaleBarPos UnitLabelPosition { get; set; }
         esriUnits Units { get; set; }
+        esriScaleBarFrequency LabelFrequency { get; set; }
+        double LabelGap { get; set; }
+        ITextSymbol LabelSymbol { get; set; }
+        IColor BarColor { get; set; }
+        double BarHeight { get; set; }
+        esriScaleBarResizeHint ResizeHint { get; set; }
     }
-    public class ScaleBar : MapSurroundBase, IScaleBar
+    public interface IScaleMarks
     {
+        esriScaleBarFrequency MarkFrequency { get; set; }
+        esriVertPosEnum MarkPosition { get; set; }
+        double DivisionMarkHeight { get; set; }
+        double SubdivisionMarkHeight { get; set; }
+    }
+    public class ScaleBar : MapSurroundBase, IScaleBar, IScaleMarks
+    {
+        public esriScaleBarFrequency LabelFrequency { get; set; }
+        public double LabelGap { get; set; }
+        public ITextSymbol LabelSymbol { get; set; } = new TextSymbol();
+        public IColor BarColor { get; set; } = new RgbColor();
+        public double BarHeight { get; set; }
+        public esriScaleBarResizeHint ResizeHint { get; set; }
+        public esriScaleBarFrequency MarkFrequency { get; set; }
+        public esriVertPosEnum MarkPosition { get; set; }
+        public double DivisionMarkHeight { get; set; }
+        public double SubdivisionMarkHeight { get; set; }
         public esriVertPosEnum LabelPosition { get; set; }
         public void UseMapSettings() { if (Map != null) Units = Map.DistanceUnits; }
         public double Division { get; set; }
@@ -210,9 +267,30 @@ namespace ESRI.ArcGIS.Carto
     public class AlternatingScaleBar : ScaleBar { }
     public class AlternatingScaleBarClass : AlternatingScaleBar { }
 
-    public interface IScaleText : IMapSurround { string Text { get; } }
-    public class ScaleText : MapSurroundBase, IScaleText
+    public interface IScaleText : IMapSurround
     {
+        string Text { get; }
+        esriScaleTextStyleEnum Style { get; set; }
+        INumberFormat NumberFormat { get; set; }
+        ITextSymbol Symbol { get; set; }
+        esriUnits PageUnits { get; set; }
+        esriUnits MapUnits { get; set; }
+        string PageUnitLabel { get; set; }
+        string MapUnitLabel { get; set; }
+    }
+    public interface IScaleText2 : IScaleText { string Separator { get; set; } }
+    public class ScaleText : MapSurroundBase, IScaleText2
+    {
+        public esriScaleTextStyleEnum Style { get; set; }
+        public INumberFormat NumberFormat { get; set; } = new NumericFormat();
+        public ITextSymbol Symbol { get; set; } = new TextSymbol();
+        public esriUnits PageUnits { get; set; }
+        public esriUnits MapUnits { get; set; }
+        /// <summary>The unit labels follow the unit names unless set.</summary>
+        public string PageUnitLabel { get => pageUnitLabel ?? PageUnits.ToString().Replace("esri", ""); set => pageUnitLabel = value; }
+        public string MapUnitLabel { get => mapUnitLabel ?? MapUnits.ToString().Replace("esri", ""); set => mapUnitLabel = value; }
+        public string Separator { get; set; } = ":";
+        private string pageUnitLabel, mapUnitLabel;
         public string Text => Map == null ? "" : "1:" + Map.MapScale.ToString("0");
     }
     public class ScaleTextClass : ScaleText { }

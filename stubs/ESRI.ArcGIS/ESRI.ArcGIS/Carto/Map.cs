@@ -199,8 +199,10 @@ namespace ESRI.ArcGIS.Carto
             e == null ? null : new EnvelopeClass(e.XMin, e.YMin, e.XMax, e.YMax) { SpatialReference = e.SpatialReference };
     }
 
-    public class Map : ViewBase, IMap, IBasicMap
+    public class Map : ViewBase, IMap, IBasicMap, IViewRefresh
     {
+        public bool ProgressiveDrawing { get; set; }
+        public void RefreshItem(object item) => PartialRefresh(esriViewDrawPhase.esriViewGeography, item, null);
         private readonly List<ILayer> layers = new List<ILayer>();
         private readonly List<(ILayer Layer, IFeature Feature)> selection = new List<(ILayer, IFeature)>();
 

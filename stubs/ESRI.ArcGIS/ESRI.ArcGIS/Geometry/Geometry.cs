@@ -142,8 +142,10 @@ namespace ESRI.ArcGIS.Geometry
     }
 
     /// <summary>Common state of every geometry: its spatial reference.</summary>
-    public abstract class GeometryBase : IGeometry
+    public abstract class GeometryBase : IGeometry, IZAware, IMAware
     {
+        public bool ZAware { get; set; }
+        public bool MAware { get; set; }
         public abstract esriGeometryType GeometryType { get; }
         public ISpatialReference SpatialReference { get; set; }
         public abstract IEnvelope Envelope { get; }

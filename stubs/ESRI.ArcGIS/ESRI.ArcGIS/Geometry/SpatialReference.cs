@@ -34,7 +34,7 @@ namespace ESRI.ArcGIS.Geometry
 
     public interface IUnknownCoordinateSystem : ISpatialReference { }
 
-    public class LinearUnit : ILinearUnit
+    public class LinearUnit : ILinearUnit, IUnit
     {
         public string Name { get; set; } = "Meter";
         public double MetersPerUnit { get; set; } = 1;
@@ -56,8 +56,23 @@ namespace ESRI.ArcGIS.Geometry
     public class GeographicCoordinateSystem : SpatialReferenceBase, IGeographicCoordinateSystem { }
     public class GeographicCoordinateSystemClass : GeographicCoordinateSystem { }
 
-    public class ProjectedCoordinateSystem : SpatialReferenceBase, IProjectedCoordinateSystem
+    public class ProjectedCoordinateSystem : SpatialReferenceBase, IProjectedCoordinateSystem, IProjectedCoordinateSystemEdit
     {
+        /// <summary>Takes the name, geographic system, unit and the false easting and central meridian parameters.</summary>
+        public void Define(ref object name, ref object alias, ref object abbreviation, ref object remarks, ref object usage,
+            ref object geographicCoordinateSystem, ref object projectedUnit, ref object projection, ref object parameters)
+        {
+            Name = name as string;
+            Alias = alias as string;
+            GeographicCoordinateSystem = geographicCoordinateSystem as IGeographicCoordinateSystem;
+            CoordinateUnit = projectedUnit as ILinearUnit ?? CoordinateUnit;
+            foreach (var p in parameters as IParameter[] ?? new IParameter[0])
+            {
+                if (p?.FactoryCode == (int)esriSRParameterType.esriSRParameter_FalseEasting) FalseEasting = p.Value;
+                if (p?.FactoryCode == (int)esriSRParameterType.esriSRParameter_CentralMeridian) CentralMeridian = p.Value;
+            }
+        }
+
         public ILinearUnit CoordinateUnit { get; set; } = new LinearUnit();
         public IGeographicCoordinateSystem GeographicCoordinateSystem { get; set; }
         public double FalseEasting { get; set; }
@@ -75,11 +90,30 @@ namespace ESRI.ArcGIS.Geometry
         ISpatialReference CreateESRISpatialReferenceFromPRJFile(string prjFile);
     }
 
-    public interface ISpatialReferenceFactory2 : ISpatialReferenceFactory { }
+    public interface ISpatialReferenceFactory2 : ISpatialReferenceFactory
+    {
+        IProjection CreateProjection(int projectionType);
+        IUnit CreateUnit(int unitType);
+        IParameter CreateParameter(int parameterType);
+    }
+
+    public interface IUnit { }
     public interface ISpatialReferenceFactory3 : ISpatialReferenceFactory2 { }
 
     public class SpatialReferenceEnvironment : ISpatialReferenceFactory3
     {
+        public IProjection CreateProjection(int projectionType) => new Projection { FactoryCode = projectionType, Name = Enum.GetName(typeof(esriSRProjectionType), projectionType) ?? "Projection_" + projectionType };
+
+        /// <summary>Only the metre (9001) is known.</summary>
+        public IUnit CreateUnit(int unitType)
+        {
+            if (unitType != (int)esriSRUnitType.esriSRUnit_Meter)
+                throw new ArgumentException("The unit code is not known: " + unitType);
+            return new LinearUnit();
+        }
+
+        public IParameter CreateParameter(int parameterType) => new Parameter { FactoryCode = parameterType, Name = Enum.GetName(typeof(esriSRParameterType), parameterType) };
+
         /// <summary>Geographic codes lie below 10000 (EPSG 4xxx, ESRI 37xxx/104xxx are accepted too).</summary>
         public IGeographicCoordinateSystem CreateGeographicCoordinateSystem(int gcsType)
         {

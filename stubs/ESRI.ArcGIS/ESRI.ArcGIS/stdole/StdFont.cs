@@ -10,7 +10,17 @@ namespace stdole
         bool Underline { get; set; }
     }
 
-    public interface IPictureDisp { }
+    public interface IPictureDisp
+    {
+        int Handle { get; }
+    }
+
+    /// <summary>A picture over a GDI bitmap handle.</summary>
+    public class StdPicture : IPictureDisp
+    {
+        public StdPicture(int handle) { Handle = handle; }
+        public int Handle { get; }
+    }
 
     public class StdFont : IFontDisp
     {
