@@ -10,8 +10,8 @@ using PWMIS.Common;
 using Newtonsoft.Json;
 using WelleNo.Document.Attributes.Common;
 using WelleNo.Document.Attributes.Word;
-using WelleNo.Document.Core.Word.info;
 using WelleNo.Document.Attributes.Excel;
+using DateTimeConverter = WelleNo.GaltaTec.Lib.Converters.DateTimeConverter;
 
 namespace WelleNo.GaltaTec.Lib.DbModels
 {

@@ -17,9 +17,7 @@ namespace WelleNo.GaltaTec.Lib.DbModels
             this.TableName = "DataDictionary_Other";
 			this.Schema = "";
             this.EntityMap = PWMIS.Common.EntityMapType.RowMap;
-            // The key is registered as Oid while the column list uses oid; the match depends on
-            // the database treating names without regard to case.
-            PrimaryKeys.Add("Oid");
+            PrimaryKeys.Add("oid");
 			
         }
 		protected override void SetFieldNames()

@@ -17,9 +17,7 @@ namespace WelleNo.GaltaTec.Lib.DbModels
             this.TableName = "DataDictionary_SurveyMethods";
 			this.Schema = "";
             this.EntityMap = PWMIS.Common.EntityMapType.RowMap;
-            // Key spelled Oid against column oid; this relies on names being matched without
-            // regard to case.
-            PrimaryKeys.Add("Oid");
+            PrimaryKeys.Add("oid");
 			
         }
 		protected override void SetFieldNames()

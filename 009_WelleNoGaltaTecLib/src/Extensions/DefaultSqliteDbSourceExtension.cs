@@ -5,7 +5,6 @@ using WelleNo.Business.Model;
 using WelleNo.DbModels;
 using WelleNo.Plugin;
 using WelleNo.Plugin.Extension;
-using WelleNo.GaltaTec.Lib.Properties;
 using WelleNo.Utility.Common;
 using WelleNo.Utility.Db;
 using System;

@@ -2,8 +2,6 @@ using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Ribbon;
 using WelleNo.Controls;
 using WelleNo.Plugin;
-using WelleNo.GaltaTec.Lib.Common;
-using WelleNo.GaltaTec.Lib.PagesHelpers;
 using WelleNo.GaltaTec.Lib.Utility;
 using System;
 using System.Diagnostics;

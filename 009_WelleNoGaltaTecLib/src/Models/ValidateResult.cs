@@ -11,7 +11,7 @@ namespace WelleNo.GaltaTec.Lib.Models
         public bool IsValid { get; }
         public IEnumerable<string> Errors { get; }
 
-        public ValidateResult(bool isValid, IEnumerable<string> errors)
+        public ValidateResult(bool isValid, IEnumerable<string> errors = null)
         {
             IsValid = isValid;
             Errors = errors;

@@ -2,11 +2,9 @@ using System;
 using WelleNo.GaltaTec.Lib.Api;
 using PWMIS.DataProvider.Data;
 using WelleNo.Utility.Db;
-using WelleNo.Utility.Data;
 using PWMIS.DataMap.Entity;
 using DevExpress.Xpf.Core;
 using WelleNo.GaltaTec.Lib.DbModels;
-using WelleNo.Business.Api.Services;
 
 namespace WelleNo.GaltaTec.Lib.Services
 {

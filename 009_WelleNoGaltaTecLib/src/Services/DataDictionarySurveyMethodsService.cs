@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using WelleNo.Business.Api.Services;
 using WelleNo.GaltaTec.Lib.DbModels;
 using WelleNo.GaltaTec.Lib.Api;
 namespace WelleNo.GaltaTec.Lib.Services

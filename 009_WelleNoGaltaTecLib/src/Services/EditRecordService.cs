@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
-using WelleNo.Business.Api.Services;
 using WelleNo.GaltaTec.Lib.Api;
 using WelleNo.GaltaTec.Lib.DbModels;
 

@@ -55,9 +55,11 @@ namespace WelleNo.GaltaTec.Lib.Services
                 return structures;
             }
 
+            // The closing bracket is dropped first, because ALTER TABLE appends a column as
+            // ', "c" type' on the last line, right before it.
             var lines =
-                sql.Replace("\r\n", "\n").Split('\n').Skip(1).Where(p => p != ")")
-                    .Select(p => p.Trim()).ToList();
+                sql.Remove(sql.Length - 1).Replace("\r\n", "\n").Split('\n').Skip(1)
+                    .Select(p => p.Trim()).Where(p => p.Length > 0).ToList();
 
             if (lines.Count == 0)
             {

@@ -13,6 +13,8 @@ namespace WelleNo.GaltaTec.Lib.Utility
         [Description("二级检查")]
         Check2,
         [Description("三级检查")]
-        Check3
+        Check3,
+        二级检查 = Check2,
+        三级检查 = Check3
     }
 }

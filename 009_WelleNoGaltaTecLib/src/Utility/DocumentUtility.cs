@@ -143,7 +143,7 @@ namespace WelleNo.GaltaTec.Lib.Utility
         public static IFeatureLayer CreateShpByList(List<GpxModel> list, string layerName, ISpatialReference reference, esriGeometryType type = esriGeometryType.esriGeometryPoint, bool showStartLabel = true)
         {
             // Each call opens a new in-memory workspace, so layers never share a workspace.
-            IWorkspace workspace = new InMemoryWorkspaceFactoryClass().Create("", "Temp", null, 0).Open();
+            IWorkspace workspace = (IWorkspace)((IName)new InMemoryWorkspaceFactoryClass().Create("", "Temp", null, 0)).Open();
             IFields fail = CreateFields(type, reference);
             IFeatureClass fc = ((IFeatureWorkspace)workspace).CreateFeatureClass(layerName, fail, null, null, esriFeatureType.esriFTSimple, "SHAPE", null);
             if (type == esriGeometryType.esriGeometryPoint)
@@ -192,7 +192,7 @@ namespace WelleNo.GaltaTec.Lib.Utility
         /// </summary>
         public static IFeatureLayer CreateShpByPointList(List<PointClass> list, string layerName, esriGeometryType type = esriGeometryType.esriGeometryPoint)
         {
-            IWorkspace workspace = new InMemoryWorkspaceFactoryClass().Create("", "Temp", null, 0).Open();
+            IWorkspace workspace = (IWorkspace)((IName)new InMemoryWorkspaceFactoryClass().Create("", "Temp", null, 0)).Open();
             IFields fail = CreateFields(type, list.FirstOrDefault().SpatialReference);
             IFeatureClass fc = ((IFeatureWorkspace)workspace).CreateFeatureClass(layerName, fail, null, null, esriFeatureType.esriFTSimple, "SHAPE", "");
             if (type == esriGeometryType.esriGeometryPoint)

@@ -67,7 +67,7 @@ namespace WelleNo.GaltaTec.Lib.Utility
         /// </summary>
         /// <param name="data">刷新对象。</param>
         /// <param name="env">区域。</param>
-        public static void Refresh(object data, IEnvelope env)
+        public static void Refresh(object data = null, IEnvelope env = null)
         {
             // A null env falls back to the current extent, but env is not used for the refresh
             // afterwards.

@@ -16,12 +16,9 @@ using esriSystem = ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
-using MediaDevices;
 using Geometry = ESRI.ArcGIS.Geometry;
 using Image = System.Drawing.Image;
 using System.Runtime.InteropServices;
-using ESRI.ArcGIS.CartoUI;
-using WelleNo.Business.Abstractions;
 using Encoding = System.Text.Encoding;
 using System.Windows.Media;
 
@@ -133,7 +130,7 @@ namespace WelleNo.GaltaTec.Lib.Utility
         /// </summary>
         /// <param name="args"></param>
         /// <returns></returns>
-        public static DataTable CreateDataTable(string[] TableHead)
+        public static DataTable CreateDataTable(params string[] TableHead)
         {
             DataTable dataTable = new DataTable();
             foreach (string str in TableHead)

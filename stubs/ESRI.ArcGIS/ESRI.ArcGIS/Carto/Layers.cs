@@ -202,7 +202,7 @@ namespace ESRI.ArcGIS.Carto
 
         public void CreateFromRaster(IRaster raster) => Raster = raster;
     }
-    public class RasterLayerClass : RasterLayer { }
+    public partial class RasterLayerClass : RasterLayer { }
 
     /// <summary>Web service layers: there is no GIS server client here, so connecting fails.</summary>
     public abstract class ServiceLayerBase : LayerBase

@@ -109,6 +109,8 @@ namespace ESRI.ArcGIS.Geodatabase
         void DeleteSearchedRows(IQueryFilter filter);
         IRow CreateRow();
         IRow GetRow(int oid);
+        void AddField(IField field);
+        void DeleteField(IField field);
     }
 
     public interface IFeatureClass : IObjectClass

@@ -1,0 +1,11 @@
+// Stand-in for ESRI.ArcGIS.esriSystem.IClone: objects that copy themselves.
+namespace ESRI.ArcGIS.esriSystem
+{
+    public interface IClone
+    {
+        IClone Clone();
+        void Assign(IClone src);
+        bool IsEqual(IClone other);
+        bool IsIdentical(IClone other);
+    }
+}
