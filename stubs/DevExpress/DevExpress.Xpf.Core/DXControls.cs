@@ -1,5 +1,5 @@
 // Stand-in for DevExpress.Xpf.Core's DXWindow, DXTabControl, DXTabItem and SimpleButton (DevExpress WPF
-// controls): the plain WPF window, tab control, tab item and button.
+// controls): the plain WPF window, tab control (raising its own selection event), tab item and button.
 using System.Windows;
 using System.Windows.Controls;
 
@@ -11,7 +11,29 @@ namespace DevExpress.Xpf.Core
 
     public class DXTabControl : TabControl
     {
+        public new event TabControlSelectionChangedEventHandler SelectionChanged;
+
+        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+        {
+            base.OnSelectionChanged(e);
+            SelectionChanged?.Invoke(this, new TabControlSelectionChangedEventArgs(SelectedIndex, SelectedItem));
+        }
     }
+
+    public class TabControlSelectionChangedEventArgs : RoutedEventArgs
+    {
+        public TabControlSelectionChangedEventArgs(int newSelectedIndex, object newSelectedItem)
+        {
+            NewSelectedIndex = newSelectedIndex;
+            NewSelectedItem = newSelectedItem;
+        }
+
+        public int NewSelectedIndex { get; }
+
+        public object NewSelectedItem { get; }
+    }
+
+    public delegate void TabControlSelectionChangedEventHandler(object sender, TabControlSelectionChangedEventArgs e);
 
     public class DXTabItem : TabItem
     {

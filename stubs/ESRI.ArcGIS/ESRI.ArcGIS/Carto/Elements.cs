@@ -11,6 +11,7 @@ namespace ESRI.ArcGIS.Carto
     {
         IGeometry Geometry { get; set; }
         bool Locked { get; set; }
+        void Activate(IDisplay display);
     }
 
     public interface IElementProperties
@@ -40,6 +41,7 @@ namespace ESRI.ArcGIS.Carto
         public string Name { get; set; }
         public string Type { get; set; }
         public object CustomProperty { get; set; }
+        public void Activate(IDisplay display) { }
     }
 
     public class TextElement : ElementBase, ITextElement
@@ -182,6 +184,8 @@ namespace ESRI.ArcGIS.Carto
 
     public interface ILegend : IMapSurround
     {
+        int ItemCount { get; }
+        ILegendItem this[int index] { get; }
         string Title { get; set; }
         ILegendFormat Format { get; set; }
     }

@@ -25,8 +25,6 @@ namespace ESRI.ArcGIS.Carto
     {
         bool ScaleSymbols { get; set; }
         bool FlowRight { get; set; }
-        int ItemCount { get; }
-        ILegendItem this[int index] { get; }
         void AddItem(ILegendItem item);
         void ClearItems();
         void AdjustColumns(short columns);

@@ -72,6 +72,7 @@ namespace ESRI.ArcGIS.Carto
         int LayerCount { get; }
         ILayer get_Layer(int index);
         IEnumLayer get_Layers(UID uid, bool recursive);
+        LayersProperty Layers { get; }
         void AddLayer(ILayer layer);
         void AddLayers(IEnumLayer layers, bool autoArrange);
         void DeleteLayer(ILayer layer);
@@ -212,6 +213,7 @@ namespace ESRI.ArcGIS.Carto
         public ILayer get_Layer(int index) => layers[index];
 
         /// <summary>The uid filters by layer interface name, e.g. "{40A9E885-...}" is not known here: a uid whose value names an interface (IFeatureLayer, IGroupLayer...) filters by it.</summary>
+        public LayersProperty Layers => new LayersProperty(get_Layers);
         public IEnumLayer get_Layers(UID uid, bool recursive)
         {
             IEnumerable<ILayer> all = recursive ? layers.SelectMany(Flatten) : layers;
@@ -302,4 +304,12 @@ namespace ESRI.ArcGIS.Carto
         }
     }
     public class MapClass : Map { }
+
+    /// <summary>The indexed COM property map.Layers[uid, recursive], over get_Layers.</summary>
+    public class LayersProperty
+    {
+        private readonly System.Func<UID, bool, IEnumLayer> get;
+        public LayersProperty(System.Func<UID, bool, IEnumLayer> get) { this.get = get; }
+        public IEnumLayer this[UID uid, bool recursive] => get(uid, recursive);
+    }
 }

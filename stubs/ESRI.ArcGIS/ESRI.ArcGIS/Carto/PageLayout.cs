@@ -10,10 +10,12 @@ namespace ESRI.ArcGIS.Carto
         void PutCustomSize(double width, double height);
         void QuerySize(out double width, out double height);
         esriUnits Units { get; set; }
+        short Orientation { get; set; }
     }
 
     public class Page : IPage
     {
+        public short Orientation { get; set; } = 1;
         private double width = 21, height = 29.7;
         public esriUnits Units { get; set; } = esriUnits.esriCentimeters;
         public void PutCustomSize(double width, double height) { this.width = width; this.height = height; }

@@ -38,6 +38,7 @@ namespace ESRI.ArcGIS.DataManagementTools
         public object Output_Workspace { get; set; }
         public object Output_Coordinate_System { get; set; }
         public object Template_dataset { get; set; }
+        public object Derived_Output { get; set; }
         public object Transformation { get; set; }
     }
 

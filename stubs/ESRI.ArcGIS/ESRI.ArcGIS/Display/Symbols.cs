@@ -92,6 +92,7 @@ namespace ESRI.ArcGIS.Display
         double Size { get; set; }
         string Text { get; set; }
         esriTextHorizontalAlignment HorizontalAlignment { get; set; }
+        double Angle { get; set; }
     }
 
     public abstract class SymbolBase : ISymbol
@@ -149,6 +150,7 @@ namespace ESRI.ArcGIS.Display
         public double Size { get => (double)Font.Size; set => Font.Size = (decimal)value; }
         public string Text { get; set; }
         public esriTextHorizontalAlignment HorizontalAlignment { get; set; }
+        public double Angle { get; set; }
     }
     public class TextSymbolClass : TextSymbol { }
 }

@@ -127,6 +127,7 @@ namespace ESRI.ArcGIS.Geodatabase
         IFeature CreateFeature();
         IFeatureBuffer CreateFeatureBuffer();
         IFeature GetFeature(int oid);
+        IFeatureCursor GetFeatures(object fids, bool recycling);
         void AddField(IField field);
         void DeleteField(IField field);
     }
@@ -198,6 +199,9 @@ namespace ESRI.ArcGIS.Geodatabase
         public IFeature CreateFeature() => new Feature(this, nextOid++);
         public IRow CreateRow() => CreateFeature();
         public IFeatureBuffer CreateFeatureBuffer() => new FeatureBuffer(this);
+        /// <summary>The features of the given object ids (an int array), in that order; unknown ids are skipped.</summary>
+        public IFeatureCursor GetFeatures(object fids, bool recycling) =>
+            new FeatureCursor(this, ((System.Collections.Generic.IEnumerable<int>)fids).Select(id => rows.FirstOrDefault(r => r.OID == id)).Where(r => r != null).ToList());
         public IFeature GetFeature(int oid) => rows.FirstOrDefault(r => r.OID == oid)
             ?? throw new System.Runtime.InteropServices.COMException("No feature with object id " + oid);
         public IRow GetRow(int oid) => GetFeature(oid);

@@ -178,6 +178,7 @@ namespace ESRI.ArcGIS.Geodatabase
 
     public interface IFieldChecker
     {
+        IWorkspace InputWorkspace { get; set; }
         IWorkspace ValidateWorkspace { get; set; }
         void Validate(IFields fields, out IEnumFieldError error, out IFields fixedFields);
     }
@@ -185,6 +186,7 @@ namespace ESRI.ArcGIS.Geodatabase
     /// <summary>Names are made valid for the workspace: letters, digits and underscores, not starting with a digit.</summary>
     public class FieldChecker : IFieldChecker
     {
+        public IWorkspace InputWorkspace { get; set; }
         public IWorkspace ValidateWorkspace { get; set; }
         public void Validate(IFields fields, out IEnumFieldError error, out IFields fixedFields)
         {

@@ -111,6 +111,7 @@ namespace ESRI.ArcGIS.Geometry
         IGeometry Union(IGeometry other);
         void ConstructUnion(IEnumGeometry geometries);
         IGeometry Boundary { get; }
+        IGeometry Intersect(IGeometry other, esriGeometryDimension resultDimension);
     }
 
     public interface IRelationalOperator
@@ -192,6 +193,13 @@ namespace ESRI.ArcGIS.Geometry
         public void Simplify() { }
         public IGeometry Union(IGeometry other) => GeometryMath.Union(this, other);
         public void ConstructUnion(IEnumGeometry geometries) { }
+        /// <summary>The point itself when it lies on the other geometry's segments, else nothing.</summary>
+        public IGeometry Intersect(IGeometry other, esriGeometryDimension resultDimension)
+        {
+            var result = new MultipointClass { SpatialReference = SpatialReference };
+            if (GeometryMath.Crossings(new List<IPoint> { this, this }, other).Count > 0) result.Parts[0].Add(new PointClass { X = X, Y = Y });
+            return result;
+        }
         public IGeometry Boundary => new Polyline();
         public bool Contains(IGeometry other) => other is IPoint p && p.X == X && p.Y == Y;
         public bool Within(IGeometry other) => GeometryMath.Contains(other, this);
@@ -365,6 +373,14 @@ namespace ESRI.ArcGIS.Geometry
         public IGeometry Buffer(double distance) => GeometryMath.Circle(Envelope is EnvelopeClass e ? e.Centroid : Point, distance);
         public virtual void Simplify() { }
         public IGeometry Union(IGeometry other) => GeometryMath.Union(this, other);
+        /// <summary>The points where the segments of the two geometries cross, whatever dimension is asked.</summary>
+        public IGeometry Intersect(IGeometry other, esriGeometryDimension resultDimension)
+        {
+            var result = new MultipointClass { SpatialReference = SpatialReference };
+            foreach (var part in Parts)
+                result.Parts[0].AddRange(GeometryMath.Crossings(part, other));
+            return result;
+        }
         public void ConstructUnion(IEnumGeometry geometries)
         {
             geometries.Reset();
@@ -496,6 +512,36 @@ namespace ESRI.ArcGIS.Geometry
     /// <summary>Planar figures shared by the geometry classes.</summary>
     internal static class GeometryMath
     {
+        /// <summary>Crossing points of the path's segments with the other geometry's segments (a point counts as a segment of length 0).</summary>
+        public static List<IPoint> Crossings(List<IPoint> path, IGeometry other)
+        {
+            var others = other is PointSequence seq ? seq.Parts : other is IPoint op ? new List<List<IPoint>> { new List<IPoint> { op, op } } : new List<List<IPoint>>();
+            var found = new List<IPoint>();
+            for (int i = 0; i + 1 < path.Count; i++)
+                foreach (var o in others)
+                    for (int j = 0; j + 1 < o.Count; j++)
+                    {
+                        IPoint a = path[i], b = path[i + 1], c = o[j], d = o[j + 1];
+                        double r = (b.X - a.X) * (d.Y - c.Y) - (b.Y - a.Y) * (d.X - c.X);
+                        if (Math.Abs(r) < 1e-12)
+                        {
+                            // Parallel: only a segment of length 0 (a point) lying on the other one counts.
+                            bool abPoint = a.X == b.X && a.Y == b.Y;
+                            if (!abPoint && !(c.X == d.X && c.Y == d.Y)) continue;
+                            IPoint p = abPoint ? a : c, s1 = abPoint ? c : a, s2 = abPoint ? d : b;
+                            if (Math.Abs((s2.X - s1.X) * (p.Y - s1.Y) - (s2.Y - s1.Y) * (p.X - s1.X)) > 1e-9) continue;
+                            if (p.X < Math.Min(s1.X, s2.X) - 1e-9 || p.X > Math.Max(s1.X, s2.X) + 1e-9 || p.Y < Math.Min(s1.Y, s2.Y) - 1e-9 || p.Y > Math.Max(s1.Y, s2.Y) + 1e-9) continue;
+                            found.Add(new PointClass { X = p.X, Y = p.Y });
+                            continue;
+                        }
+                        double t = ((c.X - a.X) * (d.Y - c.Y) - (c.Y - a.Y) * (d.X - c.X)) / r;
+                        double u = ((c.X - a.X) * (b.Y - a.Y) - (c.Y - a.Y) * (b.X - a.X)) / r;
+                        if (t >= -1e-12 && t <= 1 + 1e-12 && u >= -1e-12 && u <= 1 + 1e-12)
+                            found.Add(new PointClass { X = a.X + t * (b.X - a.X), Y = a.Y + t * (b.Y - a.Y) });
+                    }
+            return found;
+        }
+
         public static double PathLength(List<IPoint> p)
         {
             double s = 0;

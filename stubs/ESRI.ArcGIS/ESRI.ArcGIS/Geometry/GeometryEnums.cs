@@ -18,6 +18,16 @@ namespace ESRI.ArcGIS.Geometry
         esriGeometryBag = 17
     }
 
+    public enum esriGeometryDimension
+    {
+        esriGeometryNoDimension = 0,
+        esriGeometry0Dimension = 1,
+        esriGeometry1Dimension = 2,
+        esriGeometry2Dimension = 4,
+        esriGeometry25Dimension = 5,
+        esriGeometry3Dimension = 6
+    }
+
     public enum esriSegmentExtension
     {
         esriNoExtension = 0

@@ -98,7 +98,10 @@ namespace ESRI.ArcGIS.Geometry
     }
 
     public interface IUnit { }
-    public interface ISpatialReferenceFactory3 : ISpatialReferenceFactory2 { }
+    public interface ISpatialReferenceFactory3 : ISpatialReferenceFactory2
+    {
+        ISpatialReference CreateSpatialReference(int srType);
+    }
 
     public class SpatialReferenceEnvironment : ISpatialReferenceFactory3
     {
@@ -110,6 +113,24 @@ namespace ESRI.ArcGIS.Geometry
             if (unitType != (int)esriSRUnitType.esriSRUnit_Meter)
                 throw new ArgumentException("The unit code is not known: " + unitType);
             return new LinearUnit();
+        }
+
+        /// <summary>Geographic or projected by the code, as the two factories above decide.</summary>
+        public ISpatialReference CreateSpatialReference(int srType)
+        {
+            try { return CreateGeographicCoordinateSystem(srType); }
+            catch (ArgumentException) { return CreateProjectedCoordinateSystem(srType); }
+        }
+
+        /// <summary>Writes the name, geographic system, unit and parameters in the .prj form the reader above takes.</summary>
+        public void ExportESRISpatialReferenceToPRJFile(string prjFile, ISpatialReference spatialReference)
+        {
+            var inv = System.Globalization.CultureInfo.InvariantCulture;
+            if (spatialReference is IProjectedCoordinateSystem pcs)
+                File.WriteAllText(prjFile, string.Format(inv, "PROJCS[\"{0}\",GEOGCS[\"{1}\"],PARAMETER[\"False_Easting\",{2}],PARAMETER[\"Central_Meridian\",{3}],UNIT[\"{4}\",{5}]]",
+                    pcs.Name, pcs.GeographicCoordinateSystem?.Name, pcs.FalseEasting, pcs.CentralMeridian, pcs.CoordinateUnit?.Name ?? "Meter", pcs.CoordinateUnit?.MetersPerUnit ?? 1));
+            else
+                File.WriteAllText(prjFile, "GEOGCS[\"" + spatialReference.Name + "\"]");
         }
 
         public IParameter CreateParameter(int parameterType) => new Parameter { FactoryCode = parameterType, Name = Enum.GetName(typeof(esriSRParameterType), parameterType) };
