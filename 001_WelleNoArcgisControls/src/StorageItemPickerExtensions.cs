@@ -109,7 +109,7 @@ namespace WelleNo.Arcgis.Controls
                             {
                                 case "OracleSde":
                                     {
-                                        SdeType connectType = SdeType.Oracle;
+                                        SdeType connectType = SdeType.OracleSde;
 
                                         // The connection text is a set of "key value" lines. Each
                                         // field is the text after its key up to the next newline,
@@ -153,7 +153,7 @@ namespace WelleNo.Arcgis.Controls
                                     {
                                         // This uses the same key layout as the Oracle case; only
                                         // the SDE type differs.
-                                        SdeType connectType = SdeType.PostgreSql;
+                                        SdeType connectType = SdeType.PostgreSqlSde;
                                         string ipAddress = StorageItemPickerExtensions.MidStrEx(item.Source.ToString(), "ip", "\n").Trim();
                                         string port = StorageItemPickerExtensions.MidStrEx(item.Source.ToString(), "port ", "\n").Trim();
                                         string instance = StorageItemPickerExtensions.MidStrEx(item.Source.ToString(), "ins ", "\n").Trim();
@@ -187,7 +187,7 @@ namespace WelleNo.Arcgis.Controls
                                     {
                                         // This uses the same key layout as the Oracle case; only
                                         // the SDE type differs.
-                                        SdeType connectType = SdeType.SqlServer;
+                                        SdeType connectType = SdeType.SqlServerSde;
                                         string ipAddress = StorageItemPickerExtensions.MidStrEx(item.Source.ToString(), "ip", "\n").Trim();
                                         string port = StorageItemPickerExtensions.MidStrEx(item.Source.ToString(), "port ", "\n").Trim();
                                         string instance = StorageItemPickerExtensions.MidStrEx(item.Source.ToString(), "ins ", "\n").Trim();

@@ -301,7 +301,7 @@ namespace WelleNo.Arcgis.Controls.Model
             outSpatialReference = CheckOutSpatialReference(outSpatialReference);
 
             string strTransformationName = "";
-            if (transType != PrjTransType.NoTransform)
+            if (transType != PrjTransType.None)
             {
                 string strTransformation = GetTransformationParam(transType, transPara);
                 // The name is built from the current time. "mm" in this format is minutes, not
@@ -345,7 +345,7 @@ namespace WelleNo.Arcgis.Controls.Model
 
             outSpatialReference = CheckOutSpatialReference(outSpatialReference);
             string strTransformationName = "";
-            if (transType != PrjTransType.NoTransform)
+            if (transType != PrjTransType.None)
             {
                 string strTransformation = GetTransformationParam(transType, transPara);
                 strTransformationName = "ValvoTra_tran" + (DateTime.Now).ToString("yymmddhhmmss");
@@ -396,7 +396,7 @@ namespace WelleNo.Arcgis.Controls.Model
             outSpatialReference = CheckOutSpatialReference(outSpatialReference);
 
             string strTransformationName = "";
-            if (transType != PrjTransType.NoTransform)
+            if (transType != PrjTransType.None)
             {
                 string strTransformation = GetTransformationParam(transType, transPara);
                 strTransformationName = "ValvoTra_tran" + (DateTime.Now).ToString("yymmddhhmmss");

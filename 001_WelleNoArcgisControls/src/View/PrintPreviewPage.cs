@@ -932,6 +932,25 @@ namespace WelleNo.Arcgis.Controls.View
                 layoutModel.AddImage(layoutControl, path, size);
             }
         }
+        /// <summary>
+        /// 图例、比例尺、比例尺文本、指北针设置窗口，作用于预览的版面
+        /// </summary>
+        private void Legend_Click(object sender, RoutedEventArgs e)
+        {
+            new LegendSetting(layoutControl).ShowDialog();
+        }
+        private void ScaleBar_Click(object sender, RoutedEventArgs e)
+        {
+            new ScaleSymbolSelector(layoutControl).ShowDialog();
+        }
+        private void ScaleText_Click(object sender, RoutedEventArgs e)
+        {
+            new ScaleTextSetting(layoutControl, mapControl).ShowDialog();
+        }
+        private void NorthArrow_Click(object sender, RoutedEventArgs e)
+        {
+            new NorthArrowSelector(layoutControl).ShowDialog();
+        }
         #endregion
         #region 输出
         private void OutputImg_Click(object sender, RoutedEventArgs e)

@@ -8,6 +8,7 @@ using DevExpress.Mvvm;
 using ESRI.ArcGIS.Carto;
 using ESRI.ArcGIS.Controls;
 using ESRI.ArcGIS.esriSystem;
+using ESRI.ArcGIS.Display;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.Output;
@@ -136,7 +137,6 @@ namespace WelleNo.Arcgis.Controls.ViewModel
                 editbook.Thumbnail = bytes;
                 editbook.LayerNameList = layerNames;
                 editbook.CreateTime = DateTime.Now;
-                editbook.Id = Guid.NewGuid().ToString();
                 try
                 {
                     DbHelper.Update<PrjBookmark>(editbook);

@@ -9,7 +9,6 @@ using WelleNo.Arcgis.Controls.Model;
 using WelleNo.Arcgis.Controls.View;
 using WelleNo.Controls;
 using WelleNo.Plugin;
-using WelleNo.Plugin.DevExpress;
 using WelleNo.Plugin.Extension;
 using WelleNo.Utility.Common;
 using System;

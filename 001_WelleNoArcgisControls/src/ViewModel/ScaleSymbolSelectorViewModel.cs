@@ -9,6 +9,7 @@ using ESRI.ArcGIS.Controls;
 using ESRI.ArcGIS.Display;
 using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.Output;
+using stdole;
 using WelleNo.Arcgis.Controls.Model;
 using WelleNo.Arcgis.Controls.View;
 

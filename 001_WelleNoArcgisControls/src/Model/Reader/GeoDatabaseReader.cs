@@ -1,7 +1,6 @@
 using WelleNo.Arcgis.Controls.Model.Command;
 using WelleNo.Arcgis.Controls.Model.Filter;
 using WelleNo.Plugin;
-using WelleNo.Utility.IO;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;

@@ -41,7 +41,7 @@ namespace WelleNo.Arcgis.Controls.Model.Reader
         /// The first three names of SdeType in declaration order; reordering that enum changes
         /// which connection types are accepted.
         /// </summary>
-        private readonly string[] sdeDatabase = Enum.GetNames(typeof(DataServer.SdeType)).Take(3).ToArray();
+        private readonly string[] sdeDatabase = Enum.GetNames(typeof(Core.DataServer.SdeType)).Take(3).ToArray();
 
         /// <summary>
         /// 读取数据
@@ -62,7 +62,7 @@ namespace WelleNo.Arcgis.Controls.Model.Reader
                     // throw, and a value that contains spaces keeps only its last word.
                     var keyValue = sources.Split('\n').ToDictionary(k => k.Split(' ').First(), v => v.Split(' ').LastOrDefault());
                     // All seven keys must be present, or the indexer throws KeyNotFoundException.
-                    var workspace = SdeUtility.FromSde((DataServer.SdeType)Enum.Parse(typeof(DataServer.SdeType), storageItem.SourceType),
+                    var workspace = SdeUtility.FromSde((Core.DataServer.SdeType)Enum.Parse(typeof(Core.DataServer.SdeType), storageItem.SourceType),
                         keyValue["ip"], keyValue["port"], keyValue["ins"], keyValue["user"], keyValue["password"], keyValue["database"], keyValue["version"]);
                     // A failed connection shows its message and falls through to an empty list.
                     if (workspace.Workspace == null)

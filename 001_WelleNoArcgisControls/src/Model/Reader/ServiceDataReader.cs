@@ -2,7 +2,6 @@ using WelleNo.Arcgis.Controls.Model.Command;
 using WelleNo.Arcgis.Controls.Model.Filter;
 using WelleNo.Arcgis.Core.DataServer;
 using WelleNo.Plugin;
-using WelleNo.Utility.IO;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -474,7 +474,7 @@ namespace WelleNo.Arcgis.Controls.Model.Reader
         {
             bool canOpen = storageItem.Source is DirectoryInfo || storageItem.Source is DriveInfo ||
                 (storageItem.Name == RootItemName && storageItem.Source == null);
-            return new CanReadResult(canOpen, canOpen ? StorageItemReadPriority.High : StorageItemReadPriority.None, canOpen ? this : null);
+            return new CanReadResult(canOpen, canOpen ? StorageItemReadPriority.High : StorageItemReadPriority.Low, canOpen ? this : null);
         }
 
         protected virtual void OnCommandsInit()
@@ -500,6 +500,7 @@ namespace WelleNo.Arcgis.Controls.Model.Reader
             filters.Add(new Filter.WindowFileSystemMdbFilter());
             filters.Add(new Filter.WindowFileSystemCadFilter());
             filters.Add(new Filter.WindowFileSystemMxdFilter());
+            filters.Add(new Filter.WindowFileSystemLayoutFilter());
         }
         protected virtual void OnRootStorageItemInit()
         {
