@@ -45,9 +45,22 @@ namespace WelleNo.Business
                 };
             }
 
+            return FindUser(name, option.PasswordEncryption(pwd));
+        }
+
+        /// <summary>
+        /// 按登录名和加密后的口令查找用户
+        /// </summary>
+        /// <param name="name">登录名</param>
+        /// <param name="password">加密后的口令</param>
+        /// <returns></returns>
+        internal static SysUserinfo FindUser(string name, string password)
+        {
+            if (string.IsNullOrEmpty(name))
+                return null;
+
             //状态由调用方判断（1首次登录，3禁用，4删除），因此这里不按状态过滤
             var user = new SysUserinfo();
-            var password = option.PasswordEncryption(pwd);
             var oql = OQL.From(user)
                 .Select()
                 .Where(p => p.Property(user.Loginname) == name & p.Property(user.Userpassword) == password)
