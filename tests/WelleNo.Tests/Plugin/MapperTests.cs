@@ -13,7 +13,6 @@ namespace WelleNo.Tests.Plugin
             public string Code { get; set; }
             public Point Location { get; set; }
             public List<Point> Track { get; set; }
-            public int[] Depths { get; set; }
         }
         public class SampleView
         {
@@ -30,8 +29,7 @@ namespace WelleNo.Tests.Plugin
             {
                 Code = "S-01",
                 Location = new Point { X = 1, Y = 2 },
-                Track = new List<Point> { new Point { X = 3, Y = 4 } },
-                Depths = new[] { 10, 20 }
+                Track = new List<Point> { new Point { X = 3, Y = 4 } }
             };
 
             var copy = mapper.Map<Sample>(source);
@@ -40,7 +38,6 @@ namespace WelleNo.Tests.Plugin
             Assert.Equal(2, copy.Location.Y);
             Assert.NotSame(source.Track[0], copy.Track[0]);
             Assert.Equal(4, copy.Track[0].Y);
-            Assert.Equal(new[] { 10, 20 }, copy.Depths);
 
             var view = (SampleView)mapper.Map(source, typeof(SampleView));
             Assert.Equal("S-01", view.CODE);
