@@ -109,6 +109,8 @@ namespace DevExpress.Xpf.Grid
 
         public event CellValueChangedEventHandler CellValueChanged;
 
+        public event ShowingEditorEventHandler ShowingEditor;
+
         public System.Collections.ObjectModel.ObservableCollection<FormatCondition> FormatConditions { get; } = new System.Collections.ObjectModel.ObservableCollection<FormatCondition>();    }
 
     /// <summary>A conditional format of a grid: the expression and the format's name, kept as set.</summary>
