@@ -44,6 +44,15 @@ namespace DevExpress.Xpf.Grid
             add => AddHandler(SelectedItemChangedEvent, value);
             remove => RemoveHandler(SelectedItemChangedEvent, value);
         }
+
+        public event ItemsSourceChangedEventHandler ItemsSourceChanged;
+
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            if (e.Property == ItemsSourceProperty)
+                ItemsSourceChanged?.Invoke(this, new ItemsSourceChangedEventArgs(e.OldValue, e.NewValue));
+        }
     }
 
     public class TreeListView : Control

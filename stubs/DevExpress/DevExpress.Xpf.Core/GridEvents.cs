@@ -1,0 +1,43 @@
+// Stand-in for the DevExpress WPF grid's event data (DevExpress.Xpf.Grid ItemsSourceChangedEventArgs,
+// CellValueChangedEventArgs): the old and new source of a grid, the row, column and values of an edited cell.
+using System;
+using System.Windows;
+
+namespace DevExpress.Xpf.Grid
+{
+    public class ItemsSourceChangedEventArgs : EventArgs
+    {
+        public ItemsSourceChangedEventArgs(object oldItemsSource, object newItemsSource)
+        {
+            OldItemsSource = oldItemsSource;
+            NewItemsSource = newItemsSource;
+        }
+
+        public object OldItemsSource { get; }
+
+        public object NewItemsSource { get; }
+    }
+
+    public delegate void ItemsSourceChangedEventHandler(object sender, ItemsSourceChangedEventArgs e);
+
+    public class CellValueChangedEventArgs : RoutedEventArgs
+    {
+        public CellValueChangedEventArgs(object row, GridColumn column, object value, object oldValue)
+        {
+            Row = row;
+            Column = column;
+            Value = value;
+            OldValue = oldValue;
+        }
+
+        public object Row { get; }
+
+        public GridColumn Column { get; }
+
+        public object Value { get; }
+
+        public object OldValue { get; }
+    }
+
+    public delegate void CellValueChangedEventHandler(object sender, CellValueChangedEventArgs e);
+}
