@@ -66,11 +66,44 @@ namespace DevExpress.Xpf.Grid
         public DataTemplateSelector DataRowTemplateSelector { get => (DataTemplateSelector)GetValue(DataRowTemplateSelectorProperty); set => SetValue(DataRowTemplateSelectorProperty, value); }
 
         public bool AllowDragDrop { get; set; }
+
+        public bool AllowEditing { get; set; } = true;
+
+        /// <summary>The item property that holds a row's key.</summary>
+        public string KeyFieldName { get; set; }
+
+        /// <summary>The item property that holds the key of a row's parent.</summary>
+        public string ParentFieldName { get; set; }
+
+        /// <summary>The control this view belongs to.</summary>
+        public TreeListControl DataControl { get; internal set; }
+
+        /// <summary>The root nodes, built from the control's items by KeyFieldName and ParentFieldName.</summary>
+        public System.Collections.Generic.IList<TreeListNode> Nodes => TreeListNode.Build(DataControl?.ItemsSource as IEnumerable, KeyFieldName, ParentFieldName);
     }
 
     public class TreeListControl : DataControlBase
     {
-        public static readonly DependencyProperty ViewProperty = DependencyProperty.Register(nameof(View), typeof(TreeListView), typeof(TreeListControl));
+        public static readonly DependencyProperty ViewProperty = DependencyProperty.Register(nameof(View), typeof(TreeListView), typeof(TreeListControl),
+            new PropertyMetadata(null, (d, e) => { if (e.NewValue is TreeListView view) view.DataControl = (TreeListControl)d; }));
+
+        public System.Collections.ObjectModel.ObservableCollection<TreeListColumn> Columns { get; } = new System.Collections.ObjectModel.ObservableCollection<TreeListColumn>();
+
+        /// <summary>The nodes whose item is the selected item.</summary>
+        public TreeListNode[] GetSelectedNodes()
+        {
+            var found = new System.Collections.Generic.List<TreeListNode>();
+            var pending = new System.Collections.Generic.Stack<TreeListNode>(View?.Nodes ?? new TreeListNode[0]);
+            while (pending.Count > 0)
+            {
+                var node = pending.Pop();
+                if (SelectedItem != null && Equals(node.Content, SelectedItem))
+                    found.Add(node);
+                foreach (var child in node.Nodes)
+                    pending.Push(child);
+            }
+            return found.ToArray();
+        }
 
         public TreeListView View { get => (TreeListView)GetValue(ViewProperty); set => SetValue(ViewProperty, value); }
     }
