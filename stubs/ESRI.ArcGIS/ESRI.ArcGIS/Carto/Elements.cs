@@ -49,6 +49,7 @@ namespace ESRI.ArcGIS.Carto
         public string Text { get; set; }
         public ITextSymbol Symbol { get; set; } = new TextSymbol();
         public bool ScaleText { get; set; }
+        public string FontName { get; set; }
     }
     public class TextElementClass : TextElement { }
 

@@ -36,6 +36,7 @@ namespace ESRI.ArcGIS.Carto
     {
         object Renderer { get; set; }
         bool DisplayAnnotation { get; set; }
+        IAnnotateLayerPropertiesCollection AnnotationProperties { get; set; }
     }
 
     public interface IFeatureSelection
@@ -104,6 +105,7 @@ namespace ESRI.ArcGIS.Carto
         public string DataSourceType { get; set; }
         public object Renderer { get; set; }
         public bool DisplayAnnotation { get; set; }
+        public IAnnotateLayerPropertiesCollection AnnotationProperties { get; set; } = new AnnotateLayerPropertiesCollection();
         public IName DataSourceName { get; set; }
         public override bool Valid => featureClass != null;
         public override IEnvelope Extent => (featureClass as IGeoDataset)?.Extent;

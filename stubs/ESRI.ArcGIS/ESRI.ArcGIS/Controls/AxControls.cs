@@ -132,6 +132,9 @@ namespace ESRI.ArcGIS.Controls
             Extent = e;
         }
 
+        /// <summary>Nothing is drawn, so there is nothing to flash.</summary>
+        public void FlashShape(IGeometry shape, int nFlashes = 1, int flashInterval = 300, object symbol = null) { }
+
         /// <summary>Raised by the commands that change the feature selection.</summary>
         public event EventHandler OnSelectionChanged;
         internal void RaiseSelectionChanged() => OnSelectionChanged?.Invoke(this, EventArgs.Empty);
