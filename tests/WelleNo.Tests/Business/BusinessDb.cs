@@ -10,14 +10,6 @@ using Xunit;
 namespace WelleNo.Tests.Business
 {
     /// <summary>
-    /// Tests that set the static DbHelper.DbInfo (or files under the program folder) run one at a time.
-    /// </summary>
-    [CollectionDefinition("DbHelper")]
-    public class DbHelperCollection
-    {
-    }
-
-    /// <summary>
     /// A temp SQLite database made from the shipped schema file (WelleNo.Shell/Configs/GeoChemMaster.sql),
     /// set as the program's default database. The view models continue on the current synchronization
     /// context, so a plain one (the thread pool) stands in for the UI thread's; the tests wait synchronously.

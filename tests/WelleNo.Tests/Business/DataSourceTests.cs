@@ -13,7 +13,7 @@ using Xunit;
 
 namespace WelleNo.Tests.Business
 {
-    [Collection("DbHelper")]
+    [Collection("DbHelper.DbInfo")]
     public class DataSourceTests
     {
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace WelleNo.Tests.Business
 {
-    [Collection("DbHelper")]
+    [Collection("DbHelper.DbInfo")]
     public class DatabaseConnectionTests
     {
         [Fact]

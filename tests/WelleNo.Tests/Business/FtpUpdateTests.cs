@@ -10,7 +10,7 @@ using Xunit;
 
 namespace WelleNo.Tests.Business
 {
-    [Collection("DbHelper")]
+    [Collection("DbHelper.DbInfo")]
     public class FtpUpdateTests
     {
         // A pyftpdlib server on 127.0.0.1 that lists directories in the MS-DOS style of IIS FTP,

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace WelleNo.Tests.Business
 {
-    [Collection("DbHelper")]
+    [Collection("DbHelper.DbInfo")]
     public class LoginTests
     {
         // The login options hold a WPF bitmap and cannot load under Mono, so the stored-user check is

@@ -11,7 +11,7 @@ namespace WelleNo.Tests.Business
 {
     // AddUserIdentity also registers the WPF pages, so under Mono its middleware cannot be built; the roles
     // and authorisations it reads are checked here through the services it calls.
-    [Collection("DbHelper")]
+    [Collection("DbHelper.DbInfo")]
     public class PrivilegeTests
     {
         private static string Add<T>(T entity, Action<T, string> setId) where T : PWMIS.DataMap.Entity.EntityBase, new()

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace WelleNo.Tests.Business
 {
-    [Collection("DbHelper")]
+    [Collection("DbHelper.DbInfo")]
     public class UserManagementTests
     {
         [Fact]
