@@ -1,6 +1,5 @@
 using DevExpress.Mvvm;
 using DevExpress.Xpf.Bars;
-using DevExpress.Xpf.WindowsUI;
 using ESRI.ArcGIS.Carto;
 using ESRI.ArcGIS.Controls;
 using ESRI.ArcGIS.Geodatabase;
@@ -12,8 +11,6 @@ using WelleNo.Plugin.Models;
 using WelleNo.GaltaTec.Lib.Utility;
 using WelleNo.GaltaTec.Lib.Utility.EditTool;
 using WelleNo.GaltaTec.Lib.Views;
-using WelleNo.Utility.Annotations;
-using WelleNo.Utility.MVVM;
 using System;
 using System.Collections.Generic;
 using System.Linq;

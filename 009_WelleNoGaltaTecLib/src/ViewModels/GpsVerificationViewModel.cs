@@ -5,6 +5,7 @@ using Ookii.Dialogs.Wpf;
 using WelleNo.Controls;
 using WelleNo.Document;
 using WelleNo.Document.Abstractions;
+using WelleNo.Document.Utility;
 using WelleNo.Plugin;
 using WelleNo.Plugin.Extension;
 using WelleNo.GaltaTec.Lib.Api;
@@ -671,7 +672,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         // name.
                         wordFile = Path.Combine(Path.Combine(prj.Folder, "3GPSVerification"), templateFileName + DateTime.Now.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + ".docx");
                         wordFile = DocumentSaveUtility.GetSaveFileNameIfExits(wordFile);
-                        var should = WordUtility.Merge(docMergeFiles, wordFile);
+                        var should = WordUtil.Merge(docMergeFiles, wordFile);
                         // The intermediate documents are deleted after the merge whether it
                         // succeeded or not. Only the merged file is opened, and only when Merge
                         // returns true.

@@ -1,5 +1,4 @@
 using DevExpress.Mvvm;
-using DevExpress.Mvvm.Native;
 using ESRI.ArcGIS.Carto;
 using ESRI.ArcGIS.Controls;
 using ESRI.ArcGIS.esriSystem;
@@ -10,9 +9,7 @@ using WelleNo.Controls;
 using WelleNo.Plugin;
 using WelleNo.GaltaTec.Lib.Api;
 using WelleNo.GaltaTec.Lib.DbModels;
-using WelleNo.GaltaTec.Lib.DbModels.Enums;
 using WelleNo.GaltaTec.Lib.Models;
-using WelleNo.GaltaTec.Lib.View.JobManagement;
 using WelleNo.GaltaTec.Lib.Utility;
 using System;
 using System.Collections.Generic;

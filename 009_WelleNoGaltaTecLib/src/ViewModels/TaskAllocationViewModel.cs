@@ -2,7 +2,6 @@ using DevExpress.Mvvm;
 using DevExpress.Spreadsheet;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Ribbon;
-using DevExpress.Xpf.Ribbon.Customization;
 using ESRI.ArcGIS.Carto;
 using ESRI.ArcGIS.Controls;
 using ESRI.ArcGIS.Display;
@@ -19,12 +18,10 @@ using WelleNo.Document;
 using WelleNo.Plugin;
 using WelleNo.Plugin.Extension;
 using WelleNo.GaltaTec.Lib.Api;
-using WelleNo.GaltaTec.Lib.Common;
 using WelleNo.GaltaTec.Lib.DbModels;
 using WelleNo.GaltaTec.Lib.Utility;
 using WelleNo.GaltaTec.Lib.Views;
 using WelleNo.Utility.Common;
-using WelleNo.Utility.Dialogs;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -373,22 +370,22 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 AbandonedPreview = page.Abandoned;
                 mapControl = AppHost.Current.FindControl<MapControlPage>().MapControl;
                 pEngineEditor = new EngineEditorClass();
-                NoDistributionBox.BeginInit();
+                ((System.ComponentModel.ISupportInitialize)NoDistributionBox).BeginInit();
                 NoDistributionPreview.Child = NoDistributionBox;
                 NoDistributionBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.CenterImage;
-                NoDistributionBox.EndInit();
-                LoadingDistributionBox.BeginInit();
+                ((System.ComponentModel.ISupportInitialize)NoDistributionBox).EndInit();
+                ((System.ComponentModel.ISupportInitialize)LoadingDistributionBox).BeginInit();
                 LoadingDistributionPreview.Child = LoadingDistributionBox;
                 LoadingDistributionBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.CenterImage;
-                LoadingDistributionBox.EndInit();
-                EdDistributionBox.BeginInit();
+                ((System.ComponentModel.ISupportInitialize)LoadingDistributionBox).EndInit();
+                ((System.ComponentModel.ISupportInitialize)EdDistributionBox).BeginInit();
                 EdDistributionPreview.Child = EdDistributionBox;
                 EdDistributionBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.CenterImage;
-                EdDistributionBox.EndInit();
-                AbandonedBox.BeginInit();
+                ((System.ComponentModel.ISupportInitialize)EdDistributionBox).EndInit();
+                ((System.ComponentModel.ISupportInitialize)AbandonedBox).BeginInit();
                 AbandonedPreview.Child = AbandonedBox;
                 AbandonedBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.CenterImage;
-                AbandonedBox.EndInit();
+                ((System.ComponentModel.ISupportInitialize)AbandonedBox).EndInit();
 
                 thisLoadingStyle2();
 
@@ -483,13 +480,13 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             }
             // If the style file is missing, the method has already returned, so the previews stay
             // blank and the null-symbol checks later block layer selection.
-            EdDistributionBox.Image = EdDistributionSymbol.GetImageFromSymbol(EdDistributionBox.Width, EdDistributionBox.Height);
+            EdDistributionBox.Image = SymbolHelper.GetImageFromSymbol(EdDistributionSymbol, EdDistributionBox.Width, EdDistributionBox.Height);
             EdDistributionBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.CenterImage;
-            AbandonedBox.Image = AbandonedSymbol.GetImageFromSymbol(AbandonedBox.Width, AbandonedBox.Height);
+            AbandonedBox.Image = SymbolHelper.GetImageFromSymbol(AbandonedSymbol, AbandonedBox.Width, AbandonedBox.Height);
             AbandonedBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.CenterImage;
-            LoadingDistributionBox.Image = LoadingDistributionSymbol.GetImageFromSymbol(LoadingDistributionBox.Width, LoadingDistributionBox.Height);
+            LoadingDistributionBox.Image = SymbolHelper.GetImageFromSymbol(LoadingDistributionSymbol, LoadingDistributionBox.Width, LoadingDistributionBox.Height);
             LoadingDistributionBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.CenterImage;
-            NoDistributionBox.Image = NoDistributionSymbol.GetImageFromSymbol(NoDistributionBox.Width, NoDistributionBox.Height);
+            NoDistributionBox.Image = SymbolHelper.GetImageFromSymbol(NoDistributionSymbol, NoDistributionBox.Width, NoDistributionBox.Height);
             NoDistributionBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.CenterImage;
 
         }
@@ -517,7 +514,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             //72，60，47
             DistributionSymbol.CharacterIndex = 72;
             EdDistributionSymbol = (ISymbol)DistributionSymbol;
-            EdDistributionBox.Image = EdDistributionSymbol.GetImageFromSymbol(EdDistributionBox.Width, EdDistributionBox.Height);
+            EdDistributionBox.Image = SymbolHelper.GetImageFromSymbol(EdDistributionSymbol, EdDistributionBox.Width, EdDistributionBox.Height);
             EdDistributionBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.CenterImage;
 
 
@@ -527,7 +524,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             //72，60，47
             AbandonedSym.CharacterIndex = 63;
             AbandonedSymbol = (ISymbol)AbandonedSym;
-            AbandonedBox.Image = AbandonedSymbol.GetImageFromSymbol(AbandonedBox.Width, AbandonedBox.Height);
+            AbandonedBox.Image = SymbolHelper.GetImageFromSymbol(AbandonedSymbol, AbandonedBox.Width, AbandonedBox.Height);
             AbandonedBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.CenterImage;
 
 
@@ -546,7 +543,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             DistributionSymbol2.AddLayer(characterMarkerSymbol);
             DistributionSymbol2.AddLayer(characterMarkerSymbol2);
             LoadingDistributionSymbol = (ISymbol)DistributionSymbol2;
-            LoadingDistributionBox.Image = LoadingDistributionSymbol.GetImageFromSymbol(LoadingDistributionBox.Width, LoadingDistributionBox.Height);
+            LoadingDistributionBox.Image = SymbolHelper.GetImageFromSymbol(LoadingDistributionSymbol, LoadingDistributionBox.Width, LoadingDistributionBox.Height);
             LoadingDistributionBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.CenterImage;
 
 
@@ -556,7 +553,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             DistributionSym.Size = 18;
             DistributionSym.CharacterIndex = 82;
             NoDistributionSymbol = (ISymbol)DistributionSym;
-            NoDistributionBox.Image = NoDistributionSymbol.GetImageFromSymbol(NoDistributionBox.Width, NoDistributionBox.Height);
+            NoDistributionBox.Image = SymbolHelper.GetImageFromSymbol(NoDistributionSymbol, NoDistributionBox.Width, NoDistributionBox.Height);
             NoDistributionBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.CenterImage;
 
         }
@@ -1556,10 +1553,10 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
 
             foreach (var item in ColorEdit)
             {
-                list.Add(new symbolClass(item.TeamName, item.colorEdit.colorToColor(), collectStatus.No.GetDescription(), NoDistributionSymbol));
-                list.Add(new symbolClass(item.TeamName, item.colorEdit.colorToColor(), collectStatus.loading.GetDescription(), LoadingDistributionSymbol));
-                list.Add(new symbolClass(item.TeamName, item.colorEdit.colorToColor(), collectStatus.End.GetDescription(), EdDistributionSymbol));
-                list.Add(new symbolClass(item.TeamName, item.colorEdit.colorToColor(), collectStatus.Abandoned.GetDescription(), AbandonedSymbol));
+                list.Add(new symbolClass(item.TeamName, Uility.colorToColor(item.colorEdit), collectStatus.No.GetDescription(), NoDistributionSymbol));
+                list.Add(new symbolClass(item.TeamName, Uility.colorToColor(item.colorEdit), collectStatus.loading.GetDescription(), LoadingDistributionSymbol));
+                list.Add(new symbolClass(item.TeamName, Uility.colorToColor(item.colorEdit), collectStatus.End.GetDescription(), EdDistributionSymbol));
+                list.Add(new symbolClass(item.TeamName, Uility.colorToColor(item.colorEdit), collectStatus.Abandoned.GetDescription(), AbandonedSymbol));
             }
 
             // Fallback classes with an empty team cover points that have not been assigned yet.

@@ -159,18 +159,18 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
         {
             // Each PictureBox is hosted in its WindowsFormsHost before the start images are drawn,
             // and the image is rendered at the box's current width and height.
-            SamplingPointBox.BeginInit();
+            ((System.ComponentModel.ISupportInitialize)SamplingPointBox).BeginInit();
             SamplingPointPreview.Child = SamplingPointBox;
             SamplingPointBox.SizeMode = PictureBoxSizeMode.CenterImage;
-            SamplingPointBox.EndInit();
-            TrackPointBox.BeginInit();
+            ((System.ComponentModel.ISupportInitialize)SamplingPointBox).EndInit();
+            ((System.ComponentModel.ISupportInitialize)TrackPointBox).BeginInit();
             TrackPointPreview.Child = TrackPointBox;
             TrackPointBox.SizeMode = PictureBoxSizeMode.CenterImage;
-            TrackPointBox.EndInit();
-            TrackLineBox.BeginInit();
+            ((System.ComponentModel.ISupportInitialize)TrackPointBox).EndInit();
+            ((System.ComponentModel.ISupportInitialize)TrackLineBox).BeginInit();
             TrackLinePreview.Child = TrackLineBox;
             TrackLineBox.SizeMode = PictureBoxSizeMode.CenterImage;
-            TrackLineBox.EndInit();
+            ((System.ComponentModel.ISupportInitialize)TrackLineBox).EndInit();
             ICharacterMarkerSymbol characterMarkerSymbol = new CharacterMarkerSymbolClass();
             characterMarkerSymbol.Color = new RgbColorClass() { Red = 255 };
             characterMarkerSymbol.Size = 15;

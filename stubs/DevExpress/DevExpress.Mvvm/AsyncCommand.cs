@@ -84,6 +84,9 @@ namespace DevExpress.Mvvm
 
         public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
 
+        /// <summary>Starts the command without waiting for it.</summary>
+        public async void Execute(T parameter) => await ExecuteAsync(parameter);
+
         bool ICommand.CanExecute(object parameter) => CanExecute(CommandBase<T>.ConvertParameter(parameter));
 
         async void ICommand.Execute(object parameter) => await ExecuteAsync(CommandBase<T>.ConvertParameter(parameter));

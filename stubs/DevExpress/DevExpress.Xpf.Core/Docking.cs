@@ -72,6 +72,11 @@ namespace DevExpress.Xpf.Docking
 
     public class LayoutPanel : ContentItem
     {
+        /// <summary>Whether the panel is closed (hidden from the dock layout); the manager shows it again when set to false.</summary>
+        public bool Closed { get; set; }
+
+        /// <summary>Closes the panel.</summary>
+        public System.Windows.Input.ICommand CloseCommand => new DevExpress.Mvvm.DelegateCommand(() => Closed = true);
     }
 
     [System.Windows.Markup.ContentProperty(nameof(Items))]

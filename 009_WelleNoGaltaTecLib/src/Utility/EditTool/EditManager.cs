@@ -55,7 +55,7 @@ namespace WelleNo.GaltaTec.Lib.Utility.EditTool
         /// </summary>
         public static double ConvertPixelsToMapUnits(IActiveView activeView, double pixelUnits)
         {
-            int pixelExtent = activeView.ScreenDisplay.DisplayTransformation.DeviceFrame.right - activeView.ScreenDisplay.DisplayTransformation.DeviceFrame.left; //获取屏幕范围   
+            int pixelExtent = activeView.ScreenDisplay.DisplayTransformation.get_DeviceFrame().right - activeView.ScreenDisplay.DisplayTransformation.get_DeviceFrame().left; //获取屏幕范围   
             double realWorldDisplayExtent = activeView.ScreenDisplay.DisplayTransformation.VisibleBounds.Width;
             double sizeOfOnePixel = realWorldDisplayExtent / pixelExtent;
 

@@ -10,6 +10,7 @@ namespace ESRI.ArcGIS.Carto
         esriViewGraphics = 8,
         esriViewGraphicSelection = 16,
         esriViewForeground = 32,
+        esriViewGeographySelection = esriViewGeography | esriViewGeoSelection,
         esriViewAll = 255
     }
 

@@ -29,6 +29,7 @@ namespace ESRI.ArcGIS.Carto
         bool Selectable { get; set; }
         string DataSourceType { get; set; }
         IFeatureCursor Search(IQueryFilter queryFilter, bool recycling);
+        string DisplayField { get; set; }
     }
 
     public interface IFeatureLayer2 : IFeatureLayer { }
@@ -96,6 +97,7 @@ namespace ESRI.ArcGIS.Carto
     public class FeatureLayer : LayerBase, IFeatureLayer2, IGeoFeatureLayer, IFeatureSelection, IDataLayer, ILayer2
     {
         private IFeatureClass featureClass;
+        public string DisplayField { get; set; }
         public IFeatureClass FeatureClass
         {
             get => featureClass;
@@ -159,6 +161,7 @@ namespace ESRI.ArcGIS.Carto
     {
         private readonly List<ILayer> layers = new List<ILayer>();
         public void Add(ILayer layer) => layers.Add(layer);
+        public void Insert(int index, ILayer layer) => layers.Insert(System.Math.Min(System.Math.Max(index, 0), layers.Count), layer);
         public void Delete(ILayer layer) => layers.Remove(layer);
         public void Clear() => layers.Clear();
         public bool Expanded { get; set; }

@@ -200,8 +200,20 @@ namespace ESRI.ArcGIS.Carto
             e == null ? null : new EnvelopeClass(e.XMin, e.YMin, e.XMax, e.YMax) { SpatialReference = e.SpatialReference };
     }
 
-    public class Map : ViewBase, IMap, IBasicMap, IViewRefresh
+    public interface IMapLayers : IMap
     {
+        void InsertLayerInGroup(IGroupLayer group, ILayer layer, bool unspatial, int index);
+    }
+
+    public class Map : ViewBase, IMap, IBasicMap, IViewRefresh, IMxdContents, IMapLayers
+    {
+        /// <summary>The layer goes into the group at the index; a group other than GroupLayer gets it at its end.</summary>
+        public void InsertLayerInGroup(IGroupLayer group, ILayer layer, bool unspatial, int index)
+        {
+            if (group is GroupLayer g) g.Insert(index, layer);
+            else group.Add(layer);
+        }
+
         public bool ProgressiveDrawing { get; set; }
         public void RefreshItem(object item) => PartialRefresh(esriViewDrawPhase.esriViewGeography, item, null);
         private readonly List<ILayer> layers = new List<ILayer>();

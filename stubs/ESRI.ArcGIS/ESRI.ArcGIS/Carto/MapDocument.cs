@@ -11,6 +11,16 @@ namespace ESRI.ArcGIS.Carto
         int MapCount { get; }
         IPageLayout PageLayout { get; }
         void Close();
+        void New(string path);
+        void ReplaceContents(IMxdContents contents);
+        void Save(bool useRelativePaths, bool createThumbnail);
+        bool UsesRelativePaths { get; }
+        IActiveView ActiveView { get; }
+    }
+
+    /// <summary>What a map document can take its contents from (a map or a page layout).</summary>
+    public interface IMxdContents
+    {
     }
 
     public class MapDocument : IMapDocument
@@ -20,6 +30,12 @@ namespace ESRI.ArcGIS.Carto
         public int MapCount => 0;
         public IPageLayout PageLayout => null;
         public void Close() { }
+        public void New(string path) => DocumentFilename = path;
+        public string DocumentFilename { get; private set; }
+        public void ReplaceContents(IMxdContents contents) { }
+        public void Save(bool useRelativePaths, bool createThumbnail) => throw new COMException("Map documents cannot be written by the ArcGIS stand-in: " + DocumentFilename);
+        public bool UsesRelativePaths => true;
+        public IActiveView ActiveView => null;
     }
     public class MapDocumentClass : MapDocument { }
 }

@@ -143,6 +143,26 @@ namespace ESRI.ArcGIS.Controls
         public new event IMapControlEvents2_Ax_OnMouseUpEventHandler OnMouseUp;
         public new event IMapControlEvents2_Ax_OnMouseMoveEventHandler OnMouseMove;
         public new event IMapControlEvents2_Ax_OnDoubleClickEventHandler OnDoubleClick;
+        public event IMapControlEvents2_Ax_OnExtentUpdatedEventHandler OnExtentUpdated;
+
+        public bool ShowScrollbars { get; set; } = true;
+
+        /// <summary>Map units per screen pixel at the current extent, times the pixel count.</summary>
+        public double ConvertPixelsToMapUnits(double pixelUnits)
+        {
+            var frame = ActiveView.ScreenDisplay.DisplayTransformation.get_DeviceFrame();
+            return pixelUnits * Extent.Width / System.Math.Max(1, frame.right - frame.left);
+        }
+
+        /// <summary>No rubber band can be dragged on the stand-in: the tracked shapes are empty.</summary>
+        public IGeometry TrackRectangle() => new EnvelopeClass();
+        public IGeometry TrackPolygon() => new PolygonClass();
+
+        /// <summary>Interactive panning needs the engine's mouse capture; the extent stays.</summary>
+        public void Pan() { }
+
+        /// <summary>Layer files (.lyr) are a binary format the stand-in cannot read.</summary>
+        public void AddLayerFromFile(string lyrPath, int toIndex = 0) => throw new System.Runtime.InteropServices.COMException("Layer files cannot be read by the ArcGIS stand-in: " + lyrPath);
 
         protected override void RaiseMouseDown(int button, int x, int y, IPoint p) => OnMouseDown?.Invoke(this, new IMapControlEvents2_OnMouseDownEvent(button, 0, x, y, p.X, p.Y));
         protected override void RaiseMouseUp(int button, int x, int y, IPoint p) => OnMouseUp?.Invoke(this, new IMapControlEvents2_OnMouseUpEvent(button, 0, x, y, p.X, p.Y));

@@ -35,7 +35,13 @@ namespace ESRI.ArcGIS.Controls
         void AbortOperation();
     }
 
-    public class EngineEditor : IEngineEditor
+    public interface IEngineEditLayers
+    {
+        IFeatureLayer TargetLayer { get; }
+        void SetTargetLayer(IFeatureLayer layer, int subtype);
+    }
+
+    public class EngineEditor : IEngineEditor, IEngineEditLayers
     {
         private bool undoRedo;
         public esriEngineEditState EditState { get; private set; }
@@ -66,6 +72,8 @@ namespace ESRI.ArcGIS.Controls
         public void StartOperation() => (EditWorkspace as IWorkspaceEdit)?.StartEditOperation();
         public void StopOperation(string name) => (EditWorkspace as IWorkspaceEdit)?.StopEditOperation();
         public void AbortOperation() => (EditWorkspace as IWorkspaceEdit)?.AbortEditOperation();
+        public IFeatureLayer TargetLayer { get; private set; }
+        public void SetTargetLayer(IFeatureLayer layer, int subtype) => TargetLayer = layer;
     }
     public class EngineEditorClass : EngineEditor { }
 }

@@ -5,6 +5,8 @@ namespace ESRI.ArcGIS.Display
     public interface ICharacterMarkerSymbol : IMarkerSymbol
     {
         int CharacterIndex { get; set; }
+        double XOffset { get; set; }
+        double YOffset { get; set; }
     }
 
     public class CharacterMarkerSymbol : SymbolBase, ICharacterMarkerSymbol
@@ -13,6 +15,8 @@ namespace ESRI.ArcGIS.Display
         public double Size { get; set; } = 8;
         public double Angle { get; set; }
         public int CharacterIndex { get; set; }
+        public double XOffset { get; set; }
+        public double YOffset { get; set; }
     }
     public class CharacterMarkerSymbolClass : CharacterMarkerSymbol { }
 }

@@ -37,8 +37,15 @@ namespace ESRI.ArcGIS.Display
         void UpdateWindow();
     }
 
-    public class DisplayTransformation : IDisplayTransformation
+    /// <summary>Output settings of a display: how many pixels a raster is resampled by when drawn.</summary>
+    public interface IOutputRasterSettings
     {
+        int ResampleRatio { get; set; }
+    }
+
+    public class DisplayTransformation : IDisplayTransformation, IOutputRasterSettings
+    {
+        public int ResampleRatio { get; set; } = 1;
         private readonly Func<tagRECT> frame;
         private IEnvelope visible = new EnvelopeClass(0, 0, 100, 100);
 

@@ -107,7 +107,8 @@ namespace ESRI.ArcGIS.Display
         public esriSimpleLineStyle Style { get; set; }
     }
     public class SimpleLineSymbolClass : SimpleLineSymbol { }
-    public class CartographicLineSymbol : SimpleLineSymbol { }
+    public interface ICartographicLineSymbol : ILineSymbol { }
+    public class CartographicLineSymbol : SimpleLineSymbol, ICartographicLineSymbol { }
     public class CartographicLineSymbolClass : CartographicLineSymbol { }
 
     public class SimpleFillSymbol : SymbolBase, ISimpleFillSymbol

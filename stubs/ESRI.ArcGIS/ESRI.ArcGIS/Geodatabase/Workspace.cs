@@ -58,6 +58,7 @@ namespace ESRI.ArcGIS.Geodatabase
         void UndoEditOperation();
         void RedoEditOperation();
         void HasUndos(ref bool hasUndos);
+        void HasEdits(ref bool hasEdits);
         void HasRedos(ref bool hasRedos);
         void EnableUndoRedo();
         void DisableUndoRedo();
@@ -205,6 +206,15 @@ namespace ESRI.ArcGIS.Geodatabase
             Restore(redo.Pop());
         }
         public void HasUndos(ref bool hasUndos) => hasUndos = undo.Count > 0;
+
+        /// <summary>True when a row of the edit session differs from the session's start (added, deleted or changed).</summary>
+        public void HasEdits(ref bool hasEdits)
+        {
+            if (sessionStart == null) { hasEdits = false; return; }
+            var now = Snapshot();
+            hasEdits = !sessionStart.All(kv => now.TryGetValue(kv.Key, out var rows) && rows.Count == kv.Value.Count
+                && rows.Zip(kv.Value, (a, b) => a.OID == b.OID && a.Values.SequenceEqual(b.Values)).All(same => same));
+        }
         public void HasRedos(ref bool hasRedos) => hasRedos = redo.Count > 0;
         public void EnableUndoRedo() => undoRedo = true;
         public void DisableUndoRedo() => undoRedo = false;

@@ -1,0 +1,26 @@
+// Stand-in for the move-point feedback of ESRI.ArcGIS.Display: it keeps the point being moved and the
+// last cursor position; nothing is drawn.
+using ESRI.ArcGIS.Geometry;
+
+namespace ESRI.ArcGIS.Display
+{
+    public interface IMovePointFeedback : IDisplayFeedback
+    {
+        void Start(IPoint point, IPoint anchorPoint);
+        IPoint Stop();
+    }
+
+    public class MovePointFeedback : IMovePointFeedback
+    {
+        private IPoint anchor;
+        public IDisplay Display { get; set; }
+        public ISymbol Symbol { get; set; }
+        public IPoint Cursor { get; private set; }
+        public void Start(IPoint point, IPoint anchorPoint) { anchor = point; Cursor = anchorPoint; }
+        public void MoveTo(IPoint point) => Cursor = point;
+        public void Refresh(int hDC) { }
+        public IPoint Stop() => Cursor ?? anchor;
+    }
+
+    public class MovePointFeedbackClass : MovePointFeedback { }
+}
