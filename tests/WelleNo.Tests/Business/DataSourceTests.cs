@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -19,16 +20,17 @@ namespace WelleNo.Tests.Business
         [Fact]
         public void DataSource_AddedEditedDeleted_ThroughTheDataSourcePages()
         {
-            // The page checks the path it builds and loads it through a URI; off Windows these are two files.
-            var configs = new[]
+            // The page checks the path it builds and loads it through a URI; off Windows (without IO mapping)
+            // these are two files.
+            var configs = new List<string>();
+            foreach (var config in new[] { "Configs\\DataSourceCollection.xml", Path.Combine("Configs", "DataSourceCollection.xml") })
             {
-                Path.Combine(PathHelper.GetCurrentRootPath(), "Configs\\DataSourceCollection.xml"),
-                Path.Combine(PathHelper.GetCurrentRootPath(), "Configs", "DataSourceCollection.xml"),
-            }.Distinct().Where(p => !File.Exists(p)).ToList();
-            foreach (var config in configs)
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(config));
-                File.Copy(BusinessDb.RepoFile("WelleNo.Shell", "Configs", "DataSourceCollection.xml"), config);
+                var path = Path.Combine(PathHelper.GetCurrentRootPath(), config);
+                if (File.Exists(path))
+                    continue;
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                File.Copy(BusinessDb.RepoFile("WelleNo.Shell", "Configs", "DataSourceCollection.xml"), path);
+                configs.Add(path);
             }
             try
             {
