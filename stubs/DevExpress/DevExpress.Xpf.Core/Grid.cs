@@ -13,6 +13,20 @@ namespace DevExpress.Xpf.Grid
         public static readonly DependencyProperty ReadOnlyProperty = DependencyProperty.Register(nameof(ReadOnly), typeof(bool), typeof(ColumnBase));
 
         public bool ReadOnly { get => (bool)GetValue(ReadOnlyProperty); set => SetValue(ReadOnlyProperty, value); }
+
+        public DevExpress.Utils.DefaultBoolean AllowEditing { get; set; } = DevExpress.Utils.DefaultBoolean.Default;
+
+        /// <summary>The binding of the column's cells to the row's item.</summary>
+        public System.Windows.Data.BindingBase Binding { get; set; }
+
+        /// <summary>The header shown: the column's header, else its field name.</summary>
+        public object HeaderCaption => (this as GridColumn)?.Header ?? FieldName;
+    }
+
+    /// <summary>The header property shared by grid columns.</summary>
+    public static class BaseColumn
+    {
+        public static DependencyProperty HeaderProperty => GridColumn.HeaderProperty;
     }
 
     public class GridColumnData : DependencyObject

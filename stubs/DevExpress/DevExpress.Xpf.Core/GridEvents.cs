@@ -37,6 +37,22 @@ namespace DevExpress.Xpf.Grid
         public object Value { get; }
 
         public object OldValue { get; }
+
+        /// <summary>The edited cell: the column's field name and the new value.</summary>
+        public CellValue Cell => new CellValue(Column?.FieldName, Value);
+    }
+
+    public class CellValue
+    {
+        public CellValue(string property, object value)
+        {
+            Property = property;
+            Value = value;
+        }
+
+        public string Property { get; }
+
+        public object Value { get; }
     }
 
     public delegate void CellValueChangedEventHandler(object sender, CellValueChangedEventArgs e);
