@@ -14,7 +14,7 @@ namespace PWMIS.DataMap.Entity
     /// 实体类基类
     /// </summary>
     [Serializable]
-    public abstract class EntityBase
+    public abstract class EntityBase : System.ComponentModel.INotifyPropertyChanged
     {
         private Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         private string[] propertyNames;
@@ -85,6 +85,29 @@ namespace PWMIS.DataMap.Entity
         protected void setProperty(string propertyName, object value)
         {
             values[propertyName.Trim()] = value is DBNull ? null : value;
+            if (PropertyChanged != null)
+                PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(PropertyOf(propertyName)));
+        }
+
+        /// <summary>
+        /// 属性值改变时引发，参数为该字段对应的属性名（字段名去掉下划线后忽略大小写相同），没有则为字段名
+        /// </summary>
+        [field: NonSerialized]
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        private string PropertyOf(string field)
+        {
+            var key = field.Trim().Replace("_", "");
+            return GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public)
+                .FirstOrDefault(p => p.DeclaringType != typeof(EntityBase) && string.Equals(p.Name, key, StringComparison.OrdinalIgnoreCase))?.Name ?? field.Trim();
+        }
+
+        /// <summary>
+        /// 重置修改状态。本替身保存实体时写入它持有的全部字段值，每个字段本来就算作已修改，
+        /// 所以 true（全部标记为已修改）已经成立；调用方只传 true
+        /// </summary>
+        public void ResetChanges(bool allChanged)
+        {
         }
 
         protected void setProperty(string propertyName, string value, int maxLength)
