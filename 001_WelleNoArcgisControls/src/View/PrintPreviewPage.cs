@@ -179,6 +179,8 @@ namespace WelleNo.Arcgis.Controls.View
             //进行打印元素摆放等操作
             printPageHost.Child = layoutControl;
             layoutControl.OnMouseDown += new IPageLayoutControlEvents_Ax_OnMouseDownEventHandler(AxPageLayoutControl_OnMouseDown);
+            // Double-clicking a text element on the layout opens it in the text preview.
+            new TextPreviewEvent(layoutControl);
             ((IActiveView)mapControl.Map).PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
             mapControl.ActiveView.Refresh();
             // Fixing the map scale before the maps are copied into layouts keeps each frame at the
@@ -899,6 +901,7 @@ namespace WelleNo.Arcgis.Controls.View
             mapControl.Refresh();
             GC.Collect();
             layoutControl.OnMouseDown -= new IPageLayoutControlEvents_Ax_OnMouseDownEventHandler(AxPageLayoutControl_OnMouseDown);
+            TextPreviewEvent.RecallTextPreviewEvent();
             document.PrintPage -= new System.Drawing.Printing.PrintPageEventHandler(document_PrintPage);
         }
         #endregion
