@@ -89,6 +89,8 @@ namespace DevExpress.Xpf.Grid
     {
         public GridControl Grid { get; internal set; }
 
+        public bool AllowEditing { get; set; } = true;
+
         public int FocusedRowHandle { get; set; } = -1;
 
         /// <summary>A row handle or a row object becomes the focused row.</summary>
@@ -102,8 +104,6 @@ namespace DevExpress.Xpf.Grid
     public class TableView : DataViewBase
     {
         public bool ShowGroupPanel { get; set; } = true;
-
-        public bool AllowEditing { get; set; } = true;
 
         public event GridMenuEventHandler ShowGridMenu;
 
