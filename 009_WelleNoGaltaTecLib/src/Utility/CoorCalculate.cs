@@ -186,8 +186,8 @@ namespace WelleNo.GaltaTec.Lib.Utility
                 double deg = double.Parse(valueString.Substring(0, pos1));
                 double minute = double.Parse(valueString.Substring(pos1 + 1, pos2 - pos1 - 1));
                 double second = Convert.ToDouble(valueString.Substring(pos2 + 1).Replace("″", ""));
-                // deg / deg gives the sign of deg, but it is NaN when the degree part is 0.
-                return Convert.ToDouble((Math.Abs(deg) + minute / divisionvalue + second / divisionvalue / divisionvalue) * deg / deg);
+                // The sign is taken from a leading '-', so a degree part of 0 or -0 keeps it.
+                return Convert.ToDouble((Math.Abs(deg) + minute / divisionvalue + second / divisionvalue / divisionvalue) * (valueString.TrimStart()[0] == '-' ? -1 : 1));
             }
             catch (ArgumentOutOfRangeException)
             {
@@ -371,14 +371,14 @@ namespace WelleNo.GaltaTec.Lib.Utility
             if (lon == 0)
                 return 0;
             else
-                return Convert.ToInt32(lon / lon * (Math.Floor(Math.Abs(lon) / 6.0) * 6 + 3));
+                return Convert.ToInt32(Math.Sign(lon) * (Math.Floor(Math.Abs(lon) / 6.0) * 6 + 3));
         }
 
         private static ISpatialReference Ref(double lon)
         {
             // Always northern-hemisphere UTM, with 32600 plus the zone; e.g. a central meridian of
-            // 117 gives zone 49, WKID 32649.
-            return GetRefByWkid((GetCenterLon(lon) + 177) / 6 + 32600);
+            // 117 gives zone 50, WKID 32650, as in ConvertProjetToGeo.
+            return GetRefByWkid((GetCenterLon(lon) + 177) / 6 + 32601);
         }
     }
 

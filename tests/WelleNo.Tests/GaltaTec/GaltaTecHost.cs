@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Concurrent;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using PWMIS.Common;
+using WelleNo.GaltaTec.Lib.Api;
+using WelleNo.GaltaTec.Lib.Services;
+using WelleNo.Plugin;
+using WelleNo.Tests.Business;
+using WelleNo.Utility.Db;
+
+namespace WelleNo.Tests.GaltaTec
+{
+    /// <summary>
+    /// A temp copy of the shipped database (WelleNo.Shell/Configs/GeoChemMaster.db) as the default database,
+    /// and the host joined as 009's Startup joins it: AddMvvm's scan of the part (its services under their
+    /// interfaces), the generic services and tables, and the AOP proxy; made the current host as AppHost.Run
+    /// makes it. Tests using it join the "DbHelper" collection, since DbHelper.DbInfo is process-wide.
+    /// </summary>
+    internal sealed class GaltaTecHost : IDisposable
+    {
+        public string Folder { get; } = Path.Combine(Path.GetTempPath(), "welleno009_" + Guid.NewGuid().ToString("N"));
+
+        public string DbFile { get; }
+
+        public IPluginProvider Provider { get; }
+
+        public GaltaTecHost()
+        {
+            Directory.CreateDirectory(Folder);
+            DbFile = Path.Combine(Folder, "GeoChemMaster.db");
+            File.Copy(BusinessDb.RepoFile("WelleNo.Shell", "Configs", "GeoChemMaster.db"), DbFile);
+            DbHelper.DbInfo = new DbConnectInfo { DbType = DBMSType.SQLite, DbPath = DbFile };
+
+            IPluginCollection plugins = null;
+            AppHost.CreateDefaultBuilder().ConfigPlugin(p => plugins = p);
+            AddServicesAsAddMvvm(plugins);
+            plugins.AddTransient(typeof(IService<>), typeof(ServiceBase<>));
+            plugins.AddTransient(typeof(IDatabaseTable<>), typeof(DatabaseTable<>));
+            plugins.AddAspectIntercept();
+            Provider = new PluginProvider(plugins).Get<IPluginProvider>();
+            var hosts = (ConcurrentDictionary<int, AppHost>)typeof(AppHost).GetField("mutilThreadInstanses", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            hosts[Thread.CurrentThread.ManagedThreadId] = new AppHost(Provider);
+        }
+
+        /// <summary>
+        /// What AddMvvm(assembly) registers from this part: each class of a ".Service" namespace under the
+        /// interfaces it implements (a generic one over T as its open form). AddMvvm itself scans every type,
+        /// and this part's converters implement WPF's IValueConverter, which Mono lacks.
+        /// </summary>
+        private static void AddServicesAsAddMvvm(IPluginCollection plugins)
+        {
+            Type[] types;
+            try { types = typeof(ServiceBase<>).Assembly.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+            foreach (var type in types.Where(t => t.IsClass && !t.Name.StartsWith("<") && t.FullName.Contains(".Service")))
+            {
+                foreach (var i in type.GetInterfaces().Where(i => i != typeof(IDisposable)))
+                {
+                    var open = i.IsGenericType && i.GenericTypeArguments.Length == 1 && i.GenericTypeArguments[0].Name == "T";
+                    plugins.AddTransient(open ? i.GetGenericTypeDefinition() : i, type);
+                }
+            }
+        }
+
+        public T Get<T>() => (T)Provider.Get(typeof(T));
+
+        public void Dispose()
+        {
+            DbHelper.DbInfo = null;
+            SQLiteConnection.ClearAllPools();
+            try { Directory.Delete(Folder, true); } catch (IOException) { }
+        }
+    }
+}
