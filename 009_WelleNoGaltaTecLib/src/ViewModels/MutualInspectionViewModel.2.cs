@@ -297,7 +297,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                             {
                                 if(page.UnitKey.SelectedIndex == 0)
                                 {
-                                    var tempPoint = new PointClass()
+                                    IPoint tempPoint = new PointClass()
                                     {
                                         X = item.Abscissa,
                                         Y = item.Ordinate,
@@ -362,7 +362,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                                     // differences are in metres only when both fall in the same
                                     // zone.
                                     point = GCStoPRJ(point, 4326, PRJSelect(point.X) + 32600, false);
-                                    var tempPoint = new PointClass()
+                                    IPoint tempPoint = new PointClass()
                                     {
                                         X = item.Abscissa,
                                         Y = item.Ordinate,

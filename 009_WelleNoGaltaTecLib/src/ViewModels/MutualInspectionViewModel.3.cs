@@ -26,8 +26,6 @@ using Point = ESRI.ArcGIS.Geometry.Point;
 using WelleNo.Arcgis.Core;
 using WelleNo.Utility;
 using WelleNo.Business;
-using WelleNo.GaltaTec.Lib.Api.Implementation;
-using WelleNo.Utility.ConverChina2Peace;
 using System.Text.RegularExpressions;
 
 namespace WelleNo.GaltaTec.Lib.ViewModels
@@ -184,7 +182,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
         {
             get
             {
-                return new DelegateCommand<GridControl>(IntoDatabase);
+                return new DelegateCommand<GridControl>(Storage);
             }
         }
 

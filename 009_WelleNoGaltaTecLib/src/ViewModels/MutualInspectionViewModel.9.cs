@@ -13,8 +13,6 @@ using ESRI.ArcGIS.Controls;
 using System.Windows;
 using WelleNo.GaltaTec.Lib.DbModels;
 using System.Runtime.InteropServices;
-using WelleNo.GaltaTec.Lib.Projects;
-using WelleNo.GaltaTec.Lib.ViewModels.Entities;
 using WelleNo.GaltaTec.Lib.Views;
 using WelleNo.GaltaTec.Lib.Api;
 using WelleNo.Controls;

@@ -1,17 +1,11 @@
 using WelleNo.Document;
 using WelleNo.Document.Abstractions;
-using WelleNo.Document.Abstractions.Extensions;
-using WelleNo.Document.ExcelProvider;
-using WelleNo.Document.ExcelProvider.Abstractions;
 using WelleNo.Plugin;
-using WelleNo.Plugin.Extensions;
 using WelleNo.GaltaTec.Lib.Api;
 using WelleNo.GaltaTec.Lib.DbModels;
-using WelleNo.GaltaTec.Lib.Events;
 using WelleNo.GaltaTec.Lib.Models;
 using WelleNo.GaltaTec.Lib.Utility;
 using WelleNo.GaltaTec.Lib.Views;
-using WelleNo.GaltaTec.Lib.Views.DialogPage;
 using DevExpress.Mvvm;
 using System;
 using System.Collections.Generic;
@@ -29,7 +23,6 @@ using System.Windows.Media;
 
 using Brush = System.Windows.Media.Brush;
 using Color = System.Windows.Media.Color;
-using ConvertTo = WelleNo.Arcgis.Core.Projection.ConvertTo;
 using Point = System.Windows.Point;
 using WelleNo.Arcgis.Controls;
 using System.Text.RegularExpressions;

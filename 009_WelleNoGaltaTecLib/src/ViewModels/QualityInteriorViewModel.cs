@@ -1,4 +1,3 @@
-using DevExpress.Data;
 using DevExpress.Mvvm;
 using DevExpress.Xpf.Grid;
 using ESRI.ArcGIS.Carto;
@@ -266,7 +265,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
         public ObservableCollection<Check2_lndoorgc> Check2LndoorgcTable
         {
             get => _check2LndoorgcTable;
-            set { _check2LndoorgcTable = value; RaisePropertyChanged(() => _check2LndoorgcTable); }
+            set { _check2LndoorgcTable = value; RaisePropertyChanged(() => Check2LndoorgcTable); }
         }
         private ObservableCollection<Check2_lndoorgc> _check2LndoorgcTable;
 

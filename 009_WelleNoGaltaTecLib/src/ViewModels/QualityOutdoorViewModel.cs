@@ -19,14 +19,11 @@ using ESRI.ArcGIS.Geometry;
 using Newtonsoft.Json;
 using PWMIS.DataMap.Entity;
 using WelleNo.Arcgis.Controls;
-using WelleNo.Arcgis.Core.ArcGIS;
-using WelleNo.Arcgis.Core.Models;
-using WelleNo.Arcgis.Core.Service;
 using WelleNo.Arcgis.Core.Utility;
 using WelleNo.Controls;
 using WelleNo.Document;
 using WelleNo.Document.Abstractions;
-using WelleNo.Document.Extension;
+using WelleNo.Document.Utility;
 using WelleNo.Plugin;
 using WelleNo.Plugin.Extension;
 using WelleNo.GaltaTec.Lib.Api;
@@ -35,7 +32,6 @@ using WelleNo.GaltaTec.Lib.Models;
 using WelleNo.GaltaTec.Lib.Utility;
 using WelleNo.GaltaTec.Lib.Views;
 using WelleNo.Utility.Common;
-using WelleNo.Utility.Extensions;
 using Path = System.IO.Path;
 
 namespace WelleNo.GaltaTec.Lib.ViewModels
@@ -778,7 +774,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
 
                         // The single-card files are deleted only when the merge succeeds. If it
                         // fails, they stay on disk.
-                        if (WordUtility.Merge(wordFiles, f))
+                        if (WordUtil.Merge(wordFiles, f))
                         {
                             //删除单个文件
                             wordFiles.ForEach(p => File.Delete(p));

@@ -1,5 +1,4 @@
 using DevExpress.Mvvm;
-using DevExpress.Xpf.DocumentViewer.Native;
 using WelleNo.Business.Service;
 using WelleNo.Controls;
 using WelleNo.Document.Abstractions;

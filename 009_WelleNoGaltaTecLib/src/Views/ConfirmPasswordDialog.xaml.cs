@@ -41,7 +41,7 @@ namespace WelleNo.GaltaTec.Lib.Views
             if (Mode >= 3)
             {
                 var types = AppHost.Current.PluginProvider.Get<IService<CheckGroup>>().GetAll().OrderByDescending(p => p.Rolecode);
-                UserCombobox.ItemsSource = types.Where(p => (Mode == 4 ? p.Rolecode == (int)Enums.CheckType.外业检查 : true)).Select(p => p.Name).ToList();
+                UserCombobox.ItemsSource = types.Where(p => (Mode == 4 ? p.Rolecode == (int)Utility.CheckType.三级检查 : true)).Select(p => p.Name).ToList();
             }
             else
             {

@@ -13,8 +13,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using WelleNo.GaltaTec.Lib.ViewModels;
 using WelleNo.Utility;
-using static WelleNo.GaltaTec.Lib.Utility.StaticValues;
-using static WelleNo.GaltaTec.Lib.ProviderModels.PluginModels;
 
 namespace WelleNo.GaltaTec.Lib.Views
 {

@@ -6,7 +6,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using static WelleNo.GaltaTec.Lib.Utility.StaticValues;
 namespace WelleNo.GaltaTec.Lib.Views
 {
     /// <summary>

@@ -3,7 +3,6 @@ using WelleNo.Document.Attributes.Excel;
 using WelleNo.Plugin;
 using System.Windows;
 using System.Windows.Controls;
-using static WelleNo.GaltaTec.Lib.ProviderModels.PluginModels;
 
 using WelleNo.GaltaTec.Lib.ViewModels;
 

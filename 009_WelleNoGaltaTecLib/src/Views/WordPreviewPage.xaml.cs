@@ -1,4 +1,3 @@
-using WelleNo.Utility.PdfView;
 using System;
 using System.IO;
 using System.Windows;
