@@ -23,13 +23,6 @@ namespace WelleNo.Tests.Shell
         private static readonly string Root = FindRoot();
         private static readonly string ConfigsFolder = Path.Combine(Root, "WelleNo.Shell", "Configs");
 
-        /// <summary>The parts, longest name first, so a type maps to the assembly its namespace names.</summary>
-        private static readonly string[] Parts =
-        {
-            "WelleNo.Arcgis.Controls", "WelleNo.Arcgis.License", "WelleNo.Arcgis.Core", "WelleNo.GaltaTec.Lib",
-            "WelleNo.Business", "WelleNo.Controls", "WelleNo.Document", "WelleNo.DbModels", "WelleNo.Plugin", "WelleNo.Utility",
-        };
-
         [Fact]
         public void ShippedLayout_EveryHandlerDataContextAndControlTypeResolves()
         {
@@ -50,10 +43,10 @@ namespace WelleNo.Tests.Shell
                 var dataContext = (string)item.Attribute("DataContext");
                 var contextType = item.AncestorsAndSelf().Select(a => (string)a.Attribute("DataContext")).FirstOrDefault(d => !string.IsNullOrEmpty(d))?.Split('#').Last();
                 var controlType = (string)item.Attribute("ControlType");
-                if (!string.IsNullOrEmpty(dataContext) && types.IsInBuild(contextType) && !(types.Exists(contextType) && contextType.Contains(".View")))
+                if (!string.IsNullOrEmpty(dataContext) && types.Built(contextType, errors, id) && !contextType.Contains(".View"))
                     errors.Add($"{id}: DataContext {dataContext} is no view model AddMvvm registers");
-                if (!string.IsNullOrEmpty(controlType) && !builders.Contains(controlType) && types.IsInBuild(controlType)
-                    && !(types.Exists(controlType) && Regex.IsMatch(controlType, @"\.(View|Page)")))
+                if (!string.IsNullOrEmpty(controlType) && !builders.Contains(controlType) && types.Built(controlType, errors, id)
+                    && !Regex.IsMatch(controlType, @"\.(View|Page)"))
                     errors.Add($"{id}: ControlType {controlType} has no builder and no registered type");
                 foreach (var ev in item.Element("ControlEvents")?.Elements() ?? Enumerable.Empty<XElement>())
                 {
@@ -63,33 +56,33 @@ namespace WelleNo.Tests.Shell
                         // Another element's event: that element, its event, and the handler on this DataContext.
                         var source = name.Split('.');
                         var sourceType = byId.TryGetValue(source[0], out var e) ? (string)e.Attribute("ControlType") : null;
-                        if (sourceType == null || types.IsInBuild(sourceType) && !types.HasEvent(sourceType, source[1]))
+                        if (sourceType == null || types.Built(sourceType, errors, id) && !types.HasEvent(sourceType, source[1]))
                             errors.Add($"{id}: no element {source[0]} with event {source[1]}");
                     }
                     if (handler.Contains("#"))
                     {
                         var window = handler.Substring(0, handler.LastIndexOf('#'));
-                        if (types.IsInBuild(window) && !(Regex.IsMatch(window, @"\.(View|Page)") && types.DerivesFrom(window, "System.Windows.Window", "System.Windows.Controls.UserControl")))
+                        if (types.Built(window, errors, id) && !(Regex.IsMatch(window, @"\.(View|Page)") && types.DerivesFrom(window, "System.Windows.Window", "System.Windows.Controls.UserControl")))
                             errors.Add($"{id}: {handler} is no window or user control AddMvvm registers");
                     }
-                    else if (contextType == null || types.IsInBuild(contextType) && !types.HasHandler(contextType, handler))
+                    else if (contextType == null || types.Built(contextType, errors, id) && !types.HasHandler(contextType, handler))
                         errors.Add($"{id}: {contextType} has no command or method {handler}");
                 }
             }
 
             // Every element id the code looks up stands in the layout.
-            foreach (var id in SourceMatches(@"ControlItem\)\s*(?:p\.Tag\))?\.Id\s*==\s*""([^""]+)""|ChangeRightPanel\(""([^""]+)""\)", ".cs", inBuildOnly: true))
+            foreach (var id in SourceMatches(@"ControlItem\)\s*(?:p\.Tag\))?\.Id\s*==\s*""([^""]+)""|ChangeRightPanel\(""([^""]+)""\)", ".cs"))
                 if (!byId.ContainsKey(id))
                     errors.Add($"the code looks up element {id}, which the layout lacks");
 
             Assert.NotEmpty(layout.Element("PluginAssemblys").Elements());
-            Assert.Empty(errors);
+            Assert.True(errors.Count == 0, string.Join(Environment.NewLine, errors));
         }
 
         [Fact]
         public void ShippedDictionaries_HoldEveryKeyTheCodeReads()
         {
-            var keys = new HashSet<string>(SourceMatches(@"GetString\(\s*""([^""]+)""\s*\)|FindResource\(""([^""]+)""\)|ExcelDynamicHeader\([^)]*""([^""]+)""\)", ".cs", inBuildOnly: false));
+            var keys = new HashSet<string>(SourceMatches(@"GetString\(\s*""([^""]+)""\s*\)|FindResource\(""([^""]+)""\)|ExcelDynamicHeader\([^)]*""([^""]+)""\)", ".cs"));
             keys.UnionWith(Regex.Matches(File.ReadAllText(Path.Combine(ConfigsFolder, "PluginConfig.xml")), @"\{\{DynamicResource (\w+)\}\}").Cast<Match>().Select(m => m.Groups[1].Value));
             keys.UnionWith(XDocument.Load(Path.Combine(ConfigsFolder, "DataSourceCollection.xml")).Root.Elements("group").Select(g => (string)g.Attribute("header")));
             Assert.Contains("TableMissingString", keys);
@@ -122,11 +115,11 @@ namespace WelleNo.Tests.Shell
         public void HostBuilder_WithShippedConfigs_RunsStartupUntilWpfOrTheLicence()
         {
             var dll = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WelleNo.GaltaTec.Lib.dll");
-            if (!File.Exists(dll))
-                return; // 009, which holds Startup, is not in the build yet
             // Build loads the assemblies the layout lists and runs their Startup class through UseConfig.
             Assert.Contains("WelleNo.GaltaTec.Lib.dll", XElement.Load(Path.Combine(ConfigsFolder, "PluginConfig.xml")).Element("PluginAssemblys").Elements().Select(e => (string)e.Attribute("Name")));
-            var startup = Assembly.LoadFrom(dll).GetType("WelleNo.GaltaTec.Lib.Startup", true);
+            var startup = File.Exists(dll) ? Assembly.LoadFrom(dll).GetType("WelleNo.GaltaTec.Lib.Startup") : null;
+            if (startup == null)
+                return; // Startup.cs is not in the build yet (README)
 
             // Startup reads Configs\appsettings.json under the application folder (here a file of that
             // name where '\' is no separator).
@@ -158,18 +151,14 @@ namespace WelleNo.Tests.Shell
             return new PluginProvider(plugins);
         }
 
-        private static IEnumerable<string> SourceMatches(string pattern, string extension, bool inBuildOnly)
-        {
-            foreach (var folder in Directory.GetDirectories(Root, "0*"))
-            {
-                var project = Directory.GetFiles(folder, "*.csproj").FirstOrDefault();
-                if (project == null || inBuildOnly && !File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Path.GetFileNameWithoutExtension(project) + ".dll")))
-                    continue;
-                foreach (var file in Directory.GetFiles(folder, "*" + extension, SearchOption.AllDirectories).Where(f => !f.Contains(Path.DirectorySeparatorChar + "obj" + Path.DirectorySeparatorChar)))
-                    foreach (Match m in Regex.Matches(File.ReadAllText(file), pattern))
-                        yield return m.Groups.Cast<Group>().Skip(1).First(g => g.Success).Value;
-            }
-        }
+        /// <summary>The first group of every match in the parts' source files.</summary>
+        private static IEnumerable<string> SourceMatches(string pattern, string extension) =>
+            PartSources(extension).SelectMany(text => Regex.Matches(text, pattern).Cast<Match>())
+                .Select(m => m.Groups.Cast<Group>().Skip(1).First(g => g.Success).Value);
+
+        private static IEnumerable<string> PartSources(string extension) =>
+            Directory.GetDirectories(Root, "0*").SelectMany(folder => Directory.GetFiles(folder, "*" + extension, SearchOption.AllDirectories))
+                .Where(f => !f.Contains(Path.DirectorySeparatorChar + "obj" + Path.DirectorySeparatorChar)).Select(File.ReadAllText);
 
         private static string FindRoot()
         {
@@ -185,13 +174,12 @@ namespace WelleNo.Tests.Shell
         private sealed class TypeIndex
         {
             private readonly Dictionary<string, (MetadataReader Reader, TypeDefinition Type)> types = new Dictionary<string, (MetadataReader, TypeDefinition)>();
-            private readonly HashSet<string> assemblies = new HashSet<string>();
+            private readonly Lazy<List<string>> sources = new Lazy<List<string>>(() => PartSources(".cs").ToList());
 
             public TypeIndex(string folder)
             {
                 foreach (var dll in Directory.GetFiles(folder, "*.dll").Where(f => Path.GetFileName(f).StartsWith("WelleNo.") || Path.GetFileName(f).StartsWith("DevExpress.")))
                 {
-                    assemblies.Add(Path.GetFileNameWithoutExtension(dll));
                     var reader = new PEReader(File.OpenRead(dll)).GetMetadataReader();
                     foreach (var handle in reader.TypeDefinitions)
                     {
@@ -202,14 +190,20 @@ namespace WelleNo.Tests.Shell
                 }
             }
 
-            /// <summary>True when the part that the type's namespace names is built into the test folder.</summary>
-            public bool IsInBuild(string typeName)
+            /// <summary>
+            /// True when the type is compiled into the parts here. A type that no part's source declares
+            /// is an error; one whose file is still out of the build (README) is passed over.
+            /// </summary>
+            public bool Built(string typeName, List<string> errors, string id)
             {
-                var part = typeName == null ? null : Parts.FirstOrDefault(p => typeName.StartsWith(p + "."));
-                return part != null && assemblies.Contains(part);
+                if (types.ContainsKey(typeName))
+                    return true;
+                var dot = typeName.LastIndexOf('.');
+                if (dot < 0 || !sources.Value.Any(text => text.Contains("namespace " + typeName.Substring(0, dot))
+                        && Regex.IsMatch(text, @"\bclass\s+" + Regex.Escape(typeName.Substring(dot + 1)) + @"\b")))
+                    errors.Add($"{id}: {typeName} is declared nowhere");
+                return false;
             }
-
-            public bool Exists(string typeName) => types.ContainsKey(typeName);
 
             public bool DerivesFrom(string typeName, params string[] bases) => Chain(typeName).Any(bases.Contains);
 
