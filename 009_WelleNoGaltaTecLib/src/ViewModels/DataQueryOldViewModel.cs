@@ -420,7 +420,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
 							// Converts the one-row table back into a typed List<T>, and passes it
 							// to the last public method named "Update" on the IService<T> resolved
 							// for that type. The DbTransaction attribute wraps the whole loop.
-							System.Collections.IEnumerable castList = typeof(Enumerable).GetMethod("Cast").MakeGenericMethod(obj.GetType()).Invoke(null, new object[] { edited.ToList(obj.GetType()) });
+							System.Collections.IEnumerable castList = (System.Collections.IEnumerable)typeof(Enumerable).GetMethod("Cast").MakeGenericMethod(obj.GetType()).Invoke(null, new object[] { edited.ToList(obj.GetType()) });
 							object toList = typeof(Enumerable).GetMethod("ToList").MakeGenericMethod(obj.GetType()).Invoke(null, new object[] { castList });
 							var serviceInstance = AppHost.Current.PluginProvider.Get(typeof(IService<>).MakeGenericType(obj.GetType()));
 							serviceInstance.GetType().GetMethods().Last(m => m.Name == "Update").Invoke(serviceInstance, new object[] { toList });

@@ -1,5 +1,5 @@
 using DevExpress.Mvvm;
-using DevExpress.Mvvm.Native;
+using WelleNo.Plugin.Extension;
 using Ookii.Dialogs.Wpf;
 using PWMIS.DataMap.Entity;
 using WelleNo.Business;

@@ -1,5 +1,5 @@
 using DevExpress.Mvvm;
-using DevExpress.Mvvm.Native;
+using WelleNo.Plugin.Extension;
 using PWMIS.DataMap.Entity;
 using WelleNo.Business.Model;
 using WelleNo.Business.Service;
