@@ -42,8 +42,7 @@ namespace WelleNo.Tests.GaltaTec
             plugins.AddTransient(typeof(IDatabaseTable<>), typeof(DatabaseTable<>));
             plugins.AddAspectIntercept();
             Provider = new PluginProvider(plugins).Get<IPluginProvider>();
-            var hosts = (ConcurrentDictionary<int, AppHost>)typeof(AppHost).GetField("mutilThreadInstanses", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            hosts[Thread.CurrentThread.ManagedThreadId] = new AppHost(Provider);
+            Hosts[Thread.CurrentThread.ManagedThreadId] = new AppHost(Provider);
         }
 
         /// <summary>
@@ -66,10 +65,14 @@ namespace WelleNo.Tests.GaltaTec
             }
         }
 
+        private static ConcurrentDictionary<int, AppHost> Hosts =>
+            (ConcurrentDictionary<int, AppHost>)typeof(AppHost).GetField("mutilThreadInstanses", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
         public T Get<T>() => (T)Provider.Get(typeof(T));
 
         public void Dispose()
         {
+            Hosts.TryRemove(Thread.CurrentThread.ManagedThreadId, out _);
             DbHelper.DbInfo = null;
             SQLiteConnection.ClearAllPools();
             try { Directory.Delete(Folder, true); } catch (IOException) { }
