@@ -478,11 +478,9 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 string[] tempFilter = filter.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 int index = tempFilter[0].LastIndexOf('.');
                 string fieldInfo = tempFilter[0].Substring(index + 1);
-                // Parentheses and quotes become spaces, and the values are split on commas. For
-                // example, "('x','y')" yields the two values " x " and " y ".
-                string[] tempCompares = tempFilter[2].Replace('(', ' ').Replace(')', ' ').Replace('\'', ' ').Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                // Only the first value is trimmed.
-                tempCompares[0] = tempCompares[0].Trim();
+                // Parentheses and quotes become spaces, and the values are split on commas and
+                // trimmed. For example, "('x','y')" yields the two values "x" and "y".
+                string[] tempCompares = tempFilter[2].Replace('(', ' ').Replace(')', ' ').Replace('\'', ' ').Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Trim()).ToArray();
                 return cmp.Comparer<object>(info[fieldInfo], OQLCompare.CompareType.IN, tempCompares);
             }
             #endregion

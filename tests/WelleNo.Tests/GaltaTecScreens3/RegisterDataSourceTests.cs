@@ -1,0 +1,61 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using WelleNo.Business.Model;
+using WelleNo.Business.Service;
+using WelleNo.DbModels;
+using WelleNo.GaltaTec.Lib.ViewModels;
+using WelleNo.Tests.Business;
+using WelleNo.Tests.GaltaTec;
+using WelleNo.Utility.Db;
+using Xunit;
+
+namespace WelleNo.Tests.GaltaTecScreens3
+{
+    [Collection("DbHelper")]
+    public class RegisterDataSourceTests
+    {
+        private static SysDatasource Source(string name, string type, long sort, short isDefault)
+        {
+            return new SysDatasource { Id = Guid.NewGuid().ToString(), Datasourcename = name, Dbtype = type, Sortvalue = sort, Isdefault = isDefault, Regusterationdate = DateTime.Now };
+        }
+
+        /// <summary>
+        /// The data-source registry lists the sources newest first, narrows the list by name, and keeps a
+        /// single default when the add window hands back a new default source.
+        /// </summary>
+        [Fact]
+        public void SourcesListedAndFilteredByName_ANewDefaultClearsTheOldOne()
+        {
+            using (var host = new GaltaTecHost())
+            {
+                DbHelper.Insert(Source("Field Postgres", "PostgreSql", 0, 1));
+                DbHelper.Insert(Source("Office MariaDB", "MySql", 1, 0));
+                if (SynchronizationContext.Current == null)
+                    SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+
+                var vm = new RegisterDataSourceViewModel();
+                BusinessDb.WaitFor(() => vm.DataSourceModels.Count == 2);
+                Assert.Equal(new[] { "Office MariaDB", "Field Postgres" }, vm.DataSourceModels.Select(p => p.DatasourceInfo.Datasourcename));
+                Assert.Same(vm.DataSourceModels[0], vm.SelectedModel);
+
+                vm.Filter = "postGRES";
+                vm.SearchCommand.Execute(null);
+                Assert.Equal(new[] { "Field Postgres" }, vm.DataSourceModels.Select(p => p.DatasourceInfo.Datasourcename));
+                vm.Filter = "";
+                vm.FilterChangedCommand.Execute(null);
+                BusinessDb.WaitFor(() => vm.DataSourceModels.Count == 2);
+
+                // What AddDataSource's save raises once it has inserted the row.
+                var added = Source("Local SQLite", "SQLite", 2, 1);
+                DbHelper.Insert(added);
+                typeof(RegisterDataSourceViewModel).GetMethod("RegisterDataSourceViewModel_UpdateDataSource", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(vm, new object[] { null, (DataSourceModel)added });
+                Assert.Equal(new[] { "Local SQLite", "Office MariaDB", "Field Postgres" }, vm.DataSourceModels.Select(p => p.DatasourceInfo.Datasourcename));
+                var stored = DataSourceService.GetInfoAsync().Result;
+                Assert.Equal(new[] { "Local SQLite" }, stored.Where(p => p.Isdefault == 1).Select(p => p.Datasourcename));
+            }
+        }
+    }
+}
