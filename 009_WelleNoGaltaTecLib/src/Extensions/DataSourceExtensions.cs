@@ -74,7 +74,7 @@ namespace WelleNo.GaltaTec.Lib.Extensions
                         }
                         // The live connection is swapped first, then persisted, so later database
                         // calls in this session use the new path.
-                        DbHelper.DbInfo = new WelleNo.Utility.Db.DbConnectInfo()
+                        DbHelper.DbInfo = new DbConnectInfo()
                         {
                             DbPath = defaultDB.Dbpath,
                             DbType = PWMIS.Common.DBMSType.SQLite
