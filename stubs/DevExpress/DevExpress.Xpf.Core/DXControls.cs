@@ -18,6 +18,8 @@ namespace DevExpress.Xpf.Core
             base.OnSelectionChanged(e);
             SelectionChanged?.Invoke(this, new TabControlSelectionChangedEventArgs(SelectedIndex, SelectedItem));
         }
+
+        public void AddNewTabItem() => Items.Add(new DXTabItem());
     }
 
     public class TabControlSelectionChangedEventArgs : RoutedEventArgs

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -18,11 +19,19 @@ namespace DevExpress.Xpf.Grid
         public object Header { get => GetValue(HeaderProperty); set => SetValue(HeaderProperty, value); }
 
         public bool Visible { get => (bool)GetValue(VisibleProperty); set => SetValue(VisibleProperty, value); }
+
+        public int VisibleIndex { get; set; } = -1;
+    }
+
+    /// <summary>A grid's columns, looked up by field name.</summary>
+    public class GridColumnCollection : ObservableCollection<GridColumn>
+    {
+        public GridColumn GetColumnByFieldName(string fieldName) => this.FirstOrDefault(c => c.FieldName == fieldName);
     }
 
     public class GridControl : DataControlBase
     {
-        public ObservableCollection<GridColumn> Columns { get; } = new ObservableCollection<GridColumn>();
+        public GridColumnCollection Columns { get; } = new GridColumnCollection();
 
         private DataViewBase view;
 
@@ -58,6 +67,24 @@ namespace DevExpress.Xpf.Grid
         }
 
         public object GetRow(int rowHandle) => rowHandle >= 0 && rowHandle < VisibleItems.Count ? VisibleItems[rowHandle] : null;
+
+        public object GetRowByListIndex(int listSourceRowIndex) => GetRow(listSourceRowIndex);
+
+        public int VisibleRowCount => VisibleItems.Count;
+
+        public object CurrentItem { get; set; }
+
+        public void SelectItem(int rowHandle)
+        {
+            var row = GetRow(rowHandle);
+            if (row != null && !SelectedItems.Contains(row)) SelectedItems.Add(row);
+        }
+
+        public void SelectAll()
+        {
+            SelectedItems.Clear();
+            foreach (var row in VisibleItems) SelectedItems.Add(row);
+        }
 
         public void UnselectAll()
         {
@@ -99,6 +126,9 @@ namespace DevExpress.Xpf.Grid
             if (rowOrHandle is int handle) FocusedRowHandle = handle;
             else if (Grid != null) FocusedRowHandle = Grid.VisibleItems.IndexOf(rowOrHandle);
         }
+
+        /// <summary>No cells are drawn, so there is no cell element.</summary>
+        public FrameworkElement GetCellElementByRowHandleAndColumn(int rowHandle, ColumnBase column) => null;
     }
 
     public class TableView : DataViewBase
@@ -111,7 +141,8 @@ namespace DevExpress.Xpf.Grid
 
         public event ShowingEditorEventHandler ShowingEditor;
 
-        public System.Collections.ObjectModel.ObservableCollection<FormatCondition> FormatConditions { get; } = new System.Collections.ObjectModel.ObservableCollection<FormatCondition>();    }
+        public System.Collections.ObjectModel.ObservableCollection<FormatCondition> FormatConditions { get; } = new System.Collections.ObjectModel.ObservableCollection<FormatCondition>();
+    }
 
     /// <summary>A conditional format of a grid: the expression and the format's name, kept as set.</summary>
     public class FormatCondition : DependencyObject
