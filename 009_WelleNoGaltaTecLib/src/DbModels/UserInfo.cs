@@ -37,6 +37,7 @@ namespace WelleNo.GaltaTec.Lib.DbModels
         /// </summary>
 		[System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
         [Ignore]
+        [Utility.AllowEmpty]
         public string UserId
         {
             get { return this.getProperty<string>("user_id"); }
@@ -75,6 +76,7 @@ namespace WelleNo.GaltaTec.Lib.DbModels
 		/// </summary>
         [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
         [Ignore]
+        [Utility.AllowEmpty]
         public string Team
         {
             get { return this.getProperty<string>("team"); }
