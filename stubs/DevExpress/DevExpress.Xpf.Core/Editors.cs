@@ -47,6 +47,10 @@ namespace DevExpress.Xpf.Editors.Settings
     public class ComboBoxEditSettings : BaseEditSettings
     {
         public ObservableCollection<object> Items { get; } = new ObservableCollection<object>();
+
+        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(nameof(ItemsSource), typeof(object), typeof(ComboBoxEditSettings));
+
+        public object ItemsSource { get => GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
     }
 
     public class TrackBarEditSettings : BaseEditSettings

@@ -14,6 +14,11 @@ namespace DevExpress.Xpf.Grid
 
         public bool ReadOnly { get => (bool)GetValue(ReadOnlyProperty); set => SetValue(ReadOnlyProperty, value); }
 
+        public static readonly DependencyProperty EditSettingsProperty = DependencyProperty.Register(nameof(EditSettings), typeof(DevExpress.Xpf.Editors.Settings.BaseEditSettings), typeof(ColumnBase));
+
+        /// <summary>The editor a cell of the column is edited with.</summary>
+        public DevExpress.Xpf.Editors.Settings.BaseEditSettings EditSettings { get => (DevExpress.Xpf.Editors.Settings.BaseEditSettings)GetValue(EditSettingsProperty); set => SetValue(EditSettingsProperty, value); }
+
         public DevExpress.Utils.DefaultBoolean AllowEditing { get; set; } = DevExpress.Utils.DefaultBoolean.Default;
 
         /// <summary>The binding of the column's cells to the row's item.</summary>
