@@ -1,0 +1,4 @@
+using Xunit;
+
+// Many jobs share static state (DbHelper.DbInfo, AppHost.Current, WaitHelper), so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
