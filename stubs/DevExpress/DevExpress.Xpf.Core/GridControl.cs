@@ -116,7 +116,9 @@ namespace DevExpress.Xpf.Grid
     {
         public GridControl Grid { get; internal set; }
 
-        public bool AllowEditing { get; set; } = true;
+        public static readonly DependencyProperty AllowEditingProperty = DependencyProperty.Register(nameof(AllowEditing), typeof(bool), typeof(DataViewBase), new PropertyMetadata(true));
+
+        public bool AllowEditing { get => (bool)GetValue(AllowEditingProperty); set => SetValue(AllowEditingProperty, value); }
 
         public int FocusedRowHandle { get; set; } = -1;
 
