@@ -83,6 +83,11 @@ namespace WelleNo.GaltaTec.Lib
             //读取授权文件
             plugins.AddKeyFileProtection(p => p.AddProtectionInfo().AddKeyInputWindow());
 
+            //添加登录窗口（以UserInfo表验证）与用户权限
+            plugins.AddUserLoginWindow();
+            plugins.AddUserIdentity(Setting.Get("App:SystemName"), Setting.Get("App:SystemCode"));
+            plugins.AddRibbonUserUiGenerator();
+
             //添加启动界面
             plugins.AddStartupPage<StartupPage>();
 
@@ -125,6 +130,8 @@ namespace WelleNo.GaltaTec.Lib
         {
             //设置管理员用户
             app.UseAdministrator();
+
+            app.UseUserLoginWindow(p => p.UseLoginValidation((name, passwd) => AppHost.Current.PluginProvider.Get<IUserLogin>().LoginValidation(name, passwd)));
 
 
             //配置消息服务
