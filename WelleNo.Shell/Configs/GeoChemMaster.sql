@@ -185,6 +185,22 @@ CREATE TABLE "systemconfig" (
 );
 
 
+-- ===== 001_WelleNoArcgisControls: map bookmarks =====
+
+-- PrjBookmark (Model/PrjBookmark.cs)
+CREATE TABLE "prj_bookmark" (
+  "id" VARCHAR(72) PRIMARY KEY,
+  "name" VARCHAR(200),
+  "minx" DECIMAL,
+  "miny" DECIMAL,
+  "maxx" DECIMAL,
+  "maxy" DECIMAL,
+  "thumbnail" BLOB,
+  "layernamelist" VARCHAR(2000),
+  "createuser" VARCHAR(200),
+  "createtime" DATETIME
+);
+
 -- ===== 009_WelleNoGaltaTecLib: field-sampling tables (from 009's DbModels/*.cs) =====
 -- data_transfer_summary, data_transfer_result and team_item (Schema "dbo") belong to the remote
 -- SQL Server; they stand here too so that a local copy holds every entity's table.
