@@ -824,7 +824,7 @@ CREATE TABLE "ItemInfo" (
 
 -- SampleAll (DbModels/SampleAll.cs)
 CREATE TABLE "Total_sample" (
-  "id" INTEGER,
+  "id" INTEGER PRIMARY KEY,
   "sample_id" VARCHAR(50),
   "samdete" DATETIME,
   "ynprocess" VARCHAR(50),

@@ -16,8 +16,8 @@ namespace WelleNo.GaltaTec.Lib.DbModels
         {
             this.TableName = "Total_sample";
 			this.Schema = "";
-            // No primary key is registered, unlike the other records.
             this.EntityMap = PWMIS.Common.EntityMapType.RowMap;
+            PrimaryKeys.Add("id");
         }
 		protected override void SetFieldNames()
         {
