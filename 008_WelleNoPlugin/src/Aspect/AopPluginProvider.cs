@@ -67,10 +67,11 @@ namespace WelleNo.Plugin.Aspect
                     // asked for as IRepo<User> becomes Repo<User>.
                     if (instanceType.IsGenericTypeDefinition)
                         type = instanceType.MakeGenericType(type.GetGenericArguments());
+                    // Built through the proxy logic, as the other paths are, so interceptors apply.
                     // With ThrowExceptionIfCreateInstanceFailed set, a null instance throws;
                     // otherwise null is returned.
                     var obj = DependencyInjectionOption.Current.ThrowExceptionIfCreateInstanceFailed
-                        ? activator.CreateTypeInstance(type) ?? throw new InvalidOperationException($"无法创建{type}类实例，因为所需依赖无法完全构造") : activator.CreateTypeInstance(type);
+                        ? TryBuildProxyIntance(type) ?? throw new InvalidOperationException($"无法创建{type}类实例，因为所需依赖无法完全构造") : TryBuildProxyIntance(type);
                     if (descriptor.Lifetime == Lifetime.Singleton)
                         descriptor.ImplementationInstance = obj;
                     return obj;
@@ -98,8 +99,7 @@ namespace WelleNo.Plugin.Aspect
                             var instanceType = descriptor.ImplementationType;
                             if (instanceType.IsGenericTypeDefinition)
                                 instanceType = instanceType.MakeGenericType(typeParam.GetGenericArguments());
-                            // Unlike the single-instance path, this path builds through the proxy
-                            // logic so interceptors apply.
+                            // Built through the proxy logic so interceptors apply.
                             var resultObj = TryBuildProxyIntance(instanceType);
                             if (resultObj != null)
                             {

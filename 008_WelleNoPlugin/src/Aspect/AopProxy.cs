@@ -106,11 +106,10 @@ namespace WelleNo.Plugin.Aspect
                 return false;
 
             // A non-public type can be proxied only when its assembly exposes internals to the
-            // dynamic proxy assembly; only the first InternalsVisibleTo attribute is checked.
+            // dynamic proxy assembly, among any others it exposes them to.
             if (!type.IsPublic)
             {
-                var ivt = type.Assembly.GetCustomAttribute<InternalsVisibleToAttribute>();
-                if (ivt?.AssemblyName != "DynamicProxyGenAssembly2")
+                if (!type.Assembly.GetCustomAttributes<InternalsVisibleToAttribute>().Any(p => p.AssemblyName == "DynamicProxyGenAssembly2"))
                     return false;
             }
 

@@ -2,8 +2,6 @@ using System.Linq;
 using WelleNo.DbModels;
 using WelleNo.GaltaTec.Lib.Api;
 using WelleNo.GaltaTec.Lib.DbModels;
-using WelleNo.GaltaTec.Lib.Services;
-using WelleNo.Plugin.Aspect;
 using WelleNo.Utility.Db;
 using Xunit;
 
@@ -24,12 +22,13 @@ namespace WelleNo.Tests.GaltaTec
         {
             using (var host = new GaltaTecHost())
             {
-                // ServiceBase carries [SystemLog]; the host's proxy runs it after each call.
-                var groups = (IService<SampleGroup>)AopProxy.Of(typeof(ServiceBase<SampleGroup>));
+                // ServiceBase carries [SystemLog]; the provider hands out proxies that run it after each
+                // call, for the generic service and for the part's internal services alike.
+                var groups = host.Get<IService<SampleGroup>>();
                 groups.Add(new SampleGroup { GroupId = 4, GroupName = "D" });
-                groups.GetAll();
+                host.Get<ISampleTeam>().GetAll();
                 groups.Delete(new[] { new SampleGroup { GroupId = 4 } });
-                ((IService<DataDictionaryOther>)AopProxy.Of(typeof(ServiceBase<DataDictionaryOther>))).GetAll();
+                host.Get<IService<DataDictionaryOther>>().GetAll();
 
                 Assert.Equal(new[] { "插入数据:采样小组管理表1条", "获取数据:采样小组管理表1条", "删除数据:采样小组管理表1条" }, Logs());
             }
