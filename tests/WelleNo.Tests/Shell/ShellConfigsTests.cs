@@ -100,11 +100,11 @@ namespace WelleNo.Tests.Shell
         public void ShippedSettings_HoldEveryKeyStartupAndTheExtensionsRead()
         {
             var setting = DefaultProvider(out _).Get<ISetting>().AddJsonFile(Path.Combine(ConfigsFolder, "appsettings.json"));
-            var keys = new[]
-            {
-                "ELK:IsEnabled", "ELK:LogstashTcpIp", "ELK:LogstashTcpPort", "App:Language", "App:HelpDocumentFile", "App:HelpDocumentFileEn",
-                "App:IsStartupPageTopmost", "App:About:Version:Zh", "App:About:Version:En", "App:About:SystemInfo:Zh", "App:About:SystemInfo:En",
-            };
+            // Sectioned keys the parts read (Startup, the about button, the ELK logger); the about texts
+            // are read per language, "Zh" or "En".
+            var keys = SourceMatches(@"\.Get(?:<\w+>)?\(\$?""([A-Za-z]+:[A-Za-z:{}]+)""\)", ".cs")
+                .SelectMany(k => k.Contains("{") ? new[] { Regex.Replace(k, @"\{\w+\}", "Zh"), Regex.Replace(k, @"\{\w+\}", "En") } : new[] { k }).Distinct().ToList();
+            Assert.Contains("App:About:Version:En", keys);
             Assert.Equal(new string[0], keys.Where(k => !setting.TryGet<string>(k, out var v) || string.IsNullOrEmpty(v)));
             Assert.False(setting.Get<bool>("ELK:IsEnabled"));
             // UseLocalization switches to the dictionary named by the language code.
