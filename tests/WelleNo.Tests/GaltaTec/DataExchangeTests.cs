@@ -5,7 +5,7 @@ using Xunit;
 
 namespace WelleNo.Tests.GaltaTec
 {
-    [Collection("DbHelper")]
+    [Collection("DbHelper.DbInfo")]
     public class DataExchangeTests
     {
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace WelleNo.Tests.GaltaTec
 {
-    [Collection("DbHelper")]
+    [Collection("DbHelper.DbInfo")]
     public class EditRecordTests
     {
         [Fact]

@@ -18,7 +18,7 @@ namespace WelleNo.Tests.GaltaTec
     /// A temp copy of the shipped database (WelleNo.Shell/Configs/GeoChemMaster.db) as the default database,
     /// and the host joined as 009's Startup joins it: AddMvvm's scan of the part (its services under their
     /// interfaces), the generic services and tables, and the AOP proxy; made the current host as AppHost.Run
-    /// makes it. Tests using it join the "DbHelper" collection, since DbHelper.DbInfo is process-wide.
+    /// makes it. Tests using it join the "DbHelper.DbInfo" collection, since DbHelper.DbInfo is process-wide.
     /// </summary>
     internal sealed class GaltaTecHost : IDisposable
     {

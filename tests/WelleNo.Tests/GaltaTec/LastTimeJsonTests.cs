@@ -8,7 +8,7 @@ using Xunit;
 
 namespace WelleNo.Tests.GaltaTec
 {
-    [Collection("DbHelper")]
+    [Collection("DbHelper.DbInfo")]
     public class LastTimeJsonTests
     {
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace WelleNo.Tests.GaltaTec
 {
-    [Collection("DbHelper")]
+    [Collection("DbHelper.DbInfo")]
     public class ProjectFolderTests
     {
         /// <summary>BuildProjectFolder names DefaultSqliteDbSourceExtension, which holds WPF windows.</summary>

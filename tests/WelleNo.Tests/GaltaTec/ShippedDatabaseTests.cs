@@ -11,7 +11,7 @@ using Xunit;
 
 namespace WelleNo.Tests.GaltaTec
 {
-    [Collection("DbHelper")]
+    [Collection("DbHelper.DbInfo")]
     public class ShippedDatabaseTests
     {
         /// <summary>
