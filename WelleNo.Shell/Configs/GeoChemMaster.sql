@@ -910,3 +910,8 @@ INSERT INTO "sys_userinfo" ("id", "usercode", "loginname", "realname", "qua", "r
 VALUES ('6f0c1a52-7d3e-4b8e-9a51-3c2f0e8b7d10', '6f0c1a52-7d3e-4b8e-9a51-3c2f0e8b7d10', 'user', '普通用户', 0, '2026-12-13 00:00:00', 'J8eNuIZyJndpZZfpfE5GxcHn2NGlnCgMToS10728q1A=', 1, 2, '2026-12-13 00:00:00');
 INSERT INTO "rel_organ_user" ("id", "organid", "userid", "type")
 VALUES ('0b6e3f7a-2c41-4d9b-8e25-7a1d5c9f3e20', '0001', '6f0c1a52-7d3e-4b8e-9a51-3c2f0e8b7d10', 1);
+-- The same plain user in 009's UserInfo table, which Startup's login checks (IUserLogin): login "user",
+-- password "123456" stored as SecurityHelper.Md5Sum("123456"), a sampler in no team; its user_id is the
+-- sys_userinfo id above, so the logged-in user's organisation and roles are this row's.
+INSERT INTO "UserInfo" ("user_id", "username", "userrole", "login_name", "password")
+VALUES ('6f0c1a52-7d3e-4b8e-9a51-3c2f0e8b7d10', '普通用户', '采样员', 'user', 'e10adc3949ba59abbe56e057f20f883e');

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace WelleNo.Tests.GaltaTecScreens2
 {
-    [Collection("DbHelper")]
+    [Collection("DbHelper.DbInfo")]
     public class SampleProcessingManagementTests
     {
         /// <summary>

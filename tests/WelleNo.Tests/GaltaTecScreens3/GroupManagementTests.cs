@@ -7,7 +7,7 @@ using Xunit;
 
 namespace WelleNo.Tests.GaltaTecScreens3
 {
-    [Collection("DbHelper")]
+    [Collection("DbHelper.DbInfo")]
     public class GroupManagementTests
     {
         /// <summary>
@@ -33,8 +33,8 @@ namespace WelleNo.Tests.GaltaTecScreens3
                 var vm = new GroupManagementViewModel(null, teams, users, host.Get<IService<DeploymentSample>>());
                 Assert.Equal(new[] { 1, 3 }, vm.Groups.Select(g => g.Key.GroupId));
                 Assert.Equal(1, vm.SelectedPage.Value.Key.GroupId);
-                Assert.Equal(new[] { "bob", "cid" }, vm.UnallocatedUsers.Select(u => u.UserName).OrderBy(n => n));
-                Assert.Equal(new[] { "ann", "cid" }, vm.UnallocatedQualityUsers.Select(u => u.UserName).OrderBy(n => n));
+                Assert.Equal(new[] { "bob", "cid", "普通用户" }, vm.UnallocatedUsers.Select(u => u.UserName).OrderBy(n => n));
+                Assert.Equal(new[] { "ann", "cid", "普通用户" }, vm.UnallocatedQualityUsers.Select(u => u.UserName).OrderBy(n => n));
                 Assert.Equal(new[] { "bob" }, vm.QualityUsers.Select(u => u.UserName));
 
                 vm.AddNewTeamCommand.Execute(null);

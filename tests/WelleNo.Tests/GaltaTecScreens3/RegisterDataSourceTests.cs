@@ -13,7 +13,7 @@ using Xunit;
 
 namespace WelleNo.Tests.GaltaTecScreens3
 {
-    [Collection("DbHelper")]
+    [Collection("DbHelper.DbInfo")]
     public class RegisterDataSourceTests
     {
         private static SysDatasource Source(string name, string type, long sort, short isDefault)

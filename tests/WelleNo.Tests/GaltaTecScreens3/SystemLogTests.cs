@@ -13,7 +13,7 @@ using Xunit;
 
 namespace WelleNo.Tests.GaltaTecScreens3
 {
-    [Collection("DbHelper")]
+    [Collection("DbHelper.DbInfo")]
     public class SystemLogTests
     {
         /// <summary>
