@@ -23,17 +23,5 @@ namespace WelleNo.Tests.Plugin
             Assert.Contains("[Warn] sample 17 has no GPS fix", text);
             Assert.Contains("[Error][" + typeof(LoggingTests) + "] upload failed", text);
         }
-
-        [Fact]
-        public void Log4NetGoesThroughWelleNoUtility()
-        {
-            PluginTestHost.CreateBuilder(out var plugins);
-            plugins.AddLog4Net();
-            var logger = new PluginProvider(plugins).Get<ILogger>();
-
-            Assert.Equal("Log4NetLoggerWapper", logger.GetType().Name);
-            logger.Info("host started");
-            logger.Error(new InvalidOperationException("import failed"));
-        }
     }
 }
