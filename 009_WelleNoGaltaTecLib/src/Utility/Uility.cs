@@ -16,9 +16,11 @@ using esriSystem = ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
+using MediaDevices;
 using Geometry = ESRI.ArcGIS.Geometry;
 using Image = System.Drawing.Image;
 using System.Runtime.InteropServices;
+using ESRI.ArcGIS.CartoUI;
 using Encoding = System.Text.Encoding;
 using System.Windows.Media;
 

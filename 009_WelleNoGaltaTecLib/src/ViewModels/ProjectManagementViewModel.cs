@@ -25,6 +25,7 @@ using WelleNo.Arcgis.Core.DataServer;
 using System.Windows.Forms;
 using WelleNo.Utility.Db;
 using WelleNo.Arcgis.Core;
+using MediaDevices;
 using System.Data.SQLite;
 using WelleNo.GaltaTec.Lib.Models;
 using System.Globalization;
