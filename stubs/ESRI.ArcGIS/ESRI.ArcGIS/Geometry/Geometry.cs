@@ -370,7 +370,9 @@ namespace ESRI.ArcGIS.Geometry
         public double ReturnDistance(IGeometry other) => GeometryMath.Distance(this, other);
         public IPoint ReturnNearestPoint(IPoint p, esriSegmentExtension extension) => GeometryMath.Nearest(this, p);
         public IGeometry ConvexHull() => GeometryMath.ConvexHull(AllPoints, SpatialReference);
-        public IGeometry Buffer(double distance) => GeometryMath.Circle(Envelope is EnvelopeClass e ? e.Centroid : Point, distance);
+        /// <summary>No overlay engine: the convex hull of a circle round every vertex, which holds all that
+        /// lies within the distance of the geometry.</summary>
+        public IGeometry Buffer(double distance) => IsEmpty ? new Polygon { SpatialReference = SpatialReference } : GeometryMath.ConvexHull(AllPoints.SelectMany(p => ((PointSequence)GeometryMath.Circle(p, distance)).AllPoints), SpatialReference);
         public virtual void Simplify() { }
         public IGeometry Union(IGeometry other) => GeometryMath.Union(this, other);
         /// <summary>The points where the segments of the two geometries cross, whatever dimension is asked.</summary>
