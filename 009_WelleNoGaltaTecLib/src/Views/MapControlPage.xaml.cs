@@ -56,6 +56,8 @@ namespace WelleNo.GaltaTec.Lib.Views
             MapControl.OnExtentUpdated += (s, p) => { };
             MapControl.ShowScrollbars = false;
             MapControl.EndInit();
+            // The main map is handed to the windows that take an AxMapControl (001's map output, bookmarks, print preview...).
+            AppHost.Current.PluginProvider.PluginDescriptors.AddSingleton(MapControl);
             InitializeControls();
         }
 
