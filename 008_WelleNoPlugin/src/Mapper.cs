@@ -33,11 +33,11 @@ namespace WelleNo.Plugin
             T result;
             try
             {
-                // Generic lists of reference types match IEnumerable<object> by covariance, so
-                // List<int> does not and goes to ObjectClone. The dictionary test checks the open
-                // generic definition, which an open Dictionary<,> does not satisfy against
-                // IDictionary.
-                if (source.GetType().IsGenericType && (typeof(IEnumerable<object>).IsAssignableFrom(source.GetType()) || typeof(IDictionary).IsAssignableFrom(source.GetType().GetGenericTypeDefinition())))
+                // Generic collections, of value types too, are copied item by item: copying a
+                // List<int> field by field would map its own int[] through a List<int> again without end.
+                // The dictionary test checks the open generic definition, which an open Dictionary<,>
+                // does not satisfy against IDictionary.
+                if (source.GetType().IsGenericType && (typeof(IEnumerable).IsAssignableFrom(source.GetType()) || typeof(IDictionary).IsAssignableFrom(source.GetType().GetGenericTypeDefinition())))
                     result = EnumerableClone<T>(source);
                 else
                     result = ObjectClone<T>(source);

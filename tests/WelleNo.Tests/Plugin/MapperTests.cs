@@ -13,6 +13,7 @@ namespace WelleNo.Tests.Plugin
             public string Code { get; set; }
             public Point Location { get; set; }
             public List<Point> Track { get; set; }
+            public int[] Depths { get; set; }
         }
         public class SampleView
         {
@@ -29,7 +30,8 @@ namespace WelleNo.Tests.Plugin
             {
                 Code = "S-01",
                 Location = new Point { X = 1, Y = 2 },
-                Track = new List<Point> { new Point { X = 3, Y = 4 } }
+                Track = new List<Point> { new Point { X = 3, Y = 4 } },
+                Depths = new[] { 10, 20 }
             };
 
             var copy = mapper.Map<Sample>(source);
@@ -38,6 +40,8 @@ namespace WelleNo.Tests.Plugin
             Assert.Equal(2, copy.Location.Y);
             Assert.NotSame(source.Track[0], copy.Track[0]);
             Assert.Equal(4, copy.Track[0].Y);
+            Assert.NotSame(source.Depths, copy.Depths);
+            Assert.Equal(new[] { 10, 20 }, copy.Depths);
 
             var view = (SampleView)mapper.Map(source, typeof(SampleView));
             Assert.Equal("S-01", view.CODE);
