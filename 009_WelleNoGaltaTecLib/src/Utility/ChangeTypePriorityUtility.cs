@@ -12,7 +12,7 @@ namespace WelleNo.GaltaTec.Lib.Utility
         /// 变更类型优先级列表
         /// </summary>
         public string[] B_typeOfAlternative { get; } =
-            CultureInfo.CurrentCulture.Name.Contains("zh") ? new[] { "弃点", "废点", "增点", "移点", "介质变更", "其他" } : new[] { "Abandoned", "Abolished", "New point", "Removement", "Media Change", "Others" };
+            CultureInfo.CurrentCulture.Name.Contains("zh") ? new[] { "弃点", "废点", "增点", "移点", "介质变更", "其他" } : new[] { "Abandoned", "Abolished", "New point", "Movement", "Media Change", "Others" };
 
         public int Compare(string x, string y)
         {
