@@ -436,6 +436,7 @@ internal class DevExpressWordDocumentProcessor<T> : DocumentProcessorBase<T>
                 enumerable = (IEnumerable)target;
                 return true;
             }
+            if (target == null) return false;
         }
         return false;
     }
