@@ -31,9 +31,9 @@ namespace WelleNo.Document
 
         public override IReadOnlyCollection<string> SupportedFileTypes { get; } = new List<string>
         {
-            "xlsx",
-            "xls",
-            "csv"
+            ".xlsx",
+            ".xls",
+            ".csv"
         };
 
         protected internal DevExpressExcelDocumentProcessor(ILogger<DevExpressExcelDocumentProcessor<T>> logger, IEnumerable<IValueConverter> valueConverters)

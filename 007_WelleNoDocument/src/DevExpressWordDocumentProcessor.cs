@@ -33,7 +33,7 @@ internal class DevExpressWordDocumentProcessor<T> : DocumentProcessorBase<T>
     private readonly ILogger<DevExpressWordDocumentProcessor<T>> log;
     private readonly IEnumerable<IValueConverter> valueConverters;
 
-    public override IReadOnlyCollection<string> SupportedFileTypes { get; } = new List<string>() { "docx", "doc" };
+    public override IReadOnlyCollection<string> SupportedFileTypes { get; } = new List<string>() { ".docx", ".doc" };
 
     protected internal DevExpressWordDocumentProcessor(ILogger<DevExpressWordDocumentProcessor<T>> logger, IEnumerable<IValueConverter> valueConverters)
     {

@@ -36,8 +36,8 @@ namespace WelleNo.Document
             {
                 throw new InvalidOperationException("未调用SetTemplate设置模板，如果要读取数据，请设置文件路径；如果写入数据，请设置文件扩展名，如.xlsx");
             }
-            // Path.GetExtension returns the dot as well, for example ".xlsx"; SupportedFileTypes lists
-            // the extensions without it.
+            // Path.GetExtension returns the dot as well, for example ".xlsx", and that is the form
+            // compared against SupportedFileTypes.
             var ext = Path.GetExtension(templateFile);
             if (string.IsNullOrEmpty(ext) || !ext.Contains("."))
             {
@@ -53,8 +53,8 @@ namespace WelleNo.Document
             }
             // The first processor that lists the extension wins, so registration order decides
             // between processors that overlap. The match is an exact, case-sensitive Contains, so
-            // ".XLSX" does not match "xlsx".
-            var processor = documentProcessors.FirstOrDefault(p => p.SupportedFileTypes.Contains(ext.TrimStart('.')));
+            // ".XLSX" does not match ".xlsx".
+            var processor = documentProcessors.FirstOrDefault(p => p.SupportedFileTypes.Contains(ext));
             if (processor != null)
             {
                 // The processor is configured only after it has been chosen. With transient
