@@ -5,6 +5,7 @@ namespace WelleNo.GaltaTec.Lib.Utility.EditTool
     using ESRI.ArcGIS.Controls;
     using ESRI.ArcGIS.Geodatabase;
     using ESRI.ArcGIS.Geometry;
+    using WelleNo.Arcgis.Core.Tool;
     using WelleNo.Plugin;
     using WelleNo.GaltaTec.Lib.ViewModels;
     using WelleNo.GaltaTec.Lib.Views;

@@ -141,8 +141,6 @@ namespace ESRI.ArcGIS.Carto
 
         /// <summary>The pixel frame of the window showing the view; set by the control that hosts it.</summary>
         public tagRECT DeviceFrame { get; set; } = new tagRECT { right = 800, bottom = 600 };
-        /// <summary>How many refreshes were asked for (nothing is drawn).</summary>
-        public int RefreshCount { get; private set; }
 
         public IEnvelope Extent
         {
@@ -168,8 +166,8 @@ namespace ESRI.ArcGIS.Carto
         public IExtentStack ExtentStack { get; }
         public tagRECT ExportFrame => DeviceFrame;
         public IGraphicsContainer GraphicsContainer => this;
-        public void Refresh() => RefreshCount++;
-        public void PartialRefresh(esriViewDrawPhase phase, object data, IEnvelope envelope) => RefreshCount++;
+        public void Refresh() { }
+        public void PartialRefresh(esriViewDrawPhase phase, object data, IEnvelope envelope) { }
         /// <summary>No renderer: nothing is drawn into the device context.</summary>
         public void Output(int hDC, int dpi, ref tagRECT pixelBounds, IEnvelope visibleBounds, ITrackCancel trackCancel) { }
 
@@ -228,11 +226,7 @@ namespace ESRI.ArcGIS.Carto
         public LayersProperty Layers => new LayersProperty(get_Layers);
         public IEnumLayer get_Layers(UID uid, bool recursive)
         {
-            IEnumerable<ILayer> all = recursive ? layers.SelectMany(Flatten) : layers;
-            string filter = uid?.Value as string;
-            if (!string.IsNullOrEmpty(filter) && filter.StartsWith("I"))
-                all = all.Where(l => l.GetType().GetInterfaces().Any(i => i.Name == filter));
-            return new EnumList<ILayer>(all);
+            return new EnumList<ILayer>(recursive ? layers.SelectMany(Flatten) : layers);
         }
 
         private static IEnumerable<ILayer> Flatten(ILayer layer)

@@ -47,7 +47,7 @@ namespace ESRI.ArcGIS.Controls
         {
             base.MouseDown += (s, e) => Forward(e, (t, b, x, y) => t.OnMouseDown(b, ShiftState(), x, y), RaiseMouseDown);
             base.MouseUp += (s, e) => Forward(e, (t, b, x, y) => t.OnMouseUp(b, ShiftState(), x, y), RaiseMouseUp);
-            base.MouseMove += (s, e) => Forward(e, (t, b, x, y) => t.OnMouseMove(b, ShiftState(), x, y), null);
+            base.MouseMove += (s, e) => Forward(e, (t, b, x, y) => t.OnMouseMove(b, ShiftState(), x, y), RaiseMouseMove);
             base.MouseDoubleClick += (s, e) => Forward(e, (t, b, x, y) => t.OnDblClick(), RaiseDoubleClick);
             base.Resize += (s, e) => UpdateFrame();
         }
@@ -99,6 +99,7 @@ namespace ESRI.ArcGIS.Controls
         protected abstract void RaiseMouseDown(int button, int x, int y, IPoint p);
         protected abstract void RaiseMouseUp(int button, int x, int y, IPoint p);
         protected abstract void RaiseDoubleClick(int button, int x, int y, IPoint p);
+        protected virtual void RaiseMouseMove(int button, int x, int y, IPoint p) { }
     }
 
     public class AxMapControl : AxViewControl, IMapControl4
@@ -147,13 +148,6 @@ namespace ESRI.ArcGIS.Controls
 
         public bool ShowScrollbars { get; set; } = true;
 
-        /// <summary>Map units per screen pixel at the current extent, times the pixel count.</summary>
-        public double ConvertPixelsToMapUnits(double pixelUnits)
-        {
-            var frame = ActiveView.ScreenDisplay.DisplayTransformation.get_DeviceFrame();
-            return pixelUnits * Extent.Width / System.Math.Max(1, frame.right - frame.left);
-        }
-
         /// <summary>No rubber band can be dragged on the stand-in: the tracked shapes are empty.</summary>
         public IGeometry TrackRectangle() => new EnvelopeClass();
         public IGeometry TrackPolygon() => new PolygonClass();
@@ -167,6 +161,7 @@ namespace ESRI.ArcGIS.Controls
         protected override void RaiseMouseDown(int button, int x, int y, IPoint p) => OnMouseDown?.Invoke(this, new IMapControlEvents2_OnMouseDownEvent(button, 0, x, y, p.X, p.Y));
         protected override void RaiseMouseUp(int button, int x, int y, IPoint p) => OnMouseUp?.Invoke(this, new IMapControlEvents2_OnMouseUpEvent(button, 0, x, y, p.X, p.Y));
         protected override void RaiseDoubleClick(int button, int x, int y, IPoint p) => OnDoubleClick?.Invoke(this, new IMapControlEvents2_OnDoubleClickEvent(button, 0, x, y, p.X, p.Y));
+        protected override void RaiseMouseMove(int button, int x, int y, IPoint p) => OnMouseMove?.Invoke(this, new IMapControlEvents2_OnMouseMoveEvent(button, 0, x, y, p.X, p.Y));
     }
 
     public class AxPageLayoutControl : AxViewControl, IPageLayoutControl3

@@ -183,7 +183,7 @@ namespace ESRI.ArcGIS.Geodatabase
                 case esriSpatialRelEnum.esriSpatialRelIndexIntersects:
                     return !((IRelationalOperator)Geometry.Envelope).Disjoint(shape.Envelope);
                 default:
-                    return ((IProximityOperator)(Geometry is IProximityOperator ? Geometry : new PolygonClass())).ReturnDistance(shape) == 0;
+                    return !Geometry.IsEmpty && GeometryMath.Distance(Geometry, shape) == 0;
             }
         }
     }

@@ -624,7 +624,7 @@ namespace ESRI.ArcGIS.Geometry
 
         public static double Distance(IGeometry a, IGeometry b)
         {
-            if (Contains(a, b) || Contains(b, a)) return 0;
+            if (Points(a).Any(p => Contains(b, p)) || Points(b).Any(p => Contains(a, p))) return 0;
             double d = double.MaxValue;
             foreach (var p in Points(a))
             {
