@@ -17,7 +17,9 @@ namespace WelleNo.GaltaTec.Lib.DbModels
             this.TableName = "DataDictionary_Other";
 			this.Schema = "";
             this.EntityMap = PWMIS.Common.EntityMapType.RowMap;
-            PrimaryKeys.Add("oid");
+            // The key is registered as Oid while the column list uses oid; the match depends on
+            // the database treating names without regard to case.
+            PrimaryKeys.Add("Oid");
 			
         }
 		protected override void SetFieldNames()

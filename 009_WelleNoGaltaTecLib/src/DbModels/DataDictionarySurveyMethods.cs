@@ -17,7 +17,9 @@ namespace WelleNo.GaltaTec.Lib.DbModels
             this.TableName = "DataDictionary_SurveyMethods";
 			this.Schema = "";
             this.EntityMap = PWMIS.Common.EntityMapType.RowMap;
-            PrimaryKeys.Add("oid");
+            // Key spelled Oid against column oid; this relies on names being matched without
+            // regard to case.
+            PrimaryKeys.Add("Oid");
 			
         }
 		protected override void SetFieldNames()
