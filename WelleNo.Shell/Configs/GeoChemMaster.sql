@@ -900,18 +900,18 @@ INSERT INTO "DataDictionary_SurveyMethods" ("oid","ddtablename","field","en_fiel
 INSERT INTO "BaseMapInfo" ("ID","Type","Name","Ellipsoid","Project","LocalAddress","ServiceType","OnlineUrl","Left","Right","Top","Bottom","IfDefaultMap","Description") VALUES ('00000000-0000-0000-0000-000000000001','影像','影像图','WGS84','经纬度投影','','GoogleMap','',-180,180,85,-85,'√','');
 INSERT INTO "BaseMapInfo" ("ID","Type","Name","Ellipsoid","Project","LocalAddress","ServiceType","OnlineUrl","Left","Right","Top","Bottom","IfDefaultMap","Description") VALUES ('00000000-0000-0000-0000-000000000002','地形','地形图','WGS84','经纬度投影','','GoogleMap','',-180,180,85,-85,'×','');
 INSERT INTO "BaseMapInfo" ("ID","Type","Name","Ellipsoid","Project","LocalAddress","ServiceType","OnlineUrl","Left","Right","Top","Bottom","IfDefaultMap","Description") VALUES ('00000000-0000-0000-0000-000000000003','矢量','高程图','WGS84','经纬度投影','','GoogleMap','',-180,180,85,-85,'×','');
--- Rows login needs for a plain user (the built-in superuser of UserLoginWindowOption is not stored):
--- login "user", password "123456" stored as SecurityHelper.SEncryptString("123456") (the default
--- UserLoginWindowOption.PasswordEncryption), status 2 (usable), qua 0 (not a superuser), in the
--- organisation "0001" as its main organisation (rel_organ_user.type 1).
+-- A plain user for 004's own login (LoginValidation over sys_userinfo, which 009's Startup replaces with
+-- IUserLogin; the Business tests log in through it): login "user", password "123456" stored as
+-- SecurityHelper.SEncryptString("123456") (the default UserLoginWindowOption.PasswordEncryption), status 2
+-- (usable), qua 0 (not a superuser), in the organisation "0001" as its main organisation (rel_organ_user.type 1).
 INSERT INTO "sys_organinfo" ("id", "organname", "organcode", "organtype", "parentid", "sortvalue", "status", "createtime")
 VALUES ('0001', '默认机构', '0001', 4, '#', 1, 0, '2026-12-13 00:00:00');
 INSERT INTO "sys_userinfo" ("id", "usercode", "loginname", "realname", "qua", "registtime", "userpassword", "sortvalue", "status", "createtime")
 VALUES ('6f0c1a52-7d3e-4b8e-9a51-3c2f0e8b7d10', '6f0c1a52-7d3e-4b8e-9a51-3c2f0e8b7d10', 'user', '普通用户', 0, '2026-12-13 00:00:00', 'J8eNuIZyJndpZZfpfE5GxcHn2NGlnCgMToS10728q1A=', 1, 2, '2026-12-13 00:00:00');
 INSERT INTO "rel_organ_user" ("id", "organid", "userid", "type")
 VALUES ('0b6e3f7a-2c41-4d9b-8e25-7a1d5c9f3e20', '0001', '6f0c1a52-7d3e-4b8e-9a51-3c2f0e8b7d10', 1);
--- The same plain user in 009's UserInfo table, which Startup's login checks (IUserLogin): login "user",
--- password "123456" stored as SecurityHelper.Md5Sum("123456"), a sampler in no team; its user_id is the
--- sys_userinfo id above, so the logged-in user's organisation and roles are this row's.
+-- The same plain user in 009's UserInfo table, which Startup's login checks (IUserLogin, which lets every
+-- user in as a superuser, qua 99): login "user", password "123456" stored as SecurityHelper.Md5Sum("123456"),
+-- a sampler in no team; the ribbon's user button finds this row by its user_id (the sys_userinfo id above).
 INSERT INTO "UserInfo" ("user_id", "username", "userrole", "login_name", "password")
 VALUES ('6f0c1a52-7d3e-4b8e-9a51-3c2f0e8b7d10', '普通用户', '采样员', 'user', 'e10adc3949ba59abbe56e057f20f883e');
