@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using PWMIS.DataMap.Entity;
 using WelleNo.Arcgis.Controls.Model;
-using WelleNo.Tests.Utility;
+using WelleNo.Tests.Business;
 using WelleNo.Utility.Db;
 using Xunit;
 
@@ -11,17 +11,15 @@ namespace WelleNo.Tests.ArcgisControls
     [Collection("DbHelper.DbInfo")]
     public class PrjBookmarkTests
     {
-        private const string CreateBookmarkTable = "CREATE TABLE prj_bookmark(id varchar(72) PRIMARY KEY, name varchar(200), minx decimal, miny decimal, maxx decimal, maxy decimal, thumbnail blob, layernamelist varchar(2000), createuser varchar(200), createtime datetime)";
-
         /// <summary>
-        /// Bookmarks are saved to prj_bookmark, listed oldest first as the bookmark list loads
+        /// Bookmarks are saved to the shipped database's prj_bookmark, listed oldest first as the bookmark list loads
         /// them, renamed and deleted.
         /// </summary>
         [Fact]
         public void BookmarksSaveListUpdateAndDelete()
         {
-            DbHelper.DbInfo = DbTestSupport.TempSqlite();
-            DbHelper.DefaultDb.ExecuteNonQuery(CreateBookmarkTable);
+            using (new BusinessDb())
+            {
             var now = new DateTime(2024, 1, 2, 3, 4, 5);
             Assert.True(DbHelper.Insert(new PrjBookmark { Id = "b", Name = "later", MinX = 1.5m, MinY = 2m, MaxX = 3m, MaxY = 4.25m, Thumbnail = new byte[] { 1, 2, 3 }, LayerNameList = "roads,rivers", CreateTime = now.AddHours(1) }));
             Assert.True(DbHelper.Insert(new PrjBookmark { Id = "a", Name = "earlier", CreateTime = now }));
@@ -41,6 +39,7 @@ namespace WelleNo.Tests.ArcgisControls
             Assert.True(DbHelper.Delete(list[0]));
             var rest = DbHelper.QueryList<PrjBookmark>(new OQL(new PrjBookmark()).Select().END);
             Assert.Equal("renamed", rest.Single().Name);
+            }
         }
     }
 }

@@ -59,7 +59,7 @@ namespace WelleNo.Tests.Business
                     Assert.Equal("样品库", saved.Datasourcename);
                     Assert.Equal(1, saved.Isdefault);
 
-                    // DeleteEvent removes the row once the user confirms.
+                    // The row goes as DeleteEvent deletes it once the user confirms (the confirmation is a WPF dialog).
                     DbHelper.Delete(saved);
                     Assert.Empty(DataSourceService.GetInfoAsync().Result);
                 }
@@ -75,7 +75,10 @@ namespace WelleNo.Tests.Business
             // As the data-source pages test a database type: the ADO helper's connection opens.
             try
             {
-                DbHelper.GetAdoHelper(info).GetDbConnection().Open();
+                using (var connection = DbHelper.GetAdoHelper(info).GetDbConnection())
+                {
+                    connection.Open();
+                }
                 return true;
             }
             catch (Exception)

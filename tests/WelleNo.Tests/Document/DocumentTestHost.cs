@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.IO;
 using System.IO.Packaging;
 using System.Linq;
@@ -82,8 +81,7 @@ namespace WelleNo.Tests.Document
                     AppHost.CreateDefaultBuilder().ConfigPlugin(p => plugins = p);
                     plugins.AddDocumentProcessor(p => p.AddDevExpressDocumentProcessor().AddGlobalOptions(op => op.AddMathRound(6).AddExcelAutoFit()));
                     provider = new PluginProvider(plugins);
-                    var hosts = (ConcurrentDictionary<int, AppHost>)typeof(AppHost).GetField("mutilThreadInstanses", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-                    hosts[Thread.CurrentThread.ManagedThreadId] = new AppHost(provider);
+                    GaltaTec.GaltaTecHost.Hosts[Thread.CurrentThread.ManagedThreadId] = new AppHost(provider);
                 }
                 return provider;
             }

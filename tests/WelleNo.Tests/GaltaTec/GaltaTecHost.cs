@@ -65,7 +65,8 @@ namespace WelleNo.Tests.GaltaTec
             }
         }
 
-        private static ConcurrentDictionary<int, AppHost> Hosts =>
+        /// <summary>The hosts AppHost.Current reads, one per thread (set by AppHost.Run in the program).</summary>
+        internal static ConcurrentDictionary<int, AppHost> Hosts =>
             (ConcurrentDictionary<int, AppHost>)typeof(AppHost).GetField("mutilThreadInstanses", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 
         public T Get<T>() => (T)Provider.Get(typeof(T));

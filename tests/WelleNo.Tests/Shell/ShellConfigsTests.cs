@@ -20,7 +20,7 @@ namespace WelleNo.Tests.Shell
     /// </summary>
     public class ShellConfigsTests
     {
-        private static readonly string Root = FindRoot();
+        private static readonly string Root = Path.GetDirectoryName(Business.BusinessDb.RepoFile("WelleNo.sln"));
         private static readonly string ConfigsFolder = Path.Combine(Root, "WelleNo.Shell", "Configs");
 
         [Fact]
@@ -114,12 +114,9 @@ namespace WelleNo.Tests.Shell
         [Fact]
         public void HostBuilder_WithShippedConfigs_RunsStartupUntilWpfOrTheLicence()
         {
-            var dll = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WelleNo.GaltaTec.Lib.dll");
             // Build loads the assemblies the layout lists and runs their Startup class through UseConfig.
             Assert.Contains("WelleNo.GaltaTec.Lib.dll", XElement.Load(Path.Combine(ConfigsFolder, "PluginConfig.xml")).Element("PluginAssemblys").Elements().Select(e => (string)e.Attribute("Name")));
-            var startup = File.Exists(dll) ? Assembly.LoadFrom(dll).GetType("WelleNo.GaltaTec.Lib.Startup") : null;
-            if (startup == null)
-                return; // Startup.cs is not in the build yet (README)
+            var startup = typeof(WelleNo.GaltaTec.Lib.Startup);
 
             // Startup reads Configs\appsettings.json under the application folder (here a file of that
             // name where '\' is no separator).
@@ -160,21 +157,12 @@ namespace WelleNo.Tests.Shell
             Directory.GetDirectories(Root, "0*").SelectMany(folder => Directory.GetFiles(folder, "*" + extension, SearchOption.AllDirectories))
                 .Where(f => !f.Contains(Path.DirectorySeparatorChar + "obj" + Path.DirectorySeparatorChar)).Select(File.ReadAllText);
 
-        private static string FindRoot()
-        {
-            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "WelleNo.sln")))
-                dir = dir.Parent;
-            return dir.FullName;
-        }
-
         /// <summary>
         /// Type definitions of the parts and stand-ins in the test folder, read as metadata.
         /// </summary>
         private sealed class TypeIndex
         {
             private readonly Dictionary<string, (MetadataReader Reader, TypeDefinition Type)> types = new Dictionary<string, (MetadataReader, TypeDefinition)>();
-            private readonly Lazy<List<string>> sources = new Lazy<List<string>>(() => PartSources(".cs").ToList());
 
             public TypeIndex(string folder)
             {
@@ -190,18 +178,12 @@ namespace WelleNo.Tests.Shell
                 }
             }
 
-            /// <summary>
-            /// True when the type is compiled into the parts here. A type that no part's source declares
-            /// is an error; one whose file is still out of the build (README) is passed over.
-            /// </summary>
+            /// <summary>True when the type is compiled into the parts here; otherwise an error.</summary>
             public bool Built(string typeName, List<string> errors, string id)
             {
                 if (types.ContainsKey(typeName))
                     return true;
-                var dot = typeName.LastIndexOf('.');
-                if (dot < 0 || !sources.Value.Any(text => text.Contains("namespace " + typeName.Substring(0, dot))
-                        && Regex.IsMatch(text, @"\bclass\s+" + Regex.Escape(typeName.Substring(dot + 1)) + @"\b")))
-                    errors.Add($"{id}: {typeName} is declared nowhere");
+                errors.Add($"{id}: {typeName} is declared nowhere");
                 return false;
             }
 
