@@ -8,7 +8,6 @@ using System.Runtime.InteropServices;
 using ESRI.ArcGIS.Carto;
 using ESRI.ArcGIS.Controls;
 using ESRI.ArcGIS.Geodatabase;
-using ESRI.ArcGIS.Geoprocessing;
 using WelleNo.Arcgis.Core.Tool;
 using WelleNo.Arcgis.Controls.Model;
 using DevExpress.Xpf.Grid;

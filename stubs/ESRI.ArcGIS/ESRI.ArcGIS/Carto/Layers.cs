@@ -154,8 +154,6 @@ namespace ESRI.ArcGIS.Carto
 
     public class CadAnnotationLayer : FeatureLayer, ICadLayer { }
     public class CadAnnotationLayerClass : CadAnnotationLayer { }
-    public class CadFeatureLayer : FeatureLayer, ICadLayer { }
-    public class CadFeatureLayerClass : CadFeatureLayer { }
 
     public class GroupLayer : LayerBase, IGroupLayer, ICompositeLayer
     {

@@ -84,13 +84,6 @@ namespace ESRI.ArcGIS.Carto
         string Description { get; set; }
     }
 
-    public class LegendClassItem : ILegendClass
-    {
-        public ISymbol Symbol { get; set; }
-        public string Label { get; set; }
-        public string Description { get; set; }
-    }
-
     public interface ILegendGroup
     {
         string Heading { get; set; }

@@ -309,7 +309,6 @@ namespace ESRI.ArcGIS.Carto
             return full;
         }
     }
-    public class MapClass : Map { }
 
     /// <summary>The indexed COM property map.Layers[uid, recursive], over get_Layers.</summary>
     public class LayersProperty

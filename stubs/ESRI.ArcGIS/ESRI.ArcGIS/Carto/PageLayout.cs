@@ -21,7 +21,6 @@ namespace ESRI.ArcGIS.Carto
         public void PutCustomSize(double width, double height) { this.width = width; this.height = height; }
         public void QuerySize(out double width, out double height) { width = this.width; height = this.height; }
     }
-    public class PageClass : Page { }
 
     public interface IPageLayout
     {
@@ -64,5 +63,4 @@ namespace ESRI.ArcGIS.Carto
             elements.Add(mapFrame);
         }
     }
-    public class PageLayoutClass : PageLayout { }
 }

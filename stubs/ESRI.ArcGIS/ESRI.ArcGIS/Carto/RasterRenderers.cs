@@ -1,5 +1,6 @@
 // Stand-in for the raster renderers of ESRI.ArcGIS.Carto and the placement of a raster layer (scale,
-// shift, rotation): they keep what the code sets; nothing is drawn.
+// shift, rotation): they keep what the code sets, except the rotation, which nothing reads back;
+// nothing is drawn.
 using System;
 using ESRI.ArcGIS.Display;
 using ESRI.ArcGIS.esriSystem;
@@ -54,21 +55,13 @@ namespace ESRI.ArcGIS.Carto
         /// <summary>The renderer; a raster layer starts with an RGB renderer.</summary>
         public IRasterRenderer Renderer { get; set; } = new RasterRGBRendererClass();
 
-        /// <summary>The rotation in radians about <see cref="RotationOrigin"/>, summed over the calls.</summary>
-        public double Rotation { get; private set; }
-
-        public IPoint RotationOrigin { get; private set; }
-
         /// <summary>The extent after scaling and shifting; the raster's own extent until then.</summary>
         public override IEnvelope Extent => placed ?? base.Extent;
 
         public void Draw(esriDrawPhase drawPhase, IDisplay display, ITrackCancel trackCancel) { }
 
-        public void Rotate(IPoint origin, double angle)
-        {
-            RotationOrigin = origin;
-            Rotation += angle;
-        }
+        /// <summary>Nothing is drawn and nothing reads the rotation back, so it is not kept.</summary>
+        public void Rotate(IPoint origin, double angle) { }
 
         /// <summary>Scales the cell size; the upper-left corner stays where it is.</summary>
         public void ReScale(double xScale, double yScale)

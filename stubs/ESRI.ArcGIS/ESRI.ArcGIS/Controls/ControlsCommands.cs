@@ -66,8 +66,6 @@ namespace ESRI.ArcGIS.Controls
 
     public class ControlsMapFullExtentCommand : ControlsCommandBase { public override void OnClick() => View.Extent = View.FullExtent; }
     public class ControlsMapFullExtentCommandClass : ControlsMapFullExtentCommand { }
-    public class ControlsPageZoomWholePageCommand : ControlsMapFullExtentCommand { }
-    public class ControlsPageZoomWholePageCommandClass : ControlsPageZoomWholePageCommand { }
 
     public class ControlsMapZoomToLastExtentBackCommand : ControlsCommandBase
     {
@@ -126,8 +124,6 @@ namespace ESRI.ArcGIS.Controls
         }
     }
     public class ControlsMapZoomInToolClass : ControlsMapZoomInTool { }
-    public class ControlsPageZoomInTool : ControlsMapZoomInTool { }
-    public class ControlsPageZoomInToolClass : ControlsPageZoomInTool { }
 
     /// <summary>A click zooms out by 2 about the point; a dragged box zooms out so the current extent fits into it.</summary>
     public class ControlsMapZoomOutTool : ControlsToolBase
@@ -147,8 +143,6 @@ namespace ESRI.ArcGIS.Controls
         }
     }
     public class ControlsMapZoomOutToolClass : ControlsMapZoomOutTool { }
-    public class ControlsPageZoomOutTool : ControlsMapZoomOutTool { }
-    public class ControlsPageZoomOutToolClass : ControlsPageZoomOutTool { }
 
     /// <summary>Moves the extent by the dragged distance.</summary>
     public class ControlsMapPanTool : ControlsToolBase
@@ -164,8 +158,6 @@ namespace ESRI.ArcGIS.Controls
         }
     }
     public class ControlsMapPanToolClass : ControlsMapPanTool { }
-    public class ControlsPagePanTool : ControlsMapPanTool { }
-    public class ControlsPagePanToolClass : ControlsPagePanTool { }
 
     /// <summary>Selects the features under the click or inside the dragged box.</summary>
     public class ControlsSelectFeaturesTool : ControlsToolBase

@@ -1,5 +1,5 @@
-// Stand-in for the move-point feedback of ESRI.ArcGIS.Display: it keeps the point being moved and the
-// last cursor position; nothing is drawn.
+// Stand-in for the move-point feedback of ESRI.ArcGIS.Display: it keeps the last cursor position;
+// nothing is drawn.
 using ESRI.ArcGIS.Geometry;
 
 namespace ESRI.ArcGIS.Display
@@ -7,19 +7,16 @@ namespace ESRI.ArcGIS.Display
     public interface IMovePointFeedback : IDisplayFeedback
     {
         void Start(IPoint point, IPoint anchorPoint);
-        IPoint Stop();
     }
 
     public class MovePointFeedback : IMovePointFeedback
     {
-        private IPoint anchor;
         public IDisplay Display { get; set; }
         public ISymbol Symbol { get; set; }
         public IPoint Cursor { get; private set; }
-        public void Start(IPoint point, IPoint anchorPoint) { anchor = point; Cursor = anchorPoint; }
+        public void Start(IPoint point, IPoint anchorPoint) { Cursor = anchorPoint; }
         public void MoveTo(IPoint point) => Cursor = point;
         public void Refresh(int hDC) { }
-        public IPoint Stop() => Cursor ?? anchor;
     }
 
     public class MovePointFeedbackClass : MovePointFeedback { }

@@ -148,8 +148,4 @@ namespace ESRI.ArcGIS.Display
         public IGeometry TrackNew(IScreenDisplay screenDisplay, ISymbol symbol) => null;
     }
     public class RubberLineClass : RubberLine { }
-    public class RubberEnvelope : RubberLine { }
-    public class RubberEnvelopeClass : RubberEnvelope { }
-    public class RubberPolygon : RubberLine { }
-    public class RubberPolygonClass : RubberPolygon { }
 }

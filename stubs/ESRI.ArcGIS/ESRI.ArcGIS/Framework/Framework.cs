@@ -1,6 +1,6 @@
 // Stand-in for ESRI.ArcGIS.Framework: the style gallery (the style files registered with it; no style
-// file is read, so it lists no items) and the COM property sheet (it keeps its title, categories and
-// pages; no sheet is shown, so editing changes nothing).
+// file is read, so it lists no items) and the COM property sheet (it keeps its title and pages and
+// takes categories without keeping them; no sheet is shown, so editing changes nothing).
 using System.Collections.Generic;
 using ESRI.ArcGIS.Display;
 using ESRI.ArcGIS.esriSystem;
@@ -67,9 +67,8 @@ namespace ESRI.ArcGIS.Framework
     public class ComPropertySheet : IComPropertySheet
     {
         public string Title { get; set; }
-        public List<UID> Categories { get; } = new List<UID>();
         public List<IPropertyPage> Pages { get; } = new List<IPropertyPage>();
-        public void AddCategoryID(UID categoryID) => Categories.Add(categoryID);
+        public void AddCategoryID(UID categoryID) { }
         public void AddPage(IPropertyPage page) => Pages.Add(page);
 
         /// <summary>

@@ -21,7 +21,6 @@ namespace ESRI.ArcGIS.Geodatabase
     public interface IRow : IRowBuffer
     {
         int OID { get; }
-        bool HasOID { get; }
         ITable Table { get; }
         void Store();
         void Delete();
@@ -39,7 +38,6 @@ namespace ESRI.ArcGIS.Geodatabase
 
     public interface IFeature : IObject, IFeatureBuffer
     {
-        IGeometry ShapeCopy { get; }
         IEnvelope Extent { get; }
         esriFeatureType FeatureType { get; }
     }
@@ -59,7 +57,6 @@ namespace ESRI.ArcGIS.Geodatabase
         }
 
         public int OID { get; internal set; }
-        public bool HasOID => true;
         public IFields Fields => Owner.Fields;
         public ITable Table => Owner;
         public IObjectClass Class => Owner;
@@ -77,7 +74,6 @@ namespace ESRI.ArcGIS.Geodatabase
             get { int i = Owner.ShapeIndex; return i < 0 ? null : Values[i] as IGeometry; }
             set { int i = Owner.ShapeIndex; if (i >= 0) Values[i] = value; }
         }
-        public IGeometry ShapeCopy => Shape;
         public IEnvelope Extent => Shape?.Envelope;
 
         /// <summary>Writes the row into its feature class (adds it when new).</summary>

@@ -18,14 +18,9 @@ namespace ESRI.ArcGIS.Geodatabase
         IPropertySet ConnectionProperties { get; }
         IEnumDataset get_Datasets(esriDatasetType datasetType);
         IEnumDatasetName get_DatasetNames(esriDatasetType datasetType);
-        bool Exists();
-        void ExecuteSQL(string sqlStmt);
     }
 
-    public interface IWorkspace2 : IWorkspace
-    {
-        bool get_NameExists(esriDatasetType type, string name);
-    }
+    public interface IWorkspace2 : IWorkspace { }
 
     public interface IFeatureWorkspace
     {
@@ -61,7 +56,6 @@ namespace ESRI.ArcGIS.Geodatabase
         void HasEdits(ref bool hasEdits);
         void HasRedos(ref bool hasRedos);
         void EnableUndoRedo();
-        void DisableUndoRedo();
     }
 
     public class Workspace : IWorkspace2, IFeatureWorkspace, IFeatureWorkspaceManage, IRasterWorkspace2, IWorkspaceEdit, IDataset
@@ -80,9 +74,6 @@ namespace ESRI.ArcGIS.Geodatabase
         public esriWorkspaceType Type { get; }
         public IWorkspaceFactory WorkspaceFactory { get; }
         public IPropertySet ConnectionProperties { get; }
-        public bool Exists() => true;
-        /// <summary>No SQL engine behind the workspace.</summary>
-        public void ExecuteSQL(string sqlStmt) => throw new COMException("SQL is not available in the stand-in workspace.");
 
         internal IEnumerable<DatasetBase> All => datasets.Concat(datasets.OfType<FeatureDataset>().SelectMany(d => d.Classes));
         private IEnumerable<DatasetBase> OfType(esriDatasetType type) =>
@@ -90,7 +81,6 @@ namespace ESRI.ArcGIS.Geodatabase
 
         public IEnumDataset get_Datasets(esriDatasetType datasetType) => new EnumDataset(OfType(datasetType));
         public IEnumDatasetName get_DatasetNames(esriDatasetType datasetType) => new EnumDataset(OfType(datasetType));
-        public bool get_NameExists(esriDatasetType type, string name) => Find<DatasetBase>(name) != null;
 
         private T Find<T>(string name) where T : DatasetBase =>
             All.OfType<T>().FirstOrDefault(d => string.Equals(d.Name, name, StringComparison.OrdinalIgnoreCase));
@@ -217,7 +207,6 @@ namespace ESRI.ArcGIS.Geodatabase
         }
         public void HasRedos(ref bool hasRedos) => hasRedos = redo.Count > 0;
         public void EnableUndoRedo() => undoRedo = true;
-        public void DisableUndoRedo() => undoRedo = false;
 
         // ---- the workspace as a dataset ----
         string IDataset.Name => System.IO.Path.GetFileName(PathName);
@@ -258,7 +247,6 @@ namespace ESRI.ArcGIS.Geodatabase
         IWorkspace Open(IPropertySet connectionProperties, int hWnd);
         IWorkspace OpenFromFile(string fileName, int hWnd);
         IWorkspaceName Create(string parentDirectory, string name, IPropertySet connectionProperties, int hWnd);
-        bool IsWorkspace(string fileName);
         esriWorkspaceType WorkspaceType { get; }
     }
     public interface IWorkspaceFactory2 : IWorkspaceFactory { }

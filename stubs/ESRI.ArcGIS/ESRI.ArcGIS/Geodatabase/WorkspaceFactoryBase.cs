@@ -57,12 +57,6 @@ namespace ESRI.ArcGIS.Geodatabase
             return new WorkspaceName { PathName = path, BrowseName = name, Factory = this };
         }
 
-        public bool IsWorkspace(string fileName)
-        {
-            lock (workspaces)
-                return workspaces.ContainsKey(Key(fileName)) || (IsFolder ? Directory.Exists(fileName) : File.Exists(fileName));
-        }
-
         public bool SchemaLockingEnabled { get; private set; } = true;
         public void DisableSchemaLocking() => SchemaLockingEnabled = false;
         public void EnableSchemaLocking() => SchemaLockingEnabled = true;

@@ -55,7 +55,6 @@ namespace ESRI.ArcGIS.Geometry
         void AddPoint(IPoint inPoint, ref object before);
         void AddPoint(IPoint inPoint);
         void AddPointCollection(IPointCollection newPoints);
-        void AddPoints(int count, ref IPoint newPoints);
         void UpdatePoint(int i, IPoint p);
         void RemovePoints(int index, int count);
     }
@@ -81,7 +80,6 @@ namespace ESRI.ArcGIS.Geometry
     {
         void Close();
         void SimplifyPreserveFromTo();
-        int ExteriorRingCount { get; }
     }
     public interface IRing : ICurve
     {
@@ -94,13 +92,11 @@ namespace ESRI.ArcGIS.Geometry
     {
         double Area { get; }
         IPoint Centroid { get; }
-        IPoint LabelPoint { get; }
     }
 
     public interface IProximityOperator
     {
         double ReturnDistance(IGeometry other);
-        IPoint ReturnNearestPoint(IPoint p, esriSegmentExtension extension);
     }
 
     public interface ITopologicalOperator
@@ -110,7 +106,6 @@ namespace ESRI.ArcGIS.Geometry
         void Simplify();
         IGeometry Union(IGeometry other);
         void ConstructUnion(IEnumGeometry geometries);
-        IGeometry Boundary { get; }
         IGeometry Intersect(IGeometry other, esriGeometryDimension resultDimension);
     }
 
@@ -129,12 +124,7 @@ namespace ESRI.ArcGIS.Geometry
     }
 
     public interface ISegment : ICurve { }
-    public interface ICircularArc : ISegment
-    {
-        IPoint CenterPoint { get; }
-        double Radius { get; set; }
-        void PutCoordsByAngle(IPoint cp, double fromAngle, double centralAngle, double arcRadius);
-    }
+    public interface ICircularArc : ISegment { }
     public interface ISegmentCollection
     {
         int SegmentCount { get; }
@@ -187,7 +177,6 @@ namespace ESRI.ArcGIS.Geometry
         public void QueryCoords(out double x, out double y) { x = X; y = Y; }
 
         public double ReturnDistance(IGeometry other) => GeometryMath.Distance(this, other);
-        public IPoint ReturnNearestPoint(IPoint p, esriSegmentExtension extension) => Clone();
         public IGeometry ConvexHull() => Clone();
         public IGeometry Buffer(double distance) => GeometryMath.Circle(this, distance);
         public void Simplify() { }
@@ -200,7 +189,6 @@ namespace ESRI.ArcGIS.Geometry
             if (GeometryMath.Crossings(new List<IPoint> { this, this }, other).Count > 0) result.Parts[0].Add(new PointClass { X = X, Y = Y });
             return result;
         }
-        public IGeometry Boundary => new Polyline();
         public bool Contains(IGeometry other) => other is IPoint p && p.X == X && p.Y == Y;
         public bool Within(IGeometry other) => GeometryMath.Contains(other, this);
         public bool Disjoint(IGeometry other) => !Within(other) && GeometryMath.Distance(this, other) > 0;
@@ -232,7 +220,6 @@ namespace ESRI.ArcGIS.Geometry
         public override IEnvelope Envelope => new EnvelopeClass(XMin, YMin, XMax, YMax) { SpatialReference = SpatialReference };
         public double Area => Width * Height;
         public IPoint Centroid => Corner((XMin + XMax) / 2, (YMin + YMax) / 2);
-        public IPoint LabelPoint => Centroid;
 
         public void PutCoords(double xMin, double yMin, double xMax, double yMax)
         {
@@ -311,8 +298,6 @@ namespace ESRI.ArcGIS.Geometry
         public void AddPoint(IPoint inPoint) { object m = Type.Missing; AddPoint(inPoint, ref m, ref m); }
         public void AddPointCollection(IPointCollection newPoints) { for (int i = 0; i < newPoints.PointCount; i++) AddPoint(newPoints.get_Point(i)); }
 
-        public void AddPoints(int count, ref IPoint newPoints) { Parts[Parts.Count - 1].Add(newPoints); }
-
         public void UpdatePoint(int i, IPoint p)
         {
             foreach (var part in Parts)
@@ -347,11 +332,6 @@ namespace ESRI.ArcGIS.Geometry
         public void AddSegment(ISegment segment, ref object before, ref object after)
         {
             var last = Parts[Parts.Count - 1];
-            if (segment is CircularArc arc)
-            {
-                last.AddRange(arc.Vertices());
-                return;
-            }
             if (last.Count == 0) last.Add(segment.FromPoint);
             last.Add(segment.ToPoint);
         }
@@ -368,7 +348,6 @@ namespace ESRI.ArcGIS.Geometry
         public bool IsClosed => PointCount > 2 && FromPoint.X == ToPoint.X && FromPoint.Y == ToPoint.Y;
 
         public double ReturnDistance(IGeometry other) => GeometryMath.Distance(this, other);
-        public IPoint ReturnNearestPoint(IPoint p, esriSegmentExtension extension) => GeometryMath.Nearest(this, p);
         public IGeometry ConvexHull() => GeometryMath.ConvexHull(AllPoints, SpatialReference);
         /// <summary>No overlay engine: the convex hull of a circle round every vertex, which holds all that
         /// lies within the distance of the geometry.</summary>
@@ -390,15 +369,6 @@ namespace ESRI.ArcGIS.Geometry
             {
                 object m = Type.Missing;
                 AddGeometry(g, ref m, ref m);
-            }
-        }
-        public IGeometry Boundary
-        {
-            get
-            {
-                var line = new Polyline { SpatialReference = SpatialReference };
-                foreach (var part in Parts.Where(p => p.Count > 0)) { object m = Type.Missing; line.AddGeometry(MakePart(part), ref m, ref m); }
-                return line;
             }
         }
         public bool Contains(IGeometry other) => GeometryMath.Contains(this, other);
@@ -425,7 +395,6 @@ namespace ESRI.ArcGIS.Geometry
         public void Close() { foreach (var p in Parts) GeometryMath.ClosePath(p); }
         public override void Simplify() => Close();
         public void SimplifyPreserveFromTo() => Close();
-        public int ExteriorRingCount => Parts.Count(p => p.Count > 0 && GeometryMath.SignedArea(p) <= 0);
         /// <summary>Rings are summed with their sign, clockwise outer rings positive; a single ring counts positive either way.</summary>
         public double Area
         {
@@ -437,7 +406,6 @@ namespace ESRI.ArcGIS.Geometry
             }
         }
         public IPoint Centroid => GeometryMath.Centroid(AllPoints, SpatialReference);
-        public IPoint LabelPoint => Centroid;
     }
     public class PolygonClass : Polygon { }
 
@@ -479,37 +447,6 @@ namespace ESRI.ArcGIS.Geometry
         public IGeometry Next() => cursor < items.Count ? items[cursor++] : null;
     }
     public class GeometryBagClass : GeometryBag { }
-
-    public class Line : Polyline, ISegment
-    {
-        public override esriGeometryType GeometryType => esriGeometryType.esriGeometryLine;
-        public void PutCoords(IPoint from, IPoint to) { SetEmpty(); Parts[0].Add(from); Parts[0].Add(to); }
-    }
-    public class LineClass : Line { }
-
-    public class CircularArc : Polyline, ICircularArc
-    {
-        private double from, central;
-        public override esriGeometryType GeometryType => esriGeometryType.esriGeometryCircularArc;
-        public IPoint CenterPoint { get; private set; } = new Point(0, 0);
-        public double Radius { get; set; }
-        public void PutCoordsByAngle(IPoint cp, double fromAngle, double centralAngle, double arcRadius)
-        {
-            CenterPoint = cp; from = fromAngle; central = centralAngle; Radius = arcRadius;
-            SetEmpty();
-            Parts[0].AddRange(Vertices());
-        }
-        /// <summary>The arc as 64 chords.</summary>
-        internal IEnumerable<IPoint> Vertices()
-        {
-            for (int i = 0; i <= 64; i++)
-            {
-                double a = from + central * i / 64;
-                yield return new Point(CenterPoint.X + Radius * Math.Cos(a), CenterPoint.Y + Radius * Math.Sin(a));
-            }
-        }
-    }
-    public class CircularArcClass : CircularArc { }
 
     /// <summary>Planar figures shared by the geometry classes.</summary>
     internal static class GeometryMath
@@ -609,17 +546,6 @@ namespace ESRI.ArcGIS.Geometry
             double t = len == 0 ? 0 : Math.Max(0, Math.Min(1, ((p.X - a.X) * dx + (p.Y - a.Y) * dy) / len));
             nearest = new Point(a.X + t * dx, a.Y + t * dy);
             return Dist(p, nearest);
-        }
-
-        public static IPoint Nearest(IGeometry g, IPoint p)
-        {
-            IPoint best = null; double d = double.MaxValue;
-            foreach (var (a, b) in Segments(g))
-            {
-                double s = SegDist(p, a, b, out var n);
-                if (s < d) { d = s; best = n; }
-            }
-            return best ?? Points(g).OrderBy(q => Dist(p, q)).FirstOrDefault();
         }
 
         public static double Distance(IGeometry a, IGeometry b)

@@ -13,8 +13,6 @@ namespace ESRI.ArcGIS.Geometry
         esriGeometryAny = 7,
         esriGeometryMultiPatch = 9,
         esriGeometryRing = 11,
-        esriGeometryLine = 13,
-        esriGeometryCircularArc = 14,
         esriGeometryBag = 17
     }
 
@@ -26,10 +24,5 @@ namespace ESRI.ArcGIS.Geometry
         esriGeometry2Dimension = 4,
         esriGeometry25Dimension = 5,
         esriGeometry3Dimension = 6
-    }
-
-    public enum esriSegmentExtension
-    {
-        esriNoExtension = 0
     }
 }

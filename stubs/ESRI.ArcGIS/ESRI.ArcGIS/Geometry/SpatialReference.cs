@@ -32,8 +32,6 @@ namespace ESRI.ArcGIS.Geometry
         double CentralMeridian { get; set; }
     }
 
-    public interface IUnknownCoordinateSystem : ISpatialReference { }
-
     public class LinearUnit : ILinearUnit, IUnit
     {
         public string Name { get; set; } = "Meter";
@@ -79,9 +77,6 @@ namespace ESRI.ArcGIS.Geometry
         public double CentralMeridian { get; set; }
     }
     public class ProjectedCoordinateSystemClass : ProjectedCoordinateSystem { }
-
-    public class UnknownCoordinateSystem : SpatialReferenceBase, IUnknownCoordinateSystem { }
-    public class UnknownCoordinateSystemClass : UnknownCoordinateSystem { }
 
     public interface ISpatialReferenceFactory
     {

@@ -1,6 +1,7 @@
 // Stand-in for the geoprocessor of ESRI.ArcGIS.Geoprocessor / ESRI.ArcGIS.Geoprocessing /
-// ESRI.ArcGIS.GeoprocessingUI. There is no geoprocessing engine and there are no toolboxes: every
-// run fails with a message saying so, which the geoprocessor's messages also report.
+// ESRI.ArcGIS.GeoprocessingUI, and IGPMessages, which ArcObjects declares in ESRI.ArcGIS.Geodatabase.
+// There is no geoprocessing engine and there are no toolboxes: every run fails with a message saying
+// so, which the geoprocessor's messages also report.
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using ESRI.ArcGIS.esriSystem;
@@ -37,6 +38,15 @@ namespace ESRI.ArcGIS.Geoprocessor
         public object Execute(IGPProcess process, ITrackCancel trackCancel) => Fail(process?.ToolName);
         public object ExecuteAsync(string name, IVariantArray parameters) => Fail(name);
         public object ExecuteAsync(IGPProcess process) => Fail(process?.ToolName);
+    }
+}
+
+namespace ESRI.ArcGIS.Geodatabase
+{
+    public interface IGPMessages
+    {
+        int Count { get; }
+        string GetMessage(int index);
     }
 }
 
@@ -78,12 +88,6 @@ namespace ESRI.ArcGIS.Geoprocessing
             throw new COMException("Geoprocessing is not available in the ArcGIS stand-in.");
     }
     public class GPUtilitiesClass : GPUtilities { }
-
-    public interface IGPMessages
-    {
-        int Count { get; }
-        string GetMessage(int index);
-    }
 
     public interface IGPParameter
     {

@@ -22,6 +22,4 @@ namespace ESRI.ArcGIS.Output
         public int StartExporting() => throw new COMException("Exporting needs the map renderer, which the ArcGIS stand-in does not have.");
         public void FinishExporting() { }
     }
-
-    public class JpegExporterClass : JpegExporter { }
 }

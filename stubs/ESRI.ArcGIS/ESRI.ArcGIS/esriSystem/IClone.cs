@@ -4,8 +4,5 @@ namespace ESRI.ArcGIS.esriSystem
     public interface IClone
     {
         IClone Clone();
-        void Assign(IClone src);
-        bool IsEqual(IClone other);
-        bool IsIdentical(IClone other);
     }
 }
