@@ -21,13 +21,6 @@ namespace Adb
             string command = words.FirstOrDefault() ?? "";
             switch (command)
             {
-                case "":
-                case "version":
-                    Console.WriteLine("Android Debug Bridge stand-in (finds no device)");
-                    return 0;
-                case "start-server":
-                case "kill-server":
-                    return 0;
                 case "devices":
                     Console.Write("List of devices attached\n\n");
                     return 0;
@@ -35,9 +28,6 @@ namespace Adb
                     string host = words.Skip(1).FirstOrDefault() ?? "";
                     Console.WriteLine($"cannot connect to {host}: no device answers at this address");
                     return 1;
-                case "disconnect":
-                    Console.WriteLine("no devices/emulators connected");
-                    return 0;
                 default:
                     Console.Error.WriteLine(serial == null
                         ? "adb: no devices/emulators found"

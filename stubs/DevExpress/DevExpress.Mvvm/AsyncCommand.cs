@@ -1,8 +1,6 @@
 // Stand-in for DevExpress.Mvvm.AsyncCommand / AsyncCommand<T> / IAsyncCommand (DevExpress MVVM library):
-// commands over Task-returning delegates that report IsExecuting and can be cancelled.
+// commands over Task-returning delegates that cannot start again while they are executing.
 using System;
-using System.ComponentModel;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 
@@ -10,14 +8,10 @@ namespace DevExpress.Mvvm
 {
     public interface IAsyncCommand : IDelegateCommand
     {
-        bool IsExecuting { get; }
-        bool IsCancellationRequested { get; }
-        CancellationTokenSource CancellationTokenSource { get; }
-        ICommand CancelCommand { get; }
         Task ExecuteAsync(object parameter);
     }
 
-    public class AsyncCommand<T> : IAsyncCommand, INotifyPropertyChanged
+    public class AsyncCommand<T> : IAsyncCommand
     {
         private readonly Func<T, Task> execute;
         private readonly Func<T, bool> canExecute;
@@ -29,40 +23,28 @@ namespace DevExpress.Mvvm
         {
             this.execute = execute ?? throw new ArgumentNullException(nameof(execute));
             this.canExecute = canExecute;
-            CancelCommand = new DelegateCommand(Cancel, () => IsExecuting && !IsCancellationRequested);
         }
 
         public event EventHandler CanExecuteChanged;
-        public event PropertyChangedEventHandler PropertyChanged;
 
-        /// <summary>When false (default), the command cannot run again while it is executing.</summary>
-        public bool AllowMultipleExecution { get; set; }
-
-        public bool IsExecuting
+        private bool IsExecuting
         {
             get => isExecuting;
-            private set
+            set
             {
                 if (isExecuting == value) return;
                 isExecuting = value;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsExecuting)));
                 RaiseCanExecuteChanged();
             }
         }
 
-        public CancellationTokenSource CancellationTokenSource { get; private set; }
-
-        public bool IsCancellationRequested => CancellationTokenSource?.IsCancellationRequested ?? false;
-
-        public ICommand CancelCommand { get; }
-
-        public bool CanExecute(T parameter) => (AllowMultipleExecution || !IsExecuting) && (canExecute == null || canExecute(parameter));
+        /// <summary>The command cannot run again while it is executing.</summary>
+        public bool CanExecute(T parameter) => !IsExecuting && (canExecute == null || canExecute(parameter));
 
         public async Task ExecuteAsync(T parameter)
         {
             if (!CanExecute(parameter))
                 return;
-            CancellationTokenSource = new CancellationTokenSource();
             IsExecuting = true;
             try
             {
@@ -75,12 +57,6 @@ namespace DevExpress.Mvvm
         }
 
         Task IAsyncCommand.ExecuteAsync(object parameter) => ExecuteAsync(CommandBase<T>.ConvertParameter(parameter));
-
-        public void Cancel()
-        {
-            CancellationTokenSource?.Cancel();
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsCancellationRequested)));
-        }
 
         public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
 

@@ -1,4 +1,4 @@
-// Stand-in for DevExpress.Mvvm.BindableBase (DevExpress MVVM library): property storage and change notification.
+// Stand-in for DevExpress.Mvvm.BindableBase (DevExpress MVVM library): SetProperty over backing fields and change notification.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -9,8 +9,6 @@ namespace DevExpress.Mvvm
 {
     public abstract class BindableBase : INotifyPropertyChanged
     {
-        private readonly Dictionary<string, object> propertyBag = new Dictionary<string, object>();
-
         public event PropertyChangedEventHandler PropertyChanged;
 
         public static string GetPropertyName<T>(Expression<Func<T>> expression)
@@ -19,40 +17,6 @@ namespace DevExpress.Mvvm
             if (body == null)
                 throw new ArgumentException("The expression must be a property access", nameof(expression));
             return body.Member.Name;
-        }
-
-        protected T GetProperty<T>(Expression<Func<T>> expression)
-        {
-            return GetValue<T>(GetPropertyName(expression));
-        }
-
-        protected T GetValue<T>([CallerMemberName] string propertyName = null)
-        {
-            return propertyBag.TryGetValue(propertyName, out var value) && value is T t ? t : default;
-        }
-
-        protected bool SetProperty<T>(Expression<Func<T>> expression, T value)
-        {
-            return SetValue(value, GetPropertyName(expression));
-        }
-
-        protected bool SetProperty<T>(Expression<Func<T>> expression, T value, Action changedCallback)
-        {
-            var changed = SetValue(value, GetPropertyName(expression));
-            if (changed)
-                changedCallback?.Invoke();
-            return changed;
-        }
-
-        protected bool SetValue<T>(T value, [CallerMemberName] string propertyName = null)
-        {
-            if (propertyBag.TryGetValue(propertyName, out var old) && EqualityComparer<T>.Default.Equals(old is T o ? o : default, value))
-                return false;
-            if (!propertyBag.ContainsKey(propertyName) && EqualityComparer<T>.Default.Equals(default, value))
-                return false;
-            propertyBag[propertyName] = value;
-            RaisePropertyChanged(propertyName);
-            return true;
         }
 
         protected bool SetProperty<T>(ref T storage, T value, [CallerMemberName] string propertyName = null)

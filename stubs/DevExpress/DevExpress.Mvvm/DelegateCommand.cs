@@ -64,8 +64,6 @@ namespace DevExpress.Mvvm
             if (execute == null) throw new ArgumentNullException(nameof(execute));
         }
 
-        public DelegateCommand(Action execute, Func<bool> canExecute, bool? useCommandManager) : this(execute, canExecute) { }
-
         public void Execute() => Execute(null);
 
         public bool CanExecute() => CanExecute(null);
@@ -76,7 +74,5 @@ namespace DevExpress.Mvvm
         public DelegateCommand(Action<T> execute) : this(execute, null) { }
 
         public DelegateCommand(Action<T> execute, Func<T, bool> canExecute) : base(execute, canExecute) { }
-
-        public DelegateCommand(Action<T> execute, Func<T, bool> canExecute, bool? useCommandManager) : this(execute, canExecute) { }
     }
 }

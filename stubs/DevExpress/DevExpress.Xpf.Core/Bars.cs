@@ -60,7 +60,6 @@ namespace DevExpress.Xpf.Bars
         public static readonly DependencyProperty IsVisibleProperty = DependencyProperty.Register(nameof(IsVisible), typeof(bool), typeof(BarItem), new PropertyMetadata(true));
         public static readonly DependencyProperty CommandProperty = DependencyProperty.Register(nameof(Command), typeof(ICommand), typeof(BarItem));
         public static readonly DependencyProperty CommandParameterProperty = DependencyProperty.Register(nameof(CommandParameter), typeof(object), typeof(BarItem));
-        public static readonly DependencyProperty HintProperty = DependencyProperty.Register(nameof(Hint), typeof(object), typeof(BarItem));
         public static readonly DependencyProperty DescriptionProperty = DependencyProperty.Register(nameof(Description), typeof(object), typeof(BarItem));
 
         public object Content { get => GetValue(ContentProperty); set => SetValue(ContentProperty, value); }
@@ -72,18 +71,9 @@ namespace DevExpress.Xpf.Bars
         public bool IsVisible { get => (bool)GetValue(IsVisibleProperty); set => SetValue(IsVisibleProperty, value); }
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-        public object Hint { get => GetValue(HintProperty); set => SetValue(HintProperty, value); }
         public object Description { get => GetValue(DescriptionProperty); set => SetValue(DescriptionProperty, value); }
 
         public event ItemClickEventHandler ItemClick;
-
-        /// <summary>Raises ItemClick and runs the command, as a click on the item does.</summary>
-        public void PerformClick()
-        {
-            ItemClick?.Invoke(this, new ItemClickEventArgs(this));
-            if (Command != null && Command.CanExecute(CommandParameter))
-                Command.Execute(CommandParameter);
-        }
     }
 
     public class BarButtonItem : BarItem
@@ -92,12 +82,9 @@ namespace DevExpress.Xpf.Bars
 
     public class BarCheckItem : BarItem
     {
-        public static readonly DependencyProperty IsCheckedProperty = DependencyProperty.Register(nameof(IsChecked), typeof(bool?), typeof(BarCheckItem), new PropertyMetadata(false,
-            (d, e) => ((BarCheckItem)d).CheckedChanged?.Invoke(d, new ItemClickEventArgs((BarItem)d))));
+        public static readonly DependencyProperty IsCheckedProperty = DependencyProperty.Register(nameof(IsChecked), typeof(bool?), typeof(BarCheckItem), new PropertyMetadata(false));
 
         public bool? IsChecked { get => (bool?)GetValue(IsCheckedProperty); set => SetValue(IsCheckedProperty, value); }
-
-        public event ItemClickEventHandler CheckedChanged;
     }
 
     public class BarStaticItem : BarItem
@@ -115,9 +102,6 @@ namespace DevExpress.Xpf.Bars
 
     public class BarSplitButtonItem : BarItem
     {
-        public static readonly DependencyProperty PopupControlProperty = DependencyProperty.Register(nameof(PopupControl), typeof(object), typeof(BarSplitButtonItem));
-
-        public object PopupControl { get => GetValue(PopupControlProperty); set => SetValue(PopupControlProperty, value); }
     }
 
     public class BarEditItem : BarItem

@@ -13,8 +13,6 @@ namespace DevExpress.Xpf.Core
 
     public class Theme
     {
-        private static readonly List<Theme> registered = new List<Theme>();
-
         public Theme(string name)
         {
             Name = name;
@@ -22,21 +20,13 @@ namespace DevExpress.Xpf.Core
 
         public string Name { get; }
 
-        public ThemePalette Palette { get; private set; }
-
-        public Theme BaseTheme { get; private set; }
-
-        public static IReadOnlyList<Theme> Themes => registered;
-
         public static Theme CreateTheme(ThemePalette palette, Theme baseTheme)
         {
-            return new Theme(palette.Name + ";" + baseTheme.Name) { Palette = palette, BaseTheme = baseTheme };
+            return new Theme(palette.Name + ";" + baseTheme.Name);
         }
 
         public static void RegisterTheme(Theme theme)
         {
-            if (!registered.Contains(theme))
-                registered.Add(theme);
         }
 
         public override string ToString() => Name;
@@ -98,21 +88,11 @@ namespace DevExpress.Xpf.Core
         public static readonly DependencyProperty ThemeProperty = DependencyProperty.RegisterAttached(
             "Theme", typeof(Theme), typeof(ThemeManager), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
 
-        public static readonly DependencyProperty ThemeNameProperty = DependencyProperty.RegisterAttached(
-            "ThemeName", typeof(string), typeof(ThemeManager), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
-
         public static Theme GetTheme(DependencyObject obj) => (Theme)obj.GetValue(ThemeProperty);
 
         public static void SetTheme(DependencyObject obj, Theme value)
         {
             obj.SetValue(ThemeProperty, value);
-            obj.SetValue(ThemeNameProperty, value?.Name);
         }
-
-        public static string GetThemeName(DependencyObject obj) => (string)obj.GetValue(ThemeNameProperty);
-
-        public static void SetThemeName(DependencyObject obj, string value) => obj.SetValue(ThemeNameProperty, value);
-
-        public static string ApplicationThemeName { get; set; }
     }
 }

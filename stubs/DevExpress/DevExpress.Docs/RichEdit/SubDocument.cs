@@ -11,7 +11,7 @@ using W = DocumentFormat.OpenXml.Wordprocessing;
 
 namespace DevExpress.XtraRichEdit.API.Native
 {
-    public class DocumentPosition : IComparable<DocumentPosition>
+    public class DocumentPosition
     {
         private readonly int offset;
 
@@ -21,8 +21,6 @@ namespace DevExpress.XtraRichEdit.API.Native
         }
 
         public int ToInt() => offset;
-
-        public int CompareTo(DocumentPosition other) => offset.CompareTo(other.offset);
 
         public override bool Equals(object obj) => obj is DocumentPosition p && p.offset == offset;
 

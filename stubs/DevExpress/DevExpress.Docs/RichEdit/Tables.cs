@@ -17,10 +17,6 @@ namespace DevExpress.XtraRichEdit.API.Native
             this.document = document;
         }
 
-        public int Count => document.Root.Descendants<W.Table>().Count();
-
-        public Table this[int index] => this.ElementAt(index);
-
         public IEnumerator<Table> GetEnumerator() => document.Root.Descendants<W.Table>().Select(t => new Table(document, t)).ToList().GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -159,18 +159,6 @@ namespace DevExpress.Spreadsheet
 
         public bool IsEmpty => Raw is null;
 
-        public bool IsText => Raw is string;
-
-        public bool IsNumeric => Raw is double;
-
-        public bool IsBoolean => Raw is bool;
-
-        public string TextValue => Raw as string;
-
-        public double NumericValue => Raw is double d ? d : 0;
-
-        public bool BooleanValue => Raw is bool b && b;
-
         internal string DisplayText
         {
             get
