@@ -1,5 +1,6 @@
 using ESRI.ArcGIS.Carto;
 using ESRI.ArcGIS.Geodatabase;
+using ESRI.ArcGIS.DataSourcesRaster;
 
 namespace WelleNo.Arcgis.Core.Geometry
 {

@@ -1,10 +1,12 @@
 // Stand-in for datasets of ESRI.ArcGIS.Geodatabase: feature classes keep their fields and rows in
-// memory, feature datasets keep their classes, raster datasets only name a file (no raster reader).
+// memory, feature datasets keep their classes, raster datasets only name a file (no raster reader);
+// the raster interfaces of ESRI.ArcGIS.DataSourcesRaster (IRasterProps, IRaster2) stand at the end.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geometry;
+using ESRI.ArcGIS.DataSourcesRaster;
 
 namespace ESRI.ArcGIS.Geodatabase
 {
@@ -270,15 +272,6 @@ namespace ESRI.ArcGIS.Geodatabase
         int Height { get; }
     }
 
-    public interface IRasterProps
-    {
-        int Width { get; }
-        int Height { get; }
-        IEnvelope Extent { get; }
-        IPnt MeanCellSize();
-        object NoDataValue { get; }
-    }
-
     public interface IPnt
     {
         double X { get; set; }
@@ -291,11 +284,6 @@ namespace ESRI.ArcGIS.Geodatabase
         public double Y { get; set; }
     }
     public class PntClass : Pnt { }
-
-    public interface IRaster2 : IRaster
-    {
-        object GetPixelValue(int band, int column, int row);
-    }
 
     public interface IRasterDataset
     {
@@ -323,5 +311,25 @@ namespace ESRI.ArcGIS.Geodatabase
         public int Height => 0;
         public IEnvelope Extent => new EnvelopeClass();
         public ISpatialReference SpatialReference => dataset?.SpatialReference;
+    }
+}
+
+namespace ESRI.ArcGIS.DataSourcesRaster
+{
+    using ESRI.ArcGIS.Geodatabase;
+    using ESRI.ArcGIS.Geometry;
+
+    public interface IRasterProps
+    {
+        int Width { get; }
+        int Height { get; }
+        IEnvelope Extent { get; }
+        IPnt MeanCellSize();
+        object NoDataValue { get; }
+    }
+
+    public interface IRaster2 : IRaster
+    {
+        object GetPixelValue(int band, int column, int row);
     }
 }

@@ -37,8 +37,11 @@ namespace ESRI.ArcGIS.Geodatabase
         public double this[int index] { get => sizes.TryGetValue(index, out var v) ? v : 0; set => sizes[index] = value; }
     }
 
-    public class GeometryDef : IGeometryDefEdit
+    public class GeometryDef : IGeometryDefEdit, IClone
     {
+        /// <summary>A copy with the same settings (009 clones a shape field's definition for a new file).</summary>
+        public IClone Clone() => (IClone)MemberwiseClone();
+
         public esriGeometryType GeometryType { get; private set; }
         public ISpatialReference SpatialReference { get; private set; }
         public bool HasZ { get; private set; }
