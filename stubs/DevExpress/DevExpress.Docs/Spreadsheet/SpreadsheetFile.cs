@@ -123,23 +123,14 @@ namespace DevExpress.Spreadsheet
 
         private static PictureType PictureTypeOf(byte[] data)
         {
-            if (data.Length > 3 && data[0] == 0x89 && data[1] == 'P')
+            switch (SixLabors.ImageSharp.Image.DetectFormat(data)?.Name.ToUpperInvariant())
             {
-                return PictureType.PNG;
+                case "PNG": return PictureType.PNG;
+                case "JPEG": return PictureType.JPEG;
+                case "GIF": return PictureType.GIF;
+                case "BMP": return PictureType.BMP;
+                default: throw new NotSupportedException("The spreadsheet stand-in embeds PNG, JPEG, GIF and BMP pictures only.");
             }
-            if (data.Length > 2 && data[0] == 0xFF && data[1] == 0xD8)
-            {
-                return PictureType.JPEG;
-            }
-            if (data.Length > 2 && data[0] == 'G' && data[1] == 'I')
-            {
-                return PictureType.GIF;
-            }
-            if (data.Length > 2 && data[0] == 'B' && data[1] == 'M')
-            {
-                return PictureType.BMP;
-            }
-            throw new NotSupportedException("The spreadsheet stand-in embeds PNG, JPEG, GIF and BMP pictures only.");
         }
 
         private static ICellStyle CreateStyle(IWorkbook book, CellFormat format)
