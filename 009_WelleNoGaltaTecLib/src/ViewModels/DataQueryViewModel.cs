@@ -733,6 +733,44 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
         /// 输出记录
         /// </summary>
         private Dictionary<DataRowView, HashSet<string>> editHistory;
+
+        public DataQueryViewModel(ILocalization localization,
+                                  IDocumentBuilder<DataTable> excelBuilder,
+                                  IService<CardRegionGeoWaSed> cardRegionGeoWaSed,
+                                  IService<CardGeochesoilmeas> cardGeochesoilmeas,
+                                  IService<CardGeocherockmeas> cardGeocherockmeas,
+                                  IService<CardGeocheHMCmeas> cardGeocheHMCmeas,
+                                  IService<CardRegionGeoWaSedNew> cardRegionGeoWaSedNew,
+                                  IService<CheckGeochegrse> checkGeochegrse,
+                                  IService<CheckGeochegrmu> checkGeochegrmu,
+                                  IService<Check2_lndoorgc> check2lndoorgc,
+                                  IService<Check3_lndoorgc> check3lndoorgc,
+                                  IService<Check2Geochewildsamp> check2Geochewildsamp,
+                                  IService<Check3Geochewildsamp> check3Geochewildsamp,
+                                  IService<DeliverySample> checkHandover,
+                                  IService<CheckGPS> gpsVerification,
+                                  IService<DiscripAdddiscard> discripAdddiscard,
+                                  IEditRecordService editRecordService)
+        {
+            this.editRecordService = editRecordService;
+            this.discripAdddiscard = discripAdddiscard;
+            this.localization = localization;
+            this.excelBuilder = excelBuilder;
+            this.gpsVerification = gpsVerification;
+            this.checkGeochegrse = checkGeochegrse;
+            this.checkHandover = checkHandover;
+            this.cardGeocheHMCmeas = cardGeocheHMCmeas;
+            this.cardGeocherockmeas = cardGeocherockmeas;
+            this.cardGeochesoilmeas = cardGeochesoilmeas;
+            this.cardRegionGeoWaSed = cardRegionGeoWaSed;
+            this.cardRegionGeoWaSedNew = cardRegionGeoWaSedNew;
+            this.checkGeochegrmu = checkGeochegrmu;
+            this.check2Geochewildsamp = check2Geochewildsamp;
+            this.check3Geochewildsamp = check3Geochewildsamp;
+            this.check2lndoorgc = check2lndoorgc;
+            this.check3lndoorgc = check3lndoorgc;
+            editHistory = new Dictionary<DataRowView, HashSet<string>>();
+        }
         /// <summary>
         /// 是否允许输出
         /// </summary>
