@@ -15,6 +15,7 @@ using WelleNo.Arcgis.Controls.Model;
 using WelleNo.Controls;
 using WelleNo.Plugin;
 using WelleNo.Plugin.Extension;
+using WelleNo.GaltaTec.Lib.Api;
 using WelleNo.GaltaTec.Lib.Models;
 using WelleNo.GaltaTec.Lib.Services;
 
@@ -125,6 +126,17 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
         private readonly ILocalization localization;
         private Regex groupRegex;
         private Regex groupRegex1;
+
+        public DataTransmissionViewModel(ILocalization localization, IProjectManagement projectManagement)
+        {
+            this.localization = localization;
+            WorkspaceFolder = projectManagement.GetAll().LastOrDefault()?.Folder;
+            groupRegex = new Regex("[0-9]{1,}组");
+            groupRegex1 = new Regex("[0-9]{1,}group");
+            DataTransmissionList = new ObservableCollection<DataTransmissionModel>();
+            string ipsFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Configs", "Ips.txt");
+            Ips = File.Exists(ipsFile) ? File.ReadAllText(ipsFile).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToObservableCollection() : new ObservableCollection<string>();
+        }
 
         public DelegateCommand ShowDataTransmissionCommand => new DelegateCommand(() =>
         {
