@@ -28,6 +28,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
         private IService<CardGeochesoilmeas> cardGeochesoilmeas;
         private IService<CardGeocherockmeas> cardGeocherockmeas;
         private IService<CardGeocheHMCmeas> cardGeocheHMCmeas;
+        private IService<CardRegionGeoWaSedNew> cardRegionGeoWaSedNew;
         private IService<CheckGeochegrmu> checkGeochegrmu;
         private IUserManagement UserManagement;
         private IProjectManagement projectManagement;
@@ -119,13 +120,15 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
         private List<CardGeochesoilmeas> TempCardGeochesoilmeas = new List<CardGeochesoilmeas>();
         private List<CardGeocherockmeas> TempCardGeocherockmeas = new List<CardGeocherockmeas>();
         private List<CardGeocheHMCmeas> TempCardGeocheHMCmeasu = new List<CardGeocheHMCmeas>();
+        private List<CardRegionGeoWaSedNew> TempCardRegionGeoWaSedNew = new List<CardRegionGeoWaSedNew>();
         public ChangeReviewViewModel(IUserManagement UserManagement, ILocalization Localization,
             IProjectManagement projectManagement,
             IService<DiscripAdddiscard> discripAdddiscard,
             IService<CardRegionGeoWaSed> cardRegionGeoWaSed, IService<CardGeochesoilmeas> cardGeochesoilmeas,
             IService<CardGeocherockmeas> cardGeocherockmeas,
             IService<CardGeocheHMCmeas> cardGeocheHMCmeas, IService<CheckGeochegrmu> checkGeochegrmu,
-            IService<DeploymentSample> deploymentSample, IService<CheckGeochegrse> checkGeochegrse, IService<DeliverySample> checkHandover
+            IService<DeploymentSample> deploymentSample, IService<CheckGeochegrse> checkGeochegrse, IService<DeliverySample> checkHandover,
+            IService<CardRegionGeoWaSedNew> cardRegionGeoWaSedNew
             )
         {
             this.checkHandover = checkHandover;
@@ -140,6 +143,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             this.cardGeocherockmeas = cardGeocherockmeas;
             this.cardGeocheHMCmeas = cardGeocheHMCmeas;
             this.checkGeochegrmu = checkGeochegrmu;
+            this.cardRegionGeoWaSedNew = cardRegionGeoWaSedNew;
         }
         public void initial()
         {
@@ -178,6 +182,11 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 if (File.Exists(path + "\\TempCardGeocheHMCmeasu"))
                 {
                     TempCardGeocheHMCmeasu = JsonConvert.DeserializeObject<List<CardGeocheHMCmeas>>(File.ReadAllText(path + "\\TempCardGeocheHMCmeasu"));
+                }
+
+                if (File.Exists(path + "\\TempCardRegionGeoWaSedNew"))
+                {
+                    TempCardRegionGeoWaSedNew = JsonConvert.DeserializeObject<List<CardRegionGeoWaSedNew>>(File.ReadAllText(path + "\\TempCardRegionGeoWaSedNew"));
                 }
                 // The other pending lists are not null-checked. A file holding null would leave
                 // that list null and make Sampling throw when it reaches it.
@@ -271,15 +280,30 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             if (data != null)
             {
                 DeploymentSample DS = new DeploymentSample();
-                DS.Sample_id = data.Sample_id;
-                DS.orig_id = data.Orig_id;
-                DS.WorkareaName = data.Workarea_name;
-                DS.Abscissa = data.Abscissa;
-                DS.Ordinate = data.Ordinate;
+                if (data is CardRegionGeoWaSedNew gsas)
+                {
+                    // The GSAS card names these fields as mutual inspection's task reads them.
+                    DS.Sample_id = gsas.Sample_No;
+                    DS.orig_id = gsas.Normal_No;
+                    DS.WorkareaName = gsas.Project_Name;
+                    DS.Abscissa = gsas.Longitude;
+                    DS.Ordinate = gsas.Latitude;
+                    DS.Quadrangle_id = gsas.Code_250K;
+                    DS.Frame_name = gsas.Name_250K;
+                    DS.map5_code = gsas.Code_50K;
+                }
+                else
+                {
+                    DS.Sample_id = data.Sample_id;
+                    DS.orig_id = data.Orig_id;
+                    DS.WorkareaName = data.Workarea_name;
+                    DS.Abscissa = data.Abscissa;
+                    DS.Ordinate = data.Ordinate;
+                    DS.Quadrangle_id = data.Quadrangle_id;
+                    DS.Frame_name = data.Quadrangle_name;
+                }
                 DS.Sample_team = data.sample_team;
                 DS.Sampling_status = status;
-                DS.Quadrangle_id = data.Quadrangle_id;
-                DS.Frame_name = data.Quadrangle_name;
                 // A new task starts with an empty storage id, not received (0), and stored (1).
                 DS.storage_id = "";
                 DS.receive_status = 0;
@@ -394,7 +418,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                                 TempCardRegionGeoWaSed.Where(p => p.Sample_id.Equals(row.Sample_id)).ToList().ForEach(p =>
                                 {
                                     // data ends up as the last card committed for this row across
-                                    // all four card kinds. AddSample reads its fields dynamically
+                                    // all five card kinds. AddSample reads its fields dynamically
                                     // when no deployment task exists yet. If no card was
                                     // committed, data stays null and no task is created.
                                     data = p;
@@ -463,6 +487,23 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                                     }
                                     TempCardGeocheHMCmeasu.Remove(p);
                                 });
+                                TempCardRegionGeoWaSedNew.Where(p => p.Sample_No.Equals(row.Sample_id)).ToList().ForEach(p =>
+                                {
+                                    data = p;
+                                    p.Storage_time = DateTime.Now;
+                                    var a = cardRegionGeoWaSedNew.Get(pp => pp.Sample_No == p.Sample_No)?.FirstOrDefault();
+                                    if (a != null)
+                                    {
+                                        p.ID = a.ID;
+                                        cardRegionGeoWaSedNew.Update(p);
+                                    }
+                                    else
+                                    {
+                                        p.ID = Guid.NewGuid().ToString();
+                                        cardRegionGeoWaSedNew.Add(p);
+                                    }
+                                    TempCardRegionGeoWaSedNew.Remove(p);
+                                });
                             }
                         }
                         // Runs whether or not the row was judged reasonable: abolished or
@@ -511,7 +552,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 // 保存
 
                 string path = AppDomain.CurrentDomain.BaseDirectory;
-                // One serializer writes all six queue files, each overwritten in full (append
+                // One serializer writes all seven queue files, each overwritten in full (append
                 // false) with the current in-memory state. Null members are omitted, and initial
                 // reads these same file names back.
                 JsonSerializer serializer = new JsonSerializer();
@@ -558,6 +599,13 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                     using (JsonWriter writer = new JsonTextWriter(sw))
                     {
                         serializer.Serialize(writer, TempCardGeocheHMCmeasu);
+                    }
+                }
+                using (StreamWriter sw = new StreamWriter(path + "\\TempCardRegionGeoWaSedNew", false, Encoding.UTF8, 5030))
+                {
+                    using (JsonWriter writer = new JsonTextWriter(sw))
+                    {
+                        serializer.Serialize(writer, TempCardRegionGeoWaSedNew);
                     }
                 }
                 // The success message appears only if every database call and file write
