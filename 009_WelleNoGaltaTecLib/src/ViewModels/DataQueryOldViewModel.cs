@@ -410,12 +410,12 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
 								.Invoke(null, new object[] { generiObject }) as DataTable;
 							foreach (var property in euit.Value)
 							{
-								edited.Rows[0][property] = euit.Key.Row[property];
 								// Writes one edit record per changed column, naming the entity's
-								// Id property value, the column, the two values and the editing
-								// user.
-								editRecordService.Add(obj, (string)(obj.GetType().GetProperty("Id").GetValue(obj)), property,
+								// "ID" field value, the column, the two values and the editing
+								// user, before the edit is written over the old value.
+								editRecordService.Add(obj, (string)((dynamic)obj)["ID"], property,
 									 edited.Rows[0][property], euit.Key.Row[property], editUser.UserName);
+								edited.Rows[0][property] = euit.Key.Row[property];
 							}
 							// Converts the one-row table back into a typed List<T>, and passes it
 							// to the last public method named "Update" on the IService<T> resolved

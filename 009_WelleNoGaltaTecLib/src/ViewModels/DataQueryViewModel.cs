@@ -941,12 +941,13 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                                                   .MakeGenericMethod(originObj.GetType()).Invoke(null, new object[] { list }) as DataTable;
                     foreach (var col in edit.Value)
                     {
+                        // Records who changed which column of which record, before the edit is
+                        // written over the old value. The record id is the entity's "ID" field,
+                        // which every card type keeps.
+                        editRecordService.Add(originObj, (string)((dynamic)originObj)["ID"], col, dataTable.Rows[0][col], edit.Key.Row[col], editUser.UserName);
                         // The grid row's column names must match the model's property names for
                         // this indexer to find the column.
                         dataTable.Rows[0][col] = edit.Key.Row[col];
-                        // Records who changed which column of which record. The record id is read
-                        // dynamically, so the model needs an Id property that casts to string.
-                        editRecordService.Add(originObj, (string)((dynamic)originObj).Id, col, dataTable.Rows[0][col], edit.Key.Row[col], editUser.UserName);
                     }
                     // Converts the patched row back into a List<T> of the model type, which is
                     // what the typed service's Update expects.

@@ -413,7 +413,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                     .MakeGenericMethod(cardType).Invoke(null, new object[] { models, CultureInfo.InvariantCulture }) as DataTable;
                 // The id is captured before mapping, so every edit record below refers to the
                 // record's original id.
-                string id = currentEditCardModel.Id;
+                string id = currentEditCardModel["ID"];
                 foreach (var item in editHistory)
                 {
                     // Edited values are written under their grid field names. A field name that is
