@@ -127,8 +127,11 @@ namespace WelleNo.Plugin
             }
             #endregion
 
-            // The host is created after extra assemblies have run their startup classes, but with
-            // the provider already built before them.
+            // A startup class may ask for another provider (009's AddAspectIntercept), so the last
+            // choice is built again once they have run, and the host is created with it.
+            var lastProviderType = this.Plugins.LastOrDefault(p => typeof(IPluginProvider).IsAssignableFrom(p.ImplementationType))?.ImplementationType;
+            if (lastProviderType != pluginProvider.GetType())
+                this.Plugins.AddSingleton(pluginProvider = this.BuildProvider(lastProviderType));
             var host = new AppHost(pluginProvider);
             #region 主程序加载事件注入
             this.hostStartEvents.ForEach(p =>
