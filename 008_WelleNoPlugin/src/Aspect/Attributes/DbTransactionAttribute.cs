@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 namespace WelleNo.Plugin.Aspect.Attributes
 {
     /// <summary>
-    /// 声明数据库事务，在方法执行前开启事务，执行后提交事务
+    /// 声明数据库事务，在方法执行前开启事务，执行后提交事务（方法抛出异常时回滚）
     /// <para>使用该特性时,必须安装[WelleNo.Utility]包</para>
     /// </summary>
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = false, Inherited = true)]
@@ -36,7 +36,17 @@ namespace WelleNo.Plugin.Aspect.Attributes
             // that moment.
             dynamic defalutDb=dbHelperType.GetProperty("DefaultDb",BindingFlags.Static | BindingFlags.Public).GetValue(null);
             defalutDb.BeginTransaction();
-            invocation.Proceed();
+            try
+            {
+                invocation.Proceed();
+            }
+            catch
+            {
+                // A failed method leaves nothing of its writes behind.
+                defalutDb.Rollback();
+                Log($"[AOP][{invocation.TargetType}.{invocation.MethodInvocationTarget.Name}]回滚数据库事务");
+                throw;
+            }
             //处理异步任务情况
             if (invocation.ReturnValue is Task task&&!task.IsCompleted)
             {

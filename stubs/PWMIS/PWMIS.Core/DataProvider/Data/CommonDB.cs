@@ -1,5 +1,6 @@
 // Stand-in for PWMIS.DataProvider.Data.CommonDB of the PWMIS (PDF.NET SOD) ORM: runs SQL on the
-// provider's ADO.NET connection; each provider says how it quotes names, names parameters and pages.
+// provider's ADO.NET connection (between BeginTransaction and Commit/Rollback, on that transaction's
+// one connection); each provider says how it quotes names, names parameters and pages.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -18,6 +19,9 @@ namespace PWMIS.DataProvider.Data
 
         public abstract DBMSType CurrentDBMSType { get; }
 
+        private DbConnection transactionConnection;
+        private DbTransaction transaction;
+
         protected abstract DbConnection CreateConnection();
 
         /// <summary>
@@ -30,6 +34,67 @@ namespace PWMIS.DataProvider.Data
             return connection;
         }
 
+        /// <summary>
+        /// 开启事务：此后本对象的命令都在同一个连接和事务上执行，直到提交或回滚
+        /// </summary>
+        public void BeginTransaction()
+        {
+            var connection = GetDbConnection();
+            connection.Open();
+            transaction = connection.BeginTransaction();
+            transactionConnection = connection;
+        }
+
+        public void Commit()
+        {
+            EndTransaction(transaction.Commit);
+        }
+
+        public void Rollback()
+        {
+            EndTransaction(transaction.Rollback);
+        }
+
+        private void EndTransaction(Action end)
+        {
+            try
+            {
+                end();
+            }
+            finally
+            {
+                transactionConnection.Dispose();
+                transactionConnection = null;
+                transaction = null;
+            }
+        }
+
+        /// <summary>
+        /// 事务中为事务的连接，否则为一个新打开的连接（用后由 Release 关闭）
+        /// </summary>
+        private DbConnection OpenConnection()
+        {
+            if (transactionConnection != null)
+                return transactionConnection;
+            var connection = GetDbConnection();
+            try
+            {
+                connection.Open();
+                return connection;
+            }
+            catch
+            {
+                connection.Dispose();
+                throw;
+            }
+        }
+
+        private void Release(DbConnection connection)
+        {
+            if (connection != transactionConnection)
+                connection.Dispose();
+        }
+
         public int ExecuteNonQuery(string sql)
         {
             return ExecuteNonQuery(sql, null);
@@ -37,28 +102,34 @@ namespace PWMIS.DataProvider.Data
 
         public DataSet ExecuteDataSet(string sql)
         {
-            using (var connection = GetDbConnection())
-            using (var command = CreateCommand(connection, sql, null))
+            var connection = OpenConnection();
+            try
             {
-                connection.Open();
-                var ds = new DataSet();
-                using (var reader = command.ExecuteReader())
+                using (var command = CreateCommand(connection, sql, null))
                 {
-                    do
+                    var ds = new DataSet();
+                    using (var reader = command.ExecuteReader())
                     {
-                        var table = new DataTable();
-                        for (int i = 0; i < reader.FieldCount; i++)
-                            table.Columns.Add(reader.GetName(i), reader.GetFieldType(i) ?? typeof(object));
-                        var row = new object[reader.FieldCount];
-                        while (reader.Read())
+                        do
                         {
-                            reader.GetValues(row);
-                            table.Rows.Add(row);
-                        }
-                        ds.Tables.Add(table);
-                    } while (reader.NextResult());
+                            var table = new DataTable();
+                            for (int i = 0; i < reader.FieldCount; i++)
+                                table.Columns.Add(reader.GetName(i), reader.GetFieldType(i) ?? typeof(object));
+                            var row = new object[reader.FieldCount];
+                            while (reader.Read())
+                            {
+                                reader.GetValues(row);
+                                table.Rows.Add(row);
+                            }
+                            ds.Tables.Add(table);
+                        } while (reader.NextResult());
+                    }
+                    return ds;
                 }
-                return ds;
+            }
+            finally
+            {
+                Release(connection);
             }
         }
 
@@ -97,53 +168,61 @@ namespace PWMIS.DataProvider.Data
 
         internal int ExecuteNonQuery(string sql, List<KeyValuePair<string, object>> parameters)
         {
-            using (var connection = GetDbConnection())
-            using (var command = CreateCommand(connection, sql, parameters))
+            var connection = OpenConnection();
+            try
             {
-                connection.Open();
-                return command.ExecuteNonQuery();
+                using (var command = CreateCommand(connection, sql, parameters))
+                    return command.ExecuteNonQuery();
+            }
+            finally
+            {
+                Release(connection);
             }
         }
 
         internal IDataReader ExecuteReader(string sql, List<KeyValuePair<string, object>> parameters)
         {
-            var connection = GetDbConnection();
+            var connection = OpenConnection();
             try
             {
-                connection.Open();
-                return CreateCommand(connection, sql, parameters).ExecuteReader(CommandBehavior.CloseConnection);
+                // The transaction's connection stays open for the commands after this reader.
+                return CreateCommand(connection, sql, parameters).ExecuteReader(connection == transactionConnection ? CommandBehavior.Default : CommandBehavior.CloseConnection);
             }
             catch
             {
-                connection.Dispose();
+                Release(connection);
                 throw;
             }
         }
 
         /// <summary>
-        /// 在一个事务里执行多条语句，返回受影响的总行数
+        /// 在一个事务里执行多条语句，返回受影响的总行数；已开启事务时在该事务里执行，由其提交或回滚
         /// </summary>
         internal int ExecuteBatch(List<KeyValuePair<string, List<KeyValuePair<string, object>>>> commands)
         {
             if (commands.Count == 0)
                 return 0;
-            using (var connection = GetDbConnection())
+            var connection = OpenConnection();
+            var batch = connection == transactionConnection ? null : connection.BeginTransaction();
+            try
             {
-                connection.Open();
-                using (var transaction = connection.BeginTransaction())
+                int count = 0;
+                foreach (var item in commands)
                 {
-                    int count = 0;
-                    foreach (var item in commands)
+                    using (var command = CreateCommand(connection, item.Key, item.Value))
                     {
-                        using (var command = CreateCommand(connection, item.Key, item.Value))
-                        {
-                            command.Transaction = transaction;
-                            count += command.ExecuteNonQuery();
-                        }
+                        if (batch != null)
+                            command.Transaction = batch;
+                        count += command.ExecuteNonQuery();
                     }
-                    transaction.Commit();
-                    return count;
                 }
+                batch?.Commit();
+                return count;
+            }
+            finally
+            {
+                batch?.Dispose();
+                Release(connection);
             }
         }
 
@@ -151,6 +230,8 @@ namespace PWMIS.DataProvider.Data
         {
             var command = connection.CreateCommand();
             command.CommandText = sql;
+            if (connection == transactionConnection)
+                command.Transaction = transaction;
             if (parameters != null)
             {
                 foreach (var p in parameters)
