@@ -29,9 +29,9 @@ namespace WelleNo.Tests.GaltaTec
                 foreach (var entity in new[] { typeof(PrjBookmark), typeof(SysUserinfo), typeof(UserInfo) }.SelectMany(Entities))
                 {
                     var columns = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-                    using (var reader = new SQLiteCommand($"PRAGMA table_info(\"{entity.TableName}\")", db).ExecuteReader())
+                    using (var reader = new SQLiteCommand($"PRAGMA table_info(\"{entity.GetTableName()}\")", db).ExecuteReader())
                         while (reader.Read()) columns.Add(reader.GetString(1));
-                    missing.AddRange(entity.PropertyNames.Where(c => !columns.Contains(c.Trim())).Select(c => entity.TableName + "." + c));
+                    missing.AddRange(entity.PropertyNames.Where(c => !columns.Contains(c.Trim())).Select(c => entity.GetTableName() + "." + c));
                 }
                 Assert.Empty(missing);
             }

@@ -22,11 +22,13 @@ namespace PWMIS.DataMap.Entity
         [NonSerialized]
         private OQL boundOql;
 
-        public string TableName { get; set; }
+        // Set by the entity classes; not public, so that code listing an entity's public properties
+        // (exports, grids) sees only its fields. GetTableName() gives the table name.
+        protected internal string TableName { get; set; }
 
-        public string Schema { get; set; }
+        protected internal string Schema { get; set; }
 
-        public EntityMapType EntityMap { get; set; }
+        protected internal EntityMapType EntityMap { get; set; }
 
         public List<string> PrimaryKeys { get; } = new List<string>();
 
