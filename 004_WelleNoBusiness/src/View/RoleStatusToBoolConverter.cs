@@ -6,7 +6,7 @@ namespace WelleNo.Business.View
 {
     /// <summary>
     /// Status 0 is the only value shown as false, and null or any other code shows true.
-    /// ConvertBack returns 1 or 0 as an int.
+    /// ConvertBack returns "1" or "0", the text RoleModel.RoleStatus takes.
     /// </summary>
     internal class RoleStatusToBoolConverter : IValueConverter
     {
@@ -24,7 +24,7 @@ namespace WelleNo.Business.View
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return (bool)value ? 1 : 0;
+            return (bool)value ? "1" : "0";
         }
     }
 }

@@ -75,7 +75,8 @@ namespace WelleNo.Business.ViewModel
             // Role is always a fresh copy, so edits made in the dialog reach originalRole only
             // when Save is pressed. New roles start as disabled administrator roles.
             Role = new RoleModel();
-            Role.RoleStatus = "禁用";
+            // Set on the row itself: RoleStatus ignores "0" while the unset status already reads 0.
+            Role.Roleinfo.Status = 0;
             Role.RoleType = "管理员角色";
             if (model != null)
             {
