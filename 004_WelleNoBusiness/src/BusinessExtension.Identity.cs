@@ -63,7 +63,11 @@ namespace WelleNo.Business
 
                     if (controlItem != null)
                     {
-                        var code = controlItem.Id + "#" + controlItem.Description;
+                        // Cut as the role-permission page stores it and SystemLoader.EditControlItem
+                        // finds it: the characters before the one that brings the weight (3 above 128,
+                        // else 1) to 36.
+                        var weight = 0;
+                        var code = new string((controlItem.Id + "#" + controlItem.Description).TakeWhile(c => (weight += c <= 128 ? 1 : 3) < 36).ToArray());
                         //#1 查询该模块下有没有该控件权限分配设置
 
                         var value = SystemLoader.CurrentUserAuthorizeinfo.FirstOrDefault(prop => prop.Authrelid == code);

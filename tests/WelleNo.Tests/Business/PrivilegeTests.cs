@@ -9,8 +9,8 @@ using Xunit;
 
 namespace WelleNo.Tests.Business
 {
-    // AddUserIdentity also registers the WPF pages, so under Mono its middleware cannot be built; the roles
-    // and authorisations it reads are checked here through the services it calls.
+    // The roles and authorisations that AddUserIdentity's middleware reads, checked through the services it
+    // calls (PrivilegeKeyTests runs the middleware itself).
     [Collection("DbHelper.DbInfo")]
     public class PrivilegeTests
     {
