@@ -94,9 +94,9 @@ namespace WelleNo.Document
                         Source = fileFullPath
                     };
 
-                    // The DocumentSaved handler sees every attempt, with Error set on failure.
-                    // Saving repeats only while the handler sets ReTry and the last attempt
-                    // failed, so a handler that always asks to retry keeps this loop running.
+                    // DocumentSaved follows a successful save, ErrorOccurred a failed one. Saving
+                    // repeats while the ErrorOccurred handler sets ReTry, so a handler that always
+                    // asks to retry keeps this loop running; a failure left standing is thrown.
                     do
                     {
                         try
@@ -119,10 +119,15 @@ namespace WelleNo.Document
                         catch (Exception ex)
                         {
                             args.Error = ex;
-                            Options?.DocumentSaved?.Invoke(workbook, args);
+                            args.ReTry = false;
+                            Options?.ErrorOccurred?.Invoke(workbook, args);
                         }
 
                     } while (args.ReTry && args.Error != null);
+                    if (args.Error != null)
+                    {
+                        throw args.Error;
+                    }
                 });
         }
 

@@ -366,8 +366,9 @@ internal class DevExpressWordDocumentProcessor<T> : DocumentProcessorBase<T>
             {
                 Options?.DocumentProcessed?.Invoke(documentServer, new() { CurrentState = DocumentProcessorType.Write, Source = fileFullPath });
                 DocumentProcessEventArgs eventArgs = new() { CurrentState = DocumentProcessorType.Write, Source = fileFullPath };
-                // A save is repeated while a DocumentSaved handler sets ReTry and the last attempt
-                // failed.
+                // DocumentSaved follows a successful save, ErrorOccurred a failed one; a save is
+                // repeated while the ErrorOccurred handler sets ReTry, and a failure left standing
+                // is thrown.
                 do
                 {
                     try
@@ -401,9 +402,14 @@ internal class DevExpressWordDocumentProcessor<T> : DocumentProcessorBase<T>
                     catch (Exception e)
                     {
                         eventArgs.Error = e;
-                        Options?.DocumentSaved?.Invoke(documentServer, eventArgs);
+                        eventArgs.ReTry = false;
+                        Options?.ErrorOccurred?.Invoke(documentServer, eventArgs);
                     }
                 } while (eventArgs.ReTry && eventArgs.Error != null);
+                if (eventArgs.Error != null)
+                {
+                    throw eventArgs.Error;
+                }
             });
     }
 

@@ -85,6 +85,24 @@ namespace WelleNo.Tests.Document
         }
 
         [WpfFact]
+        public void FailedSaveAsksErrorOccurredAndRetriesOnItsAnswer()
+        {
+            // The target is held open, as Excel holds a file; the handler closes it and asks to retry, as 009's prompt does.
+            var file = DocumentTestHost.TempFile("open.xlsx");
+            var holder = File.Create(file);
+            var asked = new List<string>();
+            var options = DocumentOptions.CreateNew(o => o.ErrorOccurred = (s, e) => { asked.Add((string)e.Source); holder.Dispose(); e.ReTry = true; });
+
+            Assert.True(Builder<List<Sample>>().SetTemplate(".xlsx").SetOptions(options).FillData(new List<Sample> { new Sample { Code = "S1" } }).Build().WriteAsync(file).Result);
+
+            Assert.Equal(new[] { file }, asked);
+            using (var stream = File.OpenRead(file))
+            {
+                Assert.Equal("S1", Text(new XSSFWorkbook(stream).GetSheetAt(0), 2, 0));
+            }
+        }
+
+        [WpfFact]
         public void UnsupportedExtensionFailsWithTheBuildersMessage()
         {
             var error = Assert.Throws<InvalidOperationException>(() => Builder<Sample>().SetTemplate("report.txt").Build());
