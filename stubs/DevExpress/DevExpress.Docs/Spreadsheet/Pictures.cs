@@ -21,6 +21,8 @@ namespace DevExpress.Spreadsheet
         internal Worksheet Worksheet { get; }
         internal int Row { get; set; }
         internal int Column { get; set; }
+        /// <summary>Written into the workbook's kept NPOI workbook, so a later save leaves it there.</summary>
+        internal bool Kept { get; set; }
 
         internal abstract double WidthInPoints { get; }
         internal abstract double HeightInPoints { get; }

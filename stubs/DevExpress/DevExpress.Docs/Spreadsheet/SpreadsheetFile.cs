@@ -1,5 +1,7 @@
 // Part of the stand-in for the DevExpress Spreadsheet document server: reads and writes the in-memory
-// workbook as .xlsx/.xls through NPOI, and as .csv (first sheet, UTF-8) by hand.
+// workbook as .xlsx/.xls through NPOI, and as .csv (first sheet, UTF-8) by hand. A loaded .xlsx/.xls saved
+// in its own format is written into: only the cells, sizes, merges, panes, pictures and charts the code
+// changed or added are set, so formulas, dates, number formats, pictures and charts of the file stay.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -27,67 +29,128 @@ namespace DevExpress.Spreadsheet
                 return;
             }
 
-            IWorkbook book = format == DocumentFormat.Xls ? new HSSFWorkbook() : (IWorkbook)new XSSFWorkbook();
+            // The loaded workbook is written into when saved in its own format; otherwise a new one is built.
+            var kept = format == DocumentFormat.Xls ? workbook.Book is HSSFWorkbook : workbook.Book is XSSFWorkbook;
+            var book = kept ? workbook.Book : format == DocumentFormat.Xls ? new HSSFWorkbook() : (IWorkbook)new XSSFWorkbook();
+            for (int i = book.NumberOfSheets - 1; i >= 0; i--)
+            {
+                if (!workbook.Worksheets.Any(s => s.Source == book.GetSheetAt(i)))
+                {
+                    book.RemoveSheetAt(i);
+                }
+            }
             var styles = new Dictionary<string, ICellStyle>();
+            var defaultKey = new CellFormat().Key;
             foreach (var sheet in workbook.Worksheets)
             {
-                var target = book.CreateSheet(sheet.Name);
+                var target = kept && sheet.Source != null ? sheet.Source : book.CreateSheet(sheet.Name);
+                if (kept)
+                {
+                    sheet.Source = target;
+                    book.SetSheetName(book.GetSheetIndex(target), sheet.Name);
+                    book.SetSheetOrder(sheet.Name, sheet.Index);
+                    // Formulas over written cells are computed again when the file is opened.
+                    target.ForceFormulaRecalculation = true;
+                }
                 foreach (var pair in sheet.CellData.OrderBy(p => p.Key.Row).ThenBy(p => p.Key.Column))
                 {
-                    var row = target.GetRow(pair.Key.Row) ?? target.CreateRow(pair.Key.Row);
-                    var cell = row.CreateCell(pair.Key.Column);
-                    switch (pair.Value.Value.Raw)
+                    // A cell the kept file holds as it was loaded (or last written) is left as it is.
+                    var data = pair.Value;
+                    var inFile = kept && data.Kept != null;
+                    var newValue = inFile ? !Equals(data.Value.Raw, data.Kept.Raw) : !data.Value.IsEmpty;
+                    var newFormat = data.Format.Key != (inFile ? data.KeptFormat : defaultKey);
+                    if (!newValue && !newFormat)
                     {
-                        case double d:
-                            cell.SetCellValue(d);
-                            break;
-                        case bool b:
-                            cell.SetCellValue(b);
-                            break;
-                        case string s:
-                            cell.SetCellValue(s);
-                            break;
+                        continue;
                     }
-                    var key = pair.Value.Format.Key;
-                    if (key != new CellFormat().Key)
+                    var row = target.GetRow(pair.Key.Row) ?? target.CreateRow(pair.Key.Row);
+                    var cell = row.GetCell(pair.Key.Column) ?? row.CreateCell(pair.Key.Column);
+                    if (newValue)
                     {
+                        cell.SetBlank();
+                        switch (data.Value.Raw)
+                        {
+                            case double d:
+                                cell.SetCellValue(d);
+                                break;
+                            case bool b:
+                                cell.SetCellValue(b);
+                                break;
+                            case string s:
+                                cell.SetCellValue(s);
+                                break;
+                        }
+                    }
+                    if (newFormat)
+                    {
+                        // A cell of the file keeps its number format: the new style starts from its own.
+                        var basis = inFile ? cell.CellStyle : null;
+                        var key = data.Format.Key + "|" + basis?.Index;
                         if (!styles.TryGetValue(key, out var style))
                         {
-                            styles[key] = style = CreateStyle(book, pair.Value.Format);
+                            styles[key] = style = CreateStyle(book, data.Format, basis);
                         }
                         cell.CellStyle = style;
+                    }
+                    if (kept)
+                    {
+                        data.Kept = data.Value;
+                        data.KeptFormat = data.Format.Key;
                     }
                 }
                 foreach (var height in sheet.RowHeights)
                 {
-                    (target.GetRow(height.Key) ?? target.CreateRow(height.Key)).HeightInPoints = (float)height.Value;
+                    var row = target.GetRow(height.Key) ?? target.CreateRow(height.Key);
+                    if (Math.Abs(row.HeightInPoints - height.Value) > 0.01)
+                    {
+                        row.HeightInPoints = (float)height.Value;
+                    }
                 }
                 foreach (var width in sheet.ColumnWidths)
                 {
-                    target.SetColumnWidth(width.Key, (int)Math.Min(255 * 256, width.Value / Worksheet.PointsPerCharacter * 256));
+                    var units = (int)Math.Min(255 * 256, width.Value / Worksheet.PointsPerCharacter * 256);
+                    if (Math.Abs(target.GetColumnWidth(width.Key) - units) >= 1)
+                    {
+                        target.SetColumnWidth(width.Key, units);
+                    }
                 }
-                foreach (var merge in sheet.Merges.Where(m => m.Top != m.Bottom || m.Left != m.Right))
+                var merges = sheet.Merges.Where(m => m.Top != m.Bottom || m.Left != m.Right).ToList();
+                for (int i = target.NumMergedRegions - 1; i >= 0; i--)
+                {
+                    var merge = target.GetMergedRegion(i);
+                    if (!merges.Remove(new CellArea(merge.FirstRow, merge.FirstColumn, merge.LastRow, merge.LastColumn)))
+                    {
+                        target.RemoveMergedRegion(i);
+                    }
+                }
+                foreach (var merge in merges)
                 {
                     target.AddMergedRegion(new CellRangeAddress(merge.Top, merge.Bottom, merge.Left, merge.Right));
                 }
-                if (sheet.FrozenRows > 0 || sheet.FrozenColumns > 0)
+                var pane = target.PaneInformation;
+                var frozen = pane != null && pane.IsFreezePane() ? (pane.HorizontalSplitPosition, pane.VerticalSplitPosition) : (0, 0);
+                if (frozen != (sheet.FrozenRows, sheet.FrozenColumns))
                 {
                     target.CreateFreezePane(sheet.FrozenColumns, sheet.FrozenRows);
                 }
-                if (sheet.Pictures.Any() || sheet.Charts.Any())
+                var pictures = sheet.Pictures.Where(p => !kept || !p.Kept).ToList();
+                var charts = sheet.Charts.Where(c => !kept || !c.Kept).ToList();
+                if (pictures.Count > 0 || charts.Count > 0)
                 {
-                    var drawing = target.CreateDrawingPatriarch();
-                    foreach (var picture in sheet.Pictures)
+                    var drawing = target.DrawingPatriarch ?? target.CreateDrawingPatriarch();
+                    foreach (var picture in pictures)
                     {
                         var anchor = book.GetCreationHelper().CreateClientAnchor();
                         anchor.Col1 = picture.Column;
                         anchor.Row1 = picture.Row;
                         var index = book.AddPicture(picture.Data, PictureTypeOf(picture.Data));
                         drawing.CreatePicture(anchor, index).Resize(picture.Width / picture.NaturalWidth, picture.Height / picture.NaturalHeight);
+                        picture.Kept = kept;
                     }
-                    foreach (var chart in sheet.Charts)
+                    foreach (var chart in charts)
                     {
                         WriteChart((XSSFSheet)(target as XSSFSheet ?? throw new NotSupportedException("NPOI writes charts to .xlsx files only, not to .xls.")), (XSSFDrawing)drawing, chart);
+                        chart.Kept = kept;
                     }
                 }
             }
@@ -133,9 +196,13 @@ namespace DevExpress.Spreadsheet
             }
         }
 
-        private static ICellStyle CreateStyle(IWorkbook book, CellFormat format)
+        private static ICellStyle CreateStyle(IWorkbook book, CellFormat format, ICellStyle basis)
         {
             var style = book.CreateCellStyle();
+            if (basis != null)
+            {
+                style.CloneStyleFrom(basis);
+            }
             style.Alignment = (HorizontalAlignment)Enum.Parse(typeof(HorizontalAlignment), format.Horizontal == SpreadsheetHorizontalAlignment.CenterContinuous ? "CenterSelection" : format.Horizontal.ToString());
             style.VerticalAlignment = (VerticalAlignment)Enum.Parse(typeof(VerticalAlignment), format.Vertical.ToString());
             var font = book.CreateFont();
@@ -214,10 +281,12 @@ namespace DevExpress.Spreadsheet
             {
                 book = WorkbookFactory.Create(stream);
             }
+            workbook.Book = book;
             for (int i = 0; i < book.NumberOfSheets; i++)
             {
                 var source = book.GetSheetAt(i);
                 var sheet = workbook.Worksheets.Add(source.SheetName);
+                sheet.Source = source;
                 var lastColumn = 0;
                 for (int r = source.FirstRowNum; r <= source.LastRowNum; r++)
                 {
@@ -240,6 +309,8 @@ namespace DevExpress.Spreadsheet
                         var data = sheet.Data(cell.RowIndex, cell.ColumnIndex);
                         data.Value = value;
                         ReadFormat(book, cell.CellStyle, data.Format);
+                        data.Kept = value;
+                        data.KeptFormat = data.Format.Key;
                         lastColumn = Math.Max(lastColumn, cell.ColumnIndex);
                     }
                 }

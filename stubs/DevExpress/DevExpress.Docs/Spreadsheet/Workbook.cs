@@ -1,11 +1,13 @@
 // Stand-in for DevExpress.Spreadsheet.Workbook, DocumentFormat and WorksheetCollection (DevExpress Document
-// Server): an in-memory workbook that loads and saves .xlsx/.xls through NPOI and .csv by hand.
+// Server): an in-memory workbook that loads and saves .xlsx/.xls through NPOI and .csv by hand; a loaded
+// .xlsx/.xls is kept and saving writes the cells into it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using NPOI.SS.UserModel;
 
 namespace DevExpress.Spreadsheet
 {
@@ -28,9 +30,13 @@ namespace DevExpress.Spreadsheet
 
         public WorksheetCollection Worksheets { get; }
 
+        /// <summary>The loaded NPOI workbook, which saving in its own format writes into; null for a new one.</summary>
+        internal IWorkbook Book;
+
         /// <summary>Starts over with one empty sheet named Sheet1.</summary>
         public void CreateNewDocument()
         {
+            Book = null;
             Worksheets.Clear();
             Worksheets.Add();
         }
@@ -39,6 +45,7 @@ namespace DevExpress.Spreadsheet
 
         public void LoadDocument(string fileName, DocumentFormat format)
         {
+            Book = null;
             Worksheets.Clear();
             SpreadsheetFile.Load(this, fileName, format);
             if (Worksheets.Count == 0)

@@ -1,10 +1,12 @@
 // Stand-in for DevExpress.Spreadsheet.Worksheet and its cell, row, column and range collections
 // (DevExpress Document Server): cells, merges, sizes and frozen panes kept in memory; sizes are in points.
+// A loaded sheet keeps its NPOI sheet, and inserted rows and columns shift that too.
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using DevExpress.Spreadsheet.Charts;
+using NPOI.SS.UserModel;
 
 namespace DevExpress.Spreadsheet
 {
@@ -16,6 +18,8 @@ namespace DevExpress.Spreadsheet
         internal Dictionary<int, double> ColumnWidths = new Dictionary<int, double>();
         internal List<CellArea> Merges = new List<CellArea>();
         internal int FrozenRows, FrozenColumns;
+        /// <summary>The sheet of the workbook's kept NPOI workbook that this one was loaded from (or written to).</summary>
+        internal ISheet Source;
         private string name;
 
         internal Worksheet(Workbook workbook)
@@ -109,6 +113,34 @@ namespace DevExpress.Spreadsheet
         internal void Shift(int index, bool rows)
         {
             int Move(int i) => i >= index ? i + 1 : i;
+            if (Source != null && rows && index <= Source.LastRowNum)
+            {
+                Source.ShiftRows(index, Source.LastRowNum, 1);
+            }
+            else if (Source != null && !rows)
+            {
+                // NPOI shifts the columns of an .xlsx sheet (formulas too); an .xls sheet's cells are copied one by one.
+                var sheetRows = Enumerable.Range(0, Source.LastRowNum + 1).Select(Source.GetRow).Where(r => r != null).ToList();
+                var lastColumn = sheetRows.Select(r => r.LastCellNum - 1).DefaultIfEmpty(-1).Max();
+                if (Source is NPOI.XSSF.UserModel.XSSFSheet xssf && index <= lastColumn)
+                {
+                    xssf.ShiftColumns(index, lastColumn, 1);
+                }
+                else
+                {
+                    foreach (var row in sheetRows)
+                    {
+                        for (int c = row.LastCellNum - 1; c >= index; c--)
+                        {
+                            if (row.GetCell(c) is ICell cell)
+                            {
+                                NPOI.SS.Util.CellUtil.CopyCell(row, c, c + 1);
+                                row.RemoveCell(cell);
+                            }
+                        }
+                    }
+                }
+            }
             CellData = CellData.ToDictionary(p => rows ? (Move(p.Key.Row), p.Key.Column) : (p.Key.Row, Move(p.Key.Column)), p => p.Value);
             if (rows)
             {
@@ -160,6 +192,9 @@ namespace DevExpress.Spreadsheet
     {
         public CellValue Value = CellValue.Empty;
         public CellFormat Format = new CellFormat();
+        /// <summary>The value and format key the kept NPOI cell holds (as loaded or last written); null where it holds none.</summary>
+        public CellValue Kept;
+        public string KeptFormat;
     }
 
     /// <summary>The whole sheet as a range, with cell lookups by index or by A1 reference.</summary>
