@@ -1,8 +1,18 @@
-// Stand-in for DevExpress.Xpf.Docking and DevExpress.Xpf.Layout.Core (DevExpress WPF dock layout): the dock
-// manager, layout groups and panels as plain WPF elements; docking adds the item to the target group.
+// Stand-in for DevExpress.Xpf.Docking and DevExpress.Xpf.Layout.Core (DevExpress WPF dock layout): the dock manager
+// shows its LayoutRoot; a LayoutGroup lays its shown items out in a WPF Grid, side by side (Horizontal) or one under
+// another, each in a column or row of its ItemWidth or ItemHeight, with a GridSplitter between them whose drag is
+// written back to the sizes; a LayoutPanel shows a caption bar (Caption, a close button while AllowClose) above its
+// Content, and closing it (Closed, CloseCommand) takes it out of its group until Closed is false again; a
+// TabbedGroup or DocumentGroup shows its items as the tabs of a WPF TabControl whose selection is SelectedTabIndex
+// both ways and raises SelectedItemChanged. Docking adds the item to the target group.
+using System.Collections;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
+using System.Windows.Media;
+using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Layout.Core;
 
 namespace DevExpress.Xpf.Layout.Core
@@ -60,7 +70,56 @@ namespace DevExpress.Xpf.Docking
         public static readonly DependencyProperty ShowCaptionProperty = DependencyProperty.Register(nameof(ShowCaption), typeof(bool), typeof(BaseLayoutItem), new PropertyMetadata(true));
         public bool ShowCaption { get => (bool)GetValue(ShowCaptionProperty); set => SetValue(ShowCaptionProperty, value); }
 
-        public LayoutGroup Parent { get; internal set; }
+        private LayoutGroup parent;
+        private UIElement view;
+
+        public LayoutGroup Parent
+        {
+            get => parent;
+            internal set
+            {
+                parent = value;
+                OnLayoutChanged();
+            }
+        }
+
+        /// <summary>The element that shows the item, built by each kind of item; the item's only visual child.</summary>
+        internal UIElement View
+        {
+            get => view;
+            set
+            {
+                if (view != null)
+                {
+                    RemoveVisualChild(view);
+                    RemoveLogicalChild(view);
+                }
+                view = value;
+                AddVisualChild(view);
+                AddLogicalChild(view);
+                InvalidateMeasure();
+            }
+        }
+
+        protected override int VisualChildrenCount => view == null ? 0 : 1;
+
+        protected override Visual GetVisualChild(int index) => view;
+
+        protected override IEnumerator LogicalChildren => (view == null ? new object[0] : new object[] { view }).GetEnumerator();
+
+        /// <summary>The group lays its items out again when one is hidden or shown or sized anew.</summary>
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            if (e.Property == VisibilityProperty || e.Property == ItemWidthProperty || e.Property == ItemHeightProperty)
+                Parent?.Relayout();
+            else if (e.Property == ShowCaptionProperty)
+                OnLayoutChanged();
+        }
+
+        internal virtual void OnLayoutChanged()
+        {
+        }
     }
 
     public class ContentItem : BaseLayoutItem
@@ -72,27 +131,158 @@ namespace DevExpress.Xpf.Docking
 
     public class LayoutPanel : ContentItem
     {
+        public static readonly DependencyProperty ClosedProperty = DependencyProperty.Register(nameof(Closed), typeof(bool), typeof(LayoutPanel), new PropertyMetadata(false,
+            (d, e) => ((LayoutPanel)d).Parent?.Relayout()));
+
+        private readonly Border captionBar;
+
+        public LayoutPanel()
+        {
+            var caption = new ContentPresenter { VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(4, 2, 4, 2) };
+            caption.SetBinding(ContentPresenter.ContentProperty, BarLinks.Bind(this, CaptionProperty));
+            var close = new Button { Content = "\u2715", Padding = new Thickness(4, 0, 4, 0), Margin = new Thickness(2), Background = Brushes.Transparent, BorderThickness = new Thickness(0) };
+            close.SetBinding(VisibilityProperty, BarLinks.Multi(this, v => v[0] as bool? == false ? Visibility.Collapsed : Visibility.Visible, AllowCloseProperty));
+            close.Click += (s, e) => Closed = true;
+            var bar = new DockPanel();
+            DockPanel.SetDock(close, Dock.Right);
+            bar.Children.Add(close);
+            bar.Children.Add(caption);
+            captionBar = new Border { Child = bar, Background = SystemColors.ControlBrush, BorderBrush = SystemColors.ControlDarkBrush, BorderThickness = new Thickness(0, 0, 0, 1) };
+            var content = new ContentPresenter();
+            content.SetBinding(ContentPresenter.ContentProperty, BarLinks.Bind(this, ContentProperty));
+            var root = new DockPanel();
+            DockPanel.SetDock(captionBar, Dock.Top);
+            root.Children.Add(captionBar);
+            root.Children.Add(content);
+            View = root;
+        }
+
         /// <summary>Whether the panel is closed (hidden from the dock layout); the manager shows it again when set to false.</summary>
-        public bool Closed { get; set; }
+        public bool Closed { get => (bool)GetValue(ClosedProperty); set => SetValue(ClosedProperty, value); }
 
         /// <summary>Closes the panel.</summary>
         public System.Windows.Input.ICommand CloseCommand => new DevExpress.Mvvm.DelegateCommand(() => Closed = true);
+
+        /// <summary>The caption bar shows while ShowCaption is on, except in a tabbed group, whose tab shows the caption.</summary>
+        internal override void OnLayoutChanged()
+        {
+            captionBar.Visibility = ShowCaption && !(Parent is TabbedGroup) ? Visibility.Visible : Visibility.Collapsed;
+        }
     }
 
     [System.Windows.Markup.ContentProperty(nameof(Items))]
     public class LayoutGroup : BaseLayoutItem
     {
-        public static readonly DependencyProperty OrientationProperty = DependencyProperty.Register(nameof(Orientation), typeof(Orientation), typeof(LayoutGroup), new PropertyMetadata(Orientation.Horizontal));
+        public static readonly DependencyProperty OrientationProperty = DependencyProperty.Register(nameof(Orientation), typeof(Orientation), typeof(LayoutGroup), new PropertyMetadata(Orientation.Horizontal,
+            (d, e) => ((LayoutGroup)d).Relayout()));
+
+        private readonly System.Windows.Controls.Grid grid = new System.Windows.Controls.Grid();
+        private bool keepLayout;
+
+        public LayoutGroup()
+        {
+            Items.CollectionChanged += (s, e) =>
+            {
+                foreach (BaseLayoutItem item in e.OldItems ?? new BaseLayoutItem[0])
+                {
+                    if (item.Parent == this)
+                        item.Parent = null;
+                }
+                foreach (BaseLayoutItem item in e.NewItems ?? new BaseLayoutItem[0])
+                {
+                    item.Parent = this;
+                }
+                Relayout();
+            };
+            View = grid;
+        }
 
         public Orientation Orientation { get => (Orientation)GetValue(OrientationProperty); set => SetValue(OrientationProperty, value); }
 
         public ObservableCollection<BaseLayoutItem> Items { get; } = new ObservableCollection<BaseLayoutItem>();
+
+        /// <summary>
+        /// Puts each shown item (not collapsed, not a closed panel) in a column of its ItemWidth (Horizontal) or a row
+        /// of its ItemHeight, with a splitter between neighbours; a finished drag keeps the new sizes in the items.
+        /// </summary>
+        internal virtual void Relayout()
+        {
+            if (keepLayout)
+                return;
+            var horizontal = Orientation == Orientation.Horizontal;
+            grid.Children.Clear();
+            grid.ColumnDefinitions.Clear();
+            grid.RowDefinitions.Clear();
+            foreach (var item in Items)
+            {
+                if (item.Visibility == Visibility.Collapsed || (item as LayoutPanel)?.Closed == true)
+                    continue;
+                if (grid.Children.Count > 0)
+                {
+                    var splitter = new GridSplitter { ResizeBehavior = GridResizeBehavior.PreviousAndNext, HorizontalAlignment = HorizontalAlignment.Stretch, VerticalAlignment = VerticalAlignment.Stretch };
+                    if (horizontal)
+                        splitter.Width = 5;
+                    else
+                        splitter.Height = 5;
+                    splitter.DragCompleted += (s, e) => KeepSizes(horizontal);
+                    AddCell(splitter, GridLength.Auto, horizontal);
+                }
+                AddCell(item, horizontal ? item.ItemWidth : item.ItemHeight, horizontal);
+            }
+        }
+
+        private void AddCell(UIElement element, GridLength size, bool horizontal)
+        {
+            if (horizontal)
+            {
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = size });
+                System.Windows.Controls.Grid.SetColumn(element, grid.ColumnDefinitions.Count - 1);
+            }
+            else
+            {
+                grid.RowDefinitions.Add(new RowDefinition { Height = size });
+                System.Windows.Controls.Grid.SetRow(element, grid.RowDefinitions.Count - 1);
+            }
+            grid.Children.Add(element);
+        }
+
+        private void KeepSizes(bool horizontal)
+        {
+            keepLayout = true;
+            foreach (var item in Items)
+            {
+                if (item.Parent == this && VisualTreeHelper.GetParent(item) == grid)
+                {
+                    if (horizontal)
+                        item.ItemWidth = grid.ColumnDefinitions[System.Windows.Controls.Grid.GetColumn(item)].Width;
+                    else
+                        item.ItemHeight = grid.RowDefinitions[System.Windows.Controls.Grid.GetRow(item)].Height;
+                }
+            }
+            keepLayout = false;
+        }
     }
 
     public class TabbedGroup : LayoutGroup
     {
         public static readonly DependencyProperty SelectedTabIndexProperty = DependencyProperty.Register(nameof(SelectedTabIndex), typeof(int), typeof(TabbedGroup), new PropertyMetadata(-1,
             (d, e) => ((TabbedGroup)d).SelectedItemChanged?.Invoke(d, new Base.SelectedItemChangedEventArgs(((TabbedGroup)d).ItemAt((int)e.OldValue), ((TabbedGroup)d).SelectedItem))));
+
+        /// <summary>One tab per item: the header is its TabCaption or Caption, hidden with the item or when the panel is closed.</summary>
+        public TabbedGroup()
+        {
+            var tabs = new TabControl();
+            tabs.SetBinding(Selector.SelectedIndexProperty, BarLinks.Bind(this, SelectedTabIndexProperty, BindingMode.TwoWay));
+            BarLinks.Sync(tabs.Items, Items, item =>
+            {
+                var tab = new TabItem { Content = item };
+                tab.SetBinding(HeaderedContentControl.HeaderProperty, BarLinks.Multi(item, v => v[0] ?? v[1], TabCaptionProperty, CaptionProperty));
+                tab.SetBinding(VisibilityProperty, BarLinks.Multi(item, v => (v[0] as Visibility? ?? Visibility.Visible) == Visibility.Visible && v[1] as bool? != true ? Visibility.Visible : Visibility.Collapsed,
+                    VisibilityProperty, LayoutPanel.ClosedProperty));
+                return tab;
+            }, tab => ((TabItem)tab).Content = null);
+            View = tabs;
+        }
 
         public int SelectedTabIndex { get => (int)GetValue(SelectedTabIndexProperty); set => SetValue(SelectedTabIndexProperty, value); }
 
@@ -106,6 +296,11 @@ namespace DevExpress.Xpf.Docking
         {
             Items.Add(item);
             item.Parent = this;
+        }
+
+        /// <summary>The tabs follow the items themselves.</summary>
+        internal override void Relayout()
+        {
         }
 
         private BaseLayoutItem ItemAt(int index) => index >= 0 && index < Items.Count ? Items[index] : null;
@@ -139,10 +334,12 @@ namespace DevExpress.Xpf.Docking
         }
     }
 
+    /// <summary>Shows its LayoutRoot (as its content, so that the layout's names and DataContext reach it).</summary>
     [System.Windows.Markup.ContentProperty(nameof(LayoutRoot))]
-    public class DockLayoutManager : Control
+    public class DockLayoutManager : ContentControl
     {
-        public static readonly DependencyProperty LayoutRootProperty = DependencyProperty.Register(nameof(LayoutRoot), typeof(LayoutGroup), typeof(DockLayoutManager));
+        public static readonly DependencyProperty LayoutRootProperty = DependencyProperty.Register(nameof(LayoutRoot), typeof(LayoutGroup), typeof(DockLayoutManager), new PropertyMetadata(null,
+            (d, e) => ((DockLayoutManager)d).Content = e.NewValue));
 
         public LayoutGroup LayoutRoot { get => (LayoutGroup)GetValue(LayoutRootProperty); set => SetValue(LayoutRootProperty, value); }
 
