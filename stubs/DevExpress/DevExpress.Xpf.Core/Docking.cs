@@ -219,7 +219,7 @@ namespace DevExpress.Xpf.Docking
                     continue;
                 if (grid.Children.Count > 0)
                 {
-                    var splitter = new GridSplitter { ResizeBehavior = GridResizeBehavior.PreviousAndNext, HorizontalAlignment = HorizontalAlignment.Stretch, VerticalAlignment = VerticalAlignment.Stretch };
+                    var splitter = new GridSplitter { ResizeBehavior = GridResizeBehavior.PreviousAndNext, HorizontalAlignment = HorizontalAlignment.Stretch, VerticalAlignment = VerticalAlignment.Stretch, Background = SystemColors.ControlBrush };
                     if (horizontal)
                         splitter.Width = 5;
                     else
