@@ -7,6 +7,7 @@
 // both ways and raises SelectedItemChanged. Docking adds the item to the target group.
 using System.Collections;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -204,20 +205,23 @@ namespace DevExpress.Xpf.Docking
         /// <summary>
         /// Puts each shown item (not collapsed, not a closed panel) in a column of its ItemWidth (Horizontal) or a row
         /// of its ItemHeight, with a splitter between neighbours; a finished drag keeps the new sizes in the items.
+        /// Items that stay shown stay in the grid (a hosted map keeps its window).
         /// </summary>
         internal virtual void Relayout()
         {
             if (keepLayout)
                 return;
             var horizontal = Orientation == Orientation.Horizontal;
-            grid.Children.Clear();
+            var shown = Items.Where(item => item.Visibility != Visibility.Collapsed && (item as LayoutPanel)?.Closed != true).ToList();
+            foreach (var child in grid.Children.OfType<UIElement>().Where(child => !shown.Contains(child)).ToList())
+            {
+                grid.Children.Remove(child);
+            }
             grid.ColumnDefinitions.Clear();
             grid.RowDefinitions.Clear();
-            foreach (var item in Items)
+            foreach (var item in shown)
             {
-                if (item.Visibility == Visibility.Collapsed || (item as LayoutPanel)?.Closed == true)
-                    continue;
-                if (grid.Children.Count > 0)
+                if (item != shown[0])
                 {
                     var splitter = new GridSplitter { ResizeBehavior = GridResizeBehavior.PreviousAndNext, HorizontalAlignment = HorizontalAlignment.Stretch, VerticalAlignment = VerticalAlignment.Stretch, Background = SystemColors.ControlBrush };
                     if (horizontal)
@@ -234,16 +238,13 @@ namespace DevExpress.Xpf.Docking
         private void AddCell(UIElement element, GridLength size, bool horizontal)
         {
             if (horizontal)
-            {
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = size });
-                System.Windows.Controls.Grid.SetColumn(element, grid.ColumnDefinitions.Count - 1);
-            }
             else
-            {
                 grid.RowDefinitions.Add(new RowDefinition { Height = size });
-                System.Windows.Controls.Grid.SetRow(element, grid.RowDefinitions.Count - 1);
-            }
-            grid.Children.Add(element);
+            System.Windows.Controls.Grid.SetColumn(element, horizontal ? grid.ColumnDefinitions.Count - 1 : 0);
+            System.Windows.Controls.Grid.SetRow(element, horizontal ? 0 : grid.RowDefinitions.Count - 1);
+            if (!grid.Children.Contains(element))
+                grid.Children.Add(element);
         }
 
         private void KeepSizes(bool horizontal)
@@ -288,7 +289,7 @@ namespace DevExpress.Xpf.Docking
 
         public BaseLayoutItem SelectedItem => ItemAt(SelectedTabIndex);
 
-        public int VisiblePagesCount => System.Linq.Enumerable.Count(Items, p => p.Visibility == Visibility.Visible);
+        public int VisiblePagesCount => Items.Count(p => p.Visibility == Visibility.Visible);
 
         public object ItemsSource { get; set; }
 
