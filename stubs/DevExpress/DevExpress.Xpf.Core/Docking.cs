@@ -1,10 +1,11 @@
 // Stand-in for DevExpress.Xpf.Docking and DevExpress.Xpf.Layout.Core (DevExpress WPF dock layout): the dock manager
-// shows its LayoutRoot; a LayoutGroup lays its shown items out in a WPF Grid, side by side (Horizontal) or one under
-// another, each in a column or row of its ItemWidth or ItemHeight, with a GridSplitter between them whose drag is
-// written back to the sizes; a LayoutPanel shows a caption bar (Caption, a close button while AllowClose) above its
-// Content, and closing it (Closed, CloseCommand) takes it out of its group until Closed is false again; a
-// TabbedGroup or DocumentGroup shows its items as the tabs of a WPF TabControl whose selection is SelectedTabIndex
-// both ways and raises SelectedItemChanged. Docking adds the item to the target group.
+// shows its LayoutRoot under a bar of its closed panels; a LayoutGroup lays its shown items out in a WPF Grid, side by
+// side (Horizontal) or one under another, each in a column or row of its ItemWidth or ItemHeight, with a GridSplitter
+// between them whose drag is written back to the sizes; a LayoutPanel shows a caption bar (Caption, a close button
+// while AllowClose) above its Content, and closing it (Closed, CloseCommand) takes it out of its group onto the
+// manager's bar until Closed is false again (or its button there is clicked); a TabbedGroup or DocumentGroup shows
+// its items as the tabs of a WPF TabControl whose selection is SelectedTabIndex both ways and raises
+// SelectedItemChanged. Docking adds the item to the target group.
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -132,8 +133,12 @@ namespace DevExpress.Xpf.Docking
 
     public class LayoutPanel : ContentItem
     {
-        public static readonly DependencyProperty ClosedProperty = DependencyProperty.Register(nameof(Closed), typeof(bool), typeof(LayoutPanel), new PropertyMetadata(false,
-            (d, e) => ((LayoutPanel)d).Parent?.Relayout()));
+        public static readonly DependencyProperty ClosedProperty = DependencyProperty.Register(nameof(Closed), typeof(bool), typeof(LayoutPanel), new PropertyMetadata(false, (d, e) =>
+        {
+            var panel = (LayoutPanel)d;
+            panel.Parent?.Relayout();
+            panel.FindManager()?.ShowClosed(panel);
+        }));
 
         private readonly Border captionBar;
 
@@ -163,6 +168,16 @@ namespace DevExpress.Xpf.Docking
 
         /// <summary>Closes the panel.</summary>
         public System.Windows.Input.ICommand CloseCommand => new DevExpress.Mvvm.DelegateCommand(() => Closed = true);
+
+        /// <summary>The manager whose layout root holds the panel (through its groups).</summary>
+        private DockLayoutManager FindManager()
+        {
+            BaseLayoutItem root = this;
+            while (root.Parent != null)
+                root = root.Parent;
+            var holder = LogicalTreeHelper.GetParent(root);
+            return holder as DockLayoutManager ?? (holder == null ? null : LogicalTreeHelper.GetParent(holder) as DockLayoutManager);
+        }
 
         /// <summary>The caption bar shows while ShowCaption is on, except in a tabbed group, whose tab shows the caption.</summary>
         internal override void OnLayoutChanged()
@@ -335,12 +350,28 @@ namespace DevExpress.Xpf.Docking
         }
     }
 
-    /// <summary>Shows its LayoutRoot (as its content, so that the layout's names and DataContext reach it).</summary>
+    /// <summary>Shows its LayoutRoot under a bar with a button per closed panel (its caption), which opens the panel again.</summary>
     [System.Windows.Markup.ContentProperty(nameof(LayoutRoot))]
     public class DockLayoutManager : ContentControl
     {
-        public static readonly DependencyProperty LayoutRootProperty = DependencyProperty.Register(nameof(LayoutRoot), typeof(LayoutGroup), typeof(DockLayoutManager), new PropertyMetadata(null,
-            (d, e) => ((DockLayoutManager)d).Content = e.NewValue));
+        public static readonly DependencyProperty LayoutRootProperty = DependencyProperty.Register(nameof(LayoutRoot), typeof(LayoutGroup), typeof(DockLayoutManager), new PropertyMetadata(null, (d, e) =>
+        {
+            var panel = (DockPanel)((DockLayoutManager)d).Content;
+            panel.Children.Remove(e.OldValue as UIElement);
+            if (e.NewValue != null)
+                panel.Children.Add((UIElement)e.NewValue);
+        }));
+
+        private readonly WrapPanel closedBar = new WrapPanel { Visibility = Visibility.Collapsed };
+        private readonly System.Collections.Generic.Dictionary<LayoutPanel, Button> closedButtons = new System.Collections.Generic.Dictionary<LayoutPanel, Button>();
+
+        public DockLayoutManager()
+        {
+            var panel = new DockPanel();
+            DockPanel.SetDock(closedBar, Dock.Top);
+            panel.Children.Add(closedBar);
+            Content = panel;
+        }
 
         public LayoutGroup LayoutRoot { get => (LayoutGroup)GetValue(LayoutRootProperty); set => SetValue(LayoutRootProperty, value); }
 
@@ -349,6 +380,24 @@ namespace DevExpress.Xpf.Docking
         public FloatingMode FloatingMode { get; set; }
 
         public bool EnableWin32Compatibility { get; set; }
+
+        internal void ShowClosed(LayoutPanel panel)
+        {
+            if (panel.Closed && !closedButtons.ContainsKey(panel))
+            {
+                var button = new Button { Padding = new Thickness(6, 1, 6, 1), Margin = new Thickness(1) };
+                button.SetBinding(ContentProperty, BarLinks.Bind(panel, BaseLayoutItem.CaptionProperty));
+                button.Click += (s, e) => panel.Closed = false;
+                closedButtons[panel] = button;
+                closedBar.Children.Add(button);
+            }
+            else if (!panel.Closed && closedButtons.TryGetValue(panel, out var button))
+            {
+                closedButtons.Remove(panel);
+                closedBar.Children.Remove(button);
+            }
+            closedBar.Visibility = closedButtons.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
+        }
     }
 }
 
