@@ -1,5 +1,6 @@
 // Stand-in for the layers of ESRI.ArcGIS.Carto (feature, group, raster, CAD annotation and web service
-// layers): they keep their data source, name, visibility and selection. Nothing is drawn.
+// layers): they keep their data source, name, visibility and selection; a feature layer is also the
+// table of its feature class. Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -94,7 +95,8 @@ namespace ESRI.ArcGIS.Carto
         public virtual IEnvelope Extent => null;
     }
 
-    public class FeatureLayer : LayerBase, IFeatureLayer2, IGeoFeatureLayer, IFeatureSelection, IDataLayer, ILayer2
+    /// <summary>Also a table, as in the engine: the ITable members hand on to the feature class.</summary>
+    public class FeatureLayer : LayerBase, IFeatureLayer2, IGeoFeatureLayer, IFeatureSelection, IDataLayer, ILayer2, ITable
     {
         private IFeatureClass featureClass;
         public string DisplayField { get; set; }
@@ -146,6 +148,21 @@ namespace ESRI.ArcGIS.Carto
             }
             SelectionSet = new SelectionSet(featureClass, ids);
         }
+
+        private ITable Table => (ITable)featureClass ?? throw new InvalidOperationException("The layer has no feature class.");
+        string IObjectClass.AliasName => Table.AliasName;
+        int IObjectClass.ObjectClassID => Table.ObjectClassID;
+        string IObjectClass.OIDFieldName => Table.OIDFieldName;
+        bool IObjectClass.HasOID => Table.HasOID;
+        IFields IObjectClass.Fields => Table.Fields;
+        int IObjectClass.FindField(string name) => Table.FindField(name);
+        int ITable.RowCount(IQueryFilter filter) => Table.RowCount(filter);
+        ICursor ITable.Search(IQueryFilter filter, bool recycling) => Table.Search(filter, recycling);
+        void ITable.DeleteSearchedRows(IQueryFilter filter) => Table.DeleteSearchedRows(filter);
+        IRow ITable.CreateRow() => Table.CreateRow();
+        IRow ITable.GetRow(int oid) => Table.GetRow(oid);
+        void ITable.AddField(IField field) => Table.AddField(field);
+        void ITable.DeleteField(IField field) => Table.DeleteField(field);
 
         public void Add(IFeature feature) => SelectionSet = new SelectionSet(featureClass, ((SelectionSet)SelectionSet).Ids.Concat(new[] { feature.OID }));
         public void Clear() => SelectionSet = new SelectionSet(featureClass, Enumerable.Empty<int>());

@@ -1,6 +1,7 @@
 // Stand-in for the map, its active view and its graphics container (ESRI.ArcGIS.Carto Map): keeps
-// layers, the extent with a back/forward history, elements, the feature selection and the map units.
-// Nothing is drawn: refreshes only record that they were asked for.
+// layers, the extent with a back/forward history, elements, the feature selection and the map units;
+// the scale follows from the extent and the window's width. Nothing is drawn: refreshes only record
+// that they were asked for.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -82,7 +83,7 @@ namespace ESRI.ArcGIS.Carto
         esriUnits MapUnits { get; set; }
         esriUnits DistanceUnits { get; set; }
         double MapScale { get; set; }
-        ISelection FeatureSelection { get; set; }
+        ISelection FeatureSelection { get; }
         int SelectionCount { get; }
         void SelectByShape(IGeometry shape, ISelectionEnvironment env, bool justOne);
         void SelectFeature(ILayer layer, IFeature feature);
@@ -266,9 +267,51 @@ namespace ESRI.ArcGIS.Carto
         public ISpatialReference SpatialReference { get; set; }
         public esriUnits MapUnits { get; set; } = esriUnits.esriMeters;
         public esriUnits DistanceUnits { get; set; } = esriUnits.esriMeters;
-        /// <summary>Kept as set; not derived from the extent.</summary>
-        public double MapScale { get; set; }
-        public ISelection FeatureSelection { get; set; }
+        /// <summary>Ground width of the visible extent over the width of the window on screen (pixels at the
+        /// display's resolution, 0.0254 m an inch); setting it rescales the extent about its centre.</summary>
+        public double MapScale
+        {
+            get
+            {
+                var e = Extent;
+                var frame = DeviceFrame;
+                return e.Width * MetresPer(MapUnits) / ((frame.right - frame.left) / ScreenDisplay.DisplayTransformation.Resolution * 0.0254);
+            }
+            set
+            {
+                double now = MapScale;
+                if (value <= 0 || now <= 0) return;
+                var e = Extent;
+                e.Expand(value / now, value / now, true);
+                Extent = e;
+            }
+        }
+
+        /// <summary>Metres in one map unit; a degree is taken along the equator.</summary>
+        private static double MetresPer(esriUnits units)
+        {
+            switch (units)
+            {
+                case esriUnits.esriInches: return 0.0254;
+                case esriUnits.esriPoints: return 0.0254 / 72;
+                case esriUnits.esriFeet: return 0.3048;
+                case esriUnits.esriYards: return 0.9144;
+                case esriUnits.esriMiles: return 1609.344;
+                case esriUnits.esriNauticalMiles: return 1852;
+                case esriUnits.esriMillimeters: return 0.001;
+                case esriUnits.esriCentimeters: return 0.01;
+                case esriUnits.esriKilometers: return 1000;
+                case esriUnits.esriDecimalDegrees: return Math.PI * 6378137 / 180;
+                case esriUnits.esriDecimeters: return 0.1;
+                default: return 1;
+            }
+        }
+
+        /// <summary>Walks the selected features of the map's feature layers.</summary>
+        public ISelection FeatureSelection
+        {
+            get => new MapSelection(layers.SelectMany(Flatten).OfType<IFeatureLayer>());
+        }
 
         public IReadOnlyList<(ILayer Layer, IFeature Feature)> SelectedFeatures => selection;
         public int SelectionCount => selection.Count;
@@ -276,20 +319,25 @@ namespace ESRI.ArcGIS.Carto
         /// <summary>Selects the features of the visible, selectable feature layers that the shape touches.</summary>
         public void SelectByShape(IGeometry shape, ISelectionEnvironment env, bool justOne)
         {
-            selection.Clear();
+            ClearSelection();
             foreach (var layer in layers.SelectMany(Flatten).OfType<IFeatureLayer>().Where(l => l.Visible && l.Selectable && l.FeatureClass != null))
             {
                 var filter = new SpatialFilterClass { Geometry = shape, SpatialRel = esriSpatialRelEnum.esriSpatialRelIntersects };
                 var cursor = layer.FeatureClass.Search(filter, false);
                 for (var f = cursor.NextFeature(); f != null; f = cursor.NextFeature())
                 {
-                    selection.Add((layer, f));
+                    SelectFeature(layer, f);
                     if (justOne) return;
                 }
             }
         }
 
-        public void SelectFeature(ILayer layer, IFeature feature) => selection.Add((layer, feature));
+        /// <summary>The feature joins the map's selection and its layer's selection set.</summary>
+        public void SelectFeature(ILayer layer, IFeature feature)
+        {
+            selection.Add((layer, feature));
+            (layer as IFeatureSelection)?.Add(feature);
+        }
         public void ClearSelection()
         {
             selection.Clear();
@@ -308,6 +356,25 @@ namespace ESRI.ArcGIS.Carto
             }
             return full;
         }
+    }
+
+    /// <summary>The map's feature selection: the features in the selection sets of its feature layers, layer by layer.</summary>
+    public class MapSelection : ISelection, IEnumFeature, IEnumFeatureSetup
+    {
+        private readonly List<IFeature> features;
+        private int cursor;
+        public MapSelection(IEnumerable<IFeatureLayer> layers)
+        {
+            features = new List<IFeature>();
+            foreach (var l in layers.Where(l => l.FeatureClass != null && (l as IFeatureSelection)?.SelectionSet is SelectionSet))
+            {
+                var cursor = l.FeatureClass.GetFeatures(((SelectionSet)((IFeatureSelection)l).SelectionSet).Ids, false);
+                for (var f = cursor.NextFeature(); f != null; f = cursor.NextFeature()) features.Add(f);
+            }
+        }
+        public bool AllFields { get; set; }
+        public void Reset() => cursor = 0;
+        public IFeature Next() => cursor < features.Count ? features[cursor++] : null;
     }
 
     /// <summary>The indexed COM property map.Layers[uid, recursive], over get_Layers.</summary>

@@ -201,14 +201,16 @@ namespace ESRI.ArcGIS.Geometry
     public class EnvelopeClass : GeometryBase, IEnvelope, IArea, IRelationalOperator
     {
         private bool empty = true;
+        private double xMin, yMin, xMax, yMax;
         public EnvelopeClass() { }
         public EnvelopeClass(double xMin, double yMin, double xMax, double yMax) { PutCoords(xMin, yMin, xMax, yMax); }
 
         public override esriGeometryType GeometryType => esriGeometryType.esriGeometryEnvelope;
-        public double XMin { get; set; }
-        public double YMin { get; set; }
-        public double XMax { get; set; }
-        public double YMax { get; set; }
+        /// <summary>Setting an edge makes the envelope non-empty, as building one edge by edge does.</summary>
+        public double XMin { get => xMin; set { xMin = value; empty = false; } }
+        public double YMin { get => yMin; set { yMin = value; empty = false; } }
+        public double XMax { get => xMax; set { xMax = value; empty = false; } }
+        public double YMax { get => yMax; set { yMax = value; empty = false; } }
         public double Width { get => XMax - XMin; set { XMax = XMin + value; } }
         public double Height { get => YMax - YMin; set { YMax = YMin + value; } }
         public IPoint LowerLeft { get => Corner(XMin, YMin); set { XMin = value.X; YMin = value.Y; empty = false; } }
@@ -216,7 +218,7 @@ namespace ESRI.ArcGIS.Geometry
         public IPoint UpperLeft { get => Corner(XMin, YMax); set { XMin = value.X; YMax = value.Y; empty = false; } }
         public IPoint UpperRight { get => Corner(XMax, YMax); set { XMax = value.X; YMax = value.Y; empty = false; } }
         public override bool IsEmpty => empty;
-        public override void SetEmpty() { empty = true; XMin = YMin = XMax = YMax = 0; }
+        public override void SetEmpty() { empty = true; xMin = yMin = xMax = yMax = 0; }
         public override IEnvelope Envelope => new EnvelopeClass(XMin, YMin, XMax, YMax) { SpatialReference = SpatialReference };
         public double Area => Width * Height;
         public IPoint Centroid => Corner((XMin + XMax) / 2, (YMin + YMax) / 2);
