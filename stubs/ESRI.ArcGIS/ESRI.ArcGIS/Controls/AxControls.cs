@@ -1,7 +1,8 @@
 // Stand-in for the ArcGIS map and page-layout controls (ESRI.ArcGIS.Controls AxMapControl,
 // AxPageLayoutControl): WinForms controls holding a map or page layout (layers, extent with history,
 // elements, selection) and the current tool, which receives the control's mouse events. Object
-// returns the control itself as the hook that commands and tools are created on. Nothing is drawn.
+// returns the control itself as the hook that commands and tools are created on. The map control
+// tracks rectangles, polygons and pans by following the mouse until the gesture ends. Nothing is drawn.
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
@@ -42,13 +43,14 @@ namespace ESRI.ArcGIS.Controls
     public abstract class AxViewControl : Control, ISupportInitialize
     {
         private ITool currentTool;
+        private Func<int, MouseEventArgs, bool> tracker;
 
         protected AxViewControl()
         {
-            base.MouseDown += (s, e) => Forward(e, (t, b, x, y) => t.OnMouseDown(b, ShiftState(), x, y), RaiseMouseDown);
-            base.MouseUp += (s, e) => Forward(e, (t, b, x, y) => t.OnMouseUp(b, ShiftState(), x, y), RaiseMouseUp);
-            base.MouseMove += (s, e) => Forward(e, (t, b, x, y) => t.OnMouseMove(b, ShiftState(), x, y), RaiseMouseMove);
-            base.MouseDoubleClick += (s, e) => Forward(e, (t, b, x, y) => t.OnDblClick(), RaiseDoubleClick);
+            base.MouseDown += (s, e) => Forward(e, 1, (t, b, x, y) => t.OnMouseDown(b, ShiftState(), x, y), RaiseMouseDown);
+            base.MouseUp += (s, e) => Forward(e, 2, (t, b, x, y) => t.OnMouseUp(b, ShiftState(), x, y), RaiseMouseUp);
+            base.MouseMove += (s, e) => Forward(e, 0, (t, b, x, y) => t.OnMouseMove(b, ShiftState(), x, y), RaiseMouseMove);
+            base.MouseDoubleClick += (s, e) => Forward(e, 3, (t, b, x, y) => t.OnDblClick(), RaiseDoubleClick);
             base.Resize += (s, e) => UpdateFrame();
         }
 
@@ -89,8 +91,39 @@ namespace ESRI.ArcGIS.Controls
         private static int ShiftState() =>
             ((Control.ModifierKeys & Keys.Shift) != 0 ? 1 : 0) | ((Control.ModifierKeys & Keys.Control) != 0 ? 2 : 0) | ((Control.ModifierKeys & Keys.Alt) != 0 ? 4 : 0);
 
-        private void Forward(MouseEventArgs e, Action<ITool, int, int, int> toTool, Action<int, int, int, IPoint> raise)
+        /// <summary>Where the last button went down: the start of a tracked gesture.</summary>
+        protected System.Drawing.Point LastDown { get; private set; }
+
+        /// <summary>Runs the window's messages until the tracker says the gesture has ended (kind: 0 move,
+        /// 1 down, 2 up, 3 double-click), or with whileButton until the buttons are up; meanwhile the
+        /// mouse goes to the tracker, not to the tool or the handlers.</summary>
+        protected void Track(Func<int, MouseEventArgs, bool> track, bool whileButton)
         {
+            tracker = track;
+            Capture = true;
+            try
+            {
+                do
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(10);
+                } while (tracker != null && !IsDisposed && (!whileButton || Control.MouseButtons != MouseButtons.None));
+            }
+            finally
+            {
+                tracker = null;
+                if (!IsDisposed) Capture = false;
+            }
+        }
+
+        private void Forward(MouseEventArgs e, int kind, Action<ITool, int, int, int> toTool, Action<int, int, int, IPoint> raise)
+        {
+            if (kind == 1) LastDown = e.Location;
+            if (tracker != null)
+            {
+                if (tracker(kind, e)) tracker = null;
+                return;
+            }
             int button = e.Button == MouseButtons.Left ? 1 : e.Button == MouseButtons.Right ? 2 : e.Button == MouseButtons.Middle ? 4 : 0;
             if (currentTool is ITool tool) toTool(tool, button, e.X, e.Y);
             raise?.Invoke(button, e.X, e.Y, ToMapPoint(e.X, e.Y));
@@ -148,12 +181,53 @@ namespace ESRI.ArcGIS.Controls
 
         public bool ShowScrollbars { get; set; } = true;
 
-        /// <summary>No rubber band can be dragged on the stand-in: the tracked shapes are empty.</summary>
-        public IGeometry TrackRectangle() => new EnvelopeClass();
-        public IGeometry TrackPolygon() => new PolygonClass();
+        /// <summary>Called on a button down: follows the mouse until the button is released and returns the
+        /// rectangle dragged, in map units; a click without a drag gives an empty envelope.</summary>
+        public IGeometry TrackRectangle()
+        {
+            System.Drawing.Point from = LastDown, to = from;
+            Track((kind, e) => { to = e.Location; return kind == 2; }, true);
+            if (from == to) return new EnvelopeClass { SpatialReference = SpatialReference };
+            IPoint a = ToMapPoint(from.X, from.Y), b = ToMapPoint(to.X, to.Y);
+            return new EnvelopeClass(a.X, a.Y, b.X, b.Y) { SpatialReference = SpatialReference };
+        }
 
-        /// <summary>Interactive panning needs the engine's mouse capture; the extent stays.</summary>
-        public void Pan() { }
+        /// <summary>Called on a button down: each click adds a vertex and a double-click ends the polygon;
+        /// fewer than three vertices give an empty polygon.</summary>
+        public IGeometry TrackPolygon()
+        {
+            var pixels = new System.Collections.Generic.List<System.Drawing.Point> { LastDown };
+            Track((kind, e) =>
+            {
+                if (kind == 1 && e.Location != pixels[pixels.Count - 1]) pixels.Add(e.Location);
+                return kind == 3;
+            }, false);
+            var polygon = new PolygonClass { SpatialReference = SpatialReference };
+            if (pixels.Count < 3) return polygon;
+            foreach (var p in pixels) polygon.AddPoint(ToMapPoint(p.X, p.Y));
+            polygon.Close();
+            return polygon;
+        }
+
+        /// <summary>Called on a button down: the extent follows the drag until the button is released.</summary>
+        public void Pan()
+        {
+            var display = ActiveView.ScreenDisplay.DisplayTransformation;
+            IEnvelope start = Extent, moved = Extent;
+            var origin = ToMapPoint(LastDown.X, LastDown.Y);
+            Track((kind, e) =>
+            {
+                display.VisibleBounds = start;
+                var p = ToMapPoint(e.X, e.Y);
+                moved = Extent;
+                moved.Offset(origin.X - p.X, origin.Y - p.Y);
+                display.VisibleBounds = moved;
+                Invalidate();
+                return kind == 2;
+            }, true);
+            display.VisibleBounds = start;
+            if (moved.XMin != start.XMin || moved.YMin != start.YMin) Extent = moved;
+        }
 
         /// <summary>Layer files (.lyr) are a binary format the stand-in cannot read.</summary>
         public void AddLayerFromFile(string lyrPath, int toIndex = 0) => throw new System.Runtime.InteropServices.COMException("Layer files cannot be read by the ArcGIS stand-in: " + lyrPath);
