@@ -1,12 +1,14 @@
 // Stand-in for datasets of ESRI.ArcGIS.Geodatabase: feature classes keep their fields and rows in
-// memory, feature datasets keep their classes, raster datasets only name a file (no raster reader);
-// the raster interfaces of ESRI.ArcGIS.DataSourcesRaster (IRasterProps, IRaster2) stand at the end.
+// memory, feature datasets keep their classes, raster datasets name a file whose size, GeoTIFF
+// placement (pixel scale and tie point) and cells LibTiff.NET reads; other raster formats are refused.
+// The raster interfaces of ESRI.ArcGIS.DataSourcesRaster (IRasterProps, IRaster2) stand at the end.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.DataSourcesRaster;
+using BitMiracle.LibTiff.Classic;
 
 namespace ESRI.ArcGIS.Geodatabase
 {
@@ -291,7 +293,7 @@ namespace ESRI.ArcGIS.Geodatabase
         string Format { get; }
     }
 
-    /// <summary>There is no raster reader: a raster dataset names its file and has no cells.</summary>
+    /// <summary>A raster dataset names its file in the workspace folder.</summary>
     public class RasterDataset : DatasetBase, IRasterDataset
     {
         internal RasterDataset(Workspace owner, string name) : base(owner, name) { }
@@ -300,17 +302,78 @@ namespace ESRI.ArcGIS.Geodatabase
         public IRaster CreateDefaultRaster() => new Raster(this);
     }
 
+    /// <summary>A TIFF read through LibTiff.NET: its size, the cell size and extent from the GeoTIFF pixel
+    /// scale and tie point (pixel units without them), and band values from strips, GDAL's no-data value
+    /// giving null.</summary>
     public class Raster : IRaster2, IRasterProps, IGeoDataset
     {
-        public IPnt MeanCellSize() => new Pnt();
-        public object NoDataValue => null;
-        public object GetPixelValue(int band, int column, int row) => throw new System.ArgumentOutOfRangeException(nameof(column), "The stand-in raster has no cells.");
         private readonly RasterDataset dataset;
-        internal Raster(RasterDataset dataset) { this.dataset = dataset; }
-        public int Width => 0;
-        public int Height => 0;
-        public IEnvelope Extent => new EnvelopeClass();
+        private readonly string path;
+        private readonly double cellX = 1, cellY = 1;
+        private double[] line;
+        private int lineRow = -1;
+
+        internal Raster(RasterDataset dataset)
+        {
+            this.dataset = dataset;
+            path = System.IO.Path.Combine(dataset.Owner.PathName, dataset.Name);
+            using (var tif = Open())
+            {
+                Width = tif.GetField(TiffTag.IMAGEWIDTH)[0].ToInt();
+                Height = tif.GetField(TiffTag.IMAGELENGTH)[0].ToInt();
+                var scale = tif.GetField(TiffTag.GEOTIFF_MODELPIXELSCALETAG)?[1].ToDoubleArray();
+                var tie = tif.GetField(TiffTag.GEOTIFF_MODELTIEPOINTTAG)?[1].ToDoubleArray();
+                double left = 0, top = Height;
+                if (scale != null && tie != null)
+                {
+                    cellX = scale[0]; cellY = scale[1];
+                    left = tie[3] - tie[0] * cellX; top = tie[4] + tie[1] * cellY;
+                }
+                Extent = new EnvelopeClass(left, top - Height * cellY, left + Width * cellX, top) { SpatialReference = SpatialReference };
+                var noData = tif.GetField(TiffTag.GDAL_NODATA)?[1].ToString().Trim('\0', ' ');
+                if (double.TryParse(noData, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var n)) NoDataValue = n;
+            }
+        }
+
+        public int Width { get; }
+        public int Height { get; }
+        public IEnvelope Extent { get; }
+        public IPnt MeanCellSize() => new Pnt { X = cellX, Y = cellY };
+        public object NoDataValue { get; }
         public ISpatialReference SpatialReference => dataset?.SpatialReference;
+
+        /// <summary>The value of the band at the cell, null where it holds the no-data value.</summary>
+        public object GetPixelValue(int band, int column, int row)
+        {
+            if (column < 0 || column >= Width || row < 0 || row >= Height) throw new ArgumentOutOfRangeException(nameof(column));
+            if (row != lineRow) { line = ReadRow(row); lineRow = row; }
+            double v = line[column * (line.Length / Width) + band];
+            return NoDataValue is double n && v == n ? null : (object)v;
+        }
+
+        private Tiff Open()
+        {
+            return Tiff.Open(path, "r") ?? throw new System.Runtime.InteropServices.COMException("No raster reader for this format is available in the ArcGIS stand-in (only TIFF): " + path);
+        }
+
+        /// <summary>Every sample of a row of a strip TIFF with interleaved bands, as numbers.</summary>
+        private double[] ReadRow(int row)
+        {
+            using (var tif = Open())
+            {
+                if (tif.IsTiled()) throw new System.Runtime.InteropServices.COMException("Tiled TIFF cells cannot be read by the ArcGIS stand-in: " + path);
+                int bytes = tif.GetField(TiffTag.BITSPERSAMPLE)[0].ToInt() / 8;
+                var format = (SampleFormat)(tif.GetField(TiffTag.SAMPLEFORMAT)?[0].ToInt() ?? 1);
+                var buffer = new byte[tif.ScanlineSize()];
+                tif.ReadScanline(buffer, row);
+                var values = new double[buffer.Length / bytes];
+                for (int i = 0, at = 0; i < values.Length; i++, at += bytes)
+                    values[i] = format == SampleFormat.IEEEFP ? (bytes == 4 ? BitConverter.ToSingle(buffer, at) : BitConverter.ToDouble(buffer, at))
+                        : format == SampleFormat.INT ? (bytes == 1 ? (sbyte)buffer[at] : bytes == 2 ? BitConverter.ToInt16(buffer, at) : BitConverter.ToInt32(buffer, at))
+                        : (bytes == 1 ? buffer[at] : bytes == 2 ? BitConverter.ToUInt16(buffer, at) : BitConverter.ToUInt32(buffer, at));
+                return values;
+            }
+        }
     }
 }
 

@@ -1,6 +1,7 @@
 // Stand-in for the geometry classes of ESRI.ArcGIS.Geometry (Point, Envelope, Polyline, Polygon, Ring,
 // Multipoint, GeometryBag). They keep the coordinates the code sets and compute plain planar figures
-// (envelope, length, area, centroid, distance, convex hull); there is no projection engine.
+// (envelope, length, area, centroid, distance, convex hull); Project re-expresses them through the
+// projection engine of Projections.cs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -143,11 +144,15 @@ namespace ESRI.ArcGIS.Geometry
         public abstract bool IsEmpty { get; }
         public abstract void SetEmpty();
 
-        /// <summary>No projection engine: only the spatial reference is replaced.</summary>
+        /// <summary>The coordinates are re-expressed in the new system; a geometry without a system only takes it on.</summary>
         public void Project(ISpatialReference newReferenceSystem)
         {
+            var f = SpatialReference == null || newReferenceSystem == null || IsEmpty ? null : ProjectionEngine.Between(SpatialReference, newReferenceSystem);
+            if (f != null) Reproject(f);
             SpatialReference = newReferenceSystem;
         }
+
+        protected internal abstract void Reproject(Func<double, double, (double X, double Y)> f);
 
         internal static EnvelopeClass EnvelopeOf(IEnumerable<IPoint> points, ISpatialReference sr)
         {
@@ -175,6 +180,7 @@ namespace ESRI.ArcGIS.Geometry
         public override IEnvelope Envelope => new EnvelopeClass(X, Y, X, Y) { SpatialReference = SpatialReference };
         public void PutCoords(double x, double y) { X = x; Y = y; }
         public void QueryCoords(out double x, out double y) { x = X; y = Y; }
+        protected internal override void Reproject(Func<double, double, (double X, double Y)> f) => (x, y) = f(x, y);
 
         public double ReturnDistance(IGeometry other) => GeometryMath.Distance(this, other);
         public IGeometry ConvexHull() => Clone();
@@ -253,6 +259,13 @@ namespace ESRI.ArcGIS.Geometry
 
         public void Offset(double dx, double dy) => PutCoords(XMin + dx, YMin + dy, XMax + dx, YMax + dy);
 
+        /// <summary>The box round the projected corners and edge midpoints.</summary>
+        protected internal override void Reproject(Func<double, double, (double X, double Y)> f)
+        {
+            var pts = new[] { f(XMin, YMin), f(XMin, YMax), f(XMax, YMin), f(XMax, YMax), f((XMin + XMax) / 2, YMin), f((XMin + XMax) / 2, YMax), f(XMin, (YMin + YMax) / 2), f(XMax, (YMin + YMax) / 2) };
+            PutCoords(pts.Min(p => p.X), pts.Min(p => p.Y), pts.Max(p => p.X), pts.Max(p => p.Y));
+        }
+
         internal void Include(double x, double y)
         {
             if (empty) { PutCoords(x, y, x, y); return; }
@@ -287,6 +300,17 @@ namespace ESRI.ArcGIS.Geometry
         public override bool IsEmpty => PointCount == 0;
         public override void SetEmpty() { Parts.Clear(); Parts.Add(new List<IPoint>()); }
         public override IEnvelope Envelope => EnvelopeOf(AllPoints, SpatialReference);
+
+        /// <summary>Each vertex is replaced by its projected copy, so points shared with other geometries stay.</summary>
+        protected internal override void Reproject(Func<double, double, (double X, double Y)> f)
+        {
+            foreach (var part in Parts)
+                for (int i = 0; i < part.Count; i++)
+                {
+                    var (x, y) = f(part[i].X, part[i].Y);
+                    part[i] = new Point(x, y) { Z = part[i].Z, M = part[i].M };
+                }
+        }
 
         public void AddPoint(IPoint inPoint, ref object before, ref object after)
         {
@@ -432,6 +456,10 @@ namespace ESRI.ArcGIS.Geometry
         public override esriGeometryType GeometryType => esriGeometryType.esriGeometryBag;
         public override bool IsEmpty => items.Count == 0;
         public override void SetEmpty() => items.Clear();
+        protected internal override void Reproject(Func<double, double, (double X, double Y)> f)
+        {
+            foreach (var g in items.OfType<GeometryBase>()) g.Reproject(f);
+        }
         public override IEnvelope Envelope
         {
             get

@@ -1,8 +1,14 @@
 // Stand-in for the projection parts of ESRI.ArcGIS.Geometry: projections, parameters and units made by
 // the spatial reference factory, a projected coordinate system defined from them, the geometry
-// environment and the Z/M awareness of geometries. There is no projection engine.
+// environment and the Z/M awareness of geometries. Geometries are projected through ProjNET between
+// geographic systems on known ellipsoids and the transverse Mercator (Gauss-Krüger, UTM) systems on
+// them, without datum shifts; any other pair is refused.
 using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using ESRI.ArcGIS.Geometry;
+using ProjNet.CoordinateSystems;
+using ProjNet.CoordinateSystems.Transformations;
 
 namespace ESRI.ArcGIS.Geometry
 {
@@ -100,4 +106,64 @@ namespace ESRI.ArcGIS.Geometry
     }
 
     public class GeometryEnvironmentClass : GeometryEnvironment { }
+
+    /// <summary>Re-expresses coordinates between two spatial references through ProjNET.</summary>
+    internal static class ProjectionEngine
+    {
+        private static readonly CoordinateSystemFactory Factory = new CoordinateSystemFactory();
+
+        /// <summary>The ellipsoids (semi-major axis, inverse flattening) of the geographic systems the parts name, by code and by name.</summary>
+        private static readonly (int Code, string Name, double A, double InvF)[] Ellipsoids =
+        {
+            (4326, "WGS_1984", 6378137, 298.257223563),
+            (4490, "2000", 6378137, 298.257222101),
+            (4214, "Beijing_1954", 6378245, 298.3),
+            (4610, "Xian_1980", 6378140, 298.257)
+        };
+
+        /// <summary>Null when both systems are the same, else the conversion of an (x, y) pair.</summary>
+        public static Func<double, double, (double X, double Y)> Between(ISpatialReference from, ISpatialReference to)
+        {
+            if (ReferenceEquals(from, to) || (from.FactoryCode != 0 && from.FactoryCode == to.FactoryCode) || (from.FactoryCode == 0 && to.FactoryCode == 0 && from.Name == to.Name))
+                return null;
+            CoordinateSystem a = System(from), b = System(to);
+            if (a == null || b == null)
+                throw new COMException($"The ArcGIS stand-in cannot project from {from.Name} to {to.Name}: only geographic systems and Gauss-Krüger or UTM systems on them are known.");
+            var transform = new CoordinateTransformationFactory().CreateFromCoordinateSystems(a, b).MathTransform;
+            return (x, y) => transform.Transform(x, y);
+        }
+
+        private static CoordinateSystem System(ISpatialReference sr)
+        {
+            if (sr is IGeographicCoordinateSystem g) return Geographic(g);
+            if (!(sr is ProjectedCoordinateSystem p) || p.Method == null
+                || !(p.Method.IndexOf("Gauss", StringComparison.OrdinalIgnoreCase) >= 0 || p.Method.IndexOf("Transverse_Mercator", StringComparison.OrdinalIgnoreCase) >= 0))
+                return null;
+            var gcs = p.GeographicCoordinateSystem == null ? null : Geographic(p.GeographicCoordinateSystem);
+            if (gcs == null) return null;
+            var parameters = new List<ProjectionParameter>
+            {
+                new ProjectionParameter("latitude_of_origin", 0), new ProjectionParameter("central_meridian", p.CentralMeridian),
+                new ProjectionParameter("scale_factor", p.ScaleFactor), new ProjectionParameter("false_easting", p.FalseEasting),
+                new ProjectionParameter("false_northing", 0)
+            };
+            return Factory.CreateProjectedCoordinateSystem(p.Name ?? "PCS", gcs, Factory.CreateProjection("Transverse_Mercator", "Transverse_Mercator", parameters),
+                new ProjNet.CoordinateSystems.LinearUnit(p.CoordinateUnit?.MetersPerUnit ?? 1, "unit", "", 0, "", "", ""),
+                new AxisInfo("East", AxisOrientationEnum.East), new AxisInfo("North", AxisOrientationEnum.North));
+        }
+
+        private static ProjNet.CoordinateSystems.GeographicCoordinateSystem Geographic(ISpatialReference g)
+        {
+            foreach (var e in Ellipsoids)
+            {
+                if (g.FactoryCode != e.Code && (g.FactoryCode != 0 || g.Name == null || g.Name.IndexOf(e.Name, StringComparison.OrdinalIgnoreCase) < 0)) continue;
+                var ellipsoid = Factory.CreateFlattenedSphere(e.Name, e.A, e.InvF, ProjNet.CoordinateSystems.LinearUnit.Metre);
+                // One datum for all: projecting applies no datum shift, as the engine's Project does not.
+                var datum = Factory.CreateHorizontalDatum("datum", DatumType.HD_Geocentric, ellipsoid, null);
+                return Factory.CreateGeographicCoordinateSystem(e.Name, AngularUnit.Degrees, datum, PrimeMeridian.Greenwich,
+                    new AxisInfo("Lon", AxisOrientationEnum.East), new AxisInfo("Lat", AxisOrientationEnum.North));
+            }
+            return null;
+        }
+    }
 }

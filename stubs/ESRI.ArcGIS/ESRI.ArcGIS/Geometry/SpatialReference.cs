@@ -1,6 +1,7 @@
 // Stand-in for the spatial references of ESRI.ArcGIS.Geometry: a spatial reference is kept by its
-// well-known id (WKID), name and linear unit. There is no projection engine; a .prj file is read
-// only for its name and unit.
+// well-known id (WKID), name and linear unit; a projected system also by its geographic system,
+// projection, central meridian, false easting and scale factor, which the codes of the CGCS2000
+// Gauss-Krüger and WGS 84 UTM zones give and a .prj file names (Projections.cs projects with them).
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -68,8 +69,14 @@ namespace ESRI.ArcGIS.Geometry
             {
                 if (p?.FactoryCode == (int)esriSRParameterType.esriSRParameter_FalseEasting) FalseEasting = p.Value;
                 if (p?.FactoryCode == (int)esriSRParameterType.esriSRParameter_CentralMeridian) CentralMeridian = p.Value;
+                if (p?.FactoryCode == (int)esriSRParameterType.esriSRParameter_ScaleFactor) ScaleFactor = p.Value;
             }
+            Method = (projection as IProjection)?.Name;
         }
+
+        /// <summary>The projection's name, e.g. Gauss_Kruger or Transverse_Mercator.</summary>
+        internal string Method;
+        internal double ScaleFactor = 1;
 
         public ILinearUnit CoordinateUnit { get; set; } = new LinearUnit();
         public IGeographicCoordinateSystem GeographicCoordinateSystem { get; set; }
@@ -122,8 +129,9 @@ namespace ESRI.ArcGIS.Geometry
         {
             var inv = System.Globalization.CultureInfo.InvariantCulture;
             if (spatialReference is IProjectedCoordinateSystem pcs)
-                File.WriteAllText(prjFile, string.Format(inv, "PROJCS[\"{0}\",GEOGCS[\"{1}\"],PARAMETER[\"False_Easting\",{2}],PARAMETER[\"Central_Meridian\",{3}],UNIT[\"{4}\",{5}]]",
-                    pcs.Name, pcs.GeographicCoordinateSystem?.Name, pcs.FalseEasting, pcs.CentralMeridian, pcs.CoordinateUnit?.Name ?? "Meter", pcs.CoordinateUnit?.MetersPerUnit ?? 1));
+                File.WriteAllText(prjFile, string.Format(inv, "PROJCS[\"{0}\",GEOGCS[\"{1}\"],PROJECTION[\"{6}\"],PARAMETER[\"False_Easting\",{2}],PARAMETER[\"Central_Meridian\",{3}],PARAMETER[\"Scale_Factor\",{7}],UNIT[\"{4}\",{5}]]",
+                    pcs.Name, pcs.GeographicCoordinateSystem?.Name, pcs.FalseEasting, pcs.CentralMeridian, pcs.CoordinateUnit?.Name ?? "Meter", pcs.CoordinateUnit?.MetersPerUnit ?? 1,
+                    (pcs as ProjectedCoordinateSystem)?.Method, (pcs as ProjectedCoordinateSystem)?.ScaleFactor ?? 1));
             else
                 File.WriteAllText(prjFile, "GEOGCS[\"" + spatialReference.Name + "\"]");
         }
@@ -142,7 +150,18 @@ namespace ESRI.ArcGIS.Geometry
         {
             if (pcsType <= 0)
                 throw new ArgumentException("The projected coordinate system code is not known: " + pcsType);
-            return new ProjectedCoordinateSystem { FactoryCode = pcsType, Name = "PCS_" + pcsType };
+            var pcs = new ProjectedCoordinateSystem { FactoryCode = pcsType, Name = "PCS_" + pcsType };
+            // CGCS2000 Gauss-Krüger: 6-degree zones 13-23 with the zone in the easting (4491-4501) and
+            // without (4502-4512), 3-degree zones 25-45 likewise (4513-4533, 4534-4554); WGS 84 UTM north.
+            int zone = 0;
+            if (pcsType >= 4491 && pcsType <= 4512) { pcs.CentralMeridian = 75 + 6 * ((pcsType - 4491) % 11); zone = pcsType <= 4501 ? pcsType - 4491 + 13 : 0; }
+            else if (pcsType >= 4513 && pcsType <= 4554) { pcs.CentralMeridian = 75 + 3 * ((pcsType - 4513) % 21); zone = pcsType <= 4533 ? pcsType - 4513 + 25 : 0; }
+            else if (pcsType >= 32601 && pcsType <= 32660) { pcs.CentralMeridian = 6 * (pcsType - 32600) - 183; pcs.ScaleFactor = 0.9996; }
+            else return pcs;
+            pcs.Method = "Transverse_Mercator";
+            pcs.FalseEasting = zone * 1000000 + 500000;
+            pcs.GeographicCoordinateSystem = CreateGeographicCoordinateSystem(pcsType > 32600 ? 4326 : 4490);
+            return pcs;
         }
 
         /// <summary>Reads the name, unit and geographic system name of a .prj (WKT) file.</summary>
@@ -158,13 +177,16 @@ namespace ESRI.ArcGIS.Geometry
             var unit = Regex.Match(wkt, "UNIT\\[\"([^\"]*)\",([0-9.eE+-]+)\\]\\s*(,\\s*AUTHORITY[^\\]]*\\])?\\s*\\]\\s*$");
             var cm = Regex.Match(wkt, "PARAMETER\\[\"Central_Meridian\",([0-9.eE+-]+)\\]");
             var fe = Regex.Match(wkt, "PARAMETER\\[\"False_Easting\",([0-9.eE+-]+)\\]");
+            var k = Regex.Match(wkt, "PARAMETER\\[\"Scale_Factor\",([0-9.eE+-]+)\\]");
             return new ProjectedCoordinateSystem
             {
                 Name = name.Groups[2].Value,
                 GeographicCoordinateSystem = gcs.Success ? new GeographicCoordinateSystem { Name = gcs.Groups[1].Value } : null,
                 CoordinateUnit = unit.Success ? new LinearUnit { Name = unit.Groups[1].Value, MetersPerUnit = double.Parse(unit.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture) } : new LinearUnit(),
                 CentralMeridian = cm.Success ? double.Parse(cm.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) : 0,
-                FalseEasting = fe.Success ? double.Parse(fe.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) : 0
+                FalseEasting = fe.Success ? double.Parse(fe.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) : 0,
+                ScaleFactor = k.Success ? double.Parse(k.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) : 1,
+                Method = Regex.Match(wkt, "PROJECTION\\[\"([^\"]*)\"").Groups[1].Value
             };
         }
     }
