@@ -159,6 +159,12 @@ namespace WelleNo.Arcgis.Controls.View
             mapd = geo == null ? 1 : mapControl.GetMapUnitDiference(geo.Envelope);
             InitializeComponent();
         }
+
+        /// <summary>
+        /// The ribbon's print preview: the container fills only this constructor, from the main map
+        /// that the map panel registers. With no layout to copy, the page shows the main map.
+        /// </summary>
+        public PrintPreviewPage(AxMapControl mapControl) : this(mapControl, null) { }
         #endregion
 
         #region 事件
@@ -167,6 +173,7 @@ namespace WelleNo.Arcgis.Controls.View
         /// Runs after InitializeComponent, so printPageHost already exists. With a route, the tiles
         /// are computed and every per-page layout is built before the main layoutControl is hosted.
         /// Without a route, the graphics are copied from mainPrintPage, if one was given.
+        /// Otherwise the page's map shows the main map.
         /// </summary>
         private void ThemedWindow_Loaded(object sender, RoutedEventArgs e)
         {
@@ -227,6 +234,11 @@ namespace WelleNo.Arcgis.Controls.View
                 // cloned.
                 mapControl.Extent = PrintRange.Envelope;
             } else if(mainPrintPage != null) UpdateLayout(mainPrintPage);//按照配图范围打印，单图打印
+            else {
+                // Opened from the ribbon: the page's map frame starts with the main map's layers and extent.
+                object toMap = layoutControl.ActiveView.FocusMap;
+                objectCopy.Overwrite(mapControl.Map, ref toMap);
+            }
             WaitHelper.CloseWaiting();
         }
         /// <summary>
