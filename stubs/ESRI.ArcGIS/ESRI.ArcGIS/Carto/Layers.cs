@@ -107,7 +107,8 @@ namespace ESRI.ArcGIS.Carto
         }
         public bool Selectable { get; set; } = true;
         public string DataSourceType { get; set; }
-        public object Renderer { get; set; }
+        /// <summary>A simple renderer until another is set, as a new layer has.</summary>
+        public object Renderer { get; set; } = new SimpleRenderer();
         public bool DisplayAnnotation { get; set; }
         public IAnnotateLayerPropertiesCollection AnnotationProperties { get; set; } = new AnnotateLayerPropertiesCollection();
         public IName DataSourceName { get; set; }

@@ -65,6 +65,12 @@ namespace ESRI.ArcGIS.Controls
                 OnMouseDown?.Invoke(this, new ITOCControlEvents_OnMouseDownEvent(Button(e), 0, e.X, e.Y));
             };
             base.MouseDoubleClick += (s, e) => OnDoubleClick?.Invoke(this, new ITOCControlEvents_OnDoubleClickEvent(Button(e), 0, e.X, e.Y));
+            // The map raises no change events here, so the list is redrawn twice a second.
+            SetStyle(ControlStyles.OptimizedDoubleBuffer | ControlStyles.AllPaintingInWmPaint, true);
+            var timer = new Timer { Interval = 500 };
+            timer.Tick += (s, e) => Invalidate();
+            timer.Start();
+            Disposed += (s, e) => timer.Dispose();
         }
 
         public object Buddy { get; private set; }
