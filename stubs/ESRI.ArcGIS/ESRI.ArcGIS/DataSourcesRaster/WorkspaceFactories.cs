@@ -1,5 +1,5 @@
 // Stand-in for the raster workspace factory of ESRI.ArcGIS.DataSourcesRaster: a folder whose raster
-// files are named by their datasets; there is no raster reader, so a raster has no cells.
+// files are named by their datasets; a raster reads its TIFF through LibTiff.NET (Geodatabase/Datasets.cs).
 using ESRI.ArcGIS.Geodatabase;
 
 namespace ESRI.ArcGIS.DataSourcesRaster
