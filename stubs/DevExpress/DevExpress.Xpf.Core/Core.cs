@@ -1,4 +1,4 @@
-// Stand-in for DevExpress.Xpf.Core (DevExpress WPF controls): ThemedWindow, themes and the theme manager.
+// Stand-in for DevExpress.Xpf.Core (DevExpress WPF controls): ThemedWindow (a WPF window), themes and the theme manager.
 // No theming is applied; themes are plain named values that windows carry.
 using System;
 using System.Collections.Generic;

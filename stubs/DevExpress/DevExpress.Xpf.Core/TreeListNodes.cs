@@ -1,8 +1,11 @@
 // Stand-in for the DevExpress WPF tree list's nodes and columns (DevExpress.Xpf.Grid TreeListNode,
-// TreeListColumn): the node tree is built from the items by their key and parent-key properties.
+// TreeListColumn): the node tree is built from the items by their key and parent-key properties, or, where
+// the view names no key fields, from each item's own Nodes collection.
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
+using DevExpress.Xpf.Grid.TreeList;
 
 namespace DevExpress.Xpf.Grid
 {
@@ -11,8 +14,10 @@ namespace DevExpress.Xpf.Grid
         public object Header { get; set; }
     }
 
-    public class TreeListNode
+    public class TreeListNode : INotifyPropertyChanged
     {
+        private bool isSelected, isExpanded;
+
         /// <summary>The item the node shows.</summary>
         public object Content { get; set; }
 
@@ -20,16 +25,34 @@ namespace DevExpress.Xpf.Grid
 
         public List<TreeListNode> Nodes { get; } = new List<TreeListNode>();
 
+        /// <summary>The DataContext of the node's drawn row (public for the row's binding, as are IsSelected and IsExpanded).</summary>
+        public TreeListRowData RowData { get; private set; }
+
+        public bool IsSelected { get => isSelected; set { isSelected = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsSelected))); } }
+
+        public bool IsExpanded { get => isExpanded; set { isExpanded = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsExpanded))); } }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
         /// <summary>
         /// One node per item; an item whose parent key matches another item's key is that item's
-        /// child, the others are roots, in item order.
+        /// child, the others are roots, in item order. Without key fields, every item is a root and
+        /// the items of its Nodes property (if any) are its children.
         /// </summary>
         internal static IList<TreeListNode> Build(IEnumerable items, string keyField, string parentField)
         {
-            var nodes = (items ?? new object[0]).Cast<object>().Select(p => new TreeListNode { Content = p }).ToList();
+            var nodes = (items ?? new object[0]).Cast<object>().Select(p => new TreeListNode { Content = p, RowData = new TreeListRowData { Row = p } }).ToList();
+            object Value(object item, string name) => item == null ? null : TypeDescriptor.GetProperties(item)[name]?.GetValue(item);
             if (string.IsNullOrEmpty(keyField) || string.IsNullOrEmpty(parentField))
+            {
+                foreach (var node in nodes)
+                    foreach (var child in Build(Value(node.Content, nameof(Nodes)) as IEnumerable, null, null))
+                    {
+                        child.ParentNode = node;
+                        node.Nodes.Add(child);
+                    }
                 return nodes;
-            object Value(object item, string name) => item?.GetType().GetProperty(name)?.GetValue(item);
+            }
             var roots = new List<TreeListNode>();
             foreach (var node in nodes)
             {
@@ -45,5 +68,8 @@ namespace DevExpress.Xpf.Grid
             }
             return roots;
         }
+
+        /// <summary>Every node of the trees, parents before children.</summary>
+        internal static IEnumerable<TreeListNode> All(IEnumerable<TreeListNode> nodes) => (nodes ?? new TreeListNode[0]).SelectMany(p => new[] { p }.Concat(All(p.Nodes)));
     }
 }
