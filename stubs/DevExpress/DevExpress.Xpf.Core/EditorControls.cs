@@ -251,8 +251,15 @@ namespace DevExpress.Xpf.Editors
     {
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(nameof(ItemsSource), typeof(object), typeof(ComboBoxEdit));
 
+        /// <summary>In the multi-select list, an item set as SelectedItem becomes the one selected item.</summary>
         public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register(nameof(SelectedItem), typeof(object), typeof(ComboBoxEdit),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) =>
+            {
+                var edit = (ComboBoxEdit)d;
+                if (!(edit.Content is ListBox) || e.NewValue == null || edit.SelectedItems.Contains(e.NewValue)) return;
+                edit.SelectedItems.Clear();
+                edit.SelectedItems.Add(e.NewValue);
+            }));
 
         private string displayMember, valueMember;
 
