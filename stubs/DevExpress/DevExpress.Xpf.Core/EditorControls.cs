@@ -56,7 +56,7 @@ namespace DevExpress.Xpf.Editors
         public BaseEditStyleSettings StyleSettings { get => styleSettings; set { styleSettings = value; Content = CreateEditor(); ShowBorder = showBorder; IsTextEditable = isTextEditable; } }
 
         /// <summary>The control the user edits in: a text box showing Text.</summary>
-        protected virtual FrameworkElement CreateEditor()
+        private protected virtual FrameworkElement CreateEditor()
         {
             var box = new TextBox();
             box.SetBinding(TextBox.TextProperty, new Binding(nameof(Text)) { Source = this, Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
@@ -64,10 +64,10 @@ namespace DevExpress.Xpf.Editors
         }
 
         /// <summary>Typed text becomes the value (of a text editor; the other editors show their value only).</summary>
-        protected virtual void OnTextChanged(string text) => SetCurrentValue(EditValueProperty, text);
+        private protected virtual void OnTextChanged(string text) => SetCurrentValue(EditValueProperty, text);
 
         /// <summary>The value as text.</summary>
-        protected virtual string FormatText(object value) => value?.ToString();
+        private protected virtual string FormatText(object value) => value?.ToString();
 
         private void TextChanged(string text)
         {
@@ -77,13 +77,13 @@ namespace DevExpress.Xpf.Editors
         }
 
         /// <summary>The text shows the value, unless the user is typing it.</summary>
-        protected override void OnEditValueChanged(object oldValue, object newValue)
+        private protected override void OnEditValueChanged(object oldValue, object newValue)
         {
             if (!fromText) ShowText(newValue);
             base.OnEditValueChanged(oldValue, newValue);
         }
 
-        protected void ShowText(object value)
+        private protected void ShowText(object value)
         {
             showingText = true;
             SetCurrentValue(TextProperty, FormatText(value));
@@ -105,7 +105,7 @@ namespace DevExpress.Xpf.Editors
         public decimal? MaxValue { get; set; }
 
         /// <summary>A text box with up and down buttons; the arrow keys step too, and leaving the box shows the value kept.</summary>
-        protected override FrameworkElement CreateEditor()
+        private protected override FrameworkElement CreateEditor()
         {
             var box = (TextBox)base.CreateEditor();
             box.PreviewKeyDown += (s, e) => { if (e.Key == Key.Up || e.Key == Key.Down) { Spin(e.Key == Key.Up ? 1 : -1); e.Handled = true; } };
@@ -122,7 +122,7 @@ namespace DevExpress.Xpf.Editors
         private void Spin(int step) => SetCurrentValue(EditValueProperty, Value + step);
 
         /// <summary>A number (a typed one too), rounded unless IsFloatValue and kept within MinValue..MaxValue; other text is refused.</summary>
-        protected override object CoerceEditValue(object value)
+        private protected override object CoerceEditValue(object value)
         {
             decimal number;
             if (value == null || value is string s && s.Trim().Length == 0) return null;
@@ -134,7 +134,7 @@ namespace DevExpress.Xpf.Editors
             return number;
         }
 
-        protected override void OnEditValueChanged(object oldValue, object newValue)
+        private protected override void OnEditValueChanged(object oldValue, object newValue)
         {
             if (newValue is decimal number) SetCurrentValue(ValueProperty, number);
             base.OnEditValueChanged(oldValue, newValue);
@@ -145,21 +145,21 @@ namespace DevExpress.Xpf.Editors
     {
         private DatePicker picker;
 
-        protected override FrameworkElement CreateEditor()
+        private protected override FrameworkElement CreateEditor()
         {
             picker = new DatePicker { SelectedDate = EditValue as DateTime? };
             picker.SelectedDateChanged += (s, e) => { if (!Equals(picker.SelectedDate?.Date, (EditValue as DateTime?)?.Date)) SetCurrentValue(EditValueProperty, picker.SelectedDate); };
             return picker;
         }
 
-        protected override void OnTextChanged(string text)
+        private protected override void OnTextChanged(string text)
         {
         }
 
         /// <summary>A date (text is read as one).</summary>
-        protected override object CoerceEditValue(object value) => value is string text ? (DateTime.TryParse(text, out var date) ? date : EditValue) : value;
+        private protected override object CoerceEditValue(object value) => value is string text ? (DateTime.TryParse(text, out var date) ? date : EditValue) : value;
 
-        protected override void OnEditValueChanged(object oldValue, object newValue)
+        private protected override void OnEditValueChanged(object oldValue, object newValue)
         {
             picker.SelectedDate = newValue as DateTime?;
             base.OnEditValueChanged(oldValue, newValue);
@@ -170,21 +170,21 @@ namespace DevExpress.Xpf.Editors
     {
         private ComboBox fonts;
 
-        protected override FrameworkElement CreateEditor()
+        private protected override FrameworkElement CreateEditor()
         {
             fonts = new ComboBox { ItemsSource = Fonts.SystemFontFamilies.OrderBy(p => p.Source).ToList(), DisplayMemberPath = nameof(FontFamily.Source) };
             fonts.SelectionChanged += (s, e) => { if (fonts.SelectedItem is FontFamily font && font.Source != (EditValue as FontFamily)?.Source) SetCurrentValue(EditValueProperty, font); };
             return fonts;
         }
 
-        protected override void OnTextChanged(string text)
+        private protected override void OnTextChanged(string text)
         {
         }
 
         /// <summary>A font family (a name is read as one).</summary>
-        protected override object CoerceEditValue(object value) => value is string name ? new FontFamily(name) : value;
+        private protected override object CoerceEditValue(object value) => value is string name ? new FontFamily(name) : value;
 
-        protected override void OnEditValueChanged(object oldValue, object newValue)
+        private protected override void OnEditValueChanged(object oldValue, object newValue)
         {
             fonts.SelectedItem = fonts.Items.Cast<FontFamily>().FirstOrDefault(p => p.Source == (newValue as FontFamily)?.Source);
             base.OnEditValueChanged(oldValue, newValue);
@@ -205,7 +205,7 @@ namespace DevExpress.Xpf.Editors
         public event RoutedEventHandler ColorChanged;
 
         /// <summary>A swatch of the colour; clicking it opens the colour dialog, and the colour picked becomes the value.</summary>
-        protected override FrameworkElement CreateEditor()
+        private protected override FrameworkElement CreateEditor()
         {
             var swatch = new Border { Width = 24, Height = 14, BorderBrush = Brushes.Gray, BorderThickness = new Thickness(1) };
             swatch.SetBinding(Border.BackgroundProperty, new Binding(nameof(Color)) { Source = this, Converter = new ColorBrush() });
@@ -221,19 +221,19 @@ namespace DevExpress.Xpf.Editors
             return button;
         }
 
-        protected override void OnTextChanged(string text)
+        private protected override void OnTextChanged(string text)
         {
         }
 
         /// <summary>A colour (a colour name or #text, or a brush's colour, is read as one).</summary>
-        protected override object CoerceEditValue(object value)
+        private protected override object CoerceEditValue(object value)
         {
             if (value is SolidColorBrush brush) return brush.Color;
             if (!(value is string text)) return value;
             try { return ColorConverter.ConvertFromString(text); } catch (FormatException) { return EditValue; }
         }
 
-        protected override void OnEditValueChanged(object oldValue, object newValue)
+        private protected override void OnEditValueChanged(object oldValue, object newValue)
         {
             if (newValue is Color color) SetCurrentValue(ColorProperty, color);
             base.OnEditValueChanged(oldValue, newValue);
@@ -294,7 +294,7 @@ namespace DevExpress.Xpf.Editors
         /// the item) is EditValue; with the checked-token style a list where the user ticks several items,
         /// which become SelectedItems and, as a list, EditValue.
         /// </summary>
-        protected override FrameworkElement CreateEditor()
+        private protected override FrameworkElement CreateEditor()
         {
             Selector selector;
             if (StyleSettings is CheckedTokenComboBoxStyleSettings)
@@ -324,12 +324,12 @@ namespace DevExpress.Xpf.Editors
             return selector;
         }
 
-        protected override void OnTextChanged(string text)
+        private protected override void OnTextChanged(string text)
         {
         }
 
         /// <summary>A value set by the code selects its item.</summary>
-        protected override void OnEditValueChanged(object oldValue, object newValue)
+        private protected override void OnEditValueChanged(object oldValue, object newValue)
         {
             if (Content is ComboBox box && !Equals(box.SelectedValue ?? box.SelectedItem, newValue))
             {

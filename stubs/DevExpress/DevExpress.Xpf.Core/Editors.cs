@@ -20,10 +20,10 @@ namespace DevExpress.Xpf.Editors
         public event EditValueChangedEventHandler EditValueChanged;
 
         /// <summary>The value as the editor keeps it (a number, a date, a colour...).</summary>
-        protected virtual object CoerceEditValue(object value) => value;
+        private protected virtual object CoerceEditValue(object value) => value;
 
         /// <summary>The editor's control shows the new value; then EditValueChanged is raised.</summary>
-        protected virtual void OnEditValueChanged(object oldValue, object newValue) => EditValueChanged?.Invoke(this, new EditValueChangedEventArgs(oldValue, newValue));
+        private protected virtual void OnEditValueChanged(object oldValue, object newValue) => EditValueChanged?.Invoke(this, new EditValueChangedEventArgs(oldValue, newValue));
     }
 }
 

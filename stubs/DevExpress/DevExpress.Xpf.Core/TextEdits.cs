@@ -16,21 +16,21 @@ namespace DevExpress.Xpf.Editors
     {
         private PasswordBox box;
 
-        protected override FrameworkElement CreateEditor()
+        private protected override FrameworkElement CreateEditor()
         {
             box = new PasswordBox();
             box.PasswordChanged += (s, e) => { if (box.Password != (EditValue as string ?? "")) SetCurrentValue(EditValueProperty, box.Password); };
             return box;
         }
 
-        protected override void OnTextChanged(string text)
+        private protected override void OnTextChanged(string text)
         {
         }
 
         /// <summary>The password is not shown as Text.</summary>
-        protected override string FormatText(object value) => null;
+        private protected override string FormatText(object value) => null;
 
-        protected override void OnEditValueChanged(object oldValue, object newValue)
+        private protected override void OnEditValueChanged(object oldValue, object newValue)
         {
             if (box.Password != (newValue as string ?? "")) box.Password = newValue as string ?? "";
             base.OnEditValueChanged(oldValue, newValue);
