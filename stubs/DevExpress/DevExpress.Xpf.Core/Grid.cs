@@ -35,7 +35,10 @@ namespace DevExpress.Xpf.Grid
 
         protected override IEnumerator LogicalChildren => (EditSettings == null ? new object[0] : new object[] { EditSettings }).GetEnumerator();
 
-        public DevExpress.Utils.DefaultBoolean AllowEditing { get; set; } = DevExpress.Utils.DefaultBoolean.Default;
+        private DevExpress.Utils.DefaultBoolean allowEditing = DevExpress.Utils.DefaultBoolean.Default;
+
+        /// <summary>Whether the column's cells may be edited (Default: as the view allows).</summary>
+        public DevExpress.Utils.DefaultBoolean AllowEditing { get => allowEditing; set { allowEditing = value; Owner?.RefreshColumns(); } }
 
         /// <summary>The binding of the column's cells to the row's item.</summary>
         public BindingBase Binding { get; set; }

@@ -284,7 +284,7 @@ namespace DevExpress.Xpf.Grid
         public void ScrollIntoView(object rowOrHandle)
         {
             var row = rowOrHandle is int handle ? Grid?.GetRow(handle) : rowOrHandle;
-            if (row != null) Grid.DataGrid.ScrollIntoView(row);
+            if (row != null && Grid != null) Grid.DataGrid.ScrollIntoView(row);
         }
 
         /// <summary>The cell shown for a row and column, or null where none is drawn.</summary>
