@@ -4,7 +4,8 @@
 // fields (AutoGenerateColumns AddNew). The user's selection comes back through SelectedItem, SelectedItems,
 // CurrentItem and FocusedRowHandle and raises SelectionChanged; code that sets them moves the selection.
 // Where editing is allowed, a cell edit raises ShowingEditor (which may refuse it) and CellValueChanged.
-// Grouping, the group panel, format conditions and the grid menu are not drawn.
+// A right click on a column header raises ShowGridMenu and opens its items as a context menu, each item's
+// DataContext the column's menu info. Grouping, the group panel and format conditions are not drawn.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -85,8 +86,30 @@ namespace DevExpress.Xpf.Grid
                     if (!Equals(value, oldValue)) (View as TableView)?.RaiseCellValueChanged(new CellValueChangedEventArgs(row, column, value, oldValue));
                 }), DispatcherPriority.Background);
             };
+            DataGrid.PreviewMouseRightButtonUp += (s, e) => ShowColumnMenu(e);
             SelectedItems = new ObservableCollection<object>();
             View = new TableView();
+        }
+
+        /// <summary>On a column header: the view's ShowGridMenu, then its menu and customization items as a context menu.</summary>
+        private void ShowColumnMenu(System.Windows.Input.MouseButtonEventArgs e)
+        {
+            var element = e.OriginalSource as DependencyObject;
+            while (element != null && !(element is System.Windows.Controls.Primitives.DataGridColumnHeader))
+                element = element is System.Windows.Media.Visual ? System.Windows.Media.VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element);
+            var header = element as System.Windows.Controls.Primitives.DataGridColumnHeader;
+            if (header?.Column == null || !shown.TryGetValue(header.Column, out var column) || !(View is TableView view)) return;
+            var args = new GridMenuEventArgs { MenuType = GridMenuType.Column, MenuInfo = new GridColumnMenuInfo { Column = column } };
+            view.RaiseShowGridMenu(args);
+            var menu = new ContextMenu { PlacementTarget = header };
+            foreach (var item in args.MenuInfo.Menu.Items.Concat(args.Customizations).OfType<DevExpress.Xpf.Bars.BarItem>())
+            {
+                item.DataContext = args.MenuInfo;
+                menu.Items.Add(item.CreateMenuLink());
+            }
+            if (menu.Items.Count == 0) return;
+            menu.IsOpen = true;
+            e.Handled = true;
         }
 
         public GridColumnCollection Columns { get; } = new GridColumnCollection();
@@ -305,6 +328,8 @@ namespace DevExpress.Xpf.Grid
         public event CellValueChangedEventHandler CellValueChanged;
 
         public event ShowingEditorEventHandler ShowingEditor;
+
+        internal void RaiseShowGridMenu(GridMenuEventArgs e) => ShowGridMenu?.Invoke(this, e);
 
         internal void RaiseShowingEditor(ShowingEditorEventArgs e) => ShowingEditor?.Invoke(this, e);
 
