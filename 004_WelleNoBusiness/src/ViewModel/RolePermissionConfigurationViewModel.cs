@@ -155,8 +155,7 @@ namespace WelleNo.Business.ViewModel
                     // The access key is "Id#Description", cut to stay under a 36-unit budget. A
                     // character above 128 counts as 3 and any other as 1. For example, "ab#"
                     // followed by 11 such characters reaches 36 at the 11th, and the string is cut
-                    // just before it. Because of this cut, a long key can differ from the
-                    // untruncated key looked up in SetControlItemDisplayName.
+                    // just before it. SetControlItemDisplayName looks the key up cut the same way.
                     var authrId = p.Id + "#" + (p.Description ?? string.Empty);
                     var len = 0;
                     var len_index = -1;
@@ -282,7 +281,9 @@ namespace WelleNo.Business.ViewModel
                 {
                     // A control with no stored authorization is shown disabled at the lowest
                     // level, "只读". With no authorization list at all, every control gets "管理".
-                    if (!EnabledAuthorizeinfoKeyHash.TryGetValue(item.Id + "#" + item.Description, out SysAuthorizeinfo t))
+                    var weight = 0;
+                    var key = new string((item.Id + "#" + item.Description).TakeWhile(c => (weight += c <= 128 ? 1 : 3) < 36).ToArray());
+                    if (!EnabledAuthorizeinfoKeyHash.TryGetValue(key, out SysAuthorizeinfo t))
                     {
                         item.IsEnabled = false;
                         item.Tag = this.Permissions[0];
