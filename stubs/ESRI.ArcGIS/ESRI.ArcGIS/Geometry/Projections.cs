@@ -129,9 +129,14 @@ namespace ESRI.ArcGIS.Geometry
             CoordinateSystem a = System(from), b = System(to);
             if (a == null || b == null)
                 throw new COMException($"The ArcGIS stand-in cannot project from {from.Name} to {to.Name}: only geographic systems and Gauss-Krüger or UTM systems on them are known.");
-            var transform = new CoordinateTransformationFactory().CreateFromCoordinateSystems(a, b).MathTransform;
-            return (x, y) => transform.Transform(x, y);
+            // Through longitude and latitude, kept as they are from one ellipsoid to the other: the engine's
+            // Project applies no datum shift, where ProjNET would convert through geocentric coordinates.
+            var factory = new CoordinateTransformationFactory();
+            MathTransform toLonLat = factory.CreateFromCoordinateSystems(a, LonLat(a)).MathTransform, fromLonLat = factory.CreateFromCoordinateSystems(LonLat(b), b).MathTransform;
+            return (x, y) => { var p = toLonLat.Transform(x, y); return fromLonLat.Transform(p.x, p.y); };
         }
+
+        private static CoordinateSystem LonLat(CoordinateSystem c) => (c as ProjNet.CoordinateSystems.ProjectedCoordinateSystem)?.GeographicCoordinateSystem ?? c;
 
         private static CoordinateSystem System(ISpatialReference sr)
         {
@@ -158,7 +163,6 @@ namespace ESRI.ArcGIS.Geometry
             {
                 if (g.FactoryCode != e.Code && (g.FactoryCode != 0 || g.Name == null || g.Name.IndexOf(e.Name, StringComparison.OrdinalIgnoreCase) < 0)) continue;
                 var ellipsoid = Factory.CreateFlattenedSphere(e.Name, e.A, e.InvF, ProjNet.CoordinateSystems.LinearUnit.Metre);
-                // One datum for all: projecting applies no datum shift, as the engine's Project does not.
                 var datum = Factory.CreateHorizontalDatum("datum", DatumType.HD_Geocentric, ellipsoid, null);
                 return Factory.CreateGeographicCoordinateSystem(e.Name, AngularUnit.Degrees, datum, PrimeMeridian.Greenwich,
                     new AxisInfo("Lon", AxisOrientationEnum.East), new AxisInfo("Lat", AxisOrientationEnum.North));
