@@ -145,12 +145,12 @@ namespace DevExpress.Spreadsheet
                         anchor.Row1 = picture.Row;
                         var index = book.AddPicture(picture.Data, PictureTypeOf(picture.Data));
                         drawing.CreatePicture(anchor, index).Resize(picture.Width / picture.NaturalWidth, picture.Height / picture.NaturalHeight);
-                        picture.Kept = kept;
+                        picture.Kept |= kept;
                     }
                     foreach (var chart in charts)
                     {
                         WriteChart((XSSFSheet)(target as XSSFSheet ?? throw new NotSupportedException("NPOI writes charts to .xlsx files only, not to .xls.")), (XSSFDrawing)drawing, chart);
-                        chart.Kept = kept;
+                        chart.Kept |= kept;
                     }
                 }
             }
