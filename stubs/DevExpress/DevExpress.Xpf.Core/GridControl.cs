@@ -179,10 +179,13 @@ namespace DevExpress.Xpf.Grid
 
         public event GridSelectionChangedEventHandler SelectionChanged;
 
-        /// <summary>The rows come from the new source; AddNew first adds a column for each field no column shows.</summary>
+        /// <summary>
+        /// The rows come from the new source (the grid's own SelectedItems as the rows selected now, since the
+        /// selection refills that list); AddNew first adds a column for each field no column shows.
+        /// </summary>
         internal override void OnItemsSourceChanged(object newValue)
         {
-            DataGrid.ItemsSource = newValue is DataTable table ? table.DefaultView : newValue as IEnumerable;
+            DataGrid.ItemsSource = newValue is DataTable table ? table.DefaultView : newValue is IList own && own == SelectedItems ? own.Cast<object>().ToList() : newValue as IEnumerable;
             RefreshColumns();
             if (AutoGenerateColumns != AutoGenerateColumnsMode.AddNew || DataGrid.ItemsSource == null) return;
             foreach (var field in Fields(DataGrid.ItemsSource).Where(f => Columns.GetColumnByFieldName(f) == null).ToList())
