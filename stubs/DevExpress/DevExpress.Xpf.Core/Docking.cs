@@ -5,7 +5,8 @@
 // while AllowClose) above its Content, and closing it (Closed, CloseCommand) takes it out of its group onto the
 // manager's bar until Closed is false again (or its button there is clicked); a TabbedGroup or DocumentGroup shows
 // its items as the tabs of a WPF TabControl whose selection is SelectedTabIndex both ways and raises
-// SelectedItemChanged. Docking adds the item to the target group.
+// SelectedItemChanged when another item is selected; a panel closed there leaves the group. Docking adds the item
+// to the target group.
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -136,6 +137,8 @@ namespace DevExpress.Xpf.Docking
         public static readonly DependencyProperty ClosedProperty = DependencyProperty.Register(nameof(Closed), typeof(bool), typeof(LayoutPanel), new PropertyMetadata(false, (d, e) =>
         {
             var panel = (LayoutPanel)d;
+            if (panel.Closed && panel.Parent is TabbedGroup tabs)
+                tabs.Items.Remove(panel);
             panel.Parent?.Relayout();
             panel.FindManager()?.ShowClosed(panel);
         }));
@@ -179,10 +182,10 @@ namespace DevExpress.Xpf.Docking
             return holder as DockLayoutManager ?? (holder == null ? null : LogicalTreeHelper.GetParent(holder) as DockLayoutManager);
         }
 
-        /// <summary>The caption bar shows while ShowCaption is on, except in a tabbed group, whose tab shows the caption.</summary>
+        /// <summary>The caption bar (with the close button) shows while ShowCaption is on, in a tabbed group too.</summary>
         internal override void OnLayoutChanged()
         {
-            captionBar.Visibility = ShowCaption && !(Parent is TabbedGroup) ? Visibility.Visible : Visibility.Collapsed;
+            captionBar.Visibility = ShowCaption ? Visibility.Visible : Visibility.Collapsed;
         }
     }
 
@@ -282,7 +285,9 @@ namespace DevExpress.Xpf.Docking
     public class TabbedGroup : LayoutGroup
     {
         public static readonly DependencyProperty SelectedTabIndexProperty = DependencyProperty.Register(nameof(SelectedTabIndex), typeof(int), typeof(TabbedGroup), new PropertyMetadata(-1,
-            (d, e) => ((TabbedGroup)d).SelectedItemChanged?.Invoke(d, new Base.SelectedItemChangedEventArgs(((TabbedGroup)d).ItemAt((int)e.OldValue), ((TabbedGroup)d).SelectedItem))));
+            (d, e) => ((TabbedGroup)d).OnSelectedTabChanged()));
+
+        private BaseLayoutItem shownItem;
 
         /// <summary>One tab per item: the header is its TabCaption or Caption, hidden with the item or when the panel is closed.</summary>
         public TabbedGroup()
@@ -320,6 +325,19 @@ namespace DevExpress.Xpf.Docking
         }
 
         private BaseLayoutItem ItemAt(int index) => index >= 0 && index < Items.Count ? Items[index] : null;
+
+        /// <summary>
+        /// SelectedItemChanged when another item is selected (a closed tab's neighbour at the same index too), but not
+        /// while the tab control passes through no selection to the next tab, nor when only the index moves.
+        /// </summary>
+        private void OnSelectedTabChanged()
+        {
+            if (SelectedTabIndex < 0 && Items.Count > 0 || shownItem == SelectedItem)
+                return;
+            var old = shownItem;
+            shownItem = SelectedItem;
+            SelectedItemChanged?.Invoke(this, new Base.SelectedItemChangedEventArgs(old, shownItem));
+        }
 
         public event Base.SelectedItemChangedEventHandler SelectedItemChanged;
     }
