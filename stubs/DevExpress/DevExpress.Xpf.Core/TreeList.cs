@@ -1,5 +1,6 @@
 // Stand-in for the DevExpress WPF tree list (DevExpress.Xpf.Grid TreeListControl, TreeListView, DataControlBase):
-// the view is a WPF TreeView showing the control's items as a tree of nodes (see TreeListNode), each row
+// the view is a WPF TreeView showing the control's items as a tree of nodes (see TreeListNode; built again when the
+// items' list or an item's Nodes list changes), each row
 // drawn by the view's row template (or template selector) with a TreeListRowData as its DataContext, else
 // as the first column's field. The user's selection comes back through SelectedItem and SelectedItemChanged;
 // code that sets SelectedItem selects that row and opens its parents.
@@ -123,10 +124,16 @@ namespace DevExpress.Xpf.Grid
         /// <summary>The root nodes, built from the control's items.</summary>
         public System.Collections.Generic.IList<TreeListNode> Nodes { get; private set; } = new TreeListNode[0];
 
+        /// <summary>The items' own Nodes lists that the nodes were built from; a change to one builds the tree again.</summary>
+        private System.Collections.Generic.List<INotifyCollectionChanged> childLists = new System.Collections.Generic.List<INotifyCollectionChanged>();
+
         /// <summary>The nodes again from the control's items, drawn with the row template; the selected item stays selected.</summary>
         internal void Refresh()
         {
             Nodes = TreeListNode.Build(DataControl?.ItemsSource as IEnumerable, KeyFieldName, ParentFieldName);
+            childLists.ForEach(p => p.CollectionChanged -= ChildListChanged);
+            childLists = TreeListNode.All(Nodes).Select(p => p.ChildList).OfType<INotifyCollectionChanged>().ToList();
+            childLists.ForEach(p => p.CollectionChanged += ChildListChanged);
             var row = new FrameworkElementFactory(typeof(ContentPresenter));
             row.SetBinding(ContentPresenter.ContentProperty, new Binding(nameof(TreeListNode.RowData)));
             if (DataRowTemplateSelector != null)
@@ -137,6 +144,8 @@ namespace DevExpress.Xpf.Grid
             tree.ItemsSource = Nodes;
             Select(DataControl?.SelectedItem);
         }
+
+        private void ChildListChanged(object sender, NotifyCollectionChangedEventArgs e) => Refresh();
 
         /// <summary>A row as the text of its item's field (or of the item).</summary>
         private static DataTemplate TextTemplate(string field)

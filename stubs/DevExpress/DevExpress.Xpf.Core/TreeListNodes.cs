@@ -25,6 +25,9 @@ namespace DevExpress.Xpf.Grid
 
         public List<TreeListNode> Nodes { get; } = new List<TreeListNode>();
 
+        /// <summary>The item's own Nodes list the children were built from (without key fields).</summary>
+        internal IEnumerable ChildList { get; private set; }
+
         /// <summary>The DataContext of the node's drawn row (public for the row's binding, as are IsSelected and IsExpanded).</summary>
         public TreeListRowData RowData { get; private set; }
 
@@ -46,7 +49,7 @@ namespace DevExpress.Xpf.Grid
             if (string.IsNullOrEmpty(keyField) || string.IsNullOrEmpty(parentField))
             {
                 foreach (var node in nodes)
-                    foreach (var child in Build(Value(node.Content, nameof(Nodes)) as IEnumerable, null, null))
+                    foreach (var child in Build(node.ChildList = Value(node.Content, nameof(Nodes)) as IEnumerable, null, null))
                     {
                         child.ParentNode = node;
                         node.Nodes.Add(child);
