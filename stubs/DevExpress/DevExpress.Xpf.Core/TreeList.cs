@@ -127,10 +127,12 @@ namespace DevExpress.Xpf.Grid
         /// <summary>The items' own Nodes lists that the nodes were built from; a change to one builds the tree again.</summary>
         private System.Collections.Generic.List<INotifyCollectionChanged> childLists = new System.Collections.Generic.List<INotifyCollectionChanged>();
 
-        /// <summary>The nodes again from the control's items, drawn with the row template; the selected item stays selected.</summary>
+        /// <summary>The nodes again from the control's items, drawn with the row template; the selected item stays selected and open items stay open.</summary>
         internal void Refresh()
         {
+            var expanded = TreeListNode.All(Nodes).Where(p => p.IsExpanded).Select(p => p.Content).ToList();
             Nodes = TreeListNode.Build(DataControl?.ItemsSource as IEnumerable, KeyFieldName, ParentFieldName);
+            TreeListNode.All(Nodes).Where(p => expanded.Contains(p.Content)).ToList().ForEach(p => p.IsExpanded = true);
             childLists.ForEach(p => p.CollectionChanged -= ChildListChanged);
             childLists = TreeListNode.All(Nodes).Select(p => p.ChildList).OfType<INotifyCollectionChanged>().ToList();
             childLists.ForEach(p => p.CollectionChanged += ChildListChanged);
