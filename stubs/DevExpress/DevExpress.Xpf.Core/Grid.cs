@@ -40,8 +40,13 @@ namespace DevExpress.Xpf.Grid
         /// <summary>Whether the column's cells may be edited (Default: as the view allows).</summary>
         public DevExpress.Utils.DefaultBoolean AllowEditing { get => allowEditing; set { allowEditing = value; Owner?.RefreshColumns(); } }
 
+        private BindingBase binding;
+
         /// <summary>The binding of the column's cells to the row's item.</summary>
-        public BindingBase Binding { get; set; }
+        public BindingBase Binding { get => binding; set { binding = value; Owner?.RefreshColumns(); } }
+
+        /// <summary>The path a cell's value is read from: the field name, else the path of the column's binding.</summary>
+        internal string ValuePath => string.IsNullOrEmpty(FieldName) ? (Binding as Binding)?.Path?.Path : FieldName;
 
         /// <summary>The header shown: the column's header, else its field name.</summary>
         public object HeaderCaption => (this as GridColumn)?.Header ?? (this as TreeListColumn)?.Header ?? FieldName;

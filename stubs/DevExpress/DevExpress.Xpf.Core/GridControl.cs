@@ -68,7 +68,7 @@ namespace DevExpress.Xpf.Grid
             DataGrid.BeginningEdit += (s, e) =>
             {
                 var column = shown[e.Column];
-                var args = new ShowingEditorEventArgs(DataGrid.Items.IndexOf(e.Row.Item), column, ColumnBase.GetFieldValue(e.Row.Item, column.FieldName));
+                var args = new ShowingEditorEventArgs(DataGrid.Items.IndexOf(e.Row.Item), column, ColumnBase.GetFieldValue(e.Row.Item, column.ValuePath));
                 (View as TableView)?.RaiseShowingEditor(args);
                 e.Cancel = args.Cancel;
                 editedValue = args.Value;
@@ -82,7 +82,7 @@ namespace DevExpress.Xpf.Grid
                 // The cell's binding writes the value after this event, so it is read once the edit is done.
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    var value = ColumnBase.GetFieldValue(row, column.FieldName);
+                    var value = ColumnBase.GetFieldValue(row, column.ValuePath);
                     if (!Equals(value, oldValue)) (View as TableView)?.RaiseCellValueChanged(new CellValueChangedEventArgs(row, column, value, oldValue));
                 }), DispatcherPriority.Background);
             };
@@ -227,7 +227,7 @@ namespace DevExpress.Xpf.Grid
                 : source == null ? new Dictionary<string, Type>() : FieldTypes(source);
             foreach (var column in columns)
             {
-                fields.TryGetValue(column.FieldName ?? "", out var fieldType);
+                fields.TryGetValue(column.ValuePath ?? "", out var fieldType);
                 var gridColumn = column.CreateColumn(View?.AllowEditing ?? true, source is DataView, fieldType);
                 shown[gridColumn] = column;
                 DataGrid.Columns.Add(gridColumn);
