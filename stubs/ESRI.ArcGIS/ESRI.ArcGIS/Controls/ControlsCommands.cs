@@ -1,10 +1,12 @@
 // Stand-in for the built-in commands and tools of ESRI.ArcGIS.Controls (navigation, selection,
 // sketching): they act on the hook's active view. Navigation changes the extent (fixed zoom by a
 // factor of 3/4 about the centre, click-zoom by 2, drag-zoom to the dragged box); sketch tools add
-// the drawn shape as a graphic element; Identify and Add Data would open windows and do nothing here.
+// the drawn shape as a graphic element; Identify lists the features under the click in a plain window;
+// Add Data would open a window and does nothing here.
 using System;
 using System.Linq;
 using ESRI.ArcGIS.Carto;
+using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.SystemUI;
 
@@ -49,6 +51,14 @@ namespace ESRI.ArcGIS.Controls
         public virtual bool Deactivate() { DownPoint = null; return true; }
         protected IPoint At(int x, int y) => View.ScreenDisplay.DisplayTransformation.ToMapPoint(x, y);
 
+        /// <summary>The map box within 3 pixels of (x, y), the engine's default search tolerance.</summary>
+        protected IEnvelope SearchBox(int x, int y)
+        {
+            var p = At(x, y);
+            double tol = ((IProximityOperator)p).ReturnDistance(At(x + 3, y));
+            return new EnvelopeClass(p.X - tol, p.Y - tol, p.X + tol, p.Y + tol) { SpatialReference = p.SpatialReference };
+        }
+
         /// <summary>The box from the mouse-down point to (x, y); null for a click without dragging.</summary>
         protected IEnvelope DraggedBox(int x, int y)
         {
@@ -91,15 +101,18 @@ namespace ESRI.ArcGIS.Controls
     }
     public class ControlsClearSelectionCommandClass : ControlsClearSelectionCommand { }
 
-    /// <summary>Zooms to the envelope of the selected features.</summary>
+    /// <summary>Zooms to the envelope of the selected features, as the map's FeatureSelection walks them (the layers' selections).</summary>
     public class ControlsZoomToSelectedCommand : ControlsCommandBase
     {
         public override void OnClick()
         {
-            if (!(View.FocusMap is Map map) || map.SelectionCount == 0) return;
+            var selected = (IEnumFeature)View.FocusMap.FeatureSelection;
             IEnvelope env = null;
-            foreach (var shape in map.SelectedFeatures.Select(s => s.Feature.Shape).Where(s => s != null && !s.IsEmpty))
+            selected.Reset();
+            for (var f = selected.Next(); f != null; f = selected.Next())
             {
+                var shape = f.Shape;
+                if (shape == null || shape.IsEmpty) continue;
                 if (env == null) env = shape.Envelope; else env.Union(shape.Envelope);
             }
             if (env == null) return;
@@ -159,13 +172,13 @@ namespace ESRI.ArcGIS.Controls
     }
     public class ControlsMapPanToolClass : ControlsMapPanTool { }
 
-    /// <summary>Selects the features under the click or inside the dragged box.</summary>
+    /// <summary>Selects the features within the search tolerance of the click or touching the dragged box.</summary>
     public class ControlsSelectFeaturesTool : ControlsToolBase
     {
         public override void OnMouseUp(int button, int shift, int x, int y)
         {
             if (button != 1 || DownPoint == null) return;
-            IGeometry shape = (IGeometry)DraggedBox(x, y) ?? At(x, y);
+            IGeometry shape = DraggedBox(x, y) ?? SearchBox(x, y);
             View.FocusMap.SelectByShape(shape, null, false);
             (Hook.Hook as AxMapControl)?.RaiseSelectionChanged();
             DownPoint = null;
@@ -173,8 +186,37 @@ namespace ESRI.ArcGIS.Controls
     }
     public class ControlsSelectFeaturesToolClass : ControlsSelectFeaturesTool { }
 
-    /// <summary>Would show the identify window: there is none in the stand-in.</summary>
-    public class ControlsMapIdentifyTool : ControlsToolBase { }
+    /// <summary>Lists the fields and values of the features within the search tolerance of the click in a plain window.</summary>
+    public class ControlsMapIdentifyTool : ControlsToolBase
+    {
+        public override void OnMouseUp(int button, int shift, int x, int y)
+        {
+            if (button != 1 || DownPoint == null) return;
+            DownPoint = null;
+            var grid = new System.Windows.Forms.DataGridView { Dock = System.Windows.Forms.DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false };
+            grid.Columns.Add("Layer", "Layer");
+            grid.Columns.Add("Field", "Field");
+            grid.Columns.Add("Value", "Value");
+            var filter = new SpatialFilterClass { Geometry = SearchBox(x, y) };
+            var layers = View.FocusMap.get_Layers(null, true);
+            for (var layer = layers.Next(); layer != null; layer = layers.Next())
+            {
+                if (!(layer is IFeatureLayer fl) || !fl.Visible || fl.FeatureClass == null) continue;
+                var cursor = fl.FeatureClass.Search(filter, false);
+                for (var f = cursor.NextFeature(); f != null; f = cursor.NextFeature())
+                    for (int i = 0; i < f.Fields.FieldCount; i++)
+                    {
+                        var value = f.get_Value(i);
+                        grid.Rows.Add(layer.Name, f.Fields.get_Field(i).Name, value is IGeometry g ? g.GeometryType.ToString() : value.ToString());
+                    }
+            }
+            using (var form = new System.Windows.Forms.Form { Text = "Identify", Width = 400, Height = 300 })
+            {
+                form.Controls.Add(grid);
+                form.ShowDialog();
+            }
+        }
+    }
     public class ControlsMapIdentifyToolClass : ControlsMapIdentifyTool { }
 
     /// <summary>Selects the graphic element under the click.</summary>

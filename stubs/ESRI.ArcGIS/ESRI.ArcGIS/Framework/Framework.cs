@@ -1,6 +1,6 @@
 // Stand-in for ESRI.ArcGIS.Framework: the style gallery (the style files registered with it; no style
 // file is read, so it lists no items) and the COM property sheet (it keeps its title and pages and
-// takes categories without keeping them; no sheet is shown, so editing changes nothing).
+// takes categories without keeping them; no page can be shown, so editing says so and changes nothing).
 using System.Collections.Generic;
 using ESRI.ArcGIS.Display;
 using ESRI.ArcGIS.esriSystem;
@@ -72,9 +72,13 @@ namespace ESRI.ArcGIS.Framework
         public void AddPage(IPropertyPage page) => Pages.Add(page);
 
         /// <summary>
-        /// No sheet can be shown: nothing is edited.
+        /// No property pages exist in the stand-in: the user is told so and nothing is edited.
         /// </summary>
-        public bool EditProperties(ISet objects, int hParentWnd) => false;
+        public bool EditProperties(ISet objects, int hParentWnd)
+        {
+            System.Windows.Forms.MessageBox.Show("Layer property pages are not available in the ArcGIS stand-in.", Title);
+            return false;
+        }
     }
 
     public class ComPropertySheetClass : ComPropertySheet { }

@@ -581,6 +581,7 @@ namespace ESRI.ArcGIS.Geometry
         public static double Distance(IGeometry a, IGeometry b)
         {
             if (Points(a).Any(p => Contains(b, p)) || Points(b).Any(p => Contains(a, p))) return 0;
+            if (Segments(a).Any(s => Segments(b).Any(t => Cross(s, t)))) return 0;
             double d = double.MaxValue;
             foreach (var p in Points(a))
             {
@@ -590,6 +591,13 @@ namespace ESRI.ArcGIS.Geometry
             foreach (var p in Points(b))
                 foreach (var (s, t) in Segments(a)) d = Math.Min(d, SegDist(p, s, t, out _));
             return d == double.MaxValue ? 0 : d;
+        }
+
+        /// <summary>Whether two segments cross at a point inside both (touching at an end is found by the distances).</summary>
+        private static bool Cross((IPoint A, IPoint B) s, (IPoint A, IPoint B) t)
+        {
+            Func<IPoint, IPoint, IPoint, double> side = (o, a, b) => (a.X - o.X) * (b.Y - o.Y) - (a.Y - o.Y) * (b.X - o.X);
+            return side(s.A, s.B, t.A) * side(s.A, s.B, t.B) < 0 && side(t.A, t.B, s.A) * side(t.A, t.B, s.B) < 0;
         }
 
         /// <summary>Area geometries contain what lies inside them (every vertex inside, ray casting).</summary>
