@@ -4,7 +4,6 @@
 // the drawn shape as a graphic element; Identify lists the features under the click in a plain window;
 // Add Data would open a window and does nothing here.
 using System;
-using System.Linq;
 using ESRI.ArcGIS.Carto;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
@@ -207,7 +206,7 @@ namespace ESRI.ArcGIS.Controls
                     for (int i = 0; i < f.Fields.FieldCount; i++)
                     {
                         var value = f.get_Value(i);
-                        grid.Rows.Add(layer.Name, f.Fields.get_Field(i).Name, value is IGeometry g ? g.GeometryType.ToString() : value.ToString());
+                        grid.Rows.Add(layer.Name, f.Fields.get_Field(i).Name, value is IGeometry g ? g.GeometryType.ToString() : value?.ToString());
                     }
             }
             using (var form = new System.Windows.Forms.Form { Text = "Identify", Width = 400, Height = 300 })
