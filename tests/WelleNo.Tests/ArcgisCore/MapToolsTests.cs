@@ -34,12 +34,12 @@ namespace WelleNo.Tests.ArcgisCore
             Assert.Equal(800, control.Extent.Width, 6);
 
             new FullExtentMapTool().Execute(control);
-            Assert.Equal(-1000, control.Extent.XMin, 6);
+            Assert.Equal(-1000, control.Extent.YMin, 6);
 
             new LastExtentBackMapTool().Execute(control);
             Assert.Equal(800, control.Extent.Width, 6);
             new LastExtentForwardMapTool().Execute(control);
-            Assert.Equal(2000, control.Extent.Width, 6);
+            Assert.Equal(2000, control.Extent.Height, 6);
             Assert.Null(control.CurrentTool);
         }
 
@@ -64,6 +64,26 @@ namespace WelleNo.Tests.ArcgisCore
 
             new ZoomOutMapTool().Execute(control);
             Assert.IsType<ControlsMapZoomOutToolClass>(control.CurrentTool);
+        }
+
+        /// <summary>
+        /// A box zoom to a 10 km square in a 1000 × 500 px window shows it 20 km wide, fitted to the window
+        /// about its centre: the scale the status bar shows is 1:75,591 at 96 dpi and a pixel is 20 m both ways.
+        /// </summary>
+        [Fact]
+        public void BoxZoom_FitsTheExtentToTheWindow_SoScaleAndPixelsAgree()
+        {
+            var control = NewMap(0, 0, 20000, 10000);
+            control.Size = new System.Drawing.Size(1000, 500);
+
+            new ZoomInMapTool().Execute(control);
+            control.CurrentTool.OnMouseDown(1, 0, 250, 0);
+            control.CurrentTool.OnMouseUp(1, 0, 750, 500);
+
+            Assert.Equal(75591, System.Math.Round(control.MapScale));
+            IPoint a = control.ToMapPoint(0, 0), b = control.ToMapPoint(100, 100);
+            Assert.Equal(2000, b.X - a.X, 6);
+            Assert.Equal(2000, a.Y - b.Y, 6);
         }
 
         [Fact]

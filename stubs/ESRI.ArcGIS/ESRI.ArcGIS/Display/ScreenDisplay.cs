@@ -51,7 +51,17 @@ namespace ESRI.ArcGIS.Display
 
         public DisplayTransformation(Func<tagRECT> frame) { this.frame = frame; }
 
-        public IEnvelope VisibleBounds { get => visible; set => visible = value; }
+        /// <summary>The extent as set, grown on its short side to the window's proportions about its centre, as the engine shows it.</summary>
+        public IEnvelope VisibleBounds
+        {
+            get
+            {
+                double w = Math.Max(visible.Width, visible.Height * Width / Height), h = w * Height / Width;
+                double x = (visible.XMin + visible.XMax) / 2, y = (visible.YMin + visible.YMax) / 2;
+                return new EnvelopeClass(x - w / 2, y - h / 2, x + w / 2, y + h / 2) { SpatialReference = visible.SpatialReference };
+            }
+            set => visible = value;
+        }
         public IEnvelope Bounds { get; set; }
         public double Resolution { get; set; } = 96;
         public ISpatialReference SpatialReference { get; set; }
@@ -62,16 +72,18 @@ namespace ESRI.ArcGIS.Display
 
         public void FromMapPoint(IPoint mapPoint, out int x, out int y)
         {
-            x = (int)Math.Round((mapPoint.X - visible.XMin) / visible.Width * Width);
-            y = (int)Math.Round((visible.YMax - mapPoint.Y) / visible.Height * Height);
+            var v = VisibleBounds;
+            x = (int)Math.Round((mapPoint.X - v.XMin) / v.Width * Width);
+            y = (int)Math.Round((v.YMax - mapPoint.Y) / v.Height * Height);
         }
 
         public IPoint ToMapPoint(int x, int y)
         {
+            var v = VisibleBounds;
             return new PointClass
             {
-                X = visible.XMin + x * visible.Width / Width,
-                Y = visible.YMax - y * visible.Height / Height,
+                X = v.XMin + x * v.Width / Width,
+                Y = v.YMax - y * v.Height / Height,
                 SpatialReference = SpatialReference
             };
         }
