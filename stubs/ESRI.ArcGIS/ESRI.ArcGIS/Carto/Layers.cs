@@ -206,6 +206,11 @@ namespace ESRI.ArcGIS.Carto
         public int ColumnCount => Raster?.Width ?? 0;
         public override bool Valid => Raster != null;
         public override IEnvelope Extent => (Raster as IGeoDataset)?.Extent;
+        public override ISpatialReference SpatialReference
+        {
+            get => base.SpatialReference ?? (Raster as IGeoDataset)?.SpatialReference;
+            set => base.SpatialReference = value;
+        }
 
         public void CreateFromDataset(IRasterDataset rasterDataset)
         {

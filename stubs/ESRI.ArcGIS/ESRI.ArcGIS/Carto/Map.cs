@@ -265,7 +265,9 @@ namespace ESRI.ArcGIS.Carto
         }
 
         public ISpatialReference SpatialReference { get; set; }
-        public esriUnits MapUnits { get; set; } = esriUnits.esriMeters;
+        private esriUnits mapUnits = esriUnits.esriMeters;
+        /// <summary>Decimal degrees on a geographic map, otherwise the units set.</summary>
+        public esriUnits MapUnits { get => SpatialReference is IGeographicCoordinateSystem ? esriUnits.esriDecimalDegrees : mapUnits; set => mapUnits = value; }
         public esriUnits DistanceUnits { get; set; } = esriUnits.esriMeters;
         /// <summary>Ground width of the visible extent (in degrees on a geographic map) over the width of the window
         /// on screen (pixels at the display's resolution, 0.0254 m an inch); setting it rescales the extent about its centre.</summary>
@@ -275,7 +277,7 @@ namespace ESRI.ArcGIS.Carto
             {
                 var e = Extent;
                 var frame = DeviceFrame;
-                return e.Width * MetresPer(SpatialReference is IGeographicCoordinateSystem ? esriUnits.esriDecimalDegrees : MapUnits) / ((frame.right - frame.left) / ScreenDisplay.DisplayTransformation.Resolution * 0.0254);
+                return e.Width * MetresPer(MapUnits) / ((frame.right - frame.left) / ScreenDisplay.DisplayTransformation.Resolution * 0.0254);
             }
             set
             {

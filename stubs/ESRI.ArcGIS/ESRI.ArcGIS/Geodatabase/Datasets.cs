@@ -1,6 +1,7 @@
 // Stand-in for datasets of ESRI.ArcGIS.Geodatabase: feature classes keep their fields and rows in
 // memory, feature datasets keep their classes, raster datasets name a file whose size, GeoTIFF
-// placement (pixel scale and tie point) and cells LibTiff.NET reads; other raster formats are refused.
+// placement (pixel scale and tie point), coordinate system (the EPSG code of its GeoKeys) and cells
+// LibTiff.NET reads; other raster formats are refused.
 // The raster interfaces of ESRI.ArcGIS.DataSourcesRaster (IRasterProps, IRaster2) stand at the end.
 using System;
 using System.Collections.Generic;
@@ -303,8 +304,8 @@ namespace ESRI.ArcGIS.Geodatabase
     }
 
     /// <summary>A TIFF read through LibTiff.NET: its size, the cell size and extent from the GeoTIFF pixel
-    /// scale and tie point (pixel units without them), and band values from strips, GDAL's no-data value
-    /// giving null.</summary>
+    /// scale and tie point (pixel units without them), the dataset's spatial reference from the GeoKey
+    /// directory, and band values from strips, GDAL's no-data value giving null.</summary>
     public class Raster : IRaster2, IRasterProps, IGeoDataset
     {
         private readonly RasterDataset dataset;
@@ -323,6 +324,7 @@ namespace ESRI.ArcGIS.Geodatabase
                 Height = tif.GetField(TiffTag.IMAGELENGTH)[0].ToInt();
                 var scale = tif.GetField(TiffTag.GEOTIFF_MODELPIXELSCALETAG)?[1].ToDoubleArray();
                 var tie = tif.GetField(TiffTag.GEOTIFF_MODELTIEPOINTTAG)?[1].ToDoubleArray();
+                dataset.SpatialReference = SpatialReferenceOf(tif.GetField(TiffTag.GEOTIFF_GEOKEYDIRECTORYTAG)?[1].ToShortArray());
                 double left = 0, top = Height;
                 if (scale != null && tie != null)
                 {
@@ -349,6 +351,29 @@ namespace ESRI.ArcGIS.Geodatabase
             if (row != lineRow) { line = ReadRow(row); lineRow = row; }
             double v = line[column * (line.Length / Width) + band];
             return NoDataValue is double n && v == n ? null : (object)v;
+        }
+
+        /// <summary>The system the GeoKeys name by EPSG code (ProjectedCSTypeGeoKey 3072 before GeographicTypeGeoKey
+        /// 2048), made by the spatial reference factory; null where they name none or a code the factory does not know.</summary>
+        private static ISpatialReference SpatialReferenceOf(short[] keys)
+        {
+            int projected = 0, geographic = 0;
+            // A header of four shorts, then per key: id, location (0: the value is the code itself), count, value.
+            for (int i = 4; keys != null && i + 3 < keys.Length; i += 4)
+            {
+                if (keys[i + 1] != 0) continue;
+                if (keys[i] == 3072) projected = (ushort)keys[i + 3];
+                if (keys[i] == 2048) geographic = (ushort)keys[i + 3];
+            }
+            var factory = new SpatialReferenceEnvironment();
+            try
+            {
+                // 32767 is "user-defined": no code; a projected file's geographic key names only its datum.
+                if (projected > 0) return projected == 32767 ? null : factory.CreateProjectedCoordinateSystem(projected);
+                if (geographic > 0) return factory.CreateGeographicCoordinateSystem(geographic);
+            }
+            catch (ArgumentException) { }
+            return null;
         }
 
         private Tiff Open()
