@@ -1,7 +1,7 @@
 // Stand-in for the map, its active view and its graphics container (ESRI.ArcGIS.Carto Map): keeps
 // layers, the extent with a back/forward history, elements, the feature selection and the map units;
 // the scale follows from the extent and the window's width. Nothing is drawn: refreshes only record
-// that they were asked for.
+// that they were asked for, and drawing into a device context (Output) is refused.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -169,8 +169,9 @@ namespace ESRI.ArcGIS.Carto
         public IGraphicsContainer GraphicsContainer => this;
         public void Refresh() { }
         public void PartialRefresh(esriViewDrawPhase phase, object data, IEnvelope envelope) { }
-        /// <summary>No renderer: nothing is drawn into the device context.</summary>
-        public void Output(int hDC, int dpi, ref tagRECT pixelBounds, IEnvelope visibleBounds, ITrackCancel trackCancel) { }
+        /// <summary>No renderer: drawing into a device context (printing, exporting) is refused.</summary>
+        public void Output(int hDC, int dpi, ref tagRECT pixelBounds, IEnvelope visibleBounds, ITrackCancel trackCancel) =>
+            throw new System.Runtime.InteropServices.COMException("Drawing the view for printing or export needs the map renderer, which the ArcGIS stand-in does not have.");
 
         public void AddElement(IElement element, int zorder) { if (element != null) elements.Add(element); }
         public void DeleteElement(IElement element) { elements.Remove(element); selectedElements.Remove(element); }
