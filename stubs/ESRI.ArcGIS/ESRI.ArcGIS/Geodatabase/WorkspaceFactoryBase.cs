@@ -1,10 +1,12 @@
 // Stand-in for the workspace factories' shared behaviour: workspaces are kept in memory per factory
-// kind and full path for the life of the process. A folder or file that exists on disk opens as an
-// empty workspace (there are no format readers); creating a file or folder workspace also makes the
-// folder or an empty file, so existence checks see it.
+// kind and full path for the life of the process. There are no .mdb, .gdb or shapefile readers: such
+// data on disk that was not written in this run is refused; a folder without it opens as an empty
+// workspace. Creating a file or folder workspace also makes the folder or an empty file, so existence
+// checks see it.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using ESRI.ArcGIS.esriSystem;
 
@@ -19,8 +21,11 @@ namespace ESRI.ArcGIS.Geodatabase
         protected virtual string Extension => null;
         /// <summary>Whether the workspace on disk is a folder (true) or a file.</summary>
         protected virtual bool IsFolder => true;
+        /// <summary>The pattern of the files in a folder workspace that the factory cannot read (e.g. "*.shp"); null where there are none.</summary>
+        protected virtual string UnreadableFiles => null;
 
-        private string Key(string path) => GetType().Name + "|" + Path.GetFullPath(path);
+        /// <summary>The factory kind (XxxFactory and XxxFactoryClass are one kind) and the full path without a closing separator.</summary>
+        private string Key(string path) => GetType().Name.Replace("FactoryClass", "Factory") + "|" + Path.GetFullPath(path).TrimEnd('\\', '/');
 
         public virtual IWorkspace OpenFromFile(string fileName, int hWnd)
         {
@@ -30,6 +35,8 @@ namespace ESRI.ArcGIS.Geodatabase
                 if (workspaces.TryGetValue(Key(fileName), out var ws)) return ws;
                 if (!(IsFolder ? Directory.Exists(fileName) : File.Exists(fileName)))
                     throw new COMException("The workspace does not exist: " + fileName);
+                if (Extension != null || (UnreadableFiles != null && Directory.EnumerateFiles(fileName, UnreadableFiles).Any()))
+                    throw new COMException("The ArcGIS stand-in has no reader for " + (Extension ?? UnreadableFiles) + " data it did not write in this run: " + fileName);
                 ws = new Workspace(this, fileName, WorkspaceType);
                 workspaces[Key(fileName)] = ws;
                 return ws;
