@@ -1,7 +1,8 @@
 // Stand-in for the ArcGIS table-of-contents control (ESRI.ArcGIS.Controls AxTOCControl): a WinForms
 // control bound to a buddy map control, forwarding its mouse events. It lists the buddy's map, its
-// layers (group members indented) and the legend classes of their renderers as rows of text; a hit
-// test answers the row under the point, and the last clicked row is the selected item.
+// layers (group members indented) and the legend classes of their renderers as rows of text, scrolling
+// when they outgrow it; a hit test answers the row under the point, and the last clicked row is the
+// selected item.
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
@@ -40,7 +41,7 @@ namespace ESRI.ArcGIS.Controls
     public delegate void ITOCControlEvents_Ax_OnDoubleClickEventHandler(object sender, ITOCControlEvents_OnDoubleClickEvent e);
     public delegate void ITOCControlEvents_Ax_OnMouseDownEventHandler(object sender, ITOCControlEvents_OnMouseDownEvent e);
 
-    public class AxTOCControl : Control
+    public class AxTOCControl : ScrollableControl
     {
         private const int RowHeight = 18;
         private Row selected = new Row();
@@ -67,6 +68,7 @@ namespace ESRI.ArcGIS.Controls
             base.MouseDoubleClick += (s, e) => OnDoubleClick?.Invoke(this, new ITOCControlEvents_OnDoubleClickEvent(Button(e), 0, e.X, e.Y));
             // The map raises no change events here, so the list is redrawn twice a second.
             SetStyle(ControlStyles.OptimizedDoubleBuffer | ControlStyles.AllPaintingInWmPaint, true);
+            AutoScroll = true;
             var timer = new Timer { Interval = 500 };
             timer.Tick += (s, e) => Invalidate();
             timer.Start();
@@ -95,12 +97,14 @@ namespace ESRI.ArcGIS.Controls
         {
             base.OnPaint(e);
             var rows = Rows();
+            AutoScrollMinSize = new Size(0, rows.Count * RowHeight);
+            int top = AutoScrollPosition.Y;
             for (int i = 0; i < rows.Count; i++)
             {
-                var bounds = new Rectangle(0, i * RowHeight, Width, RowHeight);
+                var bounds = new Rectangle(0, top + i * RowHeight, Width, RowHeight);
                 if (ReferenceEquals(rows[i].Layer, selected.Layer) && rows[i].Type == selected.Type && Equals(rows[i].Data, selected.Data) && rows[i].Type != esriTOCControlItem.esriTOCControlItemNone)
                     e.Graphics.FillRectangle(SystemBrushes.Highlight, bounds);
-                TextRenderer.DrawText(e.Graphics, rows[i].Text, Font, new Point(4 + rows[i].Indent * 16, i * RowHeight + 2), ForeColor);
+                TextRenderer.DrawText(e.Graphics, rows[i].Text, Font, new Point(4 + rows[i].Indent * 16, top + i * RowHeight + 2), ForeColor);
             }
         }
 
@@ -109,8 +113,10 @@ namespace ESRI.ArcGIS.Controls
             itemType = row.Type; basicMap = row.Map; layer = row.Layer; unk = row.Unk; data = row.Data;
         }
 
+        /// <summary>The row under a point of the window, the rows scrolled up by the scroll position.</summary>
         private Row RowAt(int y)
         {
+            y -= AutoScrollPosition.Y;
             var rows = Rows();
             return y >= 0 && y / RowHeight < rows.Count ? rows[y / RowHeight] : new Row();
         }
