@@ -73,18 +73,9 @@ namespace DevExpress.Xpf.Docking
         public static readonly DependencyProperty ShowCaptionProperty = DependencyProperty.Register(nameof(ShowCaption), typeof(bool), typeof(BaseLayoutItem), new PropertyMetadata(true));
         public bool ShowCaption { get => (bool)GetValue(ShowCaptionProperty); set => SetValue(ShowCaptionProperty, value); }
 
-        private LayoutGroup parent;
         private UIElement view;
 
-        public LayoutGroup Parent
-        {
-            get => parent;
-            internal set
-            {
-                parent = value;
-                OnLayoutChanged();
-            }
-        }
+        public LayoutGroup Parent { get; internal set; }
 
         /// <summary>The element that shows the item, built by each kind of item; the item's only visual child.</summary>
         internal UIElement View
@@ -116,12 +107,6 @@ namespace DevExpress.Xpf.Docking
             base.OnPropertyChanged(e);
             if (e.Property == VisibilityProperty || e.Property == ItemWidthProperty || e.Property == ItemHeightProperty)
                 Parent?.Relayout();
-            else if (e.Property == ShowCaptionProperty)
-                OnLayoutChanged();
-        }
-
-        internal virtual void OnLayoutChanged()
-        {
         }
     }
 
@@ -143,8 +128,6 @@ namespace DevExpress.Xpf.Docking
             panel.FindManager()?.ShowClosed(panel);
         }));
 
-        private readonly Border captionBar;
-
         public LayoutPanel()
         {
             var caption = new ContentPresenter { VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(4, 2, 4, 2) };
@@ -156,7 +139,9 @@ namespace DevExpress.Xpf.Docking
             DockPanel.SetDock(close, Dock.Right);
             bar.Children.Add(close);
             bar.Children.Add(caption);
-            captionBar = new Border { Child = bar, Background = SystemColors.ControlBrush, BorderBrush = SystemColors.ControlDarkBrush, BorderThickness = new Thickness(0, 0, 0, 1) };
+            var captionBar = new Border { Child = bar, Background = SystemColors.ControlBrush, BorderBrush = SystemColors.ControlDarkBrush, BorderThickness = new Thickness(0, 0, 0, 1) };
+            // The caption bar (with the close button) shows while ShowCaption is on, in a tabbed group too.
+            captionBar.SetBinding(VisibilityProperty, BarLinks.Multi(this, v => v[0] as bool? == false ? Visibility.Collapsed : Visibility.Visible, ShowCaptionProperty));
             var content = new ContentPresenter();
             content.SetBinding(ContentPresenter.ContentProperty, BarLinks.Bind(this, ContentProperty));
             var root = new DockPanel();
@@ -180,12 +165,6 @@ namespace DevExpress.Xpf.Docking
                 root = root.Parent;
             var holder = LogicalTreeHelper.GetParent(root);
             return holder as DockLayoutManager ?? (holder == null ? null : LogicalTreeHelper.GetParent(holder) as DockLayoutManager);
-        }
-
-        /// <summary>The caption bar (with the close button) shows while ShowCaption is on, in a tabbed group too.</summary>
-        internal override void OnLayoutChanged()
-        {
-            captionBar.Visibility = ShowCaption ? Visibility.Visible : Visibility.Collapsed;
         }
     }
 
