@@ -45,11 +45,10 @@ namespace DevExpress.Xpf.Grid
         internal static IList<TreeListNode> Build(IEnumerable items, string keyField, string parentField)
         {
             var nodes = (items ?? new object[0]).Cast<object>().Select(p => new TreeListNode { Content = p, RowData = new TreeListRowData { Row = p } }).ToList();
-            object Value(object item, string name) => item == null ? null : TypeDescriptor.GetProperties(item)[name]?.GetValue(item);
             if (string.IsNullOrEmpty(keyField) || string.IsNullOrEmpty(parentField))
             {
                 foreach (var node in nodes)
-                    foreach (var child in Build(node.ChildList = Value(node.Content, nameof(Nodes)) as IEnumerable, null, null))
+                    foreach (var child in Build(node.ChildList = ColumnBase.GetFieldValue(node.Content, nameof(Nodes)) as IEnumerable, null, null))
                     {
                         child.ParentNode = node;
                         node.Nodes.Add(child);
@@ -59,8 +58,8 @@ namespace DevExpress.Xpf.Grid
             var roots = new List<TreeListNode>();
             foreach (var node in nodes)
             {
-                var parentKey = Value(node.Content, parentField);
-                var parent = nodes.FirstOrDefault(p => p != node && Equals(Value(p.Content, keyField), parentKey));
+                var parentKey = ColumnBase.GetFieldValue(node.Content, parentField);
+                var parent = nodes.FirstOrDefault(p => p != node && Equals(ColumnBase.GetFieldValue(p.Content, keyField), parentKey));
                 if (parent == null)
                 {
                     roots.Add(node);
