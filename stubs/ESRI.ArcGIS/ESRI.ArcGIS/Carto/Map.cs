@@ -217,7 +217,6 @@ namespace ESRI.ArcGIS.Carto
         public bool ProgressiveDrawing { get; set; }
         public void RefreshItem(object item) => PartialRefresh(esriViewDrawPhase.esriViewGeography, item, null);
         private readonly List<ILayer> layers = new List<ILayer>();
-        private readonly List<(ILayer Layer, IFeature Feature)> selection = new List<(ILayer, IFeature)>();
 
         public string Name { get; set; } = "Layers";
         public override IMap FocusMap { get => this; set { } }
@@ -316,8 +315,8 @@ namespace ESRI.ArcGIS.Carto
             get => new MapSelection(layers.SelectMany(Flatten).OfType<IFeatureLayer>());
         }
 
-        public IReadOnlyList<(ILayer Layer, IFeature Feature)> SelectedFeatures => selection;
-        public int SelectionCount => selection.Count;
+        /// <summary>How many features the layers' selection sets hold.</summary>
+        public int SelectionCount => layers.SelectMany(Flatten).OfType<IFeatureSelection>().Sum(l => l.SelectionSet?.Count ?? 0);
 
         /// <summary>Selects the features of the visible, selectable feature layers that the shape touches.</summary>
         public void SelectByShape(IGeometry shape, ISelectionEnvironment env, bool justOne)
@@ -335,15 +334,10 @@ namespace ESRI.ArcGIS.Carto
             }
         }
 
-        /// <summary>The feature joins the map's selection and its layer's selection set.</summary>
-        public void SelectFeature(ILayer layer, IFeature feature)
-        {
-            selection.Add((layer, feature));
-            (layer as IFeatureSelection)?.Add(feature);
-        }
+        /// <summary>The feature joins its layer's selection set.</summary>
+        public void SelectFeature(ILayer layer, IFeature feature) => (layer as IFeatureSelection)?.Add(feature);
         public void ClearSelection()
         {
-            selection.Clear();
             foreach (var l in layers.SelectMany(Flatten).OfType<IFeatureSelection>()) l.Clear();
         }
 
