@@ -223,7 +223,7 @@ namespace ESRI.ArcGIS.Carto
         public int LayerCount => layers.Count;
         public ILayer get_Layer(int index) => layers[index];
 
-        /// <summary>The uid filters by layer interface name, e.g. "{40A9E885-...}" is not known here: a uid whose value names an interface (IFeatureLayer, IGroupLayer...) filters by it.</summary>
+        /// <summary>Every layer (group members too when recursive); the uid is not read, as every caller passes null.</summary>
         public LayersProperty Layers => new LayersProperty(get_Layers);
         public IEnumLayer get_Layers(UID uid, bool recursive)
         {
