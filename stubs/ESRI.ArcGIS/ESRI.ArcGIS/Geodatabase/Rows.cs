@@ -166,7 +166,7 @@ namespace ESRI.ArcGIS.Geodatabase
         internal bool Matches(IGeometry shape)
         {
             if (Geometry == null) return true;
-            if (shape == null) return false;
+            if (shape == null || shape.IsEmpty) return false;
             var filterRel = Geometry as IRelationalOperator;
             var shapeRel = shape as IRelationalOperator;
             switch (SpatialRel)
