@@ -6,10 +6,10 @@ using Xunit;
 
 namespace WelleNo.Tests.GaltaTec
 {
-    /// <summary>The converters implement WPF's IValueConverter, so they load only where WPF does.</summary>
+    /// <summary>The converters implement WPF's IValueConverter, which tests/WpfTypes supplies under Mono.</summary>
     public class ConverterTests
     {
-        [Document.WpfFact]
+        [Fact]
         public void DatesAndCoordinatesFromTheirTextForms()
         {
             var date = new DateTimeConverter();
