@@ -1,40 +1,32 @@
 using System;
 using System.Collections.Concurrent;
-using System.Data.SQLite;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
-using PWMIS.Common;
 using WelleNo.GaltaTec.Lib.Api;
 using WelleNo.GaltaTec.Lib.Services;
 using WelleNo.Plugin;
 using WelleNo.Tests.Business;
-using WelleNo.Utility.Db;
 
 namespace WelleNo.Tests.GaltaTec
 {
     /// <summary>
-    /// A temp copy of the shipped database (WelleNo.Shell/Configs/GeoChemMaster.db) as the default database,
-    /// and the host joined as 009's Startup joins it: AddMvvm's scan of the part (its services under their
-    /// interfaces), the generic services and tables, and the AOP proxy; made the current host as AppHost.Run
-    /// makes it. Tests using it join the "DbHelper.DbInfo" collection, since DbHelper.DbInfo is process-wide.
+    /// BusinessDb's default database (made from the shipped schema, as GeoChemMaster.db is), and the host
+    /// joined as 009's Startup joins it: AddMvvm's scan of the part (its services under their interfaces),
+    /// the generic services and tables, and the AOP proxy; made the current host as AppHost.Run makes it. Tests using it join the "DbHelper.DbInfo" collection, since DbHelper.DbInfo is process-wide.
     /// </summary>
     internal sealed class GaltaTecHost : IDisposable
     {
-        public string Folder { get; } = Path.Combine(Path.GetTempPath(), "welleno009_" + Guid.NewGuid().ToString("N"));
+        private readonly BusinessDb db = new BusinessDb();
 
-        public string DbFile { get; }
+        public string Folder => db.Folder;
+
+        public string DbFile => db.DbFile;
 
         public IPluginProvider Provider { get; }
 
         public GaltaTecHost()
         {
-            Directory.CreateDirectory(Folder);
-            DbFile = Path.Combine(Folder, "GeoChemMaster.db");
-            File.Copy(BusinessDb.RepoFile("WelleNo.Shell", "Configs", "GeoChemMaster.db"), DbFile);
-            DbHelper.DbInfo = new DbConnectInfo { DbType = DBMSType.SQLite, DbPath = DbFile };
-
             IPluginCollection plugins = null;
             AppHost.CreateDefaultBuilder().ConfigPlugin(p => plugins = p);
             AddServicesAsAddMvvm(plugins);
@@ -74,9 +66,7 @@ namespace WelleNo.Tests.GaltaTec
         public void Dispose()
         {
             Hosts.TryRemove(Thread.CurrentThread.ManagedThreadId, out _);
-            DbHelper.DbInfo = null;
-            SQLiteConnection.ClearAllPools();
-            try { Directory.Delete(Folder, true); } catch (IOException) { }
+            db.Dispose();
         }
     }
 }

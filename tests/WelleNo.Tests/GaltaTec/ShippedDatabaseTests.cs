@@ -21,8 +21,7 @@ namespace WelleNo.Tests.GaltaTec
         [Fact]
         public void EveryEntityHasItsTableAndColumns()
         {
-            using (var host = new GaltaTecHost())
-            using (var db = new SQLiteConnection("Data Source=" + host.DbFile))
+            using (var db = new SQLiteConnection("Data Source=" + Business.BusinessDb.RepoFile("WelleNo.Shell", "Configs", "GeoChemMaster.db") + ";Read Only=True"))
             {
                 db.Open();
                 var missing = new List<string>();

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using WelleNo.Business.Model;
 using WelleNo.Business.Service;
 using WelleNo.DbModels;
@@ -32,8 +31,6 @@ namespace WelleNo.Tests.GaltaTecScreens3
             {
                 DbHelper.Insert(Source("Field Postgres", "PostgreSql", 0, 1));
                 DbHelper.Insert(Source("Office MariaDB", "MySql", 1, 0));
-                if (SynchronizationContext.Current == null)
-                    SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
 
                 var vm = new RegisterDataSourceViewModel();
                 BusinessDb.WaitFor(() => vm.DataSourceModels.Count == 2);

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using WelleNo.DbModels;
 using WelleNo.GaltaTec.Lib.Api;
 using WelleNo.GaltaTec.Lib.DbModels;
@@ -28,8 +27,6 @@ namespace WelleNo.Tests.GaltaTecScreens3
                 for (int i = 0; i < 27; i++)
                     DbHelper.Insert(new SysLoginfo { Id = "log" + i, Username = "ann", Ip = "10.0.0.7", Operationdate = $"2026-01-01 10:00:{i:00}", Operationtype = i % 2 == 0 ? "登录" : "退出", Sortvalue = i });
                 host.Get<IEditRecordService>().Add(typeof(CardGeochesoilmeas), "s-1", "color", "red", "blue", "bob");
-                if (SynchronizationContext.Current == null)
-                    SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
 
                 var vm = new SystemLogViewModel();
                 BusinessDb.WaitFor(() => vm.CurrentPage == 1);
