@@ -9,8 +9,8 @@ namespace WelleNo.Tests.GaltaTec
     [Collection("DbHelper.DbInfo")]
     public class ProjectFolderTests
     {
-        /// <summary>BuildProjectFolder names DefaultSqliteDbSourceExtension, which holds WPF windows.</summary>
-        [Document.WpfFact]
+        /// <summary>BuildProjectFolder names DefaultSqliteDbSourceExtension, whose WPF window fields load through tests/WpfTypes.</summary>
+        [Fact]
         public void FolderTreeBuiltUnderTheLastProject_DefaultFolderWithoutOne()
         {
             using (var host = new GaltaTecHost())
