@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using BitMiracle.LibTiff.Classic;
 using ESRI.ArcGIS.Carto;
@@ -19,7 +18,7 @@ namespace WelleNo.Tests.ArcgisCore
         [Fact]
         public void GeographicGeoTiff_GivesTheMapItsCoordinateSystem()
         {
-            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "welleno-" + Guid.NewGuid().ToString("N"))).FullName;
+            var dir = Plugin.PluginTestHost.TempFolder();
             try
             {
                 using (var tif = Tiff.Open(Path.Combine(dir, "base.tif"), "w"))
