@@ -18,13 +18,14 @@ namespace WelleNo.Arcgis.Controls
         /// the current symbol is cast.
         /// </summary>
         private readonly ESRI.ArcGIS.Controls.esriSymbologyStyleClass StyleClass;
+        private bool closeOnLoad = false;
         internal AxMapControl MapControl;
         internal ILegendClass pLegendClass;
         internal LayerSymbolSelector(ESRI.ArcGIS.Controls.AxMapControl mapControl, AxTOCControl tOCControl, ESRI.ArcGIS.Carto.ILayer tempLayer, ESRI.ArcGIS.Carto.ILegendClass tempLegendClass)
         {
             // The layer must be a feature layer. Points, polylines and polygons map to the marker,
             // line and fill galleries, and multipatch also uses fill symbols.
-            switch ((tempLayer as IFeatureLayer).FeatureClass.ShapeType)
+            switch ((tempLayer as IFeatureLayer)?.FeatureClass?.ShapeType)
             {
                 case esriGeometryType.esriGeometryPoint:
                     StyleClass = esriSymbologyStyleClass.esriStyleClassMarkerSymbols;
@@ -37,7 +38,7 @@ namespace WelleNo.Arcgis.Controls
                     StyleClass = esriSymbologyStyleClass.esriStyleClassFillSymbols;
                     break;
                 default:
-                    this.Close();
+                    closeOnLoad = true;
                     break;
             }
             // pSymbol starts as the legend class symbol. The caller reads it back after the dialog
@@ -76,6 +77,11 @@ namespace WelleNo.Arcgis.Controls
         /// <param name="e"></param>
         void DXWindow_Loaded(object sender, System.Windows.RoutedEventArgs e)
         {
+            if (closeOnLoad)
+            {
+                this.Close();
+                return;
+            }
             // The style class must be set on the control before GetStyleClass, so the gallery
             // shown and the one edited are the same.
             ViewModel.model.AxSymbologyControl.StyleClass = StyleClass;
