@@ -192,6 +192,8 @@ namespace WelleNo.Arcgis.Controls
                                 if (styleNameList.Contains(stripMenuItem.Text))
                                 {
                                     stripMenuItem.Checked = true;
+                                    axStyleControl.LoadStyleFile(displayName);
+                                    axStyleControl.Refresh();
                                 }
                                 toolStripMenuItems.Add(stripMenuItem);
                             }
@@ -411,11 +413,11 @@ namespace WelleNo.Arcgis.Controls
                         break;
                     case esriSymbologyStyleClass.esriStyleClassFillSymbols:
                         // The fill colour editor is filled only for IRgbColor fills. For other
-                        // fill colours symbolColorEdit keeps its previous editor.
+                        // fill colours the editor keeps the colour it already shows.
+                        symbolColorEdit = ucPolygon.FindName("symbolColor") as PopupColorEdit;
                         if (((IFillSymbol)model.SelectedItem.Item).Color is IRgbColor)
                         {
                             color = ConvertIColorToColor(((IFillSymbol)model.SelectedItem.Item).Color);
-                            symbolColorEdit = ucPolygon.FindName("symbolColor") as PopupColorEdit;
                             symbolColorEdit.Color = SymbolCommonModel.GetMediaColorFromDrawingColor(color);
 
                             symbolColorEdit.ColorChanged -= SymbolColorEdit_ColorChanged;
@@ -431,8 +433,8 @@ namespace WelleNo.Arcgis.Controls
                         spinEdit.Value = (decimal)((IFillSymbol)model.SelectedItem.Item).Outline.Width;
                         spinEdit.EditValueChanged -= SpinEdit_EditValueChanged;
                         spinEdit.EditValueChanged += SpinEdit_EditValueChanged;
-                        // If the fill colour was not RGB and no fill was chosen before,
-                        // symbolColorEdit is null here and this line throws.
+                        // If the fill colour was not RGB, this records the colour the editor
+                        // already shows.
                         initialColor1 = symbolColorEdit.Color;
                         initialColor2 = outlineColorEdit.Color;
                         initialx1 = spinEdit.Value;
