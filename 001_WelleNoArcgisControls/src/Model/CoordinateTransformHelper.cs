@@ -209,7 +209,7 @@ namespace WelleNo.Arcgis.Controls.Model
             {
 
                 Trace.WriteLine((DateTime.Now).ToString() + e.Message);
-                return true;
+                return false;
             }
 
            
@@ -418,9 +418,8 @@ namespace WelleNo.Arcgis.Controls.Model
             }
             gp.Execute(pPrj, null);
 
-            // Always returns true; the messages are not checked, so a raster failure does not show
-            // up here.
-            return true;
+            // Success is judged from the messages, as for the vector tools.
+            return CheckGpResult(gp);
         }
 
 
@@ -494,9 +493,9 @@ namespace WelleNo.Arcgis.Controls.Model
             string strRasterDataSource = "";
             while (pDataSet != null)
             {
-                // Rasters are projected one call at a time into outPath.
+                // Rasters are projected one call at a time, each under its own name in outPath.
                 strRasterDataSource = inMdbPath + "\\" + pDataSet.BrowseName;
-                ExcuteRasterProject(strRasterDataSource, inSpatialReference, outSpatialReference, outPath, transType, transPara);
+                ExcuteRasterProject(strRasterDataSource, inSpatialReference, outSpatialReference, outPath + "\\" + pDataSet.BrowseName, transType, transPara);
                 pDataSet = pEnumDataset.Next();
             }
 

@@ -23,5 +23,14 @@ namespace WelleNo.Tests.ArcgisControls
             Assert.Equal("", helper.GetTransformationParam(PrjTransType.FourPara, "1,2,3,4,5,6,7"));
             Assert.Equal("", helper.GetTransformationParam(PrjTransType.None, "1,2,3,4"));
         }
+
+        /// <summary>
+        /// A transformation that cannot be created stops the projection with false.
+        /// </summary>
+        [Fact]
+        public void RasterProjectStopsWhenTheTransformationFails()
+        {
+            Assert.False(new CoordinateTransformHelper().ExcuteRasterProject("in.tif", "in.prj", null, "out.tif", PrjTransType.FourPara, "10,20,0.5,3"));
+        }
     }
 }
