@@ -113,16 +113,16 @@ namespace WelleNo.Arcgis.Controls.Model
                 }
 
                 // The M and Z flags are read from the first feature's shape only and then applied
-                // to every row. A null shape or a non-aware geometry would throw here.
+                // to every row. A null shape or a non-aware geometry adds no flag.
                 IMAware pMAware = pFeature.Shape as IMAware;
                 IZAware pZAware = pFeature.Shape as IZAware;
            
-                if (pMAware.MAware)
+                if (pMAware != null && pMAware.MAware)
                 {
                     // This gives labels such as "面 M", "面Z" or "面 MZ".
                     strShapeType = strShapeType + " M";
                 }
-                if (pZAware.ZAware)
+                if (pZAware != null && pZAware.ZAware)
                 {
                     strShapeType = strShapeType + "Z";
                 }
@@ -289,11 +289,11 @@ namespace WelleNo.Arcgis.Controls.Model
                 IMAware pMAware = pFeature.Shape as IMAware;
                 IZAware pZAware = pFeature.Shape as IZAware;
 
-                if (pMAware.MAware)
+                if (pMAware != null && pMAware.MAware)
                 {
                     strShapeType = strShapeType + " M";
                 }
-                if (pZAware.ZAware)
+                if (pZAware != null && pZAware.ZAware)
                 {
                     strShapeType = strShapeType + "Z";
                 }
