@@ -54,9 +54,8 @@ namespace WelleNo.Arcgis.Controls.Model.Reader
             IFeatureWorkspace workspace = workspaceFactory.OpenFromFile(WinIO.Path.GetDirectoryName(fileInfo.FullName) , 0) as IFeatureWorkspace;
             IFeatureClassContainer featureClassContainer = workspace.OpenFeatureDataset(fileInfo.Name) as IFeatureClassContainer;
            
-            // The loop stops at ClassCount - 1, so the class at the last index is never listed;
-            // with one class nothing is listed.
-            for (int i = 0; i < featureClassContainer.ClassCount - 1; i++)
+            // Every class in the drawing is listed, one item per class.
+            for (int i = 0; i < featureClassContainer.ClassCount; i++)
             {
                 var featureClass = featureClassContainer.get_Class(i);
                 ESRI.ArcGIS.Carto.IFeatureLayer featureLayer = new ESRI.ArcGIS.Carto.FeatureLayer();
