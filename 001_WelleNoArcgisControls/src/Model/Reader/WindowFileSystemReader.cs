@@ -166,6 +166,9 @@ namespace WelleNo.Arcgis.Controls.Model.Reader
             private static Icon GetFileIcon(string path, out IntPtr hIcon) {
                 // Get the system icon index associated with the file path
                 SHGetFileInfo(path, 0x00000100, out info, cbFileInfo, flags);
+                if (info.hIcon != IntPtr.Zero) {
+                    DestroyIcon(info.hIcon);
+                }
                 // now get the jumbo – HiDPi supported Icon
                 hIcon = GetJumboIcon(info.iIcon);
                 return System.Drawing.Icon.FromHandle(hIcon);
