@@ -10,6 +10,7 @@ using WelleNo.Arcgis.Controls.Model;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using System.Drawing;
 using System.Windows;
 using System.Windows.Controls;
@@ -164,7 +165,6 @@ namespace WelleNo.Arcgis.Controls.View {
                 // An existing legend keeps its place. The old element is deleted before the new
                 // one is added, so the page never holds two elements named "Legend".
                 pEnv = element.Geometry.Envelope;
-                pGraphicsContainer.DeleteElement(element);
             }
 
             _ = (pMapFrame as IElement).Geometry.Envelope;
@@ -269,6 +269,10 @@ namespace WelleNo.Arcgis.Controls.View {
             // The element is activated against the screen display before it is added, so it draws
             // at its new geometry on the partial refresh.
             pElement.Activate(pActiveView.ScreenDisplay);
+            if (element != null) {
+                pGraphicsContainer.DeleteElement(element);
+            }
+
             pGraphicsContainer.AddElement(pElement, 0);
 
             pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
@@ -396,8 +400,10 @@ namespace WelleNo.Arcgis.Controls.View {
 
                 var pFrameProperties = pMapSurroundFrame as IFrameProperties;
                 var pBorder = pMapSurroundFrame.Border as ISymbolBorder;
-                Gap.Text = pBorder.Gap.ToString();
-                Rounding.Text = pBorder.CornerRounding.ToString();
+                if (pBorder != null) {
+                    Gap.Text = pBorder.Gap.ToString();
+                    Rounding.Text = pBorder.CornerRounding.ToString();
+                }
                 var pFrameBorder = pFrameProperties.Border;
                 if (pFrameBorder != null) {
                     IStyleGalleryItem galleryItem = new ServerStyleGalleryItemClass {
@@ -408,7 +414,7 @@ namespace WelleNo.Arcgis.Controls.View {
                         .StyleClass);
                     // The current frame symbol is added to the gallery as "当前符号" and then index 0
                     // is selected, so the dialog opens showing the legend's own symbol.
-                    pStyleClass.AddItem(galleryItem, -1);
+                    pStyleClass.AddItem(galleryItem, 0);
                     pStyleClass.SelectItem(0);
                 }
 
@@ -714,6 +720,7 @@ namespace WelleNo.Arcgis.Controls.View {
             }
 
             ifValid = true;
+            changeState();
         }
 
         private void RemoveAll_Click(object sender, RoutedEventArgs e) {
@@ -746,7 +753,7 @@ namespace WelleNo.Arcgis.Controls.View {
         private void MoveUp_Click(object sender, RoutedEventArgs e) {
             ifValid = false;
             LegendLayerList.SelectedItems.Clear();
-            for (var j = 0; j < tempLegendLayerList.Count; j++) {
+            foreach (var j in Enumerable.Range(0, tempLegendLayerList.Count).OrderBy(k => legendLayerPosition[k])) {
                 LegendLayerList.Items.Remove(tempLegendLayerList[j]);
                 // Each item moves one place up from its snapshot index, stopping at 0.
                 var num = legendLayerPosition[j] - 1 >= 0 ? legendLayerPosition[j] - 1 : 0;
@@ -786,12 +793,11 @@ namespace WelleNo.Arcgis.Controls.View {
             ifValid = false;
             LegendLayerList.SelectedItems.Clear();
             try {
-                // Every item is shifted by the same offset, which is the distance from the first
-                // snapshot entry to the last index. For example, with 6 items and that entry at
-                // index 2, the offset is 3. Any exception leaves the list as it stands, and the
-                // selection is rebuilt by changeState.
-                var num = LegendLayerList.Items.Count - legendLayerPosition[0] - 1;
-                for (var j = 0; j < tempLegendLayerList.Count; j++) {
+                // Every item is shifted to the last index, handled from the top down so the
+                // selection keeps its order at the bottom. Any exception leaves the list as it
+                // stands, and the selection is rebuilt by changeState.
+                var num = LegendLayerList.Items.Count;
+                foreach (var j in Enumerable.Range(0, tempLegendLayerList.Count).OrderBy(k => legendLayerPosition[k])) {
                     LegendLayerList.Items.Remove(tempLegendLayerList[j]);
                     var num2 = legendLayerPosition[j] + num < LegendLayerList.Items.Count
                         ? legendLayerPosition[j] + num
