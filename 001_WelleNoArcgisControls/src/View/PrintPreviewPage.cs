@@ -43,6 +43,8 @@ namespace WelleNo.Arcgis.Controls.View
         readonly
         List< IEnvelope > envs = new List< IEnvelope >();
         readonly
+        List< IElement > tileOutlines = new List< IElement >();
+        readonly
         LayoutUtility layoutModel = new LayoutUtility();
         readonly
         List< AxPageLayoutControl > layouts = new List< AxPageLayoutControl >();
@@ -228,6 +230,7 @@ namespace WelleNo.Arcgis.Controls.View
                     fillShapeElement.Symbol = simpleFillSymbol;
                     ((IElement)fillShapeElement).Geometry = item;
                     ((IGraphicsContainer)mapControl.Map).AddElement((IElement)fillShapeElement, 0);
+                    tileOutlines.Add((IElement)fillShapeElement);
                     mapControl.ActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
                 }
                 // The source map is returned to the route's full extent once the tiles have been
@@ -472,9 +475,7 @@ namespace WelleNo.Arcgis.Controls.View
             // by ymax centimetres.
             page.PutCustomSize(xmax, ymax);
             System.Runtime.InteropServices.Marshal.ReleaseComObject(graph);
-            // Releasing layout.Object drops the RCW reference that this method obtained. Later
-            // calls on the same layout obtain it again.
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(layout.Object);
+            // layout.Object is kept alive, because later calls on the same layout reuse it.
         }
         #endregion
         #region 按照范围打印
@@ -563,9 +564,9 @@ namespace WelleNo.Arcgis.Controls.View
                 IPoint pointAttribute = new PointClass();
                 IPoint pEnd = new PointClass();
                 pointAttribute = pStart;
-                IGeometry pGeo1 = topological.Intersect(line1, esriGeometryDimension.esriGeometry1Dimension);      //线－线求交  
-                IGeometry pGeo2 = topological.Intersect(line2, esriGeometryDimension.esriGeometry1Dimension);
-                IGeometry pGeo3 = topological.Intersect(line3, esriGeometryDimension.esriGeometry1Dimension);
+                IGeometry pGeo1 = topological.Intersect(line1, esriGeometryDimension.esriGeometry0Dimension);      //线－线求交  
+                IGeometry pGeo2 = topological.Intersect(line2, esriGeometryDimension.esriGeometry0Dimension);
+                IGeometry pGeo3 = topological.Intersect(line3, esriGeometryDimension.esriGeometry0Dimension);
                 if(direc == 3) {
                     if(!pGeo2.IsEmpty) {
                         pEnd = (pGeo2 as IPointCollection).get_Point(0);
@@ -643,7 +644,7 @@ namespace WelleNo.Arcgis.Controls.View
                     pLine.ToPoint = p4;
                     direc = 3;
                 }
-                pNewGeo = topological.Intersect(pLine, esriGeometryDimension.esriGeometry1Dimension);
+                pNewGeo = topological.Intersect(pLine, esriGeometryDimension.esriGeometry0Dimension);
                 if(!pNewGeo.IsEmpty) {
                     IPointCollection pCol = pNewGeo as IPointCollection;
                     pNew = pCol.get_Point(0);
@@ -909,7 +910,9 @@ namespace WelleNo.Arcgis.Controls.View
         #region 窗体关闭空间准备销毁
         private void ThemedWindow_Closed(object sender, EventArgs e)
         {
-            ((IGraphicsContainer)mapControl.ActiveView).DeleteAllElements();
+            foreach(IElement outline in tileOutlines)
+                ((IGraphicsContainer)mapControl.Map).DeleteElement(outline);
+            tileOutlines.Clear();
             mapControl.Refresh();
             GC.Collect();
             layoutControl.OnMouseDown -= new IPageLayoutControlEvents_Ax_OnMouseDownEventHandler(AxPageLayoutControl_OnMouseDown);
@@ -983,7 +986,7 @@ namespace WelleNo.Arcgis.Controls.View
                     return;
                 }
                 IPageLayoutControl pageLayoutControl = (IPageLayoutControl)layoutControl.Object;
-                layoutModel.ExportMapToImage(pageLayoutControl, path, ext, xmax, ymax, wd);
+                layoutModel.ExportMapToImage(pageLayoutControl, path, ext, xmax, ymax, MapScale != null ? CoverWidth : wd);
             }
         }
         #endregion
@@ -1146,8 +1149,8 @@ namespace WelleNo.Arcgis.Controls.View
                         pExport.PixelBounds = pixelBoundsEnv;
                         //dpi的设置
                         pExport.Resolution = m_pPageLayoutControl.ActiveView.ScreenDisplay.DisplayTransformation.Resolution;
-                        int hDC = pExport.StartExporting();
                         pExport.ExportFileName = sFileName;
+                        int hDC = pExport.StartExporting();
                         ITrackCancel pTrackCancel = new CancelTrackerClass();
                         IEnvelope ie = new EnvelopeClass();
                         ie.PutCoords(-width, -width, xmax + width, ymax + width);
@@ -1167,6 +1170,7 @@ namespace WelleNo.Arcgis.Controls.View
                             IPrintAndExport pPrintExport = new PrintAndExportClass();
                             pPrintExport.Export(m_pPageLayoutControl.ActiveView, pExport, pExport.Resolution, true, pTrackCancel);
                         } catch {
+                            throw;
                         }
                         pExport.Cleanup();
                         System.Runtime.InteropServices.Marshal.ReleaseComObject(pExport);
