@@ -138,6 +138,8 @@ namespace WelleNo.Arcgis.Controls.View
         
         public DevExpress.Xpf.Grid.GridControl dataGrid = new DevExpress.Xpf.Grid.GridControl();
         DataTable dataTable = new DataTable();
+        // The full table of each grid, kept while the grid shows only its selected rows.
+        readonly Dictionary<DevExpress.Xpf.Grid.GridControl, DataTable> fullTables = new Dictionary<DevExpress.Xpf.Grid.GridControl, DataTable>();
 
         internal void DataGrid_SelectedChanged(object sender, DevExpress.Xpf.Grid.GridSelectionChangedEventArgs e)
         {
@@ -209,7 +211,8 @@ namespace WelleNo.Arcgis.Controls.View
             this.dataGrid.MouseDoubleClick -= DataGrid_DbClick;
             this.dataGrid.MouseDoubleClick += DataGrid_DbClick;
 
-            this.dataTable = this.dataGrid?.ItemsSource as DataTable;
+            if (this.dataGrid.ItemsSource is DataTable shownTable) fullTables[this.dataGrid] = shownTable;
+            this.dataTable = fullTables.TryGetValue(this.dataGrid, out DataTable fullTable) ? fullTable : null;
             TabRowsCount.Text = this.dataTable?.Rows.Count.ToString() ?? "0";
         }
 
@@ -320,12 +323,12 @@ namespace WelleNo.Arcgis.Controls.View
                 String index = this.InputIndex.Text;
                 if (!String.IsNullOrEmpty(index))
                 {
-                    // Convert.ToInt32 throws on text that is not a number.
-                    int intindex = Convert.ToInt32(index);
+                    // Text that is not a number leaves the index at 0, which is out of range.
+                    int.TryParse(index, out int intindex);
                     DataTable dataTable = this.dataGrid.ItemsSource as DataTable;
                     // The typed index is 1-based, running from 1 to the row count, while grid row
                     // handles start at 0.
-                    if (intindex <= dataTable.Rows.Count && intindex > 0)
+                    if (intindex <= (dataTable?.Rows.Count ?? (this.dataGrid.ItemsSource as System.Collections.IList)?.Count ?? 0) && intindex > 0)
                     {
                         this.dataGrid.Focus();
                         // The handler is detached here for the same reason as in
@@ -401,7 +404,7 @@ namespace WelleNo.Arcgis.Controls.View
         {
             // After this, the grid lists only the rows that were selected at the moment of the
             // click.
-            this.dataGrid.ItemsSource = this.dataGrid.SelectedItems;
+            this.dataGrid.ItemsSource = this.dataGrid.SelectedItems.Cast<object>().ToList();
         }
     }
 }
