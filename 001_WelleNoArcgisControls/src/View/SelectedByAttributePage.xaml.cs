@@ -83,6 +83,8 @@ namespace WelleNo.Arcgis.Controls.View
         {
             AttributeValue.ItemsSource = null;
             AttributeValue.Items.Clear();
+            if (AttributeFields.SelectedItem == null)
+                return;
             string aliasName = AttributeFields.SelectedItem.ToString();
             // Field items carry the field name before a "[" marker; the part before it is what
             // goes into the SQL, and an item with no "[" throws here.
@@ -208,7 +210,7 @@ namespace WelleNo.Arcgis.Controls.View
             if (tocPage != null)
                 layerName = tocPage.currentLayername;
             else
-                layerName = Layers.SelectedItem.ToString();
+                layerName = Layers.SelectedItem?.ToString();
             if (layerName != null)
             {
                 #region 
@@ -230,7 +232,7 @@ namespace WelleNo.Arcgis.Controls.View
             if (tocPage != null)
                 layerName = tocPage.currentLayername;
             else
-                layerName = Layers.SelectedItem.ToString();
+                layerName = Layers.SelectedItem?.ToString();
             if (layerName != null)
             {
                 #region  
@@ -304,6 +306,7 @@ namespace WelleNo.Arcgis.Controls.View
                         (featureLayer as IFeatureSelection).SelectFeatures(null, esriSelectionResultEnum.esriSelectionResultNew, false);
                         var selectionset = (featureLayer as IFeatureSelection).SelectionSet;
                         itemcount = selectionset.Count;
+                        featureSel.Clear();
                     }
 
                     // itemcount is the layer's feature count, used only as the starting bit count;
@@ -387,15 +390,12 @@ namespace WelleNo.Arcgis.Controls.View
         {
             var tempSql = SqlFilter.Text;
             int position = SqlFilter.SelectionStart;
-            // After the insert the caret is at the end, so the second assignment rebuilds the text
-            // from the old copy with the character before the caret removed, leaving the caret one
-            // place back.
+            // After the insert the caret is placed between the brackets, before the closing one.
             SqlFilter.Text = tempSql.Insert(position, "( )");
-            position = SqlFilter.SelectionStart;//位置变化了，所以要重新获取
+            position += 2;//位置变化了，所以要重新获取
             if (position > 0)
             {
-                SqlFilter.Text = tempSql.Substring(0, position - 1) + tempSql.Substring(position);
-                SqlFilter.SelectionStart = position - 1;
+                SqlFilter.SelectionStart = position;
             }
             else
             {
@@ -436,7 +436,7 @@ namespace WelleNo.Arcgis.Controls.View
         {
             var tempSql = SqlFilter.Text;
             var position = SqlFilter.SelectionStart;
-            SqlFilter.Text = tempSql.Insert(position, "< >");
+            SqlFilter.Text = tempSql.Insert(position, "<> ");
         }
     }
 }
