@@ -94,6 +94,8 @@ namespace WelleNo.Arcgis.Controls.View
             // size list; a size not in the list leaves the previous selection in place.
             int size = Convert.ToInt16(this.symbol.Font.Size);
             FontSizeCmb.SelectedItem = size;
+            this.pFont.Size = this.symbol.Font.Size;
+            TextPreview.FontSize = Convert.ToDouble(this.symbol.Font.Size);
             IRgbColor rgb = new RgbColorClass { RGB = this.symbol.Color.RGB };
             this.FontColor.Color = Color.FromArgb(255, (byte)rgb.Red, (byte)rgb.Green, (byte)rgb.Blue);
             FontBold.IsChecked = this.symbol.Font.Bold;
