@@ -73,8 +73,9 @@ namespace WelleNo.Arcgis.Controls.ViewModel
             SelectDataSourceFileCommand = new DelegateCommand(() =>
             {
                 // When the dialog is cancelled, the returned OriginPath keeps all its fields null,
-                // and that null FullPath is what gets added to the list.
+                // and nothing is added to the list.
                 originPath = ShowFilePickDialog();
+                if (originPath.FullPath == null) return;
                 InputPaths.Add(originPath.FullPath);
                 InputPath = InputPaths.LastOrDefault();
             });
@@ -83,6 +84,7 @@ namespace WelleNo.Arcgis.Controls.ViewModel
                 // A personal geodatabase writes several outputs, so the user picks a folder. Any
                 // other input writes one output, so the user picks a single file path, whose
                 // extension later decides how it is reloaded.
+                if (string.IsNullOrEmpty(InputPath)) return;
                 if (InputPath.EndsWith("mdb"))
                 {
                     FolderBrowserDialog mesDia = new();
@@ -582,6 +584,7 @@ namespace WelleNo.Arcgis.Controls.ViewModel
                 FeatureLayerClass pLayer = new FeatureLayerClass();
                 pLayer.FeatureClass = pFClass;
                 pLayer.Name = pFClass.AliasName;
+                pDataset = pLayer;
             }
             else if (fileName.EndsWith(".mdb"))
             {
@@ -846,7 +849,7 @@ namespace WelleNo.Arcgis.Controls.ViewModel
                     pPRJ as IProjectedCoordinateSystemEdit as IProjectedCoordinateSystemEdit;
                 //设置坐标系的投影
                 IProjection pColProjection = new ProjectionClass();
-                pColProjection = pSpatialRefFact2.CreateProjection(TargetRef.FactoryCode);
+                pColProjection = ((IProjectedCoordinateSystem)TargetRef).Projection;
                 //设置坐标系的线型单位为"米"，其子系统定义上默认也是"米"
                 ILinearUnit lu = new LinearUnitClass();
                 lu = pSpatialRefFact2.CreateUnit((int)esriSRUnitType.esriSRUnit_Meter) as ILinearUnit;

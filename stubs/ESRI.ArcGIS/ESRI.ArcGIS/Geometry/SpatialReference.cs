@@ -31,6 +31,7 @@ namespace ESRI.ArcGIS.Geometry
         IGeographicCoordinateSystem GeographicCoordinateSystem { get; }
         double FalseEasting { get; set; }
         double CentralMeridian { get; set; }
+        IProjection Projection { get; }
     }
 
     public class LinearUnit : ILinearUnit, IUnit
@@ -82,6 +83,7 @@ namespace ESRI.ArcGIS.Geometry
         public IGeographicCoordinateSystem GeographicCoordinateSystem { get; set; }
         public double FalseEasting { get; set; }
         public double CentralMeridian { get; set; }
+        public IProjection Projection => Method == null ? null : new Projection { Name = Method };
     }
     public class ProjectedCoordinateSystemClass : ProjectedCoordinateSystem { }
 
