@@ -177,7 +177,7 @@ namespace WelleNo.Arcgis.Controls.ViewModel
                 {
                     LogHelper.Error(ex.Message, ex);
                     WaitHelper.CloseWaiting();
-                    MessageService.ShowMessage($"{Errors.Select(p => p.File).Distinct(p => p).Count()}个文件存在拓扑错误");
+                    MessageService.ShowMessage($"几何检查失败：{ex.Message}");
                     IsActive = false;
                     RaisePropertyChanged("IsActive");
                 }
@@ -349,9 +349,10 @@ namespace WelleNo.Arcgis.Controls.ViewModel
                 }
                 catch (Exception ex)
                 {
-                    // A failure on one input is only logged at debug level, and the run continues
-                    // with the next file.
-                    LogHelper.Debug("几何检查", ex);
+                    // A failure on one input is logged and passed on to the caller, which reports
+                    // it and ends the run.
+                    LogHelper.Error("几何检查", ex);
+                    throw;
                 }
                 gp = null;
                 gp_checkGeometry = null;
