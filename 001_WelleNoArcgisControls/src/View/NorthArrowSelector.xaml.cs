@@ -32,10 +32,10 @@ namespace WelleNo.Arcgis.Controls.View
             {
                 ISymbologyStyleClass pSSC = ViewModel.model.AxSymbologyControl.GetStyleClass(ViewModel.model.AxSymbologyControl.StyleClass);
                 pSSC.SelectItem(0);
-                // The arrow placed earlier is named "NorthArrows" plus its style index.
+                // The arrow placed earlier is named "NorthArrows" plus its style item's ID minus one.
                 for (int i = 0; i < pSSC.get_ItemCount(Type.Missing); i++)
                 {
-                    if (pLayoutControl.FindElementByName("NorthArrows" + i.ToString()) is IMapSurroundFrame)
+                    if (pLayoutControl.FindElementByName("NorthArrows" + (pSSC.GetItem(i).ID - 1).ToString()) is IMapSurroundFrame)
                     {
                         pSSC.SelectItem(i);
                         initialId = i;

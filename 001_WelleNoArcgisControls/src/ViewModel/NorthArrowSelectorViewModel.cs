@@ -80,6 +80,10 @@ namespace WelleNo.Arcgis.Controls.ViewModel
             });
             ResetStyleCmd = new DelegateCommand(() =>
             {
+                if (this.model.SelectedItem == null)
+                {
+                    return;
+                }
                 Size = 48;
                 CalibrationAngle = 0;
                 Color = System.Windows.Media.Color.FromRgb(0, 0, 0);
@@ -144,18 +148,21 @@ namespace WelleNo.Arcgis.Controls.ViewModel
             IGraphicsContainer graContainer = pPageLayoutControl.PageLayout as IGraphicsContainer;
             IMapFrame mapFramework = graContainer.FindFrame(map) as IMapFrame;
             ISymbologyStyleClass hostSymbolSC = this.model.AxSymbologyControl.GetStyleClass(this.model.AxSymbologyControl.StyleClass);
-            // Searches the names NorthArrows0 to NorthArrows(count-1). Only the first map surround
+            // Searches the layout elements for a name starting with NorthArrows. Only the first map surround
             // frame found is deleted, and its envelope is kept so the replacement lands in the
             // same spot.
-            for (int i = 0; i < hostSymbolSC.get_ItemCount(System.Type.Missing); i++)
+            graContainer.Reset();
+            IElement element = graContainer.Next();
+            while (element != null)
             {
-                IElement element = pPageLayoutControl.FindElementByName("NorthArrows" + i.ToString());
-                if (element is IMapSurroundFrame)
+                string elementName = (element as IElementProperties)?.Name;
+                if (element is IMapSurroundFrame && elementName != null && elementName.StartsWith("NorthArrows"))
                 {
                     pEnv = element.Geometry.Envelope;
                     graContainer.DeleteElement(element);
                     break;
                 }
+                element = graContainer.Next();
             }
             // With no selection, the existing arrow is removed and nothing new is added.
             if (this.model.SelectedItem == null)
@@ -171,7 +178,7 @@ namespace WelleNo.Arcgis.Controls.ViewModel
             markerNorthArrow = this.model.SelectedItem.Item as INorthArrow;
             markerNorthArrow.Size = this.Size;
             markerNorthArrow.Color = SymbolCommonModel.ConvertColorToIColor(this.Color);
-            // Uses ID-1 so the element name falls in the index range searched above; for example,
+            // Uses ID-1 for the element name; for example,
             // ID 5 gives "NorthArrows4".
             markerNorthArrow.Name = (this.model.SelectedItem.ID - 1).ToString();
             pMapSurroundFrame.MapSurround = markerNorthArrow as IMapSurround;
