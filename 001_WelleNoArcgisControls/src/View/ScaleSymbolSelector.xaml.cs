@@ -44,9 +44,9 @@ namespace WelleNo.Arcgis.Controls.View
                 //获取比例尺类型
                 for (int i = 0; i < pSSC.get_ItemCount(Type.Missing); i++)
                 {
-                    // Layout scale bars are looked up by the name "ScaleBar" plus a style index.
+                    // Layout scale bars are looked up by the name "ScaleBar" plus a style ID minus one.
                     // The first one found decides both the selected style and the attributes read.
-                    IMapSurroundFrame pMapSF = pLayoutControl.FindElementByName("ScaleBar" + i.ToString()) as IMapSurroundFrame;
+                    IMapSurroundFrame pMapSF = pLayoutControl.FindElementByName("ScaleBar" + (pSSC.GetItem(i).ID - 1).ToString()) as IMapSurroundFrame;
                     if (pMapSF != null)
                     {
                         IScaleBar pSymbol = pMapSF.MapSurround as IScaleBar;

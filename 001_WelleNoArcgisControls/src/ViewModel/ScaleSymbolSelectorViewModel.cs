@@ -107,10 +107,10 @@ namespace WelleNo.Arcgis.Controls.ViewModel
                     ISymbologyStyleClass symbologyStyleClass =
                         model.AxSymbologyControl.GetStyleClass(model.AxSymbologyControl.StyleClass);
                    // selectedId holds the selected item's ID minus one, so selectedId + 1 is the
-                   // ID again, wrapped by the item count. For example, with selectedId 2 and 10
+                   // ID again, kept within the item count. For example, with selectedId 2 and 10
                    // items, IdID is 3. The item is then selected as 3, then 0, then 2.
-                   var  IdID = (selectedId + 1) % symbologyStyleClass.get_ItemCount(Type.Missing);
-                    symbologyStyleClass.SelectItem(IdID);
+                   var  IdID = selectedId % symbologyStyleClass.get_ItemCount(Type.Missing) + 1;
+                    symbologyStyleClass.SelectItem(IdID % symbologyStyleClass.get_ItemCount(Type.Missing));
                     // Whichever branch runs, the item selected just before the final SelectItem
                     // differs from the final one. When IdID - 1 is 0, item IdID is selected;
                     // otherwise item 0 is. This way the last call always changes the selection and
@@ -453,10 +453,9 @@ namespace WelleNo.Arcgis.Controls.ViewModel
         
         /// <summary>
         /// Replaces the scale bar on the page layout with the selected style item. The first
-        /// element named "ScaleBar0" to "ScaleBar{count-1}" that is a map surround frame is
-        /// deleted, and its envelope is kept so the new bar takes the old one's place. Only that
-        /// first match is removed. If nothing is selected, the layout just refreshes after the
-        /// removal.
+        /// map surround frame whose name starts with "ScaleBar" is deleted, and its envelope is
+        /// kept so the new bar takes the old one's place. Only that first match is removed. If
+        /// nothing is selected, the layout just refreshes after the removal.
         /// </summary>
         void AddScaleBarAction(AxPageLayoutControl pPageLayoutControl, IEnvelope pEnv = null)
         {
@@ -468,17 +467,20 @@ namespace WelleNo.Arcgis.Controls.ViewModel
             IMapFrame mapFrame = graphicsContainer.FindFrame(map) as IMapFrame;
 
             ISymbologyStyleClass symbologyStyleClass = model.AxSymbologyControl.GetStyleClass(model.AxSymbologyControl.StyleClass);
-            // The search range is the gallery item count. Element names use ID - 1, which is
-            // expected to fall inside 0 to count - 1.
-            for (int i = 0; i < symbologyStyleClass.get_ItemCount(Type.Missing); i++)
+            // Searches the layout elements for a name starting with ScaleBar, whatever style ID
+            // follows it.
+            graphicsContainer.Reset();
+            IElement element = graphicsContainer.Next();
+            while (element != null)
             {
-                IElement element = pPageLayoutControl.FindElementByName("ScaleBar" + i.ToString());
-                if (element is IMapSurroundFrame)
+                string elementName = (element as IElementProperties)?.Name;
+                if (element is IMapSurroundFrame && elementName != null && elementName.StartsWith("ScaleBar"))
                 {
                     pEnv = element.Geometry.Envelope;
                     graphicsContainer.DeleteElement(element);
                     break;
                 }
+                element = graphicsContainer.Next();
             }
             // A null selection, from Cancel with no initial item, still removes the old bar above
             // before returning.
@@ -645,7 +647,7 @@ namespace WelleNo.Arcgis.Controls.ViewModel
                             break;
                         case "校正分割数和分割值":
                             //分割数和分割值校正
-                            scaleBar.ResizeHint = esriScaleBarResizeHint.esriScaleBarAutoDivision;
+                            scaleBar.ResizeHint = esriScaleBarResizeHint.esriScaleBarCompromiseValueAndNumber;
                             break;
                         default:
                             break;
