@@ -76,7 +76,7 @@ namespace WelleNo.Arcgis.Controls.ViewModel
                     {
                         pStyleClass.SelectItem(reallocateId);
                     }
-                    pStyleClass.SelectItem(reallocateId - 1);
+                    pStyleClass.SelectItem((reallocateId + pStyleClass.get_ItemCount(Type.Missing) - 1) % pStyleClass.get_ItemCount(Type.Missing));
                 }
                 else
                 {
