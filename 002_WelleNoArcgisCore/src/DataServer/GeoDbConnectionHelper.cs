@@ -149,7 +149,7 @@ namespace WelleNo.Arcgis.Core.DataServer
             try
             {
                 // Pairs are split on ';' and each value is the text after the first '='; a value
-                // that itself holds '=' or ';' is cut short.
+                // that itself holds ';' is cut short.
                 string[] param = connectionString.Split(';');
                 foreach (string ss in param)
                 {
@@ -159,39 +159,39 @@ namespace WelleNo.Arcgis.Core.DataServer
                     {
                         // A segment with no '=' makes GetValue(1) throw; the catch then stops
                         // parsing, leaving later keys unset.
-                        this.Server = ss.Split('=').GetValue(1).ToString();
+                        this.Server = ss.Split(new[] { '=' }, 2).GetValue(1).ToString();
                         continue;
                     }
                     if (ss.StartsWith("PORT"))
                     {
-                        this.Port = ss.Split('=').GetValue(1).ToString();
+                        this.Port = ss.Split(new[] { '=' }, 2).GetValue(1).ToString();
                         continue;
                     }
                     if (ss.StartsWith("SERVICE"))
                     {
                         // Writes the backing field directly; the effect is the same as setting
                         // Service.
-                        this._service = ss.Split('=').GetValue(1).ToString();
+                        this._service = ss.Split(new[] { '=' }, 2).GetValue(1).ToString();
                         continue;
                     }
                     if (ss.StartsWith("DATABASE"))
                     {
-                        this.Database = ss.Split('=').GetValue(1).ToString();
+                        this.Database = ss.Split(new[] { '=' }, 2).GetValue(1).ToString();
                         continue;
                     }
                     if (ss.StartsWith("USER"))
                     {
-                        this.User = ss.Split('=').GetValue(1).ToString();
+                        this.User = ss.Split(new[] { '=' }, 2).GetValue(1).ToString();
                         continue;
                     }
                     if (ss.StartsWith("PASSWORD"))
                     {
-                        this.Password = ss.Split('=').GetValue(1).ToString();
+                        this.Password = ss.Split(new[] { '=' }, 2).GetValue(1).ToString();
                         continue;
                     }
                     if (ss.StartsWith("VERSION"))
                     {
-                        this.Version = ss.Split('=').GetValue(1).ToString();
+                        this.Version = ss.Split(new[] { '=' }, 2).GetValue(1).ToString();
                         continue;
                     }
                 }

@@ -20,5 +20,15 @@ namespace WelleNo.Tests.ArcgisCore
             Assert.Equal("secret", helper.Password);
             Assert.Equal("sde.DEFAULT", helper.Version);
         }
+
+        [Fact]
+        public void ParseConnectionString_KeepsAnEqualsSignInThePassword()
+        {
+            var helper = new GeoDbConnectionHelper();
+
+            helper.ParseConnectionString("SERVER=127.0.0.1;USER=welleno;PASSWORD=se=cret;VERSION=sde.DEFAULT");
+
+            Assert.Equal("se=cret", helper.Password);
+        }
     }
 }
