@@ -102,7 +102,7 @@ namespace WelleNo.Arcgis.Core.DataServer
 
                 if (workspaceModel == null)
                 {
-                    layerModel.ExcuteMeassage = workspaceModel.ExcuteMeassage;
+                    layerModel.ExcuteMeassage = workspaceModel != null ? workspaceModel.ExcuteMeassage : null;
                     layerModel.Layer = null;
                     return layerModel;
                 }
@@ -121,7 +121,7 @@ namespace WelleNo.Arcgis.Core.DataServer
 
                 if (workspaceModel == null)
                 {
-                    layerModel.ExcuteMeassage = workspaceModel.ExcuteMeassage;
+                    layerModel.ExcuteMeassage = workspaceModel != null ? workspaceModel.ExcuteMeassage : null;
                     layerModel.Layer = null;
                     return layerModel;
                 }
