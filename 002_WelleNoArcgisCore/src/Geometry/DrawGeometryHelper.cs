@@ -51,6 +51,9 @@ namespace WelleNo.Arcgis.Core.Geometry
         /// </summary>
         public static event EventHandler<ESRI.ArcGIS.Geometry.IGeometry> FinishDrawGeoEvent;
 
+        // 最近创建的绘图帮助类实例
+        private static DrawGeometryHelper activeHelper;
+
         /// <summary>
         /// 绘制图形（面、线、点）帮助类
         /// </summary>
@@ -63,7 +66,12 @@ namespace WelleNo.Arcgis.Core.Geometry
         {
             MapControl = mapControl;
             //绘制之前清空之前所有的要素
+            if (activeHelper != null && activeHelper.MapControl == mapControl)
+            {
+                activeHelper.Dispose(mapControl);
+            }
             this.Dispose(mapControl);
+            activeHelper = this;
             this.geoType = type;
             this.ifMeasure = iflabel;
             // Opacity and colour are static fields, so the last constructed helper sets the style
@@ -85,7 +93,7 @@ namespace WelleNo.Arcgis.Core.Geometry
         /// <param name="e"></param>
         private void MapControl_OnMouseUp(object sender, ESRI.ArcGIS.Controls.IMapControlEvents2_OnMouseUpEvent e)
         {
-            if (MapControl == null) return;
+            if (e.button != 1 || MapControl == null) return;
             IPoint point = new ESRI.ArcGIS.Geometry.Point();
             point.X = e.mapX;
             point.Y = e.mapY;
@@ -99,6 +107,7 @@ namespace WelleNo.Arcgis.Core.Geometry
             // to close the ring.
             if (currentCommandTitle == "New Rectangle" || currentCommandTitle == "新建矩形")
             {
+                if (pointCollection == null || pointCollection.PointCount == 0) return;
                 // Names assume the drag starts at the top-left. Any drag direction still yields a
                 // closed four-corner ring.
                 double dblMinX = pointCollection.get_Point(0).X;
@@ -254,7 +263,25 @@ namespace WelleNo.Arcgis.Core.Geometry
                 }
                 PubGeometry = geoCol as PolylineClass;
                 PubGeometry.SpatialReference = MapControl.SpatialReference;
+                IGraphicsContainer labelContainer = MapControl.ActiveView as IGraphicsContainer;
+                System.Collections.Generic.List<IElement> labels = new System.Collections.Generic.List<IElement>();
+                if (ifMeasure)
+                {
+                    labelContainer.Reset();
+                    for (IElement label = labelContainer.Next(); label != null; label = labelContainer.Next())
+                    {
+                        labels.Add(label);
+                    }
+                }
                 DrawGeo(this.MapControl, PubGeometry);//创建pubGeometry的屏幕显示（图层）
+                if (labels.Count > 0)
+                {
+                    foreach (IElement label in labels)
+                    {
+                        labelContainer.AddElement(label, 0);
+                    }
+                    MapControl.ActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, MapControl.Extent);
+                }
                 FinishDrawGeoEvent?.Invoke(this, PubGeometry);
                 // The line collection is reset after the event, so the next click starts a new
                 // line.
