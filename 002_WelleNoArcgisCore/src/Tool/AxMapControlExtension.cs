@@ -278,7 +278,7 @@ namespace WelleNo.Arcgis.Core.Tool
                                         layerList.Add(subLayer as IFeatureLayer);
                                 }
                             }
-                            else
+                            else if (subLayer.Visible)
                             {
                                 var pinnerCompositeLayer = (subLayer as IGroupLayer) as ICompositeLayer;
                                 for (int k = 0; k < pinnerCompositeLayer.Count; k++)
@@ -346,7 +346,7 @@ namespace WelleNo.Arcgis.Core.Tool
                             feature = featureCursor.NextFeature();
                         }
                     }
-                    else if (pfeatureclass.ShapeType == esriGeometryType.esriGeometryPolyline)
+                    else if (pfeatureclass.ShapeType == esriGeometryType.esriGeometryPolyline || pfeatureclass.ShapeType == esriGeometryType.esriGeometryPolygon)
                     {
                         var field = pfeatureclass.Fields;
                         while (feature != null)
@@ -489,7 +489,7 @@ namespace WelleNo.Arcgis.Core.Tool
                     {
                         layerList.Add(layer.Name);
                     }
-                    if (layer is IGroupLayer)  //递归查找最里层的第一层图层，只有可见图层才被加入结果
+                    if (layer.Visible && layer is IGroupLayer)  //递归查找最里层的第一层图层，只有可见图层才被加入结果
                     {
                         var pCompositeLayer = (layer as IGroupLayer) as ICompositeLayer;
                         for (int j = 0; j < pCompositeLayer.Count; j++)
@@ -502,7 +502,7 @@ namespace WelleNo.Arcgis.Core.Tool
                                     layerList.Add(subLayer.Name);
                                 }
                             }
-                            else
+                            else if (subLayer.Visible)
                             {
                                 var pinnerCompositeLayer = (subLayer as IGroupLayer) as ICompositeLayer;
                                 for (int k = 0; k < pinnerCompositeLayer.Count; k++)
