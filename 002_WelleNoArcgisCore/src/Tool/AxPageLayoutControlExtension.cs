@@ -308,10 +308,15 @@ namespace WelleNo.Arcgis.Core.Tool
                 if (method == 1)
                 {
                     tagRECT pExporRect = control.ActiveView.ExportFrame;
+                    if (envelope == null)
+                    {
+                        envelope = new EnvelopeClass();
+                        envelope.PutCoords(pExporRect.left, pExporRect.top, pExporRect.right, pExporRect.bottom);
+                    }
                     export.PixelBounds = envelope;
                     export.Resolution = control.ActiveView.ScreenDisplay.DisplayTransformation.Resolution;
                     //文件名
-                    export.ExportFileName = Path.GetFileNameWithoutExtension(filePath);
+                    export.ExportFileName = filePath;
                     // StartExporting returns the device context that Output draws into, and it
                     // must be followed by FinishExporting and Cleanup.
                     int hDC = export.StartExporting();
@@ -327,18 +332,20 @@ namespace WelleNo.Arcgis.Core.Tool
                 else
                 {
                     export.Resolution = control.ActiveView.ScreenDisplay.DisplayTransformation.Resolution * 4;
-                    export.ExportFileName = Path.GetFileNameWithoutExtension(filePath);
+                    export.ExportFileName = filePath;
                     try
                     {
                         ITrackCancel pTrackCal = new CancelTrackerClass();
                         IPrintAndExport printAndExport = new PrintAndExportClass();
-                        // Any failure here is swallowed, so the success message below is still
-                        // shown.
+                        // Any failure here releases the export object and is passed to the outer
+                        // handler, so no success message is shown.
                         printAndExport.Export(control.ActiveView, export, export.Resolution, true, pTrackCal);
                     }
                     catch
                     {
-
+                        export.Cleanup();
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(export);
+                        throw;
                     }
                     export.Cleanup();
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(export);
