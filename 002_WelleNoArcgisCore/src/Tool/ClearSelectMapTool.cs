@@ -34,8 +34,8 @@ namespace WelleNo.Arcgis.Core.Tool
             (control.ActiveView as IGraphicsContainer).DeleteAllElements();
             control.Refresh();
             control.CurrentTool = null;
-            // Throws if the map has no layers, because of get_Layer(0).
-            mapActiveView.PartialRefresh(esriViewDrawPhase.esriViewGeoSelection, control.get_Layer(0), null);
+            // Refreshes the selection of the first layer, or the whole view when the map has no layers.
+            mapActiveView.PartialRefresh(esriViewDrawPhase.esriViewGeoSelection, control.LayerCount > 0 ? control.get_Layer(0) : null, null);
             return true;
         }
 

@@ -99,6 +99,14 @@ namespace WelleNo.Tests.ArcgisCore
         }
 
         [Fact]
+        public void ClearSelection_OnAMapWithoutLayers()
+        {
+            var control = NewMap();
+            new ClearSelectMapTool().Execute(control);
+            Assert.Null(control.CurrentTool);
+        }
+
+        [Fact]
         public void AreaMeasure_DoubleClickClosesThePolygon_AndGivesItsArea()
         {
             var control = NewMap();
