@@ -6,6 +6,7 @@ using ESRI.ArcGIS.Controls;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.SystemUI;
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Resources;
 using System.Collections.Generic;
@@ -189,15 +190,16 @@ namespace WelleNo.Arcgis.Core.Tool
                 {
                     #region 利用结果对象返回结果
 
-                    // ExecuteAsync returns immediately, so the status read below may not yet be
-                    // succeeded even for a run that later completes.
+                    // ExecuteAsync returns immediately, so the job is waited on until it leaves
+                    // its pending states before the status is read below.
                     IGeoProcessorResult gp_result = Geoprocessor.ExecuteAsync(name, param) as IGeoProcessorResult;
+                    WaitForJob(gp_result);
 
                     IGPUtilities3 gpUtilities = new GPUtilitiesClass();
                     IQueryFilter queryFilter = null;
 
-                    // OutputCount may be zero right after submitting an async job, in which case
-                    // no messages are collected.
+                    // OutputCount may be zero for a finished job, in which case no messages are
+                    // collected.
                     if (gp_result != null && gp_result.OutputCount > 0)
                     {
                         // 返回输出;
@@ -219,8 +221,7 @@ namespace WelleNo.Arcgis.Core.Tool
                     // 得到执行的结果状态返回码
                     if (gp_result != null && gp_result.Status == esriJobStatus.esriJobSucceeded)
                     {
-                        // Success reflects the status at the moment of the check, not necessarily
-                        // the final job state.
+                        // Success reflects the final job state.
                         Success = true;
                         Console.WriteLine(Result);
                     }
@@ -253,16 +254,17 @@ namespace WelleNo.Arcgis.Core.Tool
         public async Task RunAsync(IGPProcess process)
         {
             // Runs the submission on a thread-pool thread; awaiting this task waits for
-            // submission, not necessarily for the tool to finish.
+            // the tool to finish.
             await Task.Run(() =>
             {
                 try
                 {
                     #region 利用结果对象返回结果
 
-                    // Async submission; status and outputs may still be pending when inspected
-                    // below.
+                    // Async submission; the job is waited on before status and outputs are
+                    // inspected below.
                     IGeoProcessorResult gp_result = Geoprocessor.ExecuteAsync(process) as IGeoProcessorResult;
+                    WaitForJob(gp_result);
 
                     IGPUtilities3 gpUtilities = new GPUtilitiesClass();
                     IQueryFilter queryFilter = null;
@@ -289,8 +291,7 @@ namespace WelleNo.Arcgis.Core.Tool
                     // 得到执行的结果状态返回码
                     if (gp_result != null && gp_result.Status == esriJobStatus.esriJobSucceeded)
                     {
-                        // Only an already succeeded status counts; pending or executing jobs
-                        // report failure.
+                        // Only a succeeded status counts; other final states report failure.
                         Success = true;
                         Console.WriteLine(Result);
                     }
@@ -334,6 +335,17 @@ namespace WelleNo.Arcgis.Core.Tool
             }
         }
 
+        /// <summary>
+        /// Blocks until the job has left its new, submitted, waiting and executing states.
+        /// </summary>
+        private static void WaitForJob(IGeoProcessorResult result)
+        {
+            while (result != null && (result.Status == esriJobStatus.esriJobNew || result.Status == esriJobStatus.esriJobSubmitted || result.Status == esriJobStatus.esriJobWaiting || result.Status == esriJobStatus.esriJobExecuting))
+            {
+                Thread.Sleep(100);
+            }
+        }
+
 
 
         /// <summary>
@@ -360,11 +372,14 @@ namespace WelleNo.Arcgis.Core.Tool
                 return new KeyValuePair<bool, IGPMessages>(false, null);
             }
 
+            IArray paraArray;
+            try
+            {
             // 设置需要执行的gp工具
             gpToolHelper.SetToolByName(toolBoxName, toolName);
 
             // 获得已经设置的参数信息数组
-            IArray paraArray = gpToolHelper.Tool.ParameterInfo;
+            paraArray = gpToolHelper.Tool.ParameterInfo;
 
             // 根据名称修改设置的参数信息
             for (int i = 0; i < paraArray.Count; i++)
@@ -385,6 +400,12 @@ namespace WelleNo.Arcgis.Core.Tool
                     // be in a form that type accepts.
                     paramEdit.Value = paramType.CreateValue(value);
                 }
+            }
+            }
+            catch
+            {
+                WaitHelper.CloseWaiting();
+                throw;
             }
 
             // 显示交互式gp工具框
