@@ -87,9 +87,9 @@ namespace WelleNo.Arcgis.Core.Utility
         /// <param name="resultPointList">新坐标系中的点</param>
         public CalculateSevenParameter(List<PointModel> pointList, List<PointModel> resultPointList)
         {
-            // The constructor runs the fit, and afterwards both lists are emptied.
-            PointList = pointList;
-            ResultPointList = resultPointList;
+            // The constructor runs the fit on copies of both lists, and afterwards the copies are emptied.
+            PointList = new List<PointModel>(pointList);
+            ResultPointList = new List<PointModel>(resultPointList);
             Calculate();
         }
 
@@ -164,7 +164,7 @@ namespace WelleNo.Arcgis.Core.Utility
             this.Ry = x[5, 0];
             this.Rz = x[6, 0];
 
-            // Clearing acts on the caller's list objects, since they were stored by reference.
+            // Clearing acts on the copies made in the constructor, so the caller's lists stay intact.
             this.PointList.Clear();
             this.ResultPointList.Clear();
         }

@@ -43,8 +43,8 @@ namespace WelleNo.Arcgis.Core.Utility
         /// <returns></returns>
         public static CalculateSevenParameter GetSevenPara(List<PointModel> initialPoints, List<PointModel> resultPoints)
         {
-            // The constructor runs the least-squares fit at once and then clears both lists, so
-            // the caller's lists come back empty.
+            // The constructor runs the least-squares fit at once on copies of both lists, so the
+            // caller's lists come back intact.
             return new CalculateSevenParameter(initialPoints, resultPoints);
         }
         #endregion

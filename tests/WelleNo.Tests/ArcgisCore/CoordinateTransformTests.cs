@@ -13,7 +13,7 @@ namespace WelleNo.Tests.ArcgisCore
             values.Select(v => v.ToString("R", CultureInfo.InvariantCulture)).ToList();
 
         [Fact]
-        public void SevenParameterFit_RecoversBursaParameters_AndClearsTheLists()
+        public void SevenParameterFit_RecoversBursaParameters_AndKeepsTheLists()
         {
             var truth = new CalculateSevenParameter(12.5, -30.2, 7.1, 2e-6, -3e-6, 4e-6, 5e-6);
             var src = new List<PointModel>
@@ -33,8 +33,8 @@ namespace WelleNo.Tests.ArcgisCore
             Assert.Equal(truth.DZ, fit.DZ, 3);
             Assert.Equal(truth.Rz, fit.Rz, 9);
             Assert.Equal(truth.M, fit.M, 9);
-            Assert.Empty(src);
-            Assert.Empty(dst);
+            Assert.Equal(4, src.Count);
+            Assert.Equal(4, dst.Count);
         }
 
         [Fact]
