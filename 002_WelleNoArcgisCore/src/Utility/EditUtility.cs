@@ -92,17 +92,19 @@ namespace WelleNo.Arcgis.Core.Utility
                 {
                     try
                     {
-                        // The engine editor is always stopped with saving; isSaveEdit only governs
-                        // the workspace-level stop.
-                        pEngineEditor.StopEditing(true);
-                        pWorkspaceEdit.StopEditing(isSaveEdit);
+                        // Both the engine editor and the workspace-level stop follow isSaveEdit.
+                        pEngineEditor.StopEditing(isSaveEdit);
+                        if (pWorkspaceEdit.IsBeingEdited())
+                        {
+                            pWorkspaceEdit.StopEditing(isSaveEdit);
+                        }
                         result = true;
                     }
                     catch
                     {
-                        // If the workspace stop throws, the editor is stopped again, the current
-                        // operation is aborted, and true is still returned.
-                        pEngineEditor.StopEditing(true);
+                        // If the workspace stop throws, the editor is stopped again as isSaveEdit
+                        // says, the current operation is aborted, and true is still returned.
+                        pEngineEditor.StopEditing(isSaveEdit);
                         pWorkspaceEdit.AbortEditOperation();
                         result = true;
                     }
@@ -327,8 +329,12 @@ namespace WelleNo.Arcgis.Core.Utility
             {
                 IFeatureClass pFeatureClass = pTargetLayer.FeatureClass;
                 IWorkspaceEdit pWorkspaceEdit = (pFeatureClass as IDataset).Workspace as IWorkspaceEdit;
-                // Opens its own session with undo enabled; this method does not stop it.
-                pWorkspaceEdit.StartEditing(true);
+                // Opens its own session with undo enabled unless one is already open; this method
+                // does not stop it.
+                if (!pWorkspaceEdit.IsBeingEdited())
+                {
+                    pWorkspaceEdit.StartEditing(true);
+                }
                 pWorkspaceEdit.StartEditOperation();
                 IFeatureBuffer pFeatureBuffer = pFeatureClass.CreateFeatureBuffer();
                 // A buffered insert cursor: rows are written on Flush, and the cursor is released
@@ -388,6 +394,7 @@ namespace WelleNo.Arcgis.Core.Utility
                         // written.
                         LogHelper.Error("属性编辑-加点加线出错", ex);
                         Marshal.ReleaseComObject(cursor);
+                        pWorkspaceEdit.AbortEditOperation();
                         return false;
                     }
                 }
@@ -414,6 +421,8 @@ namespace WelleNo.Arcgis.Core.Utility
         public static bool TrySaveAttributeChanged(string fieldName, string fieldValue, IFeature targetFeature)
         {
             bool result = false;
+            IWorkspaceEdit pWorkspaceEdit = null;
+            bool inEditOperation = false;
             try
             {
                 if (targetFeature == null)
@@ -425,7 +434,7 @@ namespace WelleNo.Arcgis.Core.Utility
                 {
                     return false;
                 }
-                IWorkspaceEdit pWorkspaceEdit = dataset.Workspace as IWorkspaceEdit;
+                pWorkspaceEdit = dataset.Workspace as IWorkspaceEdit;
                 if (pWorkspaceEdit == null)
                 {
                     return false;
@@ -436,6 +445,7 @@ namespace WelleNo.Arcgis.Core.Utility
                     return false;
                 }
                 pWorkspaceEdit.StartEditOperation();
+                inEditOperation = true;
                 IFields pField = targetFeature.Fields;
                 // Looks up by alias first, then by field name.
                 int index = (pField.FindFieldByAliasName(fieldName) == -1 ? pField.FindField(fieldName) : pField.FindFieldByAliasName(fieldName));
@@ -453,11 +463,16 @@ namespace WelleNo.Arcgis.Core.Utility
                     }
                 }
                 pWorkspaceEdit.StopEditOperation();
+                inEditOperation = false;
                 result = true;
             }
             catch (Exception ex)
             {
                 result = false;
+                if (inEditOperation)
+                {
+                    pWorkspaceEdit.AbortEditOperation();
+                }
                 LogHelper.Error("属性编辑-保存属性 出错", ex);
             }
             return result;
@@ -592,6 +607,8 @@ namespace WelleNo.Arcgis.Core.Utility
                     {
                         LogHelper.Error("编辑-图层复制出错", ex);
                         // One failing row stops the copy. Rows already flushed stay inserted.
+                        pWorkspaceEdit.StopEditOperation();
+                        pWorkspaceEdit.StopEditing(true);
                         return false;
                     }
                     // Flushing after each row writes it before the next one is read.
