@@ -20,7 +20,7 @@ namespace WelleNo.Arcgis.Core.Utility
             this.b = b;
             // First eccentricity, sqrt(a² - b²) / a. For CGCS2000 this is about 0.0818.
             this.e = Math.Sqrt(a * a - b * b) / a;
-            this.e2 = this.e / (1 - e);
+            this.e2 = this.e / Math.Sqrt(1 - e * e);
             // Flattening. For CGCS2000, (6378137 - 6356752.314) / 6378137 ≈ 0.003353, about
             // 1/298.257.
             this.f = (a - b) / a;
