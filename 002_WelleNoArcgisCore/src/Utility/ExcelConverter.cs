@@ -1,4 +1,5 @@
 using DevExpress.Spreadsheet;
+using DevExpress.Spreadsheet.Export;
 using ESRI.ArcGIS.DataSourcesGDB;
 using ESRI.ArcGIS.DataSourcesFile;
 using ESRI.ArcGIS.esriSystem;
@@ -44,10 +45,10 @@ namespace WelleNo.Arcgis.Core.Utility
             IFieldsEdit fse = fs as IFieldsEdit;
             IField idField = new Field();
             IFieldEdit idFieldEdit = idField as IFieldEdit;
-            idFieldEdit.Name = "OBJECTID";
-            idFieldEdit.Type = esriFieldType.esriFieldTypeOID;
-            idFieldEdit.IsNullable = false;
-            idFieldEdit.Required = false;
+            idFieldEdit.Name_2 = "OBJECTID";
+            idFieldEdit.Type_2 = esriFieldType.esriFieldTypeOID;
+            idFieldEdit.IsNullable_2 = false;
+            idFieldEdit.Required_2 = false;
 
             fse.AddField(idField);
 
@@ -62,8 +63,8 @@ namespace WelleNo.Arcgis.Core.Utility
             geometryDefEdit.HasZ_2 = !string.IsNullOrEmpty(zFiledName);
             geometryDefEdit.SpatialReference_2 = spatialReference;
 
-            geometryFieldEdit.Name = "SHAPE";
-            geometryFieldEdit.Type = esriFieldType.esriFieldTypeGeometry;
+            geometryFieldEdit.Name_2 = "SHAPE";
+            geometryFieldEdit.Type_2 = esriFieldType.esriFieldTypeGeometry;
             geometryFieldEdit.GeometryDef_2 = geometryDef;
             geometryFieldEdit.IsNullable_2 = true;
             geometryFieldEdit.Required_2 = true;
@@ -108,9 +109,8 @@ namespace WelleNo.Arcgis.Core.Utility
 
 
             DataTable dataTable = ExcelToDataTable(fullPath);
-            // The loop starts at 1, so the first data row after the header is always skipped; a
-            // sheet with only a header or one data row yields an empty class.
-            for (int i = 1; i < dataTable.Rows.Count; i++)
+            // Row 0 is the first data row, since the header row supplies the column names.
+            for (int i = 0; i < dataTable.Rows.Count; i++)
             {
                 IFeature feature = pFeatureClass.CreateFeature();
                 IPoint point = new ESRI.ArcGIS.Geometry.Point();
@@ -120,6 +120,7 @@ namespace WelleNo.Arcgis.Core.Utility
                 point.Y = double.Parse(dataTable.Rows[i].Field<string>(yFieldName));
                 if (!string.IsNullOrEmpty(zFiledName))
                 {
+                    ((IZAware)point).ZAware = true;
                     point.Z = double.Parse(dataTable.Rows[i].Field<string>(zFiledName));
                 }
                 point.SpatialReference = spatialReference;
@@ -173,7 +174,7 @@ namespace WelleNo.Arcgis.Core.Utility
                 // does not fail on a duplicate name.
                 if (File.Exists(shpSavePath))
                 {
-                    var dataset = featureWorkspace.OpenFeatureClass(shpSavePath);
+                    var dataset = featureWorkspace.OpenFeatureClass(Path.GetFileNameWithoutExtension(shpSavePath));
                     if (dataset is not null)
                     {
                         (dataset as IDataset).Delete();
@@ -185,10 +186,10 @@ namespace WelleNo.Arcgis.Core.Utility
                 IFieldsEdit pFieldsEdit = pFields as IFieldsEdit;
                 IField idField = new Field();
                 IFieldEdit idFieldEdit = idField as IFieldEdit;
-                idFieldEdit.Name = "OBJECTID";
-                idFieldEdit.Type = esriFieldType.esriFieldTypeOID;
-                idFieldEdit.IsNullable = false;
-                idFieldEdit.Required = false;
+                idFieldEdit.Name_2 = "OBJECTID";
+                idFieldEdit.Type_2 = esriFieldType.esriFieldTypeOID;
+                idFieldEdit.IsNullable_2 = false;
+                idFieldEdit.Required_2 = false;
                 pFieldsEdit.AddField(idField);
 
                 IFieldEdit geometryFieldEdit = new Field() as IFieldEdit;
@@ -206,8 +207,8 @@ namespace WelleNo.Arcgis.Core.Utility
                     geometryDefEdit.HasZ_2 = true;
                 }
                 geometryDefEdit.SpatialReference_2 = spatialReference;
-                geometryFieldEdit.Name = "SHAPE";
-                geometryFieldEdit.Type = esriFieldType.esriFieldTypeGeometry;
+                geometryFieldEdit.Name_2 = "SHAPE";
+                geometryFieldEdit.Type_2 = esriFieldType.esriFieldTypeGeometry;
                 geometryFieldEdit.GeometryDef_2 = geometryDef;
                 geometryFieldEdit.IsNullable_2 = true;
                 geometryFieldEdit.Required_2 = true;
@@ -251,9 +252,9 @@ namespace WelleNo.Arcgis.Core.Utility
                 fieldChecker.Validate(pFields, out outErrors, out validatedFields);
                 outPutFeatureClass = featureWorkspace?.CreateFeatureClass(Path.GetFileNameWithoutExtension(shpSavePath), validatedFields, pOCDesc.InstanceCLSID, pOCDesc.ClassExtensionCLSID, esriFeatureType.esriFTSimple, pFeatureClassDesc.ShapeFieldName, "");
                 DataTable dataTable = ExcelToDataTable(fullPath);
-                // As in ToFeatureClass, row 0 of the table is skipped and any parse error aborts
+                // As in ToFeatureClass, every row of the table is read and any parse error aborts
                 // the loop, leaving the rows already stored in the shapefile.
-                for (int i = 1; i < dataTable.Rows.Count; i++)
+                for (int i = 0; i < dataTable.Rows.Count; i++)
                 {
 
                     IFeature feature = outPutFeatureClass?.CreateFeature();
@@ -262,6 +263,7 @@ namespace WelleNo.Arcgis.Core.Utility
                     point.Y = double.Parse(dataTable.Rows[i].Field<string>(yFieldName));
                     if (!string.IsNullOrEmpty(zFiledName))
                     {
+                        ((IZAware)point).ZAware = true;
                         point.Z = double.Parse(dataTable.Rows[i].Field<string>(zFiledName));
                     }
                     point.SpatialReference = spatialReference;
@@ -317,7 +319,9 @@ namespace WelleNo.Arcgis.Core.Utility
             //获取工作表中已经使用的区域
             CellRange range = worksheet.GetDataRange();
             // Create DataTable from the cell range.
-            DataTable dataTable = worksheet.CreateDataTable(range, true);
+            DataTable dataTable = worksheet.CreateDataTable(range, true, true);
+            DataTableExporter exporter = worksheet.CreateDataTableExporter(range, dataTable, true);
+            exporter.Export();
             return dataTable;
         }
     }

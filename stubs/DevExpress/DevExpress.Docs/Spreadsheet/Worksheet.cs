@@ -1,4 +1,4 @@
-// Stand-in for DevExpress.Spreadsheet.Worksheet and its cell, row, column and range collections
+// Stand-in for DevExpress.Spreadsheet.Worksheet, its cell, row, column and range collections and the DataTableExporter
 // (DevExpress Document Server): cells, merges, sizes and frozen panes kept in memory; sizes are in points.
 // A loaded sheet keeps its NPOI sheet, and inserted rows and columns shift that too.
 using System;
@@ -76,21 +76,21 @@ namespace DevExpress.Spreadsheet
         /// <summary>The used range, from A1 to the last row and column holding a value.</summary>
         public CellRange GetDataRange() => Cells.CurrentRegion;
 
-        /// <summary>A table of the range's values; with headers, row 0 names the columns.</summary>
-        public DataTable CreateDataTable(CellRange range, bool rangeHasHeaders)
+        /// <summary>An empty table with a column per range column; with headers, row 0 names the columns.</summary>
+        public DataTable CreateDataTable(CellRange range, bool rangeHasHeaders, bool allColumnsAsString = false)
         {
             var table = new DataTable(Name);
             for (int c = range.LeftColumnIndex; c <= range.RightColumnIndex; c++)
             {
                 var header = rangeHasHeaders ? this[range.TopRowIndex, c].DisplayText : "";
-                table.Columns.Add(string.IsNullOrEmpty(header) ? "Column" + (c - range.LeftColumnIndex + 1) : header, typeof(object));
-            }
-            for (int r = range.TopRowIndex + (rangeHasHeaders ? 1 : 0); r <= range.BottomRowIndex; r++)
-            {
-                table.Rows.Add(Enumerable.Range(range.LeftColumnIndex, range.ColumnCount).Select(c => GetValue(r, c).Raw ?? DBNull.Value).ToArray());
+                table.Columns.Add(string.IsNullOrEmpty(header) ? "Column" + (c - range.LeftColumnIndex + 1) : header, allColumnsAsString ? typeof(string) : typeof(object));
             }
             return table;
         }
+
+        /// <summary>An exporter that fills the table with the range's rows below the header.</summary>
+        public Export.DataTableExporter CreateDataTableExporter(CellRange range, DataTable dataTable, bool rangeHasHeaders) =>
+            new Export.DataTableExporter(this, range, dataTable, rangeHasHeaders);
 
         internal CellValue GetValue(int row, int column) => CellData.TryGetValue((row, column), out var data) ? data.Value : CellValue.Empty;
 
@@ -369,6 +369,35 @@ namespace DevExpress.Spreadsheet
                 throw new ArgumentException($"\"{reference}\" is not a cell reference.");
             }
             return (row - 1, column - 1);
+        }
+    }
+}
+
+namespace DevExpress.Spreadsheet.Export
+{
+    public class DataTableExporter
+    {
+        private readonly Worksheet sheet;
+        private readonly CellRange range;
+        private readonly DataTable table;
+        private readonly bool rangeHasHeaders;
+
+        internal DataTableExporter(Worksheet sheet, CellRange range, DataTable table, bool rangeHasHeaders)
+        {
+            this.sheet = sheet;
+            this.range = range;
+            this.table = table;
+            this.rangeHasHeaders = rangeHasHeaders;
+        }
+
+        /// <summary>Adds a row per range row; string columns take the cells' display text.</summary>
+        public void Export()
+        {
+            for (int r = range.TopRowIndex + (rangeHasHeaders ? 1 : 0); r <= range.BottomRowIndex; r++)
+            {
+                table.Rows.Add(Enumerable.Range(range.LeftColumnIndex, range.ColumnCount).Select(c => table.Columns[c - range.LeftColumnIndex].DataType == typeof(string)
+                    ? sheet.GetValue(r, c).DisplayText : sheet.GetValue(r, c).Raw ?? DBNull.Value).ToArray());
+            }
         }
     }
 }
