@@ -71,8 +71,7 @@ namespace WelleNo.Arcgis.Core.Utility
         /// <returns></returns>
         public static PointModel GetPointFourParaTrans(PointModel oldPoint, List<string> para)
         {
-            // Unlike the IPoint overload, this one assigns the axes crosswise: X gets the Y
-            // formula and Y gets the X formula.
+            // Applies the same X and Y formulas as the IPoint overload.
             FourParaHelper fourParaHelper = new FourParaHelper(para);
             return fourParaHelper.TransformCoord(oldPoint);
         }

@@ -57,8 +57,8 @@ namespace WelleNo.Arcgis.Core.Utility
             return new PointModel()
             {
                 PointName = point.PointName,
-                Y = fourPar.X + (1 + fourPar.M) * (Math.Cos(fourPar.R) * x - Math.Sin(fourPar.R) * y),
-                X = fourPar.Y + (1 + fourPar.M) * (Math.Sin(fourPar.R) * x + Math.Cos(fourPar.R) * y),
+                X = fourPar.X + (1 + fourPar.M) * (Math.Cos(fourPar.R) * x - Math.Sin(fourPar.R) * y),
+                Y = fourPar.Y + (1 + fourPar.M) * (Math.Sin(fourPar.R) * x + Math.Cos(fourPar.R) * y),
                 H = point.H
             };
         }

@@ -72,6 +72,9 @@ namespace WelleNo.Tests.ArcgisCore
             Assert.Equal(m, fit.M, 9);
             Assert.Equal(dx + (1 + m) * (System.Math.Cos(r) * 4000 - System.Math.Sin(r) * 4000), moved.X, 4);
             Assert.Equal(dy + (1 + m) * (System.Math.Sin(r) * 4000 + System.Math.Cos(r) * 4000), moved.Y, 4);
+            var movedModel = CoorTransformUtility.GetPointFourParaTrans(new PointModel(4000, 4000, 0), Strings(fit.X, fit.Y, fit.R, fit.M));
+            Assert.Equal(moved.X, movedModel.X, 4);
+            Assert.Equal(moved.Y, movedModel.Y, 4);
         }
 
         [Fact]
