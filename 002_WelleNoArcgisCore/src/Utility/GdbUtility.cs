@@ -47,9 +47,8 @@ namespace WelleNo.Arcgis.Core.Utility
         /// <returns></returns>
         public static List<IFeatureLayer> GetLayerList(string fullpath)
         {
-            // The result of GetAllLayers is an ILayerModel, so this cast to IGroupLayer can be
-            // null unless that model type also implements IGroupLayer.
-            return MapDataServer.GetLayerListFromGroupLayer(GetAllLayers(fullpath) as IGroupLayer);
+            // The result of GetAllLayers is an ILayerModel; its Layer holds the group layer.
+            return MapDataServer.GetLayerListFromGroupLayer(GetAllLayers(fullpath).Layer as IGroupLayer);
         }
 
         /// <summary>
