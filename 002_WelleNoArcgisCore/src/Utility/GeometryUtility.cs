@@ -24,7 +24,7 @@ namespace WelleNo.Arcgis.Core.Utility
             try
             {
                 //判断是否为点类型
-                if (geo is PointClass)
+                if (geo is IPoint)
                 {
                     var temv = geo as IPoint;
                     temv.SpatialReference = geo.SpatialReference;
