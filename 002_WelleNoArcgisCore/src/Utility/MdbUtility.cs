@@ -42,8 +42,8 @@ namespace WelleNo.Arcgis.Core.Utility
         /// <returns></returns>
         public static List<IFeatureLayer> GetLayerList(string fullpath)
         {
-            // As in GdbUtility, the ILayerModel is cast to IGroupLayer and can be null.
-            return MapDataServer.GetLayerListFromGroupLayer(GetAllLayers(fullpath) as IGroupLayer);
+            // The model's Layer is cast to IGroupLayer and can be null.
+            return MapDataServer.GetLayerListFromGroupLayer(GetAllLayers(fullpath).Layer as IGroupLayer);
         }
 
         /// <summary>
