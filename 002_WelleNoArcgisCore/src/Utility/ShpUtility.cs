@@ -84,10 +84,10 @@ namespace WelleNo.Arcgis.Core.Utility
                 IFieldsEdit fse = fs as IFieldsEdit;
                 IField idField = new Field();
                 IFieldEdit idFieldEdit = idField as IFieldEdit;
-                idFieldEdit.Name = "OBJECTID";
-                idFieldEdit.Type = esriFieldType.esriFieldTypeOID;
-                idFieldEdit.IsNullable = false;
-                idFieldEdit.Required = false;
+                idFieldEdit.Name_2 = "OBJECTID";
+                idFieldEdit.Type_2 = esriFieldType.esriFieldTypeOID;
+                idFieldEdit.IsNullable_2 = false;
+                idFieldEdit.Required_2 = false;
 
                 fse.AddField(idField);
 
@@ -100,8 +100,8 @@ namespace WelleNo.Arcgis.Core.Utility
                 // Z is always enabled here, whatever geometry type is asked for.
                 geometryDefEdit.HasZ_2 = true;
                 geometryDefEdit.SpatialReference_2 = reference;
-                geometryFieldEdit.Name = "SHAPE";
-                geometryFieldEdit.Type = esriFieldType.esriFieldTypeGeometry;
+                geometryFieldEdit.Name_2 = "SHAPE";
+                geometryFieldEdit.Type_2 = esriFieldType.esriFieldTypeGeometry;
                 geometryFieldEdit.GeometryDef_2 = geometryDef;
                 geometryFieldEdit.IsNullable_2 = true;
                 geometryFieldEdit.Required_2 = true;
