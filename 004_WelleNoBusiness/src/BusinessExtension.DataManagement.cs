@@ -74,21 +74,26 @@ namespace WelleNo.Business
                             thread.Start();
                             Thread.Sleep(250);
 
-                            FTPConnectionHelper.DownloadFtpFile(FtpSetupFile, savePath, FtpUpdataServiceOption.Current.UserName, FtpUpdataServiceOption.Current.Password, (d, t) =>
-                                 StartupPageGenericWarpper<DownloadProgressPage>.Window?.Dispatcher.Invoke(() =>
-                                {
-                                    StartupPageGenericWarpper<DownloadProgressPage>.Window.TotalValue = t;
-                                    StartupPageGenericWarpper<DownloadProgressPage>.Window.Value = d;
-                                }));
-
-                            if (File.Exists(savePath))
+                            try
+                            {
+                                FTPConnectionHelper.DownloadFtpFile(FtpSetupFile, savePath, FtpUpdataServiceOption.Current.UserName, FtpUpdataServiceOption.Current.Password, (d, t) =>
+                                     StartupPageGenericWarpper<DownloadProgressPage>.Window?.Dispatcher.Invoke(() =>
+                                    {
+                                        StartupPageGenericWarpper<DownloadProgressPage>.Window.TotalValue = t;
+                                        StartupPageGenericWarpper<DownloadProgressPage>.Window.Value = d;
+                                    }));
+                            }
+                            finally
                             {
                                 StartupPageGenericWarpper<DownloadProgressPage>.Window?.Dispatcher.Invoke(() =>
                                 {
                                     StartupPageGenericWarpper<DownloadProgressPage>.Window?.Close();
                                     StartupPageGenericWarpper<DownloadProgressPage>.Window = null;
                                 });
+                            }
 
+                            if (File.Exists(savePath))
+                            {
                                 Process.Start(savePath);
 
                                 FtpUpdataServiceOption.Current.CurrentVersion = match.Value.StartsWith("v", StringComparison.OrdinalIgnoreCase) ? match.Value.Substring(1) : match.Value;
