@@ -137,7 +137,7 @@ namespace WelleNo.Business.Model
         }
         public short SortValue
         {
-            get => UserInfo.Sortvalue;
+            get => UserInfo?.Sortvalue ?? default;
 
             set
             {
@@ -228,7 +228,7 @@ namespace WelleNo.Business.Model
         }
         public DateTime JoinTime
         {
-            get => UserInfo.Jointime;
+            get => UserInfo?.Jointime ?? default;
 
             set
             {
