@@ -63,10 +63,10 @@ namespace WelleNo.Business.Service
                 foreach (var item in opts)
                 {
                     // A directly assigned role whose Id has no row, or whose Status is 4, comes
-                    // back null and is still added. The inheritance loop below then reads item.Id
-                    // from it.
+                    // back null and is skipped.
                     var roleItem = await GetRoleInfoAsync(item.Roleid);
-                    roles.Add(roleItem);
+                    if (roleItem != null)
+                        roles.Add(roleItem);
                 }
 
                 // Iterates a snapshot because AddRange grows the list during the loop. Inheritance

@@ -58,5 +58,19 @@ namespace WelleNo.Tests.Business
                 Assert.Equal(2, PrivilegeManagement.GetRoleInfoAsync().Result.Count);
             }
         }
+
+        [Fact]
+        public void AUserLinkedToADeletedRole_KeepsTheOtherRoles()
+        {
+            using (new BusinessDb())
+            {
+                SystemLoader.LoadAsync("地球化学采样", "GeoChem").Wait();
+                var kept = Add(new SysRoleinfo { Rolename = "行政", Type = "行政类角色", Status = 1 }, (e, id) => e.Id = id);
+                var deleted = Add(new SysRoleinfo { Rolename = "功能", Type = "功能角色", Status = 4 }, (e, id) => e.Id = id);
+                Relate(deleted, "u1", 5);
+                Relate(kept, "u1", 5);
+                Assert.Equal(new[] { kept }, PrivilegeManagement.GetRoleInfoByUserIdAsync("u1").Result.Select(r => r.Id));
+            }
+        }
     }
 }
