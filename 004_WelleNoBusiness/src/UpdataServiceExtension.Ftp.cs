@@ -145,7 +145,11 @@ namespace WelleNo.Business
             reqFTP.UseBinary = true;
             reqFTP.Credentials = new NetworkCredential(username, password);
             reqFTP.Method = WebRequestMethods.Ftp.GetFileSize;
-            long contentLength = reqFTP.GetResponse().ContentLength;
+            long contentLength;
+            using (WebResponse sizeResponse = reqFTP.GetResponse())
+            {
+                contentLength = sizeResponse.ContentLength;
+            }
 
             return contentLength;
         }
