@@ -235,7 +235,7 @@ namespace WelleNo.Business.View
                 foreach (var node in nodes)
                 {
                     if (node.Organ != target)
-                        node.Organ.IsChecked = target.IsChecked;
+                        node.Organ.IsChecked = false;
                     if (node.Nodes.Count > 0)
                         SetNodeCheck(node.Nodes, target);
                 }
