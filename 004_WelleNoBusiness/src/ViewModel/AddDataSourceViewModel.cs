@@ -634,9 +634,10 @@ namespace WelleNo.Business.ViewModel
                             MessageService.ShowMessage("数据源名称已存在");
                             return;
                         }
-                        // Dbtype is not reassigned here, so an edited record keeps its stored
+                        // Dbtype is reassigned here, so an edited record takes the selected
                         // type.
                         _datasource.Datasourcename = name;
+                        _datasource.Dbtype = type;
                         _datasource.Remarks = remarks;
                         _datasource.Dbserver = model.Server;
                         _datasource.Dbport = model.Port;
@@ -696,6 +697,7 @@ namespace WelleNo.Business.ViewModel
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = type;
                         _datasource.Dbserver = oracleSde.Server;
                         _datasource.Dbport = oracleSde.Port;
                         _datasource.Dbsid = oracleSde.Sid;
@@ -750,6 +752,7 @@ namespace WelleNo.Business.ViewModel
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = type;
                         _datasource.Dbserver = sqlServerSde.Server;
                         _datasource.Dbport = sqlServerSde.Port;
                         _datasource.Dbname = sqlServerSde.DbName;
@@ -800,6 +803,7 @@ namespace WelleNo.Business.ViewModel
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = type;
                         _datasource.Dbpath = mdb.Path;
                         _datasource.Isdefault = mdb.IsDefault ? (short)1 : (short)0;
                         _datasource.Regusterationdate = DateTime.Now;
@@ -844,6 +848,7 @@ namespace WelleNo.Business.ViewModel
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = type;
                         _datasource.Dbpath = gdb.Path;
                         _datasource.Isdefault = gdb.IsDefault ? (short)1 : (short)0;
                         _datasource.Regusterationdate = DateTime.Now;
@@ -888,6 +893,7 @@ namespace WelleNo.Business.ViewModel
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = type;
                         _datasource.Dbpath = spatiaLite.Path;
                         _datasource.Isdefault = spatiaLite.IsDefault ? (short)1 : (short)0;
                         _datasource.Regusterationdate = DateTime.Now;
@@ -937,6 +943,7 @@ namespace WelleNo.Business.ViewModel
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = type;
                         _datasource.Dbserver = postGis.Server;
                         _datasource.Dbport = postGis.Port;
                         _datasource.Dbname = postGis.DbName;
@@ -987,7 +994,7 @@ namespace WelleNo.Business.ViewModel
                         }
                         _datasource.Datasourcename = DataSource[CurrentIndex].Name;
                         _datasource.Remarks = DataSource[CurrentIndex].Remarks;
-                        // The Oracle edit branch is the only one that rewrites Dbtype on an
+                        // The Oracle edit branch rewrites Dbtype on an
                         // existing record.
                         _datasource.Dbtype = type;
                         _datasource.Dbserver = oracle?.DbServer;
@@ -1045,6 +1052,7 @@ namespace WelleNo.Business.ViewModel
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = type;
                         _datasource.Dbserver = sqlServer.DbServer;
                         _datasource.Dbport = sqlServer.DbPort;
                         _datasource.Dbname = sqlServer.DbName;
@@ -1093,6 +1101,7 @@ namespace WelleNo.Business.ViewModel
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = type;
                         _datasource.Dbpath = access.Path;
                         _datasource.Dbpwd = access.UserPwd;
                         _datasource.Isdefault = access.IsDefault ? (short)1 : (short)0;
@@ -1143,6 +1152,7 @@ namespace WelleNo.Business.ViewModel
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = type;
                         _datasource.Dbserver = mySql.DbServer;
                         _datasource.Dbport = mySql.DbPort;
                         _datasource.Dbname = mySql.DbName;
@@ -1191,6 +1201,7 @@ namespace WelleNo.Business.ViewModel
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = type;
                         _datasource.Dbpath = sqlLite.Path;
                         _datasource.Dbpwd = sqlLite.UserPwd;
                         _datasource.Isdefault = sqlLite.IsDefault ? (short)1 : (short)0;
@@ -1241,6 +1252,7 @@ namespace WelleNo.Business.ViewModel
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = type;
                         _datasource.Dbserver = pgSql.DbServer;
                         _datasource.Dbport = pgSql.DbPort;
                         _datasource.Dbname = pgSql.DbName;
@@ -1295,6 +1307,7 @@ namespace WelleNo.Business.ViewModel
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = type;
                         _datasource.Dbserver = ftpModel.Server;
                         _datasource.Dbpath = ftpModel.Folder;
                         _datasource.Dbuser = ftpModel.UserName;
@@ -1347,6 +1360,7 @@ namespace WelleNo.Business.ViewModel
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = type;
                         _datasource.Dbserver = sharedFolders.Server;
                         _datasource.Dbpath = sharedFolders.Folder;
                         _datasource.Dbuser = sharedFolders.UserName;
