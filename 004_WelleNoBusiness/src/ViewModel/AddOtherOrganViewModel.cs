@@ -40,7 +40,6 @@ namespace WelleNo.Business.ViewModel
                                         {
                                             var item = checkedOrgans.FirstOrDefault(i => i.OrganInfo.Id == p.OrganInfo.Id);
                                             p.IsChecked = (item != null);
-                                            OtherOrgans.Add(p);
                                             relOrganTab = new RelOrganUser();
                                             relOrganTab.Type = 2;
                                             relOrganTab.Id = Guid.NewGuid().ToString();
