@@ -254,8 +254,7 @@ namespace WelleNo.Business.ViewModel
                 Action setEffectRange = () =>
                 {
                     // A non-empty Organs selection takes priority whatever EffectRange says. Its
-                    // type code comes from EffectRange's position in AffectRange, or -1 if
-                    // EffectRange is not in the list. If no branch matches, the existing ranges
+                    // rows are stored with type code "0". If no branch matches, the existing ranges
                     // are left as they are.
                     if (Organs != null && Organs.Count > 0)
                     {
@@ -265,7 +264,7 @@ namespace WelleNo.Business.ViewModel
                             {
                                 Id = Guid.NewGuid().ToString(),
                                 Roleid = Role.Id,
-                                Type = AffectRange.IndexOf(e => e == EffectRange).ToString(),
+                                Type = "0",
                                 Haschildren = 1,
                                 Onelevel = o.Id,
                                 Systemid = SystemLoader.CurrentSystem.Rid
@@ -445,10 +444,9 @@ namespace WelleNo.Business.ViewModel
             {
                 var page = new UserManagementPage {Title = "包含用户", CanEdit = false};
                 var viewmodle = page.DataContext as UserManagementViewModel;
-                // For a new role addedIncludeUsers is null, so the picker starts with nothing
-                // checked. Otherwise it receives the loaded and added users, deduplicated by user
+                // The picker receives the current working list of members, deduplicated by user
                 // id.
-                viewmodle.Checked = addedIncludeUsers?.Union(newlncludeUsers).Distinct(p => p.UserInfo.Id).ToList();
+                viewmodle.Checked = newlncludeUsers.Distinct(p => p.UserInfo.Id).ToList();
                 (page.DataContext as UserManagementViewModel).ItemSelectionStatusChanged += (s, e) =>
                 {
                     includeUserChanged = true;

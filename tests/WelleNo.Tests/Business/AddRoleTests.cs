@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Linq;
 using System.Windows.Data;
 using WelleNo.Business;
 using WelleNo.Business.Model;
@@ -33,6 +34,29 @@ namespace WelleNo.Tests.Business
                     // Ticking the box: the binding writes the converter's value into RoleStatus as it is.
                     typeof(RoleModel).GetProperty(nameof(RoleModel.RoleStatus)).SetValue(vm.Role, box.ConvertBack(true, typeof(string), null, CultureInfo.CurrentCulture));
                     Assert.Equal(1, vm.Role.Roleinfo.Status);
+                }
+                finally
+                {
+                    SystemLoader.CurrentUser = null;
+                }
+            }
+        }
+
+        [Fact]
+        public void ANewRoleWithChosenOrgans_StoresTheirRangeRowsAsOrganType()
+        {
+            using (new BusinessDb())
+            {
+                SystemLoader.CurrentUser = new SysUserinfo { Id = "u1" };
+                try
+                {
+                    SystemLoader.LoadAsync("地球化学采样", "GeoChem").Wait();
+                    var vm = new AddRoleViewModel();
+                    vm.Role.RoleName = "巡检";
+                    vm.Organs = new[] { new OrganModel { OrganInfo = new SysOrganinfo { Id = "0001" } } };
+                    vm.SaveCommand.Execute(new System.Windows.Window());
+                    BusinessDb.WaitFor(() => PrivilegeManagement.GetRoleEffectRangeAsync(vm.Role.Id).Result.Count == 1);
+                    Assert.Equal("0", PrivilegeManagement.GetRoleEffectRangeAsync(vm.Role.Id).Result.Single().Type);
                 }
                 finally
                 {
