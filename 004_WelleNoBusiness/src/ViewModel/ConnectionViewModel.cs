@@ -31,8 +31,10 @@ namespace WelleNo.Business.ViewModel
                 // The string is rebuilt from the parsed parts rather than passed through, so any
                 // setting other than these five is dropped.
                 string connections = "Host = " + Host + ";Port = " + Port + ";Username = " + UserName + ";Password = " + Password + "; Database =" + Database;
-                NpgsqlConnection npgsqlConnection = new NpgsqlConnection(connections);
-                npgsqlConnection.Open();
+                using (NpgsqlConnection npgsqlConnection = new NpgsqlConnection(connections))
+                {
+                    npgsqlConnection.Open();
+                }
                 return true;
             }
             catch (Exception ex)
@@ -55,24 +57,23 @@ namespace WelleNo.Business.ViewModel
                 {
                     if (item.StartsWith("HOST"))
                     {
-                        // Only the text between the first and second '=' is kept, so a value that
-                        // itself contains '=' is cut short.
-                        Host = item.Split('=').GetValue(1).ToString();
+                        // Takes the text after the first '=', so a value may itself contain '='.
+                        Host = item.Split(new[] { '=' }, 2).GetValue(1).ToString();
                     }
                     else if (item.StartsWith("PORT"))
                     {
-                        Port = item.Split('=').GetValue(1).ToString();
+                        Port = item.Split(new[] { '=' }, 2).GetValue(1).ToString();
                     }
                     else if (item.StartsWith("DATABASE"))
                     {
-                        Database = item.Split('=').GetValue(1).ToString();
+                        Database = item.Split(new[] { '=' }, 2).GetValue(1).ToString();
                     }
                     else if (item.StartsWith("USER"))
                     {
-                        UserName = item.Split('=').GetValue(1).ToString();
+                        UserName = item.Split(new[] { '=' }, 2).GetValue(1).ToString();
                     }
                     else if (item.StartsWith("PASSWORD"))
-                        Password = item.Split('=').GetValue(1).ToString();
+                        Password = item.Split(new[] { '=' }, 2).GetValue(1).ToString();
                 }
             }
             catch (Exception ex)
