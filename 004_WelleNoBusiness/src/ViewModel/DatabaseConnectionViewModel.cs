@@ -172,9 +172,9 @@ namespace WelleNo.Business.ViewModel
                 Title = @"选择SQLite文件路径",
                 Filter = "SQLite文件|*.db|SQLite文件|*.db3"
             };
-            service.ShowDialog();
-            // This assigns whatever GetFullFileName returns, including when the dialog was
-            // cancelled.
+            if (!service.ShowDialog())
+                return;
+            // This assigns whatever GetFullFileName returns once a file was chosen.
             SqliteInfo.DbPath = service.GetFullFileName();
         }
 
@@ -185,7 +185,8 @@ namespace WelleNo.Business.ViewModel
                 Title = @"选择Access文件路径",
                 Filter = "Access文件|*.db3;*.mdb"
             };
-            service.ShowDialog();
+            if (!service.ShowDialog())
+                return;
             AccessInfo.DbPath = service.GetFullFileName();
         }
 
