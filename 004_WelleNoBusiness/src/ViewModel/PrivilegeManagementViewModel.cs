@@ -116,9 +116,9 @@ namespace WelleNo.Business.ViewModel
                     r.Result.ForEach(p => AllRoles.Add(p));
                     AllRoles.Take(DisplayNumber).ForEach(p => Roles.Add(p));
                     Pages.Clear();
-                    // Only the roles on the first page get their scope text here; roles shown
-                    // later by paging keep a null EffectRange.
-                    SetEffectRange(Roles);
+                    // Every role gets its scope text here, the first page's roles first, so roles
+                    // shown later by paging have it too.
+                    SetEffectRange(AllRoles);
                     // Page count is the ceiling of records over page size. For example 60 roles at
                     // 25 per page give 3 pages, 50 give 2, and 10 give 1.
                     if (AllRoles.Count < DisplayNumber)
@@ -133,10 +133,10 @@ namespace WelleNo.Business.ViewModel
 
             GotoNextPageCommand = new DelegateCommand(() =>
             {
-                // Moves straight to the last entry in Pages rather than one page on. An empty
+                // Moves one page on, up to the last entry in Pages. An empty
                 // Pages counts as page 1.
                 if (CurrentPage < int.Parse(Pages.LastOrDefault() ?? "1"))
-                    CurrentPage = int.Parse(Pages.LastOrDefault());
+                    CurrentPage += 1;
             });
             GotoPrevPageCommand = new DelegateCommand(() =>
             {
@@ -267,9 +267,9 @@ namespace WelleNo.Business.ViewModel
                     return;
                 CurrentPage = 1;
                 Roles.Clear();
-                // Takes DisplayNumber items from the start without a bounds check, which relies on
-                // there being more than one page.
-                for (int i = 0; i < DisplayNumber; i++)
+                // Takes up to DisplayNumber items from the start, stopping at the end of
+                // AllRoles.
+                for (int i = 0; i < DisplayNumber && i < AllRoles.Count; i++)
                     Roles.Add(AllRoles[i]);
             });
             LastPageCommand = new DelegateCommand(() =>
@@ -289,11 +289,11 @@ namespace WelleNo.Business.ViewModel
                 if (CurrentPage == 1)
                     return;
                 CurrentPage -= 1;
-                // Fills a full page from the start index without a bounds check, so this relies on
-                // every page before the last being full.
+                // Fills up to a full page from the start index, stopping at the end of
+                // AllRoles.
                 int index = DisplayNumber * (CurrentPage - 1);
                 Roles.Clear();
-                for (int i = index; i < index + DisplayNumber; i++)
+                for (int i = index; i < index + DisplayNumber && i < AllRoles.Count; i++)
                     Roles.Add(AllRoles[i]);
             });
             NextPageCommand = new DelegateCommand(() =>
@@ -378,7 +378,7 @@ namespace WelleNo.Business.ViewModel
         /// </summary>
         private async void SetEffectRange(IEnumerable<RoleModel> source)
         {
-            foreach (var item in source)
+            foreach (var item in source.ToList())
             {
                 if (item.EffectRange is null)
                 {
