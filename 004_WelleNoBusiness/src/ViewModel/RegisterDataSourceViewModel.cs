@@ -424,8 +424,8 @@ namespace WelleNo.Business.ViewModel
             DbHelper.Update(model.DatasourceInfo);
             // The edited source is saved first, and then every other source still marked as
             // default is cleared. The filter on Id keeps the edited source from clearing its own
-            // flag. When the edit did not set the default, this still clears the others.
-            var l = DataSourceModels.Where(p => p.DatasourceInfo.Id != model.DatasourceInfo.Id && p.DatasourceInfo.Isdefault == 1).ToList();
+            // flag. When the edit did not set the default, the others are left as they are.
+            var l = DataSourceModels.Where(p => model.DatasourceInfo.Isdefault == 1 && p.DatasourceInfo.Id != model.DatasourceInfo.Id && p.DatasourceInfo.Isdefault == 1).ToList();
             l.ForEach(p =>
             {
                 p.DatasourceInfo.Isdefault = 0;
