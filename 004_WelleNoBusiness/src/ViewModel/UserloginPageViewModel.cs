@@ -96,9 +96,8 @@ namespace WelleNo.Business.ViewModel
         public void UserChangedEvent() {
             if (UserName == null) { return; }
 
-            // Throws KeyNotFoundException when the typed name is not in the history; only null is
-            // filtered out above.
-            Password = NameDic[UserName];
+            // A typed name that is not in the history gets an empty password.
+            Password = NameDic.TryGetValue(UserName, out var storedPassword) ? storedPassword : "";
 
             IsRemeber = string.IsNullOrEmpty(Password) ? false : true;
         }

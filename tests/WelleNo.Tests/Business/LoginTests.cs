@@ -42,5 +42,18 @@ namespace WelleNo.Tests.Business
                 Assert.True(page.IsRemeber);
             }
         }
+
+        [Fact]
+        public void LoginPage_ANameNotInTheHistory_GetsNoPassword()
+        {
+            using (new BusinessDb())
+            {
+                LoginValidation.SaveCurrentLoginName("user", "123456", true);
+                var page = new UserloginPageViewModel { UserName = "zhangsan" };
+                page.UserChangedEvent();
+                Assert.Equal("", page.Password);
+                Assert.False(page.IsRemeber);
+            }
+        }
     }
 }
