@@ -365,6 +365,7 @@ namespace WelleNo.Controls
                 // does not reopen or refilter the popup.
                 canShowPopup = false;
                 TextBox.Text = dataContext?.ToString();
+                ListView.ItemsSource = originItems;
                 ListView.SelectedItem = dataContext;
                 SelectedIndex = ListView.SelectedIndex;
                 SelectedItem = dataContext;
@@ -381,6 +382,7 @@ namespace WelleNo.Controls
                     {
                         canShowPopup = false;
                         TextBox.Text = text;
+                        ListView.ItemsSource = originItems;
                         ListView.SelectedItem = dataContext;
                         SelectedIndex = ListView.SelectedIndex;
                         SelectedItem = dataContext;
@@ -396,6 +398,7 @@ namespace WelleNo.Controls
                         {
                             canShowPopup = false;
                             TextBox.Text = text;
+                            ListView.ItemsSource = originItems;
                             ListView.SelectedItem = dataContext;
                             SelectedIndex = ListView.SelectedIndex;
                             SelectedItem = dataContext;
