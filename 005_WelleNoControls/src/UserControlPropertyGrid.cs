@@ -130,7 +130,7 @@ namespace WelleNo.Controls
                         checkbox.IsChecked = (bool?)p.GetValue(typeInstance);
                         // A cleared three-state box is written as false, so a bool? property never
                         // receives null from this editor.
-                        checkbox.Click += (s, e) => { p.SetValue(ModelInstance, checkbox.IsChecked.GetValueOrDefault()); };
+                        checkbox.Click += (s, e) => { if (ModelInstance != null) p.SetValue(ModelInstance, checkbox.IsChecked.GetValueOrDefault()); };
                     }
                     else if (typeof(Enum).IsAssignableFrom(p.PropertyType))
                     {
