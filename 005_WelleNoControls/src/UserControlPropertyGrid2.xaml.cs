@@ -513,9 +513,8 @@ namespace WelleNo.Controls
                     }
                     return name + "=" + value;
                 });
-            // Aggregate without a seed throws InvalidOperationException when no property passes
-            // the filters.
-            return pgs.Aggregate((x, y) => x + splitText + y);
+            // Yields an empty string when no property passes the filters.
+            return string.Join(splitText, pgs);
         }
         /// <summary>
         /// 获取Value实例的"属性名=属性值",每个数据成员以分号连接
@@ -646,9 +645,9 @@ namespace WelleNo.Controls
                     var notNullVerification = kv.Value.FirstOrDefault(p => p.GetType() == typeof(NotNullAttribute)) as NotNullAttribute;
                     if (notNullVerification != null)
                     {
-                        // NotNull is applied after the range check and replaces its result, so a
-                        // property carrying both rules is judged only on null.
-                        result = kv.Key.GetValue(this.Value) != null;
+                        // NotNull is applied after the range check and combined with its result,
+                        // so a property carrying both rules must pass both.
+                        result = result && kv.Key.GetValue(this.Value) != null;
                     }
                     return result;
                 })
@@ -846,8 +845,9 @@ namespace WelleNo.Controls
                     {
                         return;
                     }
-                    // Each edit appends the split strings to the existing list without clearing
-                    // it. Example: with SplitText "," the text "a,b" adds "a" and "b".
+                    // Each edit replaces the list's contents with the split strings. Example:
+                    // with SplitText "," the text "a,b" gives "a" and "b".
+                    list.Clear();
                     texts.Replace(SplitText, ";").Split(';').ForEach(str => list.Add(str));
                 }
                 else
@@ -902,9 +902,10 @@ namespace WelleNo.Controls
 
                     // The single-pick cases wrap the result in a list, so a cancelled pick still
                     // yields Count 1 with a null item.
-                    if (pickResults != null && pickResults.Count > 0)
+                    if (pickResults != null && (pickResults as IEnumerable<object>).Any(p => p != null))
                     {
                         textBox.Text = (pickResults as IEnumerable<object>)
+                            .Where(p => p != null)
                             .Select(p => GetPickedItemPath(picker, p, formatter))
                             .Aggregate((x, y) => x + this.SplitText + y);
                     }
