@@ -137,8 +137,8 @@ namespace WelleNo.Controls
             {
                 var treeNode = new RequestContextMenuEventArgs(node.Row);
                 RequestContextMenu?.Invoke(this, treeNode);
-                // With no handlers or no added items the event stays unhandled and the element
-                // keeps whatever menu it had.
+                // With no handlers or no added items the event stays unhandled and the menu set
+                // by an earlier click is cleared.
                 if (treeNode.Menus.Count > 0)
                 {
                     var menu = new ContextMenu();
@@ -150,6 +150,10 @@ namespace WelleNo.Controls
                     // this click.
                     data.ContextMenu = menu;
                     e.Handled = true;
+                }
+                else
+                {
+                    data.ClearValue(ContextMenuProperty);
                 }
             }
         }
