@@ -16,8 +16,8 @@ namespace WelleNo.Controls
     public partial class UserControlWizard : ItemsControl
     {
         /// <summary>
-        /// Registered under the name "ItemsSource" while the CLR wrapper is Items; the default
-        /// collection instance is shared by every wizard that never sets its own.
+        /// Registered under the name "ItemsSource" while the CLR wrapper is Items; each wizard
+        /// gets its own collection instance in the constructor.
         /// </summary>
         public static readonly DependencyProperty WizardPagesProperty = DependencyProperty.Register(
         "ItemsSource",
@@ -37,11 +37,13 @@ namespace WelleNo.Controls
 
         public UserControlWizard()
         {
+            SetValue(WizardPagesProperty, new WizardPageCollection());
             InitializeComponent();
-            // Pages are built once on Loaded; later changes to Items are not reflected, and a
-            // second Loaded adds the pages again.
+            // Pages are built on the first Loaded; later changes to Items are not reflected, and
+            // a second Loaded keeps the pages already built.
             Loaded += (s, e) =>
             {
+                if (Wizard.Items.Count > 0) return;
                 var wizardPages = Items.ToList();
                 // A single page only offers Finish; an empty collection adds no pages.
                 if (wizardPages.Count == 1)
