@@ -177,7 +177,7 @@ namespace WelleNo.Controls
             // connectors are filtered out, so only shapes get counted. Each shape starts with zero
             // outgoing (StartCount) and zero incoming (EndCount) edges.
             var shapes = diagramConnectors.Select(p => p.BeginItem).Union(diagramConnectors.Select(p => p.EndItem)).
-                Where(p => !typeof(IDiagramConnector).IsAssignableFrom(p.GetType())).Distinct().
+                Where(p => p != null && !typeof(IDiagramConnector).IsAssignableFrom(p.GetType())).Distinct().
                 ToDictionary(k => k, v => new { StartCount = 0, EndCount = 0 });
 
             // Anonymous types are immutable, so each count change replaces the dictionary entry
@@ -217,7 +217,14 @@ namespace WelleNo.Controls
             {
                 IDiagramItem node = sortList[index];
                 var nodes = diagramConnectors.Where(p => p.BeginItem == node).Where(p => p.EndItem != endItemKey).Select(p => p.EndItem).ToList();
-                nodes.ForEach(p => sortList.Remove(p));
+                nodes.ForEach(p =>
+                {
+                    int position = sortList.IndexOf(p);
+                    if (sortList.Remove(p) && position < index)
+                    {
+                        index--;
+                    }
+                });
                 nodes.ForEach(p => sortList.Add(p));
             }
             sortList.Add(endItemKey);
