@@ -63,16 +63,20 @@ namespace WelleNo.Document.Utility
                         // extension targets winword.
                         string processName = Path.GetExtension(outputFile).Contains("xls") ? "excel" : "winword";
                         Process[] processes = Process.GetProcessesByName(processName);
+                        bool killed;
 
                         // Every process with that name is killed, not only the one holding the
-                        // file. The list is read again after a one-second pause until none remain.
+                        // file. The list is read again after a one-second pause until none remain
+                        // or a pass kills none of them.
                         do
                         {
+                            killed = false;
                             processes.ForEach(p =>
                             {
                                 try
                                 {
                                     p.Kill();
+                                    killed = true;
                                 }
                                 catch (Exception)
                                 {
@@ -81,7 +85,7 @@ namespace WelleNo.Document.Utility
                             Thread.Sleep(1000);
                             processes = Process.GetProcessesByName(processName);
                         }
-                        while (processes.Length != 0);
+                        while (killed && processes.Length != 0);
                     }
                     else
                     {
