@@ -98,6 +98,8 @@ namespace WelleNo.Plugin
             uiElements = new Dictionary<string, List<object>>();
             dataContexts = new Dictionary<string, List<object>>();
             bindingEntities = new List<BindingEntity>();
+            this.propertyHandlers = this.PluginProvider.Gets<IPropertyHandler>();
+            this.eventHandlers = this.PluginProvider.Gets<IEventHandler>();
             PluginConfig = uiConfig;
             // Registration must happen before building, because handlers and middleware built
             // during the run may reach the host through Current.
@@ -794,7 +796,7 @@ namespace WelleNo.Plugin
                 {
                     control.SetValue("IsEnabled", c.IsEnabled);
                 }
-                if (c.ControlProperties.FirstOrDefault(p => p.Property == "Visibility") == null)
+                if (c.ControlProperties.FirstOrDefault(p => p.Property == "Visibility") == null && control.GetType().GetProperty("Visibility") != null)
                 {
                     control.SetValue("Visibility", c.IsVisible ? Visibility.Visible : Visibility.Collapsed);
                 }
@@ -958,40 +960,15 @@ namespace WelleNo.Plugin
                             {
                                 Action<object, object> handler = (s, e) =>
                                 {
-                                    var dobj = ExpressionAccessor.GetValue(s, "DataContext");
-                                    // The firing event is found by matching configured event names
-                                    // against the current call stack, and then by the RoutedEvent
-                                    // name of the arguments. The ControlItem comes from the
-                                    // sender's Tag, which the builders set to the config item.
-                                    var item = ExpressionAccessor.GetValue(s, "Tag") as ControlItem;
-                                    var stackTrace = new StackTrace().ToString();
-                                    var controlEvent = item.ControlEvents.FirstOrDefault(cev => stackTrace.Contains(cev.Event));
-                                    if (controlEvent == null)
-                                    {
-                                        try
-                                        {
-                                            var routedEvent = ExpressionAccessor.GetValue(e, "RoutedEvent");
-                                            if (routedEvent != null)
-                                            {
-                                                var eventname = ((dynamic)routedEvent).Name as string;
-                                                controlEvent = item.ControlEvents.FirstOrDefault(cev => cev.Event == eventname);
-                                            }
-                                        }
-                                        catch (Exception)
-                                        {
-                                        }
-                                    }
-                                    if (controlEvent != null)
-                                    {
-                                        var command = dobj.GetValue(controlEvent.Handler) as ICommand;
-                                        var middleware = AppHost.Current.PluginProvider.Get<MiddlewareEngine>();
-                                        // The command runs through the middleware pipeline with
-                                        // the sender as input, and is invoked with a null
-                                        // parameter.
-                                        middleware.Build(_ => command?.Execute(null)).Invoke(s);
-                                    }
+                                    var dobj = targetDataContext;
+                                    var command = dobj.GetValue(entity.BindingValue) as ICommand;
+                                    var middleware = AppHost.Current.PluginProvider.Get<MiddlewareEngine>();
+                                    // The command runs through the middleware pipeline with
+                                    // the sender as input, and is invoked with a null
+                                    // parameter.
+                                    middleware.Build(_ => command?.Execute(null)).Invoke(s);
                                 };
-                                var eh = Delegate.CreateDelegate(targetEvent.EventHandlerType, null, handler.Method);
+                                var eh = Delegate.CreateDelegate(targetEvent.EventHandlerType, handler.Target, handler.Method);
                                 targetEvent.AddEventHandler(targetObject, eh);
 
                                 if (HostOptions.Current.IsReceivedHostLog)
