@@ -59,8 +59,8 @@ namespace WelleNo.Plugin.Aspect
                     descriptor = PluginDescriptors.LastOrDefault(p => p.InterfaceType.IsAssignableFrom(type.GetGenericTypeDefinition()) &&
                         !p.ImplementationType.IsInterface && p.ImplementationType.IsGenericType);
                     if (descriptor == null)
-                        return null;
-                    if (descriptor.ImplementationInstance != null)
+                        return Gets(type).FirstOrDefault(p => p != null && type.IsAssignableFrom(p.GetType()));
+                    if (descriptor.ImplementationInstance != null && type.IsAssignableFrom(descriptor.ImplementationInstance.GetType()))
                         return descriptor.ImplementationInstance;
                     var instanceType = descriptor.ImplementationType;
                     // An open implementation is closed with the requested arguments, e.g. Repo<>
@@ -78,7 +78,7 @@ namespace WelleNo.Plugin.Aspect
                 }
                 else
                 {
-                    return Gets(type).FirstOrDefault();
+                    return Gets(type).FirstOrDefault(p => p != null && type.IsAssignableFrom(p.GetType()));
                 }
             }
             else
@@ -92,7 +92,7 @@ namespace WelleNo.Plugin.Aspect
                     var currentTypeParamDescriptors = PluginDescriptors.Where(p => p.InterfaceType.IsAssignableFrom(typeParam.GetGenericTypeDefinition()) && !p.ImplementationType.IsInterface && p.ImplementationType.IsGenericType);
                     foreach (var descriptor in currentTypeParamDescriptors)
                     {
-                        if (descriptor.ImplementationInstance != null)
+                        if (descriptor.ImplementationInstance != null && typeParam.IsAssignableFrom(descriptor.ImplementationInstance.GetType()))
                             values.Add(descriptor.ImplementationInstance);
                         else
                         {
@@ -112,6 +112,7 @@ namespace WelleNo.Plugin.Aspect
                             }
                         }
                     }
+                    values.AddRange(Gets(typeParam));
                 }
                 else
                     values = Gets(typeParam)?.ToList();
