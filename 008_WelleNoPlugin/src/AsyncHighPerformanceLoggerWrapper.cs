@@ -29,25 +29,26 @@ namespace WelleNo.Plugin
                         switch (msgType.Type)
                         {
                             case "Info":
-                                logger.Info(msgType.Msg);
+                                msgType.Logger.Info(msgType.Msg);
                                 break;
                             case "Warn":
-                                logger.Warn(msgType.Msg);
+                                msgType.Logger.Warn(msgType.Msg);
                                 break;
                             case "Error":
-                                logger.Error(msgType.Msg);
+                                msgType.Logger.Error(msgType.Msg);
                                 break;
                             case "Debug":
                             // An unknown level falls back to Debug here, unlike the multicast
                             // logger, which drops it.
                             default:
-                                logger.Debug(msgType.Msg);
+                                msgType.Logger.Debug(msgType.Msg);
                                 break;
                         }
                     }
-                    // A message enqueued after the final TryDequeue but before this Reset waits
-                    // until the next Log call signals again.
+                    // A message enqueued after the final TryDequeue but before this Reset is
+                    // picked up by the queue check below.
                     resetEvent.Reset();
+                    if (!queue.IsEmpty) resetEvent.Set();
                     Thread.Sleep(1);
                 }
             })
@@ -60,10 +61,11 @@ namespace WelleNo.Plugin
         }
 
         /// <summary>
-        /// Static, so the most recently built instance decides the target for every queued message,
-        /// including messages queued earlier by other instances.
+        /// Static, holding the target resolved by the most recently built instance; each queued
+        /// message carries the target of the instance that queued it.
         /// </summary>
         protected static ILogger logger;
+        private readonly ILogger target;
         private static readonly Thread thread;
         protected static ManualResetEvent resetEvent = new ManualResetEvent(false);
         protected static ConcurrentQueue<LogMsgWapper> queue = new ConcurrentQueue<LogMsgWapper>();
@@ -86,16 +88,18 @@ namespace WelleNo.Plugin
                 // Resolves ILogger<type> so the source name is kept in the output.
                 logger = AsyncHighPerformanceLoggerWrapper.plugins.Get(typeof(ILogger<>).MakeGenericType(type)) as ILogger;
             }
+            target = logger;
         }
         protected override void Log(string logType, object msg)
         {
-            queue.Enqueue(new LogMsgWapper() { Msg = msg, Type = logType});
+            queue.Enqueue(new LogMsgWapper() { Msg = msg, Type = logType, Logger = target });
             resetEvent.Set();
         }
         protected struct LogMsgWapper
         {
             public string Type { get; set; }
             public object Msg { get; set; }
+            public ILogger Logger { get; set; }
         }
     }
 
