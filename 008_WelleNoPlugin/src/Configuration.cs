@@ -212,18 +212,25 @@ namespace WelleNo.Plugin
             if (ConfigPath is null || pluginConfig is null)
                 return;
 
-            // The existing file is removed before the new content is built and written.
+            // The new content is built in memory before the existing file is removed.
+            XElement xml = new XElement("PluginConfig");
+            ProtectedSave(xml, pluginConfig);
+            byte[] data;
+            using (MemoryStream ms = new MemoryStream())
+            {
+                xml.Save(ms);
+                data = ms.ToArray();
+            }
+
             if (File.Exists(ConfigPath))
             {
                 File.Delete(ConfigPath);
             }
 
-            // The stream is disposed explicitly after the save rather than by a using block, so an
-            // exception in ProtectedSave or xml.Save skips the Dispose call.
+            // The stream is disposed explicitly after the write rather than by a using block, so an
+            // exception in Write skips the Dispose call.
             FileStream sw = new FileStream(ConfigPath, FileMode.Create, FileAccess.ReadWrite);
-            XElement xml = new XElement("PluginConfig");
-            ProtectedSave(xml, pluginConfig);
-            xml.Save(sw);
+            sw.Write(data, 0, data.Length);
             sw.Flush();
             sw.Dispose();
         }
@@ -240,7 +247,7 @@ namespace WelleNo.Plugin
             {
                 XElement node = new XElement("PluginAssembly");
                 node.Add(new XAttribute("Path", p.Path ?? ""));
-                node.Add(new XAttribute("Name", p.Name));
+                node.Add(new XAttribute("Name", p.Name ?? ""));
                 pluginAssemblysXml.Add(node);
             });
             xml.Add(pluginAssemblysXml);
