@@ -189,6 +189,10 @@ internal class Configuration2 : Configuration
                 group.Id = DefaultId++.ToString();
             }
             config.MenuFlyouts.Add(group);
+            // No builder makes flyouts, so their control type is given here: AppHost shows a flyout as a ContextMenu.
+            controlTypeCache["MenuFlyout"] = typeof(System.Windows.Controls.ContextMenu);
+            GetControlProperties("MenuFlyout", p)?.ForEach(k => group.ControlProperties.Add(k));
+            GetControlEvents("MenuFlyout", p)?.ForEach(k => group.ControlEvents.Add(k));
             // Flyouts read their child controls, and LinkID is kept as text.
             CreateControlConfigFromXml(p, group.SubControls);
         });
@@ -320,8 +324,8 @@ internal class Configuration2 : Configuration
 
             // ControlType chooses the builder used for reflection, so a control whose type has no
             // builder keeps only the properties and events given in child elements.
-            GetControlProperties(control.ControlType, cp)?.ForEach(k => control.ControlProperties.Add(k));
-            GetControlEvents(control.ControlType, cp)?.ForEach(k => control.ControlEvents.Add(k));
+            GetControlProperties(control.ControlType ?? "", cp)?.ForEach(k => control.ControlProperties.Add(k));
+            GetControlEvents(control.ControlType ?? "", cp)?.ForEach(k => control.ControlEvents.Add(k));
 
             cp.Element($"{nameof(control.ControlProperties)}")?.Elements()?.Where(cpp => control.ControlProperties.FirstOrDefault(mp => mp.Property == cpp.Attribute(nameof(ControlProperty.Property))?.Value) == null)
                 .ForEach(cpp => control.ControlProperties.Add(new ControlProperty
@@ -352,9 +356,7 @@ internal class Configuration2 : Configuration
         {
             var prop = new XElement("PluginAssembly");
             prop.Add(new XAttribute(nameof(p.Path), p.Path ?? ""));
-            // Name has no empty-string fallback here, unlike Path, so it has to be set before
-            // saving.
-            prop.Add(new XAttribute(nameof(p.Name), p.Name));
+            prop.Add(new XAttribute(nameof(p.Name), p.Name ?? ""));
             pluginAssemblysXml.Add(prop);
         });
         xml.Add(pluginAssemblysXml);
