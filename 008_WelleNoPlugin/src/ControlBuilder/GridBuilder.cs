@@ -42,6 +42,10 @@ namespace WelleNo.Plugin.ControlBuilder
                         {
                             grid.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Auto  });
                         }
+                        else if (item == "*")
+                        {
+                            grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Star) });
+                        }
                         else
                         {
                             // Entries that are neither a number, Auto nor a star size are skipped
@@ -68,6 +72,10 @@ namespace WelleNo.Plugin.ControlBuilder
                         else if (item == "Auto" || item == "auto")
                         {
                             grid.ColumnDefinitions.Add(new ColumnDefinition() {Width =  new GridLength(1,GridUnitType.Auto ) });
+                        }
+                        else if (item == "*")
+                        {
+                            grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1, GridUnitType.Star) });
                         }
                         else
                         {
