@@ -27,8 +27,8 @@ namespace WelleNo.Plugin.ControlBuilder
                         grid.Rows = r;
                     }
                     return true;
-                // Only this exact spelling sets the column count; "Columns" falls to the default
-                // and returns false.
+                // Both spellings set the column count.
+                case "Columns":
                 case "Coloums":
                     if (int.TryParse(propertyValue, out var c))
                     {
