@@ -177,7 +177,7 @@ namespace WelleNo.Plugin.DIReflection
                 if (field.GetValue(obj) == null && TryGetDescriptor(field.FieldType, out descriptor))
                 {
                     bool createInstanceable = !descriptor.InterfaceType.IsAssignableFrom(obj.GetType());
-                    foreach (var item in field.FieldType.GetConstructors())
+                    foreach (var item in descriptor.ImplementationType.GetConstructors())
                     {
                         if (item.GetParameters().FirstOrDefault((p) => p.ParameterType.IsAssignableFrom(obj.GetType())) != null)
                         {
@@ -222,7 +222,7 @@ namespace WelleNo.Plugin.DIReflection
                 if (ExpressionAccessor.GetValue(obj, prop.Name) == null && TryGetDescriptor(prop.PropertyType, out descriptor))
                 {
                     bool createInstanceable = !descriptor.InterfaceType.IsAssignableFrom(obj.GetType());
-                    foreach (var item in prop.PropertyType.GetConstructors())
+                    foreach (var item in descriptor.ImplementationType.GetConstructors())
                     {
                         if (item.GetParameters().FirstOrDefault((p) => p.ParameterType.IsAssignableFrom(obj.GetType())) != null)
                         {
