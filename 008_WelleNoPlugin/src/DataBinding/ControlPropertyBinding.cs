@@ -155,6 +155,8 @@ namespace WelleNo.Plugin.DataBinding
                     {
                         return TrySetNormalProperty(ins, propertyName, value);
                     }
+
+                    return true;
                 }
                 else
                 {
