@@ -97,12 +97,17 @@ namespace WelleNo.Plugin.DataBinding
                                         if (ui != null) { ui.IsEnabled = false; }
                                         else if (cui != null) { cui.IsEnabled = false; }
 
-                                        await asyncCommand?.ExecuteAsync(null);
-
-                                        // The sender is re-enabled only after a normal completion;
-                                        // if ExecuteAsync throws, this line is not reached.
-                                        if (ui != null) { ui.IsEnabled = true; }
-                                        else if (cui != null) { cui.IsEnabled = true; }
+                                        try
+                                        {
+                                            await asyncCommand?.ExecuteAsync(null);
+                                        }
+                                        finally
+                                        {
+                                            // The sender is re-enabled whether ExecuteAsync
+                                            // completes normally or throws.
+                                            if (ui != null) { ui.IsEnabled = true; }
+                                            else if (cui != null) { cui.IsEnabled = true; }
+                                        }
                                     }).Invoke(s);
                                 }
                                 else
