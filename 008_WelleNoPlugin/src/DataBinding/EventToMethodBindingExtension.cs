@@ -169,8 +169,8 @@ namespace WelleNo.Plugin.DataBinding
                             }
 
                             // For a returned Task the sender is disabled until the task completes,
-                            // blocking repeated triggering; if the task faults the control is not
-                            // re-enabled.
+                            // blocking repeated triggering; the control is re-enabled however the
+                            // task ends.
                             if (invokeResult != null && DataBindingOptions.Current.AutoSetControlStatus)
                             {
                                 if (invokeResult is Task task)
@@ -185,14 +185,20 @@ namespace WelleNo.Plugin.DataBinding
                                     {
                                         cui.IsEnabled = false;
                                     }
-                                    await task;
-                                    if (ui != null)
+                                    try
                                     {
-                                        ui.IsEnabled = true;
+                                        await task;
                                     }
-                                    else if (cui != null)
+                                    finally
                                     {
-                                        cui.IsEnabled = true;
+                                        if (ui != null)
+                                        {
+                                            ui.IsEnabled = true;
+                                        }
+                                        else if (cui != null)
+                                        {
+                                            cui.IsEnabled = true;
+                                        }
                                     }
                                 }
                             }
