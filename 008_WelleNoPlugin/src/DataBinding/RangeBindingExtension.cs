@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Linq;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Markup;
 
@@ -41,7 +42,10 @@ namespace WelleNo.Plugin.DataBinding
             else
             {
                 // 附加属性
-                if (typeof(IEnumerable).IsAssignableFrom(target.TargetProperty.GetType()) || target.TargetProperty.GetType() == typeof(object))
+                Type valueType = target.TargetProperty is PropertyInfo pi ? pi.PropertyType
+                    : target.TargetProperty is MethodInfo mi && mi.GetParameters().Length == 2 ? mi.GetParameters()[1].ParameterType
+                    : target.TargetProperty?.GetType();
+                if (typeof(IEnumerable).IsAssignableFrom(valueType) || valueType == typeof(object))
                 {
                     canSet = true;
                 }
