@@ -35,9 +35,10 @@ namespace WelleNo.Plugin
                     return;
                 }
                 discoverer.ConfigPath = host.PluginProvider.Get<IAppHostBuilder>().ConfigPath;
-                // Aggregate without a seed throws if Find returns no files; with several files
+                // If Find returns no files the host runs on an empty PluginConfig; with several files
                 // they are merged left to right with the + operator.
-                config = discoverer.Find().Select(p => p.Read()).Aggregate((x, y) => x + y);
+                var configs = discoverer.Find().Select(p => p.Read()).ToList();
+                config = configs.Count == 0 ? new PluginConfig() : configs.Aggregate((x, y) => x + y);
             }
             else
             {
@@ -48,9 +49,12 @@ namespace WelleNo.Plugin
                     if (discoverer != null)
                     {
                         discoverer.ConfigPath = host.PluginProvider.Get<IAppHostBuilder>().ConfigPath;
-                        // Here too, an empty Find result throws rather than leaving the generated
-                        // config as it is.
-                        config += discoverer.Find().Select(p => p.Read()).Aggregate((x, y) => x + y);
+                        // An empty Find result leaves the generated config as it is.
+                        var configs = discoverer.Find().Select(p => p.Read()).ToList();
+                        if (configs.Count > 0)
+                        {
+                            config += configs.Aggregate((x, y) => x + y);
+                        }
                     }
                 }
             }
