@@ -78,18 +78,20 @@ namespace WelleNo.Plugin.Ipc
                     break;
                 }
 
-                bool isEnd = readCount >= Tag.Length;
+                ms.Write(data, 0, readCount);
+                bool isEnd = ms.Length >= Tag.Length;
+                var buffer = ms.GetBuffer();
                 for (int i = 0; isEnd && i < Tag.Length; i++)
                 {
-                    if (data[readCount - Tag.Length + i] != Tag[i])
+                    if (buffer[(int)ms.Length - Tag.Length + i] != Tag[i])
                     {
                         isEnd = false;
                         break;
                     }
                 }
-                ms.Write(data, 0, isEnd ? readCount - Tag.Length : readCount);
                 if (isEnd)
                 {
+                    ms.SetLength(ms.Length - Tag.Length);
                     ms.Seek(0, SeekOrigin.Begin);
                     break;
                 }
@@ -298,12 +300,12 @@ namespace WelleNo.Plugin.Ipc
                 if (memberExp.Expression is ConstantExpression c)
                 {
                     var obj = GetObjectFromConstantExpression(c);
-                    return obj.GetType().GetField(memberExp.Member.Name).GetValue(obj);
+                    return GetMemberValue(memberExp.Member, obj);
                 }
                 else if (memberExp.Expression is MemberExpression m)
                 {
                     var obj = GetObjectFromMemberExpression(m);
-                    return obj.GetType().GetField(memberExp.Member.Name).GetValue(obj);
+                    return GetMemberValue(memberExp.Member, obj);
                 }
                 else
                 {
@@ -314,14 +316,19 @@ namespace WelleNo.Plugin.Ipc
             {
                 if (memberExp.Member.MemberType != MemberTypes.Property)
                 {
-                    return memberExp.Type.GetField(memberExp.Member.Name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+                    return memberExp.Member.DeclaringType.GetField(memberExp.Member.Name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
                 }
                 else
                 {
-                    return memberExp.Type.GetProperty(memberExp.Member.Name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+                    return memberExp.Member.DeclaringType.GetProperty(memberExp.Member.Name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
                 }
             }
             throw new InvalidCastException($"暂不支持解析{memberExp}");
+        }
+
+        private static object GetMemberValue(MemberInfo member, object obj)
+        {
+            return member is PropertyInfo pi ? pi.GetValue(obj, null) : ((FieldInfo)member).GetValue(obj);
         }
 
         protected virtual void Dispose(bool disposing)
