@@ -27,18 +27,20 @@ namespace WelleNo.Plugin.Ipc
                 len = await readFunc(data);
                 if (len != 0)
                 {
-                    var complete = true;
-                    for (var i = 0; i < IpcOptions.Tag.Length; i++)
+                    ms.Write(data, 0, len);
+                    var complete = ms.Length >= IpcOptions.Tag.Length;
+                    var buffer = ms.GetBuffer();
+                    for (var i = 0; complete && i < IpcOptions.Tag.Length; i++)
                     {
-                        if (data[len - IpcOptions.Tag.Length + i] != IpcOptions.Tag[i])
+                        if (buffer[(int)ms.Length - IpcOptions.Tag.Length + i] != IpcOptions.Tag[i])
                         {
                             complete = false;
                             break;
                         }
                     }
-                    ms.Write(data, 0, complete ? len - IpcOptions.Tag.Length : len);
                     if (complete)
                     {
+                        ms.SetLength(ms.Length - IpcOptions.Tag.Length);
                         ms.Seek(0, SeekOrigin.Begin);
                         break;
                     }
