@@ -71,8 +71,16 @@ namespace WelleNo.Plugin.Ipc
                 Status = IpcStatus.NotFoundMethod
             };
             var ms = request.ToMemoryStream();
-            await Stream.WriteAsync(ms.GetBuffer(), 0, (int)ms.Length);
-            await Stream.FlushAsync();
+            try
+            {
+                await Stream.WriteAsync(ms.GetBuffer(), 0, (int)ms.Length);
+                await Stream.FlushAsync();
+            }
+            catch
+            {
+                Clear();
+                throw;
+            }
             while (true)
             {
                 try
@@ -83,6 +91,7 @@ namespace WelleNo.Plugin.Ipc
                 {
                     AppHost.Current.Logger.Debug(e);
                     ipcRespond.Status = IpcStatus.Break;
+                    Clear();
                     break;
                 }
                 var ipcCallbackResult = IpcRespond.FromMemoryStream(ms);
