@@ -94,7 +94,7 @@ namespace WelleNo.Plugin.Ipc.WebService
             }
             string param =
             $@"<?xml version=""1.0"" encoding=""utf-8""?>
-                                <{soapRoot}:Envelope xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns:soap12=""http://www.w3.org/2003/05/soap-envelope"">
+                                <{soapRoot}:Envelope xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns:soap=""http://schemas.xmlsoap.org/soap/envelope/"" xmlns:soap12=""http://www.w3.org/2003/05/soap-envelope"">
                                  <{soapRoot}:Body>
                                     <{request.MethodName} xmlns=""{nameSpace}"">
                                         {builder.ToString()}
