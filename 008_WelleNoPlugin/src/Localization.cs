@@ -87,14 +87,14 @@ namespace WelleNo.Plugin
         }
 
         /// <summary>
-        /// Takes the file name after the last backslash and removes ".xaml", e.g.
-        /// "Lang\\zh-CN.xaml" gives "zh-CN". Forward slashes are not split, so "Lang/zh-CN.xaml"
-        /// gives "Lang/zh-CN".
+        /// Takes the file name after the last backslash or forward slash and removes ".xaml", e.g.
+        /// "Lang\\zh-CN.xaml" gives "zh-CN", and "Lang/zh-CN.xaml"
+        /// gives "zh-CN".
         /// </summary>
         private string GetResName(ResourceDictionary langRes)
         {
             string name = null;
-            var fileIndex = langRes.Source.OriginalString.LastIndexOf('\\');
+            var fileIndex = langRes.Source.OriginalString.LastIndexOfAny(new[] { '\\', '/' });
             if (fileIndex > -1)
             {
                 name = langRes.Source.OriginalString.Substring(fileIndex + 1).Replace(".xaml", "");
