@@ -183,6 +183,7 @@ namespace WelleNo.Plugin
         /// </summary>
         internal static string LogFolder { get; set; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logs");
         readonly string logFile;
+        private static readonly object fileLocker = new object();
         public SimpleFileLogger()
         {
             if (!Directory.Exists(LogFolder))
@@ -211,11 +212,14 @@ namespace WelleNo.Plugin
         protected override void Log(string logType, object msg)
         {
             // Opens, writes and closes the file on every message, so nothing is left buffered if
-            // the process stops; concurrent callers are not synchronized here.
-            StreamWriter streamWriter = File.AppendText(this.logFile);
-            streamWriter.WriteLine(FormatLog(logType, msg));
-            streamWriter.Flush();
-            streamWriter.Dispose();
+            // the process stops; concurrent callers are serialized by a shared static lock.
+            lock (fileLocker)
+            {
+                StreamWriter streamWriter = File.AppendText(this.logFile);
+                streamWriter.WriteLine(FormatLog(logType, msg));
+                streamWriter.Flush();
+                streamWriter.Dispose();
+            }
         }
     }
     class SimpleFileLogger<T> : SimpleFileLogger, ILogger<T>
