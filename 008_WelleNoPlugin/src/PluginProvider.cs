@@ -297,9 +297,9 @@ namespace WelleNo.Plugin
                                     && !p.ImplementationType.IsInterface
                             && p.ImplementationType.IsGenericType));
                     if (pluginDescriptor == null)
-                        return null;
+                        return Gets(type).FirstOrDefault(p => p != null && type.IsAssignableFrom(p.GetType()));
 
-                    if (pluginDescriptor.ImplementationInstance != null)
+                    if (pluginDescriptor.ImplementationInstance != null && type.IsAssignableFrom(pluginDescriptor.ImplementationInstance.GetType()))
                         return pluginDescriptor.ImplementationInstance;
                     var instType = pluginDescriptor.ImplementationType;
                     // Example: requesting IRepo<User> with Repo<> registered builds Repo<User>.
@@ -312,8 +312,8 @@ namespace WelleNo.Plugin
                         resultObj = activator.CreateTypeInstance(type) ?? throw new InvalidOperationException($"无法创建{type}类实例，因为所需依赖无法完全构造");
                     else
                         resultObj = activator.CreateTypeInstance(type);
-                    // The closed instance is cached on the open-generic descriptor, so a singleton
-                    // then returns that same object for every type argument.
+                    // The closed instance is cached on the open-generic descriptor and reused only
+                    // when it matches the requested type argument.
                     if (pluginDescriptor.Lifetime == Lifetime.Singleton)
                     {
                         pluginDescriptor.ImplementationInstance = resultObj;
@@ -324,7 +324,7 @@ namespace WelleNo.Plugin
                 }
                 else
                 {
-                    return Gets(type).FirstOrDefault();
+                    return Gets(type).FirstOrDefault(p => p != null && type.IsAssignableFrom(p.GetType()));
                 }
             }
             else
@@ -342,7 +342,7 @@ namespace WelleNo.Plugin
                             && p.ImplementationType.IsGenericType));
                     foreach (PluginDescriptor pluginDescriptor in pluginDescriptors)
                     {
-                        if (pluginDescriptor.ImplementationInstance != null)
+                        if (pluginDescriptor.ImplementationInstance != null && typeParam.IsAssignableFrom(pluginDescriptor.ImplementationInstance.GetType()))
                             resultList.Add(pluginDescriptor.ImplementationInstance);
                         else
                         {
@@ -363,6 +363,7 @@ namespace WelleNo.Plugin
                             }
                         }
                     }
+                    resultList.AddRange(Gets(typeParam));
                 }
                 else
                     resultList = Gets(typeParam).ToList();

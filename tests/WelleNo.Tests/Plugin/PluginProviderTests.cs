@@ -36,6 +36,15 @@ namespace WelleNo.Tests.Plugin
         }
 
         [Fact]
+        public void SingletonOpenGenericIsBuiltForEachTypeArgument()
+        {
+            var provider = PluginProvider.Build(p => p.AddSingleton(typeof(IRepo<>), typeof(Repo<>)));
+
+            Assert.IsType<Repo<int>>(provider.Get<IRepo<int>>());
+            Assert.IsType<Repo<string>>(provider.Get<IRepo<string>>());
+        }
+
+        [Fact]
         public void LastRegistrationWinsAndGetsReturnsAllNewestFirst()
         {
             var provider = PluginProvider.Build(p =>
