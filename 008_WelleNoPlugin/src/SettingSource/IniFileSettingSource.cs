@@ -61,10 +61,10 @@ namespace WelleNo.Plugin.SettingSource
                 }
                 if (!string.IsNullOrEmpty(lastKey) && this.iniSettings.TryGetValue(lastKey, out Dictionary<string, string> v))
                 {
-                    // Only the first '=' splits name from value, and anything after a second '='
-                    // is dropped; a line without '=' throws.
-                    string[] keyValues = l.Split('=');
-                    v[keyValues[0]] = keyValues[1];
+                    // Only the first '=' splits name from value, and later '=' characters stay in
+                    // the value; a line without '=' throws.
+                    string[] keyValues = l.Split(new[] { '=' }, 2);
+                    v[keyValues[0].Trim()] = keyValues[1].Trim();
                 }
             });
 

@@ -17,7 +17,7 @@ namespace WelleNo.Tests.Plugin
             var json = Path.Combine(dir, "appsettings.json");
             File.WriteAllText(json, "{ \"App\": { \"Language\": \"zh-CN\", \"About\": { \"Version\": \"1.2\" } }, \"ELK\": { \"LogstashTcpPort\": 5044 } }");
             var ini = Path.Combine(dir, "app.ini");
-            File.WriteAllLines(ini, new[] { "; comment", "[App]", "Language=en-US", "Theme=Light" });
+            File.WriteAllLines(ini, new[] { "; comment", "[App]", "Language=en-US", "Theme=Light", "Conn = Data Source=a.db" });
 
             setting.AddInMemoryCollection(new Dictionary<string, string> { ["App:Language"] = "de-DE", ["Only:Memory"] = "m" });
             setting.AddJsonFile(json);
@@ -29,6 +29,7 @@ namespace WelleNo.Tests.Plugin
             setting.AddIniFile(ini);
             Assert.Equal("en-US", setting.Get("App:Language"));
             Assert.Equal("Light", setting.Get("App:Theme"));
+            Assert.Equal("Data Source=a.db", setting.Get("App:Conn"));
 
             setting.AddCommandLine(new[] { "WelleNo.Shell.exe", "--App:Language", "fr-FR", "/Mode", "demo" });
             Assert.Equal("fr-FR", setting.Get("App:Language"));
