@@ -21,7 +21,7 @@ namespace WelleNo.Plugin.SettingSource
         /// </summary>
         public void Load()
         {
-            this.Source = ConfigurationManager.AppSettings;
+            this.Source = new NameValueCollection(ConfigurationManager.AppSettings);
         }
 
         /// <summary>
