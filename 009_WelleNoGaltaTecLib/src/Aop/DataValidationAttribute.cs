@@ -31,15 +31,15 @@ namespace WelleNo.GaltaTec.Lib.Aop
             }
             foreach (var arg in invocation.Arguments)
             {
-                if (NeedDataValidate(arg))
+                if (NeedDataValidate(arg) || arg is IEnumerable)
                 {
                     if (arg is EntityBase)
                     {                
                         if (!Validate(arg))
                             return;
                     }
-                    // Collections are checked item by item, but only when the collection's own
-                    // type carries DataValidationEnabled.
+                    // Collections are checked item by item, for items whose type carries
+                    // DataValidationEnabled.
                     if (arg is IEnumerable)
                     {
                         foreach (var item in (IEnumerable)arg)
@@ -58,8 +58,8 @@ namespace WelleNo.GaltaTec.Lib.Aop
         }
         private bool NeedDataValidate(object obj)
         {
-            // A null argument throws here, because GetType is called on it.
-            return obj.GetType().GetCustomAttribute<DataValidationEnabledAttribute>() != null;
+            // A null argument needs no validation.
+            return obj != null && obj.GetType().GetCustomAttribute<DataValidationEnabledAttribute>() != null;
         }
 
         private bool Validate(object item)
