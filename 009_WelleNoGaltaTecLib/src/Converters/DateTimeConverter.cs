@@ -25,13 +25,25 @@ namespace WelleNo.GaltaTec.Lib.Converters
                 var match = reg.Match(text);
                 if (match.Success)
                 {
-                    return new DateTime(int.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture), int.Parse(match.Groups[2].Value, CultureInfo.InvariantCulture), int.Parse(match.Groups[3].Value, CultureInfo.InvariantCulture));
+                    try
+                    {
+                        return new DateTime(int.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture), int.Parse(match.Groups[2].Value, CultureInfo.InvariantCulture), int.Parse(match.Groups[3].Value, CultureInfo.InvariantCulture));
+                    }
+                    catch (ArgumentOutOfRangeException)
+                    {
+                    }
                 }
                 else if (text.Length == 8 && int.TryParse(text, out _))
                 {
                     // For example "20230415" gives year 2023, month 04, day 15; an impossible
-                    // month or day throws from the DateTime constructor.
-                    return new DateTime(int.Parse(text.Substring(0, 4), CultureInfo.InvariantCulture), int.Parse(text.Substring(4, 2), CultureInfo.InvariantCulture), int.Parse(text.Substring(6, 2), CultureInfo.InvariantCulture));
+                    // month or day gives DateTime.MinValue.
+                    try
+                    {
+                        return new DateTime(int.Parse(text.Substring(0, 4), CultureInfo.InvariantCulture), int.Parse(text.Substring(4, 2), CultureInfo.InvariantCulture), int.Parse(text.Substring(6, 2), CultureInfo.InvariantCulture));
+                    }
+                    catch (ArgumentOutOfRangeException)
+                    {
+                    }
                 }
             }
             return default(DateTime);

@@ -16,6 +16,7 @@ namespace WelleNo.Tests.GaltaTec
             Assert.Equal(new DateTime(2023, 4, 15), date.Convert("2023年4月15日", typeof(DateTime), null, CultureInfo.InvariantCulture));
             Assert.Equal(new DateTime(2023, 4, 15), date.Convert("20230415", typeof(DateTime), null, CultureInfo.InvariantCulture));
             Assert.Equal(default(DateTime), date.Convert("soon", typeof(DateTime), null, CultureInfo.InvariantCulture));
+            Assert.Equal(default(DateTime), date.Convert("20231345", typeof(DateTime), null, CultureInfo.InvariantCulture));
 
             var degrees = new GpsExcelStringToDoubleConverter();
             Assert.Equal(-120.51, (double)degrees.Convert("-120°30′36″", typeof(double), null, CultureInfo.InvariantCulture), 9);
