@@ -421,11 +421,11 @@ namespace WelleNo.GaltaTec.Lib.DbModels
         /// 检查人
         /// </summary>
         [ExcelDynamicHeaderAttribute(typeof(ExcelOutputHeaderConverter), "examiner")]
-        [ExcelColumnIndex(27)]
+        [ExcelColumnIndex(28)]
         [AllowEmpty]
         public String Examiner
         {
-            // Examiner and Sampler both carry ExcelColumnIndex(27).
+            // Examiner carries ExcelColumnIndex(28), the column after Sampler's.
             get { return this.getProperty<string>("examiner"); }
             set { this.setProperty("examiner", value, 50); }
         }
