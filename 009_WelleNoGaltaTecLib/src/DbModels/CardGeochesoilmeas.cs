@@ -544,13 +544,13 @@ namespace WelleNo.GaltaTec.Lib.DbModels
         /// <summary>
         /// 审核人
         /// </summary>
-        [ExcelDynamicHeader(typeof(ExcelOutputHeaderConverter), "examiner"), ExcelColumnIndex(25), AllowEmpty]
+        [ExcelDynamicHeader(typeof(ExcelOutputHeaderConverter), "examiner"), ExcelColumnIndex(26), AllowEmpty]
         public string Examiner
         {
             get
             {
-                // Examiner and Sampler both declare ExcelColumnIndex(25). Anything that moves
-                // either column has to take this shared index into account.
+                // Examiner declares ExcelColumnIndex(26), right after Sampler's 25. Anything that
+                // moves either column has to keep these indexes distinct.
                 return this.getProperty<string>("examiner");
             }
             set
