@@ -221,8 +221,8 @@ namespace WelleNo.GaltaTec.Lib.DbModels
         [ExcelDynamicHeader(typeof(ExcelOutputHeaderConverter), "sampbag_id")]
         public String Sampbag_id
         {
-            get { return getProperty<String>("Sampbag_id"); }
-            set { setProperty("Sampbag_id", value, 50); }
+            get { return getProperty<String>("sampbag_id"); }
+            set { setProperty("sampbag_id", value, 50); }
         }
 
         /// <summary>
