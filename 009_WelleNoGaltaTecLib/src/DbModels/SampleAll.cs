@@ -21,9 +21,8 @@ namespace WelleNo.GaltaTec.Lib.DbModels
         }
 		protected override void SetFieldNames()
         {
-            // The entry "ynprocess " ends in a space while the property uses "ynprocess"; the two
-            // strings do not match.
-            this.PropertyNames = new string[]{"id","sample_id","samdete","ynprocess ","Process_status","Process_place"};
+            // The entry "ynprocess" matches the name the property uses.
+            this.PropertyNames = new string[]{"id","sample_id","samdete","ynprocess","Process_status","Process_place"};
         }
         protected override string[] SetFieldDescriptions()
         {
