@@ -62,13 +62,13 @@ namespace WelleNo.GaltaTec.Lib.Extensions
             {
                 Directory.CreateDirectory(programData);
             }
-            // Any existing copy is deleted first, so every rebuild discards the data held in the
-            // previous user database.
+            // An existing copy is kept; it is deleted and replaced only when it is under 1024
+            // bytes and so treated as unusable.
             if (!File.Exists(dbPath))
             {
                 File.Copy(sqlitePath, dbPath);
             }
-            else
+            else if (new FileInfo(dbPath).Length < 1024)
             {
                 File.Delete(dbPath);
                 File.Copy(sqlitePath, dbPath);
