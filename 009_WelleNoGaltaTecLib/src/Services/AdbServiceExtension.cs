@@ -20,7 +20,7 @@ namespace WelleNo.GaltaTec.Lib.Services
         /// <returns></returns>
         public static IPluginCollection AddAdbProcessCheck(this IPluginCollection plugins)
         {
-            (plugins.FirstOrDefault(p => p.ImplementationInstance != null && p.InterfaceType.IsAssignableFrom(typeof(AppHostBuilder))).ImplementationInstance as AppHostBuilder)?.ConfigHost(HostRunStatus.Stopping, delegate (object s, EventArgs e)
+            (plugins.FirstOrDefault(p => p.ImplementationInstance != null && p.InterfaceType.IsAssignableFrom(typeof(AppHostBuilder)))?.ImplementationInstance as AppHostBuilder)?.ConfigHost(HostRunStatus.Stopping, delegate (object s, EventArgs e)
             {
                 // Kills adb when the host stops, and again when the main window closes; the second
                 // call finds nothing left to kill.
