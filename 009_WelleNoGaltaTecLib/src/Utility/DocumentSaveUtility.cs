@@ -53,7 +53,12 @@ namespace WelleNo.GaltaTec.Lib.Utility
                 var count = Directory.GetFiles(dir)
                     .Where(p => Path.GetExtension(p).Equals(ext, StringComparison.OrdinalIgnoreCase))
                     .Where(p => Path.GetFileNameWithoutExtension(p).Contains(fileName)).Count();
-                return Path.Combine(dir, @$"{fileName}({count}){ext}");
+                var candidate = Path.Combine(dir, @$"{fileName}({count}){ext}");
+                while (File.Exists(candidate))
+                {
+                    candidate = Path.Combine(dir, @$"{fileName}({++count}){ext}");
+                }
+                return candidate;
             }
             return filePath;
         }
@@ -76,10 +81,11 @@ namespace WelleNo.GaltaTec.Lib.Utility
             {
                 // Any extension containing "xls" (.xls, .xlsx, .xlsm) targets Excel; anything else
                 // targets Word.
-                var processName = Path.GetExtension(saveErrorFile).Contains("xls") ? "excel" : "winword";
+                var processName = (Path.GetExtension(saveErrorFile) ?? string.Empty).Contains("xls") ? "excel" : "winword";
                 var process = Process.GetProcessesByName(processName);
-                // Loops until no process of that name remains, so a process that cannot be killed
-                // keeps this loop running forever.
+                // Loops until no process of that name remains, or stops once a process cannot be
+                // killed.
+                var killFailed = false;
                 do
                 {
                     process.ForEach(p =>
@@ -90,11 +96,12 @@ namespace WelleNo.GaltaTec.Lib.Utility
                         }
                         catch (Exception ex)
                         {
+                            killFailed = true;
                         }
                     });
                     System.Threading.Thread.Sleep(1000);
                     process = Process.GetProcessesByName(processName);
-                } while (process.Length > 0);
+                } while (!killFailed && process.Length > 0);
             }
             return result;
         }
