@@ -69,7 +69,11 @@ namespace WelleNo.GaltaTec.Lib.Utility
                             // time element always wins whatever its position.
                             if (model.Time == DateTime.MinValue)
                             {
-                                model.Time = DateTime.Parse(item.Value);
+                                DateTime cmtTime;
+                                if (DateTime.TryParse(item.Value, out cmtTime))
+                                {
+                                    model.Time = cmtTime;
+                                }
                             }
                             continue;
                         }
@@ -114,7 +118,11 @@ namespace WelleNo.GaltaTec.Lib.Utility
                                     {
                                         if (model.Time == DateTime.MinValue)
                                         {
-                                            model.Time = DateTime.Parse(p.Value);
+                                            DateTime cmtTime;
+                                            if (DateTime.TryParse(p.Value, out cmtTime))
+                                            {
+                                                model.Time = cmtTime;
+                                            }
                                         }
                                         continue;
                                     }

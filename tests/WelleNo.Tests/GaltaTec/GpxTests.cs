@@ -37,6 +37,9 @@ namespace WelleNo.Tests.GaltaTec
                 Assert.Equal(46.27, points[2].Lon);
                 Assert.Equal(new DateTime(2024, 3, 1, 9, 30, 0), points[2].Time);
 
+                // A waypoint comment that is no date leaves the time unset.
+                File.WriteAllText(file, @"<gpx creator=""GS-12""><wpt lat=""24.5"" lon=""46.25""><cmt>near the well</cmt></wpt></gpx>");
+                Assert.Equal(DateTime.MinValue, DocumentUtility.GpxToList(file, out _).Single().Time);
                 // An empty file is no GPX document.
                 File.WriteAllText(file, "");
                 Assert.Throws<XmlException>(() => DocumentUtility.GpxToList(file, out _));
