@@ -101,7 +101,7 @@ namespace WelleNo.GaltaTec.Lib.Utility.EditTool
                     IWorkspaceEdit pWorkspaceEdit = engineEditor.EditWorkspace as IWorkspaceEdit;
                     // All deletes are wrapped in one edit operation, so a single undo restores
                     // every deleted feature.
-                    pWorkspaceEdit.StartEditOperation();
+                    engineEditor.StartOperation();
 
                     ICursor pCursor;
                     // Recycling is false so each returned feature is a separate object that can be
@@ -118,10 +118,8 @@ namespace WelleNo.GaltaTec.Lib.Utility.EditTool
                     // collection.
                     Marshal.ReleaseComObject(pFeatureCursor);
 
-                    // Closes the operation on the engine editor with "DeleteTool" as its label,
-                    // then on the workspace.
+                    // Closes the operation on the engine editor with "DeleteTool" as its label.
                     engineEditor.StopOperation("DeleteTool");
-                    pWorkspaceEdit.StopEditOperation();
                 }
                 else
                 {
