@@ -121,7 +121,10 @@ namespace WelleNo.GaltaTec.Lib.Utility.EditTool
                 try
                 {
                     pEngineEditor.StopEditing(IsSave);
-                    pWorkspaceEdit.StopEditing(IsSave);
+                    if (pWorkspaceEdit.IsBeingEdited())
+                    {
+                        pWorkspaceEdit.StopEditing(IsSave);
+                    }
                 }
                 catch
                 {
