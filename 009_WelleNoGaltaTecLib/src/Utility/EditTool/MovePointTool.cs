@@ -122,12 +122,11 @@ namespace WelleNo.GaltaTec.Lib.Utility.EditTool
             {
                 // The move is one edit operation, so undo puts the point back at its old position.
                 IWorkspaceEdit pWorkspaceEdit = engineEditor.EditWorkspace as IWorkspaceEdit;
-                pWorkspaceEdit.StartEditOperation();
+                engineEditor.StartOperation();
                 // The release location becomes the new shape directly, without snapping.
                 feature.Shape = endPoint as IGeometry;
                 feature.Store();
                 engineEditor.StopOperation("MoveTool");
-                pWorkspaceEdit.StopEditOperation();
             }
             // Clearing the feedback ends the drag, so later mouse moves have no effect.
             movePointFeedBack = null;
