@@ -13,8 +13,8 @@ namespace WelleNo.GaltaTec.Lib.Utility
             for (int i = workbook.Worksheets.Count - 1; i > -1; i--)
             {
                 Worksheet sheet = workbook.Worksheets[i];
-                // A sheet is dropped when the last used column index is 0.
-                if (sheet.Columns.LastUsedIndex == 0)
+                // A sheet is dropped when at most the first cell is used and that cell holds no value.
+                if (sheet.Columns.LastUsedIndex == 0 && sheet.Rows.LastUsedIndex == 0 && sheet.Cells[0, 0].Value.IsEmpty)
                 {
                     workbook.Worksheets.Remove(sheet);
                 }
