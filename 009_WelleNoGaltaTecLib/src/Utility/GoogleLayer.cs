@@ -132,6 +132,7 @@ namespace WelleNo.GaltaTec.Lib.Utility
                         {
                             var img = GetTitles(type, x.ToString(), y.ToString(), z.ToString());
 
+                            if (img != null)
                             using (FileStream fs = System.IO.File.Open(file, FileMode.Create))
                             {
                                 if (img != null)
