@@ -48,7 +48,13 @@ namespace WelleNo.GaltaTec.Lib.Utility
                     }
                     finally
                     {
-                        waitHandle.Set();
+                        try
+                        {
+                            waitHandle.Set();
+                        }
+                        catch (ObjectDisposedException)
+                        {
+                        }
                     }
                 };
 
