@@ -16,8 +16,45 @@ namespace WelleNo.GaltaTec.Lib.Utility
     {
         public static DateTime ReadTimeFromJson(string jsonPath, CardType NowCardType, CheckType NowCheckType, IService<CardRegionGeoWaSed> cardRegionGeoWaSed, IService<CardGeochesoilmeas> cardGeochesoilmeas, IService<CardGeocherockmeas> cardGeocherockmeas, IService<CardGeocheHMCmeas> cardGeocheHMCmeas, IService<CardRegionGeoWaSedNew> cardRegionGeoWaSed_New)
         {
-            // The returned time is the earliest record date from GetMinDateTime, not a value read
-            // from jsonPath.
+            // The saved time for this check and card type is returned when present; otherwise the
+            // earliest record date from GetMinDateTime.
+            LastTime lastTime = new LastTime();
+            if (File.Exists(jsonPath))
+            {
+                lastTime = JsonConvert.DeserializeObject<LastTime>(File.ReadAllText(jsonPath));
+            }
+            DateTime time = DateTime.MinValue;
+            switch (NowCheckType)
+            {
+                case CheckType.Check2:
+                    switch (NowCardType)
+                    {
+                        case CardType.cardRegionGeoWaSed: time = lastTime.Water2; break;
+                        case CardType.cardGeochesoilmeas: time = lastTime.Soil2; break;
+                        case CardType.cardGeocherockmeas: time = lastTime.Rock2; break;
+                        case CardType.cardGeocheHMCmeas: time = lastTime.HMC2; break;
+                        case CardType.cardRegionGeoWaSed_New: time = lastTime.NewWater2; break;
+                        default: break;
+                    }
+                    break;
+                case CheckType.Check3:
+                    switch (NowCardType)
+                    {
+                        case CardType.cardRegionGeoWaSed: time = lastTime.Water3; break;
+                        case CardType.cardGeochesoilmeas: time = lastTime.Soil3; break;
+                        case CardType.cardGeocherockmeas: time = lastTime.Rock3; break;
+                        case CardType.cardGeocheHMCmeas: time = lastTime.HMC3; break;
+                        case CardType.cardRegionGeoWaSed_New: time = lastTime.NewWater3; break;
+                        default: break;
+                    }
+                    break;
+                default:
+                    break;
+            }
+            if (time != DateTime.MinValue)
+            {
+                return time;
+            }
             return GetMinDateTime(NowCardType, NowCheckType, cardRegionGeoWaSed, cardGeochesoilmeas, cardGeocherockmeas, cardGeocheHMCmeas, cardRegionGeoWaSed_New);
         }
         public static void SaveTimeToJson(DateTime time, string jsonPath, CardType NowCardType, CheckType NowCheckType)

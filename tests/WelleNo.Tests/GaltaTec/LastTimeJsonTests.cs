@@ -37,6 +37,7 @@ namespace WelleNo.Tests.GaltaTec
                 Assert.Equal(new DateTime(2024, 6, 1), saved.Soil2);
                 Assert.Equal(new DateTime(2024, 7, 1), saved.HMC3);
                 Assert.Equal(DateTime.MinValue, saved.Soil3);
+                Assert.Equal(new DateTime(2024, 6, 1), LastTimeJsonHelper.ReadTimeFromJson(json, CardType.cardGeochesoilmeas, CheckType.Check2, water, soil, rock, hmc, newWater));
             }
         }
     }
