@@ -255,18 +255,20 @@ namespace WelleNo.GaltaTec.Lib.Utility
             }
 
 
-            int featureCount = layer.FeatureClass.FeatureCount(null);
-            for (int k = 0; k < featureCount; k++)
+            IFeatureCursor pFeatureCursor = layer.FeatureClass.Search(null, false);
+            IFeature pF = pFeatureCursor.NextFeature();
+            while (pF != null)
             {
                 DataRow dr = pDataTable.NewRow();
-                IFeature pF = layer.FeatureClass.GetFeature(k);
                 for (int i = 0; i < (pDataTable.Columns.Count); i++)
                 {
                     var indexInFeature = fieldNameAndIndex[pDataTable.Columns[i].ColumnName];
                     dr[i] = pF.Value[indexInFeature];
                 }
                 pDataTable.Rows.Add(dr);
+                pF = pFeatureCursor.NextFeature();
             }
+            Marshal.ReleaseComObject(pFeatureCursor);
             return pDataTable;
 
         }
@@ -297,7 +299,7 @@ namespace WelleNo.GaltaTec.Lib.Utility
 
             FeaturesIsNull(pWorkspaceEdit, "未加载文件或开始编辑!");
 
-            pWorkspaceEdit.StartEditOperation();
+            pEngineEditor.StartOperation();
             try
             {
                 // Only point layers are handled; for any other geometry type the operation is
@@ -329,7 +331,6 @@ namespace WelleNo.GaltaTec.Lib.Utility
                 // Runs on success and on failure alike, so the edit operation is always closed
                 // even when FeatureAction throws.
                 pEngineEditor.StopOperation("TaskEdit");
-                pWorkspaceEdit.StopEditOperation();
 
             }
 
