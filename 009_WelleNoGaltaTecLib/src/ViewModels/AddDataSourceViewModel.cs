@@ -699,8 +699,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                     {
                         // The edit branch changes the object passed in by the caller and then
                         // raises UpdateEditSource. It does not call DbHelper itself, so writing
-                        // the change is left to the listener. Dbtype is not reassigned here, so
-                        // the stored type stays as it was.
+                        // the change is left to the listener. Dbtype is set to the selected type.
                         if (IsNameExist(name, _datasource))
                         {
                             MessageService.ShowMessage("数据源名称已存在");
@@ -708,6 +707,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = "PostgreSqlSde";
                         _datasource.Dbserver = pgsqlsde.Server;
                         _datasource.Dbport = pgsqlsde.Port;
                         _datasource.Dbname = pgsqlsde.DbName;
@@ -767,6 +767,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = "OracleSde";
                         _datasource.Dbserver = oraclesde.Server;
                         _datasource.Dbport = oraclesde.Port;
                         _datasource.Dbsid = oraclesde.Sid;
@@ -824,6 +825,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = "SqlServerSde";
                         _datasource.Dbserver = sqlserversde.Server;
                         _datasource.Dbport = sqlserversde.Port;
                         _datasource.Dbname = sqlserversde.DbName;
@@ -873,6 +875,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = "MDB";
                         _datasource.Dbpath = mdbfile.Path;
                         _datasource.Isdefault = mdbfile.IsDefault ? (short)1 : (short)0;
                         _datasource.Regusterationdate = DateTime.Now;
@@ -918,6 +921,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = "GDB";
                         _datasource.Dbpath = gdbfile.Path;
                         _datasource.Isdefault = gdbfile.IsDefault ? (short)1 : (short)0;
                         _datasource.Regusterationdate = DateTime.Now;
@@ -962,6 +966,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = "SpatiaLite";
                         _datasource.Dbpath = sqliteFile.Path;
                         _datasource.Isdefault = sqliteFile.IsDefault ? (short)1 : (short)0;
                         _datasource.Regusterationdate = DateTime.Now;
@@ -1015,6 +1020,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = "PostGIS";
                         _datasource.Dbserver = postgisModel.Server;
                         _datasource.Dbport = postgisModel.Port;
                         _datasource.Dbname = postgisModel.DbName;
@@ -1028,6 +1034,19 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
 
                 case "Oracle":
                     OracleModel oracleconnect = obj as OracleModel;
+                    if (oracleconnect == null)
+                    {
+                        return;
+                    }
+                    else if (string.IsNullOrEmpty(oracleconnect.DbServer)
+                       || string.IsNullOrEmpty(oracleconnect.DbPort)
+                       || string.IsNullOrEmpty(oracleconnect.DbSid)
+                       || string.IsNullOrEmpty(oracleconnect.DbUser)
+                       || string.IsNullOrEmpty(oracleconnect.DbPwd))
+                    {
+                        MessageService.ShowMessage("请输入完整的参数信息！");
+                        return;
+                    }
                     // This branch reads the name and remarks straight from the selected group
                     // rather than from the locals above. The values are the same ones.
                     if (_isAdd)
@@ -1122,6 +1141,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = "SqlServer";
                         _datasource.Dbserver = sqlserverconnect.DbServer;
                         _datasource.Dbport = sqlserverconnect.DbPort;
                         _datasource.Dbname = sqlserverconnect.DbName;
@@ -1172,6 +1192,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = "Access";
                         _datasource.Dbpath = accessconnect.Path;
                         _datasource.Dbpwd = accessconnect.UserPwd;
                         _datasource.Isdefault = accessconnect.IsDefault ? (short)1 : (short)0;
@@ -1226,6 +1247,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = "MySql";
                         _datasource.Dbserver = mysqlconnect.DbServer;
                         _datasource.Dbport = mysqlconnect.DbPort;
                         _datasource.Dbname = mysqlconnect.DbName;
@@ -1276,6 +1298,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = "SQLite";
                         _datasource.Dbpath = sqliteconnect.Path;
                         _datasource.Dbpwd = sqliteconnect.UserPwd;
                         _datasource.Isdefault = sqliteconnect.IsDefault ? (short)1 : (short)0;
@@ -1330,6 +1353,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = "PostgreSql";
                         _datasource.Dbserver = pgsqlconnect.DbServer;
                         _datasource.Dbport = pgsqlconnect.DbPort;
                         _datasource.Dbname = pgsqlconnect.DbName;
@@ -1384,6 +1408,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = "FTP";
                         _datasource.Dbserver = ftpdir.Server;
                         _datasource.Dbpath = ftpdir.Folder;
                         _datasource.Dbuser = ftpdir.UserName;
@@ -1437,6 +1462,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         }
                         _datasource.Datasourcename = name;
                         _datasource.Remarks = remarks;
+                        _datasource.Dbtype = "SharedFolders";
                         _datasource.Dbserver = shardfolderdir.Server;
                         _datasource.Dbpath = shardfolderdir.Folder;
                         _datasource.Dbuser = shardfolderdir.UserName;
