@@ -7,6 +7,7 @@ using WelleNo.GaltaTec.Lib.Views;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 
@@ -78,6 +79,21 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
         }
 
         /// <summary>
+        /// 取消数据库中指定底图的默认标记
+        /// </summary>
+        private void ClearStoredDefault(IEnumerable<BaseMapInfo> maps)
+        {
+            var ids = maps.Select(m => m.ID).ToList();
+            foreach (var stored in BaseMapService.GetAll())
+            {
+                if (!ids.Contains(stored.ID))
+                    continue;
+                stored.BoolIfDefault = false;
+                BaseMapService.Update(stored);
+            }
+        }
+
+        /// <summary>
         /// 添加
         /// </summary>
         public DelegateCommand AddCommand => new DelegateCommand(() =>
@@ -102,10 +118,10 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 {
                     if (e.BoolIfDefault)
                     {
+                        ClearStoredDefault(Maps);
                         foreach (var item in Maps)
                         {
                             item.BoolIfDefault = false;
-                            BaseMapService.Update(item);
                         }
                     }
                     Maps.Add(e);
@@ -130,10 +146,10 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
 
                 var strValue = range.Split(',').ToArray();
 
-                SelectedMap.Left = Convert.ToDouble(strValue[0]);
-                SelectedMap.Bottom = Convert.ToDouble(strValue[1]);
-                SelectedMap.Right = Convert.ToDouble(strValue[2]);
-                SelectedMap.Top = Convert.ToDouble(strValue[3]);
+                SelectedMap.Left = Convert.ToDouble(strValue[0], CultureInfo.InvariantCulture);
+                SelectedMap.Bottom = Convert.ToDouble(strValue[1], CultureInfo.InvariantCulture);
+                SelectedMap.Right = Convert.ToDouble(strValue[2], CultureInfo.InvariantCulture);
+                SelectedMap.Top = Convert.ToDouble(strValue[3], CultureInfo.InvariantCulture);
             }
             var window = new BaseMapInfoPage(SelectedMap);
             (window.DataContext as BaseMapInfoViewModel).BaseMapInfoChanged += (s, e) =>
@@ -158,12 +174,12 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 {
                     if (e.BoolIfDefault)
                     {
+                        ClearStoredDefault(Maps.Where(m => m.ID != e.ID));
                         foreach (var item in Maps)
                         {
                             if (item.ID == e.ID)
                                 continue;
                             item.BoolIfDefault = false;
-                            BaseMapService.Update(item);
                         }
                     }
                     var index = Maps.IndexOf(SelectedMap);
