@@ -58,7 +58,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 layerSelected = value;
                 base.RaisePropertyChanged("LayerSelected");
                 //开始选中的编辑
-                if (pointLayers.TryGetValue(value, out var layer))
+                if (value != null && pointLayers.TryGetValue(value, out var layer))
                 {
                     // The current layer and its field lists are set before StartEdit, so the
                     // session opens with this layer's columns already offered.
