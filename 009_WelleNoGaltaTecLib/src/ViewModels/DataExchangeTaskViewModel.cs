@@ -290,7 +290,13 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                   // process_team holds the team name for the combo box. It is swapped to the team
                   // id, looked up on the server among team_code 1, for the saved model. It is
                   // restored from t3 after TaskChanged is raised.
-                  DataExchangeModel.process_team = Vm.TeamService.Get(p => p.name == DataExchangeModel.process_team && p.team_code == 1).FirstOrDefault().id;
+                  var team = Vm.TeamService.Get(p => p.name == DataExchangeModel.process_team && p.team_code == 1).FirstOrDefault();
+                  if (team is null)
+                  {
+                      WaitHelper.CloseWaiting();
+                      return;
+                  }
+                  DataExchangeModel.process_team = team.id;
 
                   for (int i = 0; i < ResultModels.Count; i++)
                   {
@@ -396,6 +402,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                           {
                               // The first failing table stops the whole upload. Tables already
                               // written stay written, and TaskChanged is not raised.
+                              DataExchangeModel.process_team = t3;
                               MessageService.ShowError(ex.Message);
                               return;
                           }
@@ -442,7 +449,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             // read from whichever database is the default when they are called.
             DataExchangeHelper.SetSqliteDefault(DefaultSqliteDbSourceExtension.GetDbConnectionInfo().DbPath);
             // The work area is taken from the last project returned by project management.
-            DataExchangeModel.workarea_name = AppHost.Current.PluginProvider.Get<IProjectManagement>().GetAll().LastOrDefault().Workarea_name;
+            DataExchangeModel.workarea_name = AppHost.Current.PluginProvider.Get<IProjectManagement>().GetAll().LastOrDefault()?.Workarea_name;
             DataExchangeHelper.SetRemoteDatabaseDefault(Vm.DbService);
             CheckResultVisivilty = Visibility.Hidden;
             DataExchangeModel.DataLocation = DefaultSqliteDbSourceExtension.GetDbConnectionInfo().DbPath;
