@@ -190,6 +190,7 @@ public class DataExchangeViewModel : ViewModelBase
     public DelegateCommand ViewCommand => new DelegateCommand(() =>
     {
         DataExchangeHelper.SetRemoteDatabaseDefault(DbService);
+        if (SelectedTask == null) return;
         var code = SelectedTask.process_team;
         var page = new DataExchangeTaskPage(this, SelectedTask);
         // The task page may change process_team on the shared SelectedTask; the value is put back
@@ -205,7 +206,7 @@ public class DataExchangeViewModel : ViewModelBase
     public DelegateCommand DeleteTaskCommand => new DelegateCommand(() =>
     {
         DataExchangeHelper.SetRemoteDatabaseDefault(DbService);
-        if (SelectedTask.receive_status == 1) return;
+        if (SelectedTask == null || SelectedTask.receive_status == 1) return;
         var tables = new DataExchangeHelper().ExchangeTableNames;
         var types = new DataExchangeHelper().DataServices;
         foreach (var item in CheckService.Get(p => p.storage_id == SelectedTask.id))
