@@ -509,7 +509,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
         public DelegateCommand DataTransmissionCommand => new DelegateCommand(async () =>
         {
             // This stops a second transfer from starting while one is running. The flag is reset
-            // only after a run finishes without throwing.
+            // when a run ends, whether or not it throws.
             if (loading)
             {
                 return;
@@ -537,19 +537,25 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             {
                 loading = true;
                 WaitHelper.StartWaiting();
-                if (DataTransmissionMode == 0)
+                try
                 {
-                    // ConfigureAwait(true) resumes on the UI thread, where the wait dialog and
-                    // message box must be closed and shown.
-                    await DesktopUploadToMobileAsync().ConfigureAwait(true);
+                    if (DataTransmissionMode == 0)
+                    {
+                        // ConfigureAwait(true) resumes on the UI thread, where the wait dialog and
+                        // message box must be closed and shown.
+                        await DesktopUploadToMobileAsync().ConfigureAwait(true);
+                    }
+                    else
+                    {
+                        await MobileUploadToDesktopAsync().ConfigureAwait(true);
+                    }
                 }
-                else
+                finally
                 {
-                    await MobileUploadToDesktopAsync().ConfigureAwait(true);
+                    WaitHelper.CloseWaiting();
+                    loading = false;
                 }
-                WaitHelper.CloseWaiting();
                 MessageService.ShowMessage(AppHost.Current.PluginProvider.Get<ILocalization>().GetString("TransmissionCompleteString"));
-                loading = false;
             }
         });
 
@@ -586,13 +592,13 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         Directory.GetFiles(item.SourcePath).ForEach(f =>
                         {
                             string name = Path.GetFileName(f);
-                            string parentFolder = Path.GetDirectoryName(f);
+                            string parentFolder = item.TargetPath;
                             if (!MediaDevice.DirectoryExists(parentFolder))
                             {
                                 MediaDevice.CreateDirectory(parentFolder);
                             }
 
-                            MediaDevice.UploadFile(f, item.TargetPath);
+                            MediaDevice.UploadFile(f, item.TargetPath + "\\" + name);
                         });
                     }
 
