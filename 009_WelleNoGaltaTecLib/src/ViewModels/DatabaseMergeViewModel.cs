@@ -111,16 +111,17 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 {
                     if (string.IsNullOrEmpty(DataBaseFile1) || string.IsNullOrEmpty(DataBaseFile2)) return;
                     WaitHelper.StartWaiting();
-                    // The flag is set even when conflicts are found. MergeAsyncCommand then asks
-                    // which file to keep instead of refusing the merge.
-                    isConflictChecked = true;
+                    isConflictChecked = false;
                     ConflictCheckResult.Clear();
-                    var checkResult = await Task.Run(() =>
+                    // DbHelper.DbInfo is a shared setting that every service reads when it
+                    // runs a query. It is switched between the two files before each GetAll
+                    // and put back afterwards.
+                    var oldDbInfo = DbHelper.DbInfo;
+                    List<KeyValuePair<string, string>> checkResult;
+                    try
                     {
-                        // DbHelper.DbInfo is a shared setting that every service reads when it
-                        // runs a query. It is switched between the two files before each GetAll
-                        // and put back afterwards.
-                        var oldDbInfo = DbHelper.DbInfo;
+                    checkResult = await Task.Run(() =>
+                    {
                         var dbInfo1 = new DbConnectInfo {DbPath = DataBaseFile1, DbType = PWMIS.Common.DBMSType.SQLite};
                         var dbInfo2 = new DbConnectInfo {DbPath = DataBaseFile2, DbType = PWMIS.Common.DBMSType.SQLite};
                         var list = new List<KeyValuePair<string, string>>();
@@ -150,6 +151,18 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         DbHelper.DbInfo = oldDbInfo;
                         return list;
                     });
+                    }
+                    catch (Exception e)
+                    {
+                        DbHelper.DbInfo = oldDbInfo;
+                        WaitHelper.CloseWaiting();
+                        AppHost.Current.Logger.Debug(e);
+                        MessageService.ShowError(e.Message);
+                        return;
+                    }
+                    // The flag is set even when conflicts are found. MergeAsyncCommand then asks
+                    // which file to keep instead of refusing the merge.
+                    isConflictChecked = true;
                     checkResult.ForEach(p => ConflictCheckResult.Add(p));
                     WaitHelper.CloseWaiting();
                     if (ConflictCheckResult.Count == 0)
@@ -227,11 +240,14 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                     var files = Directory.GetFiles(folder).Where(p => Path.GetExtension(p).Equals(".db", StringComparison.OrdinalIgnoreCase)).Where(p => Path.GetFileNameWithoutExtension(p).Contains(fileName)).ToList();
                     if (files.Count > 0)
                     {
-                        // The new name is not checked again. If it already exists, File.Copy below
-                        // throws because overwrite is not allowed.
-                        OutputFile = Path.Combine(folder, fileName + $"({files.Count + 1}).db");
+                        // The number is raised until the name is free, because File.Copy below
+                        // does not overwrite.
+                        var index = files.Count + 1;
+                        while (File.Exists(Path.Combine(folder, fileName + $"({index}).db"))) index++;
+                        OutputFile = Path.Combine(folder, fileName + $"({index}).db");
                     }
                     WaitHelper.StartWaiting();
+                    var failedTables = new List<string>();
                     await Task.Run(() =>
                     {
                         var oldDbInfo = DbHelper.DbInfo;
@@ -279,6 +295,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                             catch (Exception e)
                             {
                                 AppHost.Current.Logger.Debug(e);
+                                failedTables.Add(item.Key.GenericTypeArguments[0].Name + ": " + e.Message);
                             }
                         }
 
@@ -288,6 +305,11 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         RetainDataBaseFile = MergeDataBaseFile = null;
                     });
                     WaitHelper.CloseWaiting();
+                    if (failedTables.Count > 0)
+                    {
+                        MessageService.ShowError(string.Join(Environment.NewLine, failedTables));
+                        return;
+                    }
                     MessageService.ShowMessage(localization.GetString("ExportSuccessInfoString"));
                 });
             }
