@@ -221,7 +221,11 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             GlobalUI.Refresh(CurrentLayer, CurrentFeature.Shape.Envelope);
             engineEditor.StopOperation("ModifyTool");
             // 停止编辑操作
-            workspaceEdit.StopEditOperation();
+            IWorkspaceEdit2 workspaceEdit2 = workspaceEdit as IWorkspaceEdit2;
+            if (workspaceEdit2 == null || workspaceEdit2.IsInEditOperation)
+            {
+                workspaceEdit.StopEditOperation();
+            }
         }
         /// <summary>
         /// 释放变量
@@ -231,8 +235,9 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             FeatureSelectionModels?.Clear();
             FeatureSelectionModels = new ObservableCollection<FeatureModel>();
             // Setting SelectedFeature to null runs the setter, which re-subscribes ValueChanged to
-            // the static event; clearing does not detach this instance from it.
+            // the static event; the handler is detached again right after.
             SelectedFeature = null;
+            KeyValueModel.OnValueChangeEvent -= ValueChanged;
             PropertySource?.Clear();
             PropertySource = new ObservableCollection<KeyValueModel>();
             CurrentLayer = null;

@@ -58,7 +58,12 @@ namespace ESRI.ArcGIS.Geodatabase
         void EnableUndoRedo();
     }
 
-    public class Workspace : IWorkspace2, IFeatureWorkspace, IFeatureWorkspaceManage, IRasterWorkspace2, IWorkspaceEdit, IDataset
+    public interface IWorkspaceEdit2 : IWorkspaceEdit
+    {
+        bool IsInEditOperation { get; }
+    }
+
+    public class Workspace : IWorkspace2, IFeatureWorkspace, IFeatureWorkspaceManage, IRasterWorkspace2, IWorkspaceEdit2, IDataset
     {
         private readonly List<DatasetBase> datasets = new List<DatasetBase>();
 
@@ -172,6 +177,7 @@ namespace ESRI.ArcGIS.Geodatabase
 
         public bool IsBeingEdited() => sessionStart != null;
         public void StartEditOperation() => operationStart = Snapshot();
+        public bool IsInEditOperation => operationStart != null;
         public void StopEditOperation()
         {
             if (operationStart == null) return;
