@@ -96,8 +96,8 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             this.Document = document;
             Localization = localization;
             // Defaults the output folder to the last project's folder; when no project exists
-            // LastOrDefault yields null and reading Folder throws.
-            var folder = AppHost.Current.PluginProvider.Get<IProjectManagement>().GetAll().LastOrDefault().Folder;
+            // the folder is left unset.
+            var folder = AppHost.Current.PluginProvider.Get<IProjectManagement>().GetAll().LastOrDefault()?.Folder;
             TargetPath = folder;
             Init();
         }
@@ -191,10 +191,10 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             if (layer != null)
             {
                 List<OutData> outData = new List<OutData>();
-                // The combo boxes list alias names but FindField looks up real field names, so a
-                // field whose alias differs from its name gives -1 here.
-                var indexOne = layer.FeatureClass.Fields.FindField(SelectedFieldOne);
-                var indexTwo = layer.FeatureClass.Fields.FindField(SelectedFieldTwo);
+                // The combo boxes list alias names, so the fields are looked up by alias name
+                // here.
+                var indexOne = layer.FeatureClass.Fields.FindFieldByAliasName(SelectedFieldOne);
+                var indexTwo = layer.FeatureClass.Fields.FindFieldByAliasName(SelectedFieldTwo);
                 var curcor = layer.Search(null, false);
                 if (curcor == null)
                 {
