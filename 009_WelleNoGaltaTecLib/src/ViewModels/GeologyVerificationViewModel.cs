@@ -114,6 +114,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
         private string excelGeoStr = "Site geology";
 
         private List<CardRegionGeoWaSedNew> datas = new List<CardRegionGeoWaSedNew>();
+        private List<double[]> searchCoords = new List<double[]>();
         private string currentTableName;
         private DataTable currentCoorDataTable;
 
@@ -152,6 +153,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                                 // kept so the rewritten card keeps the same sheet name.
                                 currentTableName = tableFromExcel[0].TableName;
                                 datas = tableFromExcel[0].ToList<CardRegionGeoWaSedNew>();
+                                searchCoords.Clear();
                                 foreach (var item in tableFromExcel[0].Columns)
                                 {
                                     CardFieldSource.Add(item.ToString());
@@ -180,9 +182,8 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                                     if (currentCoorType.Contains("公里网") || currentCoorType.Contains("Meters"))
                                     {
                                         CoorCalculate.ConvertProjetToGeo(ref x, ref y, projectedCoordinateSystem, zone, type);
-                                        data.Longitude = x;
-                                        data.Latitude = y;
                                     }
+                                    searchCoords.Add(new[] { x, y });
                                 }
                             }
                         }
@@ -283,8 +284,8 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
 
                     if (!isRegist)
                     {
-                        // Without a unit-name field the user may still continue, but FindField
-                        // then returns -1 and reading the value in the loop below fails.
+                        // Without a unit-name field the user may still continue; the card's
+                        // unit names are then kept as they are.
                         MessageBoxResult dr = MessageService.ShowQueryMessage(Localization.GetString("AskIfContinueVerification"));
                         if (dr != MessageBoxResult.Yes)
                             return;
@@ -300,11 +301,12 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                     IFeature feature = null;
                     IFeatureCursor pFeatureCursor = null;
                     ISpatialFilter filter = null;
+                    int k = 0;
                     foreach (CardRegionGeoWaSedNew data in datas)
                     {
                         #region  点要素查找
 
-                        double x = data.Longitude, y = data.Latitude;
+                        double x = searchCoords[k][0], y = searchCoords[k++][1];
 
                         IPoint geo = new PointClass();
                         geo.PutCoords(x, y);
@@ -330,7 +332,8 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
 
                         while (feature != null)
                         {
-                            string newValue = feature.get_Value(feature.Fields.FindField(nameStr)).ToString();
+                            int fieldIndex = feature.Fields.FindField(nameStr);
+                            string newValue = fieldIndex < 0 ? data.Unit_Name : feature.get_Value(fieldIndex).ToString();
                             geoInfoList.Add(new GeoInfoModel()
                             {
                                 ID = id++,
