@@ -187,6 +187,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                     GpsList.Clear();
                     GpsFiles.Clear();
                     coordinateInformation = [];
+                    oringiDatas = [];
                     var dateList = new List<CheckGPS>();
                     var id = 1;
                     foreach (var item in fileDialog.FileNames)
@@ -228,10 +229,12 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
 
                             var res = tab.ToList<CheckGPS>();
 
-                            // This is reassigned for every file, so after a multi-file load only
-                            // the last successfully read file's values remain, or null if it was
-                            // not metre grid.
-                            oringiDatas = orignalDatas;
+                            // The unconverted metre rows of every successfully read file are
+                            // collected in load order.
+                            if (orignalDatas != null)
+                            {
+                                oringiDatas.AddRange(orignalDatas);
+                            }
                             dateList.AddRange(res);
 
                             coordinateInformation.Add(coordInfo);
@@ -241,9 +244,9 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                                 ++id;
                             });
                         }
-                        catch (FormatException)
+                        catch (Exception ex) when (ex is FormatException || ex is NullReferenceException || ex is IndexOutOfRangeException)
                         {
-                            // A file whose coordinate row cannot be parsed is skipped. Its records
+                            // A file whose coordinate row cannot be read or parsed is skipped. Its records
                             // and coordinate information are left out, so ids stay contiguous
                             // across the files that load.
                             continue;
@@ -315,11 +318,13 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             if (prj == null)
             {
                 WaitHelper.CloseWaiting();
+                IsFree = true;
                 return;
             }
             if (string.IsNullOrEmpty(prj.Folder))
             {
                 WaitHelper.CloseWaiting();
+                IsFree = true;
                 return;
             }
 
@@ -327,6 +332,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             if (folder == null)
             {
                 WaitHelper.CloseWaiting();
+                IsFree = true;
                 return;
             }
 
@@ -421,10 +427,10 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 var allConfig = dbTab.ToList<CheckGPS>();
                 allConfig.ForEach(p =>
                 {
-                    // Converted rows are matched to the queried records by Markname only. The
-                    // first record with that name is passed to MapToPOCO, and rows without a match
-                    // are ignored.
-                    var item = dataResult.FirstOrDefault(i => i.Markname == p.Markname);
+                    // Converted rows are matched to the queried records by Markname and GpsDevice.
+                    // The first record with that name and device is passed to MapToPOCO, and rows
+                    // without a match are ignored.
+                    var item = dataResult.FirstOrDefault(i => i.Markname == p.Markname && i.GpsDevice == p.GpsDevice);
                     if (item != null)
                     {
                         p.MapToPOCO(item);
@@ -673,16 +679,18 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         wordFile = Path.Combine(Path.Combine(prj.Folder, "3GPSVerification"), templateFileName + DateTime.Now.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + ".docx");
                         wordFile = DocumentSaveUtility.GetSaveFileNameIfExits(wordFile);
                         var should = WordUtil.Merge(docMergeFiles, wordFile);
-                        // The intermediate documents are deleted after the merge whether it
-                        // succeeded or not. Only the merged file is opened, and only when Merge
-                        // returns true.
-                        docMergeFiles.ForEach(f => File.Delete(f));
+                        // The intermediate documents are deleted only when the merge succeeded.
+                        // Only the merged file is opened, and only when Merge returns true.
+                        if (should)
+                        {
+                            docMergeFiles.ForEach(f => File.Delete(f));
+                        }
 
                         WaitHelper.CloseWaiting();
 
-                        MessageService.ShowMessage(lang.GetString("ExportSuccessReportInfoString"));
                         if (should)
                         {
+                            MessageService.ShowMessage(lang.GetString("ExportSuccessReportInfoString"));
                             FileUtility.LaunchFile(wordFile);
                         }
                         w.Close();
