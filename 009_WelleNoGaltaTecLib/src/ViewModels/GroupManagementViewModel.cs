@@ -148,6 +148,11 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 // is replaced by "5".
                 temp.Team = temp.Team == "0" ? $"0;{kv.Key.GroupId.ToString(CultureInfo.InvariantCulture)}" : kv.Key.GroupId.ToString(CultureInfo.InvariantCulture);
                 userManagement.Update(temp);
+                var q = QualityUsers.FirstOrDefault(p => p.UserId == temp.UserId);
+                if (q != null)
+                {
+                    q.Team = temp.Team;
+                }
                 UserInfo user = temp;
                 UnallocatedUsers.Remove(user);
                 kv.Value.Add(user);
@@ -171,8 +176,13 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             {
                 // The "0" marker is put first, so null becomes "0" and "5" becomes "0;5". The
                 // other commands rely on this order when they split or strip the prefix.
-                temp.Team = temp.Team == null ? $"0" : $"0;{temp.Team}";
+                temp.Team = string.IsNullOrEmpty(temp.Team) ? $"0" : $"0;{temp.Team}";
                 userManagement.Update(temp);
+                var g = Groups.SelectMany(p => p.Value).FirstOrDefault(p => p.UserId == temp.UserId);
+                if (g != null)
+                {
+                    g.Team = temp.Team;
+                }
                 UserInfo user = temp;
                 UnallocatedQualityUsers.Remove(user);
                 QualityUsers.Add(user);
