@@ -44,13 +44,13 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                             if (tables != null)
                             {
                                 // Sheets with no columns are skipped. If every sheet is empty,
-                                // First() throws on the empty list.
+                                // no sheet is selected and the shown data is cleared.
                                 dataTables = tables.Where(w=>w.Columns.Count!=0);
                                 dataTables.ForEach(t =>
                                 {
                                     SheetsSource.Add(t.TableName);
                                 });
-                                SelectedSheet = SheetsSource.First();
+                                SelectedSheet = SheetsSource.FirstOrDefault();
                                 SheetChanged(dataTables.FirstOrDefault());
                             }
                         }
@@ -60,9 +60,8 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
         }
         void SheetChanged(DataTable table)
         {
-            // A null table also makes this test true, because null is not equal to 0, so the loop
-            // below then throws on null columns.
-            if (table?.Columns.Count != 0)
+            // A null table is treated like a table with no columns.
+            if ((table?.Columns.Count ?? 0) != 0)
             {
                 initialData = table;
                 LabelsData = table;
