@@ -41,7 +41,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             var gridControl = obj as GridControl;
             var allData = new List<string>()
             {
-                 typeof(DbModels.CheckGeochegrmu).Name,typeof(DbModels.CardRegionGeoWaSedNew).Name, typeof(DbModels.CardRegionGeoWaSed).Name,  typeof(DbModels.CardGeochesoilmeas).Name, typeof(DbModels.CardGeocherockmeas).Name,  typeof(DbModels.CardGeocheHMCmeas).Name
+                 "checkgeochegrmu", "cardregiongeowasedtable_new", "cardregiongeowasedtable", "cardgeochesoilmeas", "cardgeocherockmeas", "cardgeochehmcmeas"
             };
 
             // Already-examined rows are dropped before the layer check, so a selection made only
@@ -51,10 +51,9 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             List<string> importFail = new List<string>();
             foreach (var boundName in arr)
             {
-                // The comparison is case-sensitive against CLR type names such as
-                // "CheckGeochegrmu". The switch below matches lower-case names such as
-                // "checkgeochegrmu" and "cardregiongeowasedtable_new", so a given LayerId value
-                // cannot satisfy both.
+                // The comparison is case-sensitive against the same lower-case names that the
+                // switch below matches, such as "checkgeochegrmu" and
+                // "cardregiongeowasedtable_new".
                 if (!allData.Contains(boundName))
                 {
                     importFail.Add(boundName);
@@ -300,12 +299,17 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                                 }
                             }
                             Console.WriteLine($"TempCheckGeochegrmu forEach{DateTime.Now}");
-                            // Records are de-duplicated per sample again and given a fresh Guid
-                            // Id, replacing any Id copied from an existing record. BatchAdd
-                            // therefore receives them all as new rows.
+                            // Records are de-duplicated per sample again. Records for samples
+                            // already stored are updated in place; the rest get a fresh Guid Id
+                            // and BatchAdd receives them as new rows.
                             checkGeochegrmuItems.GroupBy(p => p.Sample_id).Select(p => p.First()).ToList().ForEach(p =>
                             {
                                 p.Mutualtester = ConfirmPasswordPage.User.UserName;
+                                if (checkGeochegrmu.Get(pp => pp.Sample_id == p.Sample_id).Any())
+                                {
+                                    checkGeochegrmu.Update(p);
+                                    return;
+                                }
                                 p.Id = Guid.NewGuid().ToString();
                                 TempCheckGeochegrmu.Add(p);
                             });
