@@ -100,7 +100,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                             checkGeochegrmuTable.Add(checkGeochegrmuSample);
                             // A change-review entry is queued only when the synced status is not
                             // the index 2 status.
-                            if (checkGeochegrmuSample.Synchange_Sampoint != null && !checkGeochegrmuSample.Synchange_Sampoint.Equals(changedChangeStatus))
+                            if (cardDataValue != null && checkGeochegrmuSample.Synchange_Sampoint != null && !checkGeochegrmuSample.Synchange_Sampoint.Equals(changedChangeStatus))
                             {
                                 // Samples already in DiscardTable are skipped, so running the
                                 // check again does not add duplicate review entries.
