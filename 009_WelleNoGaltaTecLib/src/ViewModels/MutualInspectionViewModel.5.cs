@@ -216,10 +216,11 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                             mapControl.CenterAt(iPoint);
                             // The extent is set after centring, so it decides what is finally
                             // shown. With a single point the envelope has no area.
-                            mapControl.ActiveView.Extent = multi.Envelope;
+                            IEnvelope envelope = multi.Envelope;
                             // Expand with asRatio true scales the envelope five times in each
                             // direction around its centre, leaving margin around both points.
-                            mapControl.ActiveView.Extent.Expand(5, 5, true);
+                            envelope.Expand(5, 5, true);
+                            mapControl.ActiveView.Extent = envelope;
                             // Graphics are redrawn before the flash so that elements deleted above
                             // no longer appear under the flashing shape.
                             mapControl.ActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, mapControl.ActiveView.Extent);
