@@ -46,7 +46,15 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 {
                     // Setting a primary key fails if that column holds duplicate or empty values,
                     // and index 10 needs at least 11 columns.
-                    ExcceldataTable[0].PrimaryKey = new[] { ExcceldataTable[0].Columns[10] };
+                    try
+                    {
+                        ExcceldataTable[0].PrimaryKey = new[] { ExcceldataTable[0].Columns[10] };
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageService.ShowError(ex.Message);
+                        return;
+                    }
 
                     dynamic rows = ExcceldataTable[0].ToList<CardRegionGeoWaSedNew>();
 
@@ -56,7 +64,15 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 else
                 {
                     // The ordinary sample kinds key the first sheet on column 7 instead.
-                    ExcceldataTable[0].PrimaryKey = new[] { ExcceldataTable[0].Columns[7] };
+                    try
+                    {
+                        ExcceldataTable[0].PrimaryKey = new[] { ExcceldataTable[0].Columns[7] };
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageService.ShowError(ex.Message);
+                        return;
+                    }
                     dynamic rows = null;
                     // A card type not listed here leaves every list unchanged after a successful
                     // read.
