@@ -495,14 +495,20 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             {
                 page.ExcleExport_Type.SelectedIndex = 0;
             }
-            page.ExcleExport_Date.SelectedDate = selectedDate;
+            if (selectedDate == null
+                || (!page.ExcleExport_Date.BlackoutDates.Contains(selectedDate.Value)
+                    && !(selectedDate.Value.Date < page.ExcleExport_Date.DisplayDateStart)
+                    && !(selectedDate.Value.Date > page.ExcleExport_Date.DisplayDateEnd)))
+            {
+                page.ExcleExport_Date.SelectedDate = selectedDate;
+            }
             ReLoad();
         });
 
         /// <summary>
         /// The order matches the card type list, so groupMapping[SelectedIndex] gives the file name
-        /// tag for the selected card type. The tags are matched with Contains, so "S" also matches
-        /// names that contain "SD".
+        /// tag for the selected card type. The tags are matched against the underscore-separated
+        /// parts of the file name.
         /// </summary>
         string[] groupMapping = new string[] { "SD", "S", "R", "HMC" };
         public DelegateCommand ExcleExport_Type_SelectionChanged => new DelegateCommand(() =>
@@ -536,6 +542,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 DateTime maxDate = dateTimes.Last();
 
                 DateTime mom = minDate;
+                page.ExcleExport_Date.BlackoutDates.Clear();
                 // Dates that no folder covers are blacked out so that only existing days can be
                 // picked. For folders 20240101, 20240102 and 20240105, the range 20240103 to
                 // 20240104 is blacked out. This relies on the folders arriving in ascending order,
@@ -546,8 +553,8 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                     // A range is added only when the gap is one day or longer.
                     if (item.AddDays(-1).Date != mom.Date)
                     {
-                        // Earlier blackout ranges are never removed here, so ranges from a
-                        // previously selected group stay on the calendar.
+                        // Earlier blackout ranges are cleared before this loop, so ranges from a
+                        // previously selected group do not stay on the calendar.
                         page.ExcleExport_Date.BlackoutDates.Add(new CalendarDateRange(mom.AddDays(1), item.AddDays(-1)));
                     }
                     mom = item;
@@ -555,7 +562,13 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 page.ExcleExport_Date.DisplayDateStart = minDate;
                 page.ExcleExport_Date.DisplayDateEnd = maxDate;
             }
-            page.ExcleExport_Date.SelectedDate = selectedDate;
+            if (selectedDate == null
+                || (!page.ExcleExport_Date.BlackoutDates.Contains(selectedDate.Value)
+                    && !(selectedDate.Value.Date < page.ExcleExport_Date.DisplayDateStart)
+                    && !(selectedDate.Value.Date > page.ExcleExport_Date.DisplayDateEnd)))
+            {
+                page.ExcleExport_Date.SelectedDate = selectedDate;
+            }
             
             // The index follows the order of the list built in ExcleExport_Group_SelectionChanged:
             // stream sediment, soil, rock, heavy sand. Any other index falls back to the stream
@@ -617,7 +630,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             string path = StringManagerDic["workspaceFolder"] + "\\" + StringManagerDic["cardPathString"] + "\\" + page.ExcleExport_Group.SelectedItem.ToString() + "\\" + page.ExcleExport_Date.SelectedDate.GetValueOrDefault().ToString("yyyyMMdd");
 
             string[] array = GetDirectoriesOrFile(path, true)
-                .Where(f => System.IO.Path.GetFileNameWithoutExtension(f).Contains(groupMapping[page.ExcleExport_Type.SelectedIndex])).ToArray();
+                .Where(f => System.IO.Path.GetFileNameWithoutExtension(f).Split('_').Contains(groupMapping[page.ExcleExport_Type.SelectedIndex])).ToArray();
 
             FileDic.Clear();
             foreach (string item in array)
