@@ -383,6 +383,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             else
             {
                 id = System.Guid.NewGuid().ToString();
+                isNewProject = true;
             }
         }
 
