@@ -218,8 +218,8 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         // selected index is cast directly to the enum.
                         NowCardType = (CardType)page.TableSelectionComboBox.SelectedIndex;
                         // The begin date is restored from the time saved in the JSON file for this
-                        // card type and check level. The end date becomes now, so records dated at
-                        // the current moment or later are excluded.
+                        // card type and check level. The end date becomes now, so the window runs
+                        // to the end of today.
                         page.beginDate.SelectedDate = LastTimeJsonHelper.ReadTimeFromJson(jsonPath,
                             NowCardType,
                             checkType,
@@ -486,21 +486,21 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         var axMap = GlobalUI.MapControlPage.MapControl;
                         var graphics = axMap.Map as IGraphicsContainer;
                         graphics.DeleteAllElements();
-                        // This only works if the selected items are DataRowViews. Items of any
-                        // other type make the cast throw, the empty catch swallows the error, and
-                        // only the selected count below gets updated.
-                        var dataRows = page.CardGridControl.SelectedItems.Cast<System.Data.DataRowView>().Select(p=>p.Row.ItemArray).ToList();
+                        // The selected items are the card entity objects shown in the grid. Any
+                        // error is swallowed by the empty catch, and only the selected count below
+                        // gets updated.
+                        var dataRows = page.CardGridControl.SelectedItems.Cast<dynamic>().ToList();
                        
                         ISpatialReference spt = CoorCalculate.GetRefByWkid(4326, true);
                         RgbColorClass red = new RgbColorClass() { Red = 255 };
                       
                         foreach (var item in dataRows)
                         {
-                            // Coordinates are read from fixed column positions in ItemArray.
-                            // Positions 7 and 8 are used for the new stream-sediment card, and 4
-                            // and 5 for all other cards.
-                            double x = page.TableSelectionComboBox.SelectedIndex==4 ?Convert.ToDouble(item[7]) : Convert.ToDouble(item[4]);
-                            double y = page.TableSelectionComboBox.SelectedIndex == 4 ? Convert.ToDouble(item[8]) : Convert.ToDouble(item[5]);
+                            // Coordinates are read from the entity properties. Longitude and
+                            // Latitude are used for the new stream-sediment card, and Abscissa
+                            // and Ordinate for all other cards.
+                            double x = page.TableSelectionComboBox.SelectedIndex==4 ?Convert.ToDouble(item.Longitude) : Convert.ToDouble(item.Abscissa);
+                            double y = page.TableSelectionComboBox.SelectedIndex == 4 ? Convert.ToDouble(item.Latitude) : Convert.ToDouble(item.Ordinate);
                             IPoint point = new PointClass();
                             point.PutCoords(x, y);
                             point.SpatialReference = spt;
@@ -920,7 +920,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                     page.CardGridControl.SelectedItem = null;
                     page.CardGridControl.SelectedItems.Clear();
                     var beginDate = page.beginDate.SelectedDate;
-                    var endDate = page.endDate.SelectedDate;
+                    var endDate = page.endDate.SelectedDate?.Date.AddDays(1);
                     List<string> checkedsampleIdList = page.QualityInspectionLevelComboBox.SelectedIndex == 0
                         ? check2Geochewildsamp.GetAll().Select(p => p.sample_id).ToList()
                         : check3Geochewildsamp.GetAll().Select(p => p.sample_id).ToList();
@@ -933,8 +933,8 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         switch (NowCardType)
                         {
                             case CardType.cardRegionGeoWaSed:
-                                // The date window includes the begin date and excludes the end
-                                // date. The same rule applies to every card type below.
+                                // The date window includes the begin date and the whole end
+                                // day. The same rule applies to every card type below.
                                 var query1 = cardRegionGeoWaSed.Get(
                                     p => DateTime.Compare(p.Samdete, (DateTime) beginDate) >= 0
                                          && DateTime.Compare(p.Samdete, (DateTime) endDate) < 0);
