@@ -488,7 +488,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
 
         /// <summary>
         /// Handles a source saved through the edit dialog. It copies the edited data onto the list
-        /// item, saves it, and then clears the default flag on every other source.
+        /// item, saves it, and, when it is the default, clears the default flag on every other source.
         /// </summary>
         private void RegisterDataSourceViewModel_UpdateEditSource(object sender, DataSourceModel e)
         {
@@ -502,9 +502,9 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             DbHelper.Update<SysDatasource>(dataSourceModel.DatasourceInfo);
 
             // Leaves out the edited source itself. If it was just made default, it keeps the flag
-            // while all others lose theirs. Other defaults are cleared even when the edited source
-            // is not the default.
-            List<DataSourceModel> temp = DataSourceModels.Where(p => p.DatasourceInfo.Id != dataSourceModel.DatasourceInfo.Id && p.DatasourceInfo.Isdefault == 1).ToList();
+            // while all others lose theirs. Other defaults are cleared only when the edited source
+            // is the default.
+            List<DataSourceModel> temp = DataSourceModels.Where(p => dataSourceModel.DatasourceInfo.Isdefault == 1 && p.DatasourceInfo.Id != dataSourceModel.DatasourceInfo.Id && p.DatasourceInfo.Isdefault == 1).ToList();
             temp.ForEach(p =>
             {
                 p.DatasourceInfo.Isdefault = 0;

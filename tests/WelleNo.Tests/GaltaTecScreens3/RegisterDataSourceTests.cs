@@ -54,5 +54,29 @@ namespace WelleNo.Tests.GaltaTecScreens3
                 Assert.Equal(new[] { "Local SQLite" }, stored.Where(p => p.Isdefault == 1).Select(p => p.Datasourcename));
             }
         }
+
+        /// <summary>
+        /// Editing a source that is not the default leaves the default source as it is.
+        /// </summary>
+        [Fact]
+        public void EditingANonDefaultSourceKeepsTheDefault()
+        {
+            using (var host = new GaltaTecHost())
+            {
+                DbHelper.Insert(Source("Field Postgres", "PostgreSql", 0, 1));
+                var office = Source("Office MariaDB", "MySql", 1, 0);
+                DbHelper.Insert(office);
+
+                var vm = new RegisterDataSourceViewModel();
+                BusinessDb.WaitFor(() => vm.DataSourceModels.Count == 2);
+
+                // What AddDataSource's save raises after an edit.
+                office.Remarks = "edited";
+                typeof(RegisterDataSourceViewModel).GetMethod("RegisterDataSourceViewModel_UpdateEditSource", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(vm, new object[] { null, (DataSourceModel)office });
+                var stored = DataSourceService.GetInfoAsync().Result;
+                Assert.Equal(new[] { "Field Postgres" }, stored.Where(p => p.Isdefault == 1).Select(p => p.Datasourcename));
+            }
+        }
     }
 }
