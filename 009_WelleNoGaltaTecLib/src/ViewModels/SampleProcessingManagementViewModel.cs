@@ -110,13 +110,13 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
 
         public DelegateCommand InStorageCommand => new DelegateCommand(() =>
         {
-            // Settings come from the last project record, which is dereferenced without a null
-            // check.
+            // Settings come from the last project record; with no record the sheet name is left
+            // empty.
             var projectInfo = AppHost.Current.PluginProvider.Get<IProjectManagement>().GetAll().LastOrDefault();
 
             CheckGeocheprocesses.ForEach(p =>
             {
-                p.quadrangle_name = projectInfo.Workarea_name;
+                p.quadrangle_name = projectInfo?.Workarea_name;
                 p.acceptor = SystemLoader.CurrentUser.Realname;
                 p.Process_date = DateTime.Now;
                 p.processor = User;
@@ -142,10 +142,10 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
         {
             WaitHelper.StartWaiting();
             var projectInfo = AppHost.Current.PluginProvider.Get<IProjectManagement>().GetAll().LastOrDefault();
-            // With no project folder the window closes without writing anything and without
-            // calling CloseWaiting.
+            // With no project folder the window closes without writing anything.
             if(projectInfo?.Folder is null)
             {
+                WaitHelper.CloseWaiting();
                 w.Close();
                 return;
             }
@@ -164,11 +164,20 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             // in its name.
             var saveFullFileName = Path.Combine(projectInfo.Folder, "样品加工/样品加工_" + DateTime.Now.ToString("yyyyMMdd") + "（未填写）.docx");
 
-            await documentBuilder
-                .FillData(mode)
-                .SetTemplate(templateFile)
-                .Build()
-                .WriteAsync(saveFullFileName);
+            try
+            {
+                await documentBuilder
+                    .FillData(mode)
+                    .SetTemplate(templateFile)
+                    .Build()
+                    .WriteAsync(saveFullFileName);
+            }
+            catch (Exception ex)
+            {
+                WaitHelper.CloseWaiting();
+                MessageService.ShowError(ex.Message);
+                return;
+            }
 
             WaitHelper.CloseWaiting();
             w.Close();

@@ -40,6 +40,33 @@ namespace WelleNo.Tests.GaltaTec
                 }
             }
         }
+
+        /// <summary>
+        /// With no project yet, storing still marks the samples processed and records them.
+        /// </summary>
+        [Fact]
+        public void StoringWithoutAProjectStillStores()
+        {
+            using (var host = new GaltaTecHost())
+            {
+                var samples = host.Get<IService<SampleAll>>();
+                samples.Add(new[] { new SampleAll { id = 1, sample_id = "S1", ynprocess = "0" } });
+                SystemLoader.CurrentUser = new SysUserinfo { Realname = "Ann" };
+                try
+                {
+                    var vm = new SampleProcessingManagementViewModel(host.Get<ISampleProcessing>(), samples, host.Get<IUserManagement>(), null) { NumberOfPreprocessedSamples = 1 };
+                    vm.ReportGeneratorCommand.Execute(null);
+                    vm.InStorageCommand.Execute(null);
+
+                    Assert.Equal("2", samples.GetAll().Single().ynprocess);
+                    Assert.Equal("S1", host.Get<ISampleProcessing>().GetAll().Single().SampleId);
+                }
+                finally
+                {
+                    SystemLoader.CurrentUser = null;
+                }
+            }
+        }
 #pragma warning restore CS0618
     }
 }
