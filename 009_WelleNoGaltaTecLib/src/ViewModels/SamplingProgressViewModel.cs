@@ -63,7 +63,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                     }
                     else
                     {
-                        DisplayByStatus();
+                        DisplayByStatus1();
 
                     }
                 }
@@ -135,7 +135,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                     duplicateSampleIndependenceLayer = null;
                 }
                 // Calculate1 runs even when the layer was rejected or cleared. It then sees a null
-                // name and sets every total to zero.
+                // layer and sets every total to zero.
                 Calculate1();
             }
         }
@@ -733,9 +733,9 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             IQueryFilter queryFilter = new QueryFilterClass();
             queryFilter.WhereClause = Cyzt +
                 $" ='{EnumExtensions.GetDescription(TaskAllocationViewModel.collectStatus.End)}'";
-            // This mode tests the selected name rather than the layer, so both branches are zero
-            // exactly when no independent layer is named.
-            if (SelectedDuplicateSampleIndependenceName==null)
+            // This mode tests the independent layer itself, so both branches are zero exactly
+            // when no usable independent layer is chosen.
+            if (duplicateSampleIndependenceLayer==null)
             {
                 TotalSample = 0;
                 OriginalSampledCount = 0;
@@ -753,7 +753,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 OriginalSampledRatio = TotalSample == 0 ? "0%" : (OriginalSampledCount * 100 / TotalSample).ToString("00.00") + "%";
 
             }
-            if (SelectedDuplicateSampleIndependenceName == null)
+            if (duplicateSampleIndependenceLayer == null)
             {
                 TotalDuplicate = 0;
                 DuplicateSampledCount = 0;
@@ -776,10 +776,9 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             // Total is not increased by TotalDuplicate, because those points already sit inside
             // TotalSample.
             Total = TotalSample;
-            // TotalSampledCount still adds the collected duplicates. For example, 80 collected
-            // points of which 10 are duplicates gives 90 over Total, and the ratio can exceed
-            // 100%.
-            TotalSampledCount = OriginalSampledCount + DuplicateSampledCount;
+            // TotalSampledCount is OriginalSampledCount, which already includes the collected
+            // duplicates.
+            TotalSampledCount = OriginalSampledCount;
             TotalSampledRatio = Total == 0 ? "0%" : (TotalSampledCount * 100 / Total).ToString("00.00") + "%";
             //分组统计
             mapControl.Map.ClearSelection();
@@ -900,6 +899,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             mapControl.Map.ClearSelection();
             IFeatureSelection duplicateSelection = duplicateSampleIndependenceLayer as IFeatureSelection;
             IQueryFilter queryFilter = new QueryFilterClass();
+            var sampleCount = 0;
             foreach (GroupSampleModel model in GroupList)
             {
                 if (model.IsChecked)
@@ -908,11 +908,13 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                     queryFilter.WhereClause = Zb + $" = '{groupID}' and " + Cyzt + $" = '{EnumExtensions.GetDescription(TaskAllocationViewModel.collectStatus.End)}'";
                     if (duplicateSelection != null)
                     {
-                        // Each checked team replaces the layer's selection, so the count is that
-                        // team's own collected points.
-                        duplicateSelection.SelectFeatures(queryFilter, esriSelectionResultEnum.esriSelectionResultNew, false);
+                        // Each checked team adds to the layer's selection, and the count is the
+                        // growth since the previous checked team.
+                        duplicateSelection.SelectFeatures(queryFilter, esriSelectionResultEnum.esriSelectionResultAdd, false);
                     }
-                    model.SampleCount = duplicateSelection?.SelectionSet?.Count ?? 0;
+                    var totalCount = duplicateSelection?.SelectionSet?.Count ?? 0;
+                    model.SampleCount = totalCount - sampleCount;
+                    sampleCount = totalCount;
                 }
             }
             mapControl.ActiveView.PartialRefresh(esriViewDrawPhase.esriViewAll, null, mapControl.ActiveView.Extent);
