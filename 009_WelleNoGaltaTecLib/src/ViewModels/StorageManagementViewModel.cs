@@ -478,8 +478,17 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 if (MessageService.ShowQueryMessage(Localization.GetString("SaveMessageString")) ==
                 MessageBoxResult.Yes)
                 {
-                    Document.SetTemplate(selectedFile.Content)
-                    .FillData(PreviewData).Build().WriteAsync(selectedFile.Content);
+                    if (selectedFile.Content.Contains("\\3GPSVerification\\"))
+                    {
+                        GpsDocument.SetTemplate(selectedFile.Content).FillData(PreviewData.ToList<CheckGPS>().FirstOrDefault())
+                            .Build()
+                            .WriteAsync(selectedFile.Content).Wait();
+                    }
+                    else
+                    {
+                        Document.SetTemplate(selectedFile.Content)
+                        .FillData(PreviewData).Build().WriteAsync(selectedFile.Content).Wait();
+                    }
                 }
                 ifChange = false;
             }
@@ -794,8 +803,8 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                     foreach (var file in checkedFileModels)
                     {
                         var ps = GpsDocument.SetTemplate(file.Content).Build().ReadAsync().Result;
-                        // The same file is read twice. Once as typed GPS rows, which are the rows
-                        // that get saved, and once as plain tables, whose last table holds the
+                        // The same file is read twice. Once as typed GPS rows, whose table is
+                        // converted and saved, and once as plain tables, whose last table holds the
                         // coordinate settings in row 0.
                         var dtL = Document.SetTemplate(file.Content).Build().ReadAsync().Result;
 
@@ -828,7 +837,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
 
                         var now = DateTime.Now;
                         var giinfo = Project.GetAll().Last();
-                        foreach (var p in ps)
+                        foreach (var p in dt.ToList<CheckGPS>())
                         {
                             // GPS rows are matched by device, not by sample id. A second row for
                             // the same device follows the add-or-overwrite rule like any other
@@ -869,9 +878,10 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                     MessageService.ShowMessage(Localization.GetString("StorageSuccessString"));
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
                 WaitHelper.CloseWaiting();
+                MessageService.ShowError(Localization.GetString("StorageFailString") + ":\n" + e.Message);
             }
         }
 
