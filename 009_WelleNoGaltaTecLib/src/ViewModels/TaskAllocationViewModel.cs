@@ -194,12 +194,14 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         {
                             autoCloseWindow = false;
                             samplingSeparatelyChecked = temp;
+                            IndependentRepeatCheckBoxBoxIsChecked = !temp;
                             // Saves first, with the flag held at its old value so the export uses
                             // the previous mode; only after the save completes on the UI thread is
                             // the new value applied and raised.
                             SaveCommand.ExecuteAsync(page.TaskDataGrid).ContinueWith(r =>
                                             {
                                                 samplingSeparatelyChecked = value;
+                                                IndependentRepeatCheckBoxBoxIsChecked = !value;
                                                 autoCloseWindow = true;
                                                 RaisePropertiesChanged(nameof(SamplingSeparatelyChecked));
 
@@ -408,8 +410,10 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                AppHost.Current.Logger?.Debug(e);
+                MessageService.ShowError(e.Message);
             }
             // isLoad is static, so only one allocation window can exist per process; it is reset
             // in Dispose.
@@ -1407,7 +1411,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         // Integer percentage of points whose status is not "Unassigned", truncated
                         // toward zero; e.g. 37 of 120 total gives 3700 / 120 = 30. Throws
                         // DivideByZeroException when the layer has no features, which the outer
-                        // catch swallows after the workbook is already saved.
+                        // catch reports after the workbook is already saved.
                         str.Append((temp_ - temp_d) * 100 / (temp_));
                         str.AppendLine("%");
                         if (System.Globalization.CultureInfo.CurrentCulture.Name.Contains("zh"))
@@ -1444,6 +1448,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                     {
                         WaitHelper.CloseWaiting();
                         AppHost.Current.Logger?.Debug(e);
+                        MessageService.ShowError(e.Message);
                     }
                 });
             }
@@ -1955,8 +1960,11 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 LoadingDistributionSymbol = selector.pSymbol;
                 ObjectCopyClass objectCopy = new ObjectCopyClass();
                 var pm = objectCopy.Copy(selector.pSymbol) as IMultiLayerMarkerSymbol;
-                objectCopy.Copy(pm.get_Layer(0));
-                objectCopy.Copy(pm.get_Layer(1));
+                if (pm != null)
+                {
+                    objectCopy.Copy(pm.get_Layer(0));
+                    objectCopy.Copy(pm.get_Layer(1));
+                }
                 Marshal.ReleaseComObject(objectCopy);
                 LoadingDistributionBox.Image = selector.previewImage;
             }
