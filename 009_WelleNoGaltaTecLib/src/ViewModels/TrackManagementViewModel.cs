@@ -403,8 +403,8 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             {
                 return new DelegateCommand(async () =>
                 {
-                    // The preview writes to a fixed temporary document that is deleted first, so a
-                    // preview still open in Word can make the delete throw.
+                    // The preview writes to a fixed temporary document that is deleted first; when a
+                    // preview still open in Word blocks the delete, the error is shown instead.
                     string dir = PathHelper.GetCurrentRootPath() + @"gpxtemp\";
                     if (!Directory.Exists(dir))
                     {
@@ -413,7 +413,15 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                     string tempFile = dir + @"tempword.docx";
                     if (File.Exists(tempFile))
                     {
-                        File.Delete(tempFile);
+                        try
+                        {
+                            File.Delete(tempFile);
+                        }
+                        catch (IOException ex)
+                        {
+                            MessageService.ShowError(ex.Message);
+                            return;
+                        }
                     }
                     if (await GpxToWord(tempFile, false))
                     {
@@ -629,6 +637,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             }
             catch (Exception ex)
             {
+                MessageService.ShowError(ex.Message);
                 AppHost.Current.Logger?.Debug(ex);
                 return false;
             }
