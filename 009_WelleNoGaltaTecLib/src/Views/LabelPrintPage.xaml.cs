@@ -37,8 +37,12 @@ namespace WelleNo.GaltaTec.Lib.Views
                 }
             }
 
-            // Stays unselected if no installed family has exactly this name.
+            // Falls back to the first installed family if none has exactly this name.
             FontName.SelectedItem = "仿宋";
+            if (FontName.SelectedItem == null && FontName.Items.Count > 0)
+            {
+                FontName.SelectedIndex = 0;
+            }
 
             FontSize.ItemsSource = FontSizes.Sizes;
             FontSize.DisplayMemberPath = "Key";
