@@ -122,13 +122,13 @@ namespace WelleNo.GaltaTec.Lib.Views
                     AppHost.Current.Logger?.Debug(e);
                 }
 
-                // After three seconds the view is reset to the document extent. This runs on a
-                // thread-pool thread, and also after a failed open, when it does nothing.
+                // After three seconds the view is reset to the document extent. The wait runs on a
+                // thread-pool thread and the reset on the UI thread; after a failed open it does nothing.
                 Task.Run(() =>
                 {
                     Thread.Sleep(3000);
 
-                    BackToInitial_Click(BackToInitial, new RoutedEventArgs());
+                    Dispatcher.Invoke(new System.Action(() => BackToInitial_Click(BackToInitial, new RoutedEventArgs())));
                 });
             }
         }
