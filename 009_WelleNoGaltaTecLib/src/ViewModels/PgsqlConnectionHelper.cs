@@ -57,25 +57,24 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 {
                     if (value.StartsWith("HOST"))
                     {
-                        // Takes the text between the first and second '=', so a value that itself
-                        // contains '=' is cut short.
-                        Host = value.Split('=').GetValue(1).ToString();
+                        // Takes the text after the first '=', so a value may itself contain '='.
+                        Host = value.Split(new[] { '=' }, 2).GetValue(1).ToString();
                     }
                     else if (value.StartsWith("PORT"))
                     {
-                        Port = value.Split('=').GetValue(1).ToString();
+                        Port = value.Split(new[] { '=' }, 2).GetValue(1).ToString();
                     }
                     else if (value.StartsWith("DATABASE"))
                     {
-                        Database = value.Split('=').GetValue(1).ToString();
+                        Database = value.Split(new[] { '=' }, 2).GetValue(1).ToString();
                     }
                     else if (value.StartsWith("USER"))
                     {
-                        UserName = value.Split('=').GetValue(1).ToString();
+                        UserName = value.Split(new[] { '=' }, 2).GetValue(1).ToString();
                     }
                     else if (value.StartsWith("PASSWORD"))
                     {
-                        Password = value.Split('=').GetValue(1).ToString();
+                        Password = value.Split(new[] { '=' }, 2).GetValue(1).ToString();
                     }
                 }
             }
