@@ -74,7 +74,7 @@ namespace WelleNo.Plugin
                     {
                         return null;
                     }
-                    if (interfaceDes.ImplementationInstance != null)
+                    if (interfaceDes.ImplementationInstance != null && type.IsAssignableFrom(interfaceDes.ImplementationInstance.GetType()))
                     {
                         return interfaceDes.ImplementationInstance;
                     }
@@ -100,7 +100,7 @@ namespace WelleNo.Plugin
                 }
                 else
                 {
-                    return this.Gets(type).FirstOrDefault();
+                    return this.Gets(type).FirstOrDefault(p => p != null && type.IsAssignableFrom(p.GetType()));
                 }
             }
             else
@@ -121,7 +121,7 @@ namespace WelleNo.Plugin
 
                     foreach (PluginDescriptor des in interfaceDes)
                     {
-                        if (des.ImplementationInstance != null)
+                        if (des.ImplementationInstance != null && genericTypeArgumentsType.IsAssignableFrom(des.ImplementationInstance.GetType()))
                         {
                             list.Add(des.ImplementationInstance);
                             continue;
