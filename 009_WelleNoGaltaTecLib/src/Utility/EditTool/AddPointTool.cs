@@ -65,14 +65,13 @@ namespace WelleNo.GaltaTec.Lib.Utility.EditTool
             IPoint point = MapControl.ActiveView.ScreenDisplay.DisplayTransformation.ToMapPoint(x, y);
             // The new point is one edit operation, so undo removes it again.
             IWorkspaceEdit pWorkspaceEdit = engineEditor.EditWorkspace as IWorkspaceEdit;
-            pWorkspaceEdit.StartEditOperation();
+            engineEditor.StartOperation();
             IFeature feature = lyr.FeatureClass.CreateFeature();
             feature.Shape = point;
             SetValueByAlias(feature, xField, point.X);
             SetValueByAlias(feature, yField, point.Y);
             feature.Store();
             engineEditor.StopOperation("AddPointTool");
-            pWorkspaceEdit.StopEditOperation();
 
             MapControl.Map.ClearSelection();
             MapControl.Map.SelectFeature(lyr, feature);
