@@ -1510,14 +1510,13 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                                 page.CardGridControl.SelectedItem = null;
                                 page.CardGridControl.SelectedItems.Clear();
                                 DateTime? beginDateSelectedDate = page.beginDate.SelectedDate;
-                                DateTime? endDateSelectedDate = page.endDate.SelectedDate;
+                                DateTime? endDateSelectedDate = page.endDate.SelectedDate?.Date.AddDays(1);
                                 switch (NowCardType)
                                 {
                                     case CardType.cardRegionGeoWaSed:
                                         var c1 = page.CardGridControl.ItemsSource as IEnumerable<CardRegionGeoWaSed>;
-                                        // The range includes the begin date and excludes the end
-                                        // date. A card dated exactly on the end date's timestamp
-                                        // is left out.
+                                        // The range includes the begin date and the whole end
+                                        // day.
                                         var data1 = c1.Where(p => DateTime.Compare(p.Samdete, (DateTime)beginDateSelectedDate) >= 0 &&
                                             DateTime.Compare(p.Samdete, (DateTime)endDateSelectedDate) < 0).ToList();
                                         // The target count is the percentage of the cards dated in
@@ -1836,7 +1835,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                     page.CardGridControl.SelectedItem = null;
                     page.CardGridControl.SelectedItems.Clear();
                     DateTime? beginDateSelectedDate = page.beginDate.SelectedDate;
-                    DateTime? endDateSelectedDate = page.endDate.SelectedDate;
+                    DateTime? endDateSelectedDate = page.endDate.SelectedDate?.Date.AddDays(1);
                     // The checked-sample list comes from the stored level 2 or level 3 checklist
                     // records, chosen by the level combo box rather than by NowCheckType. Each
                     // card is marked as checked by matching its sample id against this list.
