@@ -258,7 +258,7 @@ namespace WelleNo.GaltaTec.Lib.DbModels
                 // The order is left, bottom, right, top, which is min-x, min-y, max-x, max-y, not
                 // the order the fields are declared in. For example, Left=100, Bottom=20,
                 // Right=120, Top=40 gives "(100,20,120,40)".
-                return string.Format("({0},{1},{2},{3})", Left, Bottom, Right, Top);
+                return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0},{1},{2},{3})", Left, Bottom, Right, Top);
             }
         }
 
