@@ -214,7 +214,7 @@ namespace WelleNo.Plugin
         public object GetService(Type serviceType) => this.Get(serviceType);
     }
 
-    public static class IPluginProviderExtension1
+    public static class IPluginProviderExtension
     {
         /// <summary>
         /// 获取类型的实例，未注册时创建一个新实例

@@ -32,7 +32,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             // list.
             if (file != null && File.Exists(file))
             {
-                IReadOnlyList<DataTable> dataTables = await IPluginProviderExtension1.Get<IDocumentBuilder<DataTable>>(AppHost.Current.PluginProvider)
+                IReadOnlyList<DataTable> dataTables = await IPluginProviderExtension.Get<IDocumentBuilder<DataTable>>(AppHost.Current.PluginProvider)
                     .SetTemplate(file).Build().ReadAsync();
 
                 ExcceldataTable = dataTables;

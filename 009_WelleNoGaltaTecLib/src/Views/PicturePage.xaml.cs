@@ -41,7 +41,7 @@ namespace WelleNo.GaltaTec.Lib.Views
             }
             catch (System.Exception)
             {
-                MessageService.ShowError(IPluginProviderExtension1.Get<ILocalization>(AppHost.Current.PluginProvider).GetString("ThePhotoDoesntExistString"));
+                MessageService.ShowError(IPluginProviderExtension.Get<ILocalization>(AppHost.Current.PluginProvider).GetString("ThePhotoDoesntExistString"));
                 this.Close();
                 return false;
             }
