@@ -753,7 +753,7 @@ namespace WelleNo.Arcgis.Controls.ViewModel
                 SpatialRef = OriRef;
                 //建立一个名为"Transfer_four_parameter"的投影坐标系
                 pPRJ = new ProjectedCoordinateSystemClass();
-                pPRJED = pPRJ as IProjectedCoordinateSystemEdit as IProjectedCoordinateSystemEdit;
+                pPRJED = pPRJ as IProjectedCoordinateSystemEdit;
                 //设置坐标系的投影
                 pColProjection = new ProjectionClass();
                 pColProjection = pSpatialRefFact2.CreateProjection((int)esriSRProjectionType
@@ -846,7 +846,7 @@ namespace WelleNo.Arcgis.Controls.ViewModel
                 //建立一个名为"Transfer_seven_parameter"的投影坐标系
                 IProjectedCoordinateSystem pPRJ = new ProjectedCoordinateSystemClass();
                 IProjectedCoordinateSystemEdit pPRJed =
-                    pPRJ as IProjectedCoordinateSystemEdit as IProjectedCoordinateSystemEdit;
+                    pPRJ as IProjectedCoordinateSystemEdit;
                 //设置坐标系的投影
                 IProjection pColProjection = new ProjectionClass();
                 pColProjection = ((IProjectedCoordinateSystem)TargetRef).Projection;
