@@ -375,11 +375,11 @@ namespace WelleNo.Arcgis.Controls.View
                     readrow = readrow - 500;
                 }
                 PropertyTableModel.GetAttributesTable(featureClass, dataTable, readrow, 500);
-                (_currentGrid as GridControl).ItemsSource = dataTable;
+                _currentGrid.ItemsSource = dataTable;
 
                 if (rm.Value != null)
                 {
-                    LogHelper.Info(((IGPMessages)rm.Value).ToString());
+                    LogHelper.Info(rm.Value.ToString());
                 }
             }
             else

@@ -332,7 +332,7 @@ namespace WelleNo.Arcgis.Controls.View
             textElement.Text = content;
             textElement.Symbol = pTextsymbol3;
             IElement pElement = textElement as IElement;
-            pElement.Geometry = env as IEnvelope;
+            pElement.Geometry = env;
             pGraphicsCon.AddElement(pElement, 0);
 
             pActive.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);

@@ -198,8 +198,8 @@ namespace WelleNo.Arcgis.Controls.ViewModel
                                 //注意 jpg、tif和shp、mdb的打开方式不一样
                                 //比如在mdb中打开shp
                                 IFeatureLayer pLayer = null;
-                                IEnumDataset pIEnumDataset1 = (IEnumDataset)pIFWS
-                                    .OpenFeatureDataset((string)pIDataset.Name)
+                                IEnumDataset pIEnumDataset1 = pIFWS
+                                    .OpenFeatureDataset(pIDataset.Name)
                                     .Subsets;
                                 pIEnumDataset1.Reset();
                                 IDataset pIDataset1;
@@ -237,7 +237,7 @@ namespace WelleNo.Arcgis.Controls.ViewModel
                                     IFeatureWorkspace pIFWS = (IFeatureWorkspace)pIWorkspace;
                                     IFeatureLayer pLayer = new FeatureLayerClass();
                                     pLayer.FeatureClass =
-                                        pIFWS.OpenFeatureClass((string)pIDataset.Name); //注意 jpg、tif和shp、mdb的打开方式不一样
+                                        pIFWS.OpenFeatureClass(pIDataset.Name); //注意 jpg、tif和shp、mdb的打开方式不一样
                                     pLayer.Name = pLayer.FeatureClass.AliasName;
                                     var outPath = SavePath + "\\" + pLayer.Name + "-" + TargetCoosys + ".shp";
                                     outPaths.Add(outPath);
@@ -493,7 +493,7 @@ namespace WelleNo.Arcgis.Controls.ViewModel
                     //注意 jpg、tif和shp、mdb的打开方式不一样
                     //比如在mdb中打开shp
                     IFeatureLayer pLayer;
-                    IEnumDataset pIEnumDataset1 = (IEnumDataset)pIFWS.OpenFeatureDataset((string)pIDataset.Name)
+                    IEnumDataset pIEnumDataset1 = pIFWS.OpenFeatureDataset(pIDataset.Name)
                         .Subsets;
                     pIEnumDataset1.Reset();
                     IDataset pIDataset1;
@@ -521,7 +521,7 @@ namespace WelleNo.Arcgis.Controls.ViewModel
                         IFeatureLayer pLayer = new FeatureLayerClass();
                         //注意 jpg、tif和shp、mdb的打开方式不一样
                         pLayer.FeatureClass = pIFWS
-                            .OpenFeatureClass((string)pIDataset.Name); //注意 jpg、tif和shp、mdb的打开方式不一样
+                            .OpenFeatureClass(pIDataset.Name); //注意 jpg、tif和shp、mdb的打开方式不一样
                         pLayer.Name = pLayer.FeatureClass.AliasName;
                         mapControl.AddLayer(pLayer);
                         mapControl.ActiveView.Refresh();

@@ -393,7 +393,7 @@ namespace WelleNo.Arcgis.Controls.ViewModel
 
         internal IScaleText ReadScaleTextAttribute(IScaleText scaleText, ScaleTextViewModel viewModel)
         {
-            ITextSymbol _TextSymbol = scaleText.Symbol as ITextSymbol;
+            ITextSymbol _TextSymbol = scaleText.Symbol;
             viewModel.IsAbsolute = ((model.SelectedItem.Item as IScaleText).Style == esriScaleTextStyleEnum.esriScaleTextAbsolute) ? true : false;
             (model.SelectedItem.Item as IScaleText).MapUnits = (model.SelectedItem.Item as IScaleText).MapUnits == 0 ? mapunits : (model.SelectedItem.Item as IScaleText).MapUnits;
             (model.SelectedItem.Item as IScaleText).PageUnits = (model.SelectedItem.Item as IScaleText).PageUnits == 0 ? layoutUnits : (model.SelectedItem.Item as IScaleText).PageUnits;

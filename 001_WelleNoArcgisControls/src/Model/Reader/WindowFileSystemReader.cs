@@ -158,7 +158,7 @@ namespace WelleNo.Arcgis.Controls.Model.Reader
             /// <summary>
             /// Flags passed to IImageList.GetIcon when copying an icon out of the list.
             /// </summary>
-            private static readonly int flagListImage = (int)(0x00000020 | 0x00000001);
+            private static readonly int flagListImage = 0x00000020 | 0x00000001;
             /// <summary>
             /// The caller owns the returned handle and must call DestroyIcon on it after disposing
             /// the Icon.
