@@ -99,11 +99,11 @@ namespace WelleNo.Arcgis.Controls.View {
                     // only the first one is split on.
                     var name = j + "_" + localLayer.Name;
                     j++;
-                    var flag = true;
+                    var isListed = true;
                     switch (localLayer) {
                         case IFeatureLayer featureLayer: {
                             if (featureLayer.FeatureClass.FeatureType == esriFeatureType.esriFTCoverageAnnotation) {
-                                flag = false;
+                                isListed = false;
                                 // Coverage annotation layers are skipped, so the counter is
                                 // stepped back. This keeps every prefix equal to that layer's
                                 // position in the layers list. For example, with layers A,
@@ -130,7 +130,7 @@ namespace WelleNo.Arcgis.Controls.View {
                         }
                     }
 
-                    if (flag) {
+                    if (isListed) {
                         allLayers.Add(name);
                         LayerList.Items.Add(name);
                         LegendLayerList.Items.Add(name);
@@ -213,17 +213,17 @@ namespace WelleNo.Arcgis.Controls.View {
                     PatchWidth = Convert.ToDouble(PatchWidth.Text)
                 };
                 if (lineAndPolygonLayers.Contains(j.ToString())) {
-                    var num = Convert.ToInt16(lineAndPolyonSymbolTab.Rows[0][j.ToString()]);
-                    var num2 = Convert.ToInt16(lineAndPolyonSymbolTab.Rows[1][j.ToString()]);
+                    var linePatchIndex = Convert.ToInt16(lineAndPolyonSymbolTab.Rows[0][j.ToString()]);
+                    var fillPatchIndex = Convert.ToInt16(lineAndPolyonSymbolTab.Rows[1][j.ToString()]);
                     pLegendClassFormat.LinePatch = (ILinePatch)modelLine.AxSymbologyControl
-                        .GetStyleClass(modelLine.AxSymbologyControl.StyleClass).GetItem(num).Item;
+                        .GetStyleClass(modelLine.AxSymbologyControl.StyleClass).GetItem(linePatchIndex).Item;
                     pLegendClassFormat.AreaPatch = (IAreaPatch)modelPolygon.AxSymbologyControl
-                        .GetStyleClass(modelPolygon.AxSymbologyControl.StyleClass).GetItem(num2).Item;
+                        .GetStyleClass(modelPolygon.AxSymbologyControl.StyleClass).GetItem(fillPatchIndex).Item;
                     // The two style indices are written into the heading and description text as
                     // "line_fill", for example "3_7". InitialLegend parses this text to restore
                     // each layer's patch choices when the dialog reopens.
-                    item.HeadingSymbol.Text = num + "_" + num2;
-                    pLegendClassFormat.DescriptionSymbol.Text = num + "_" + num2;
+                    item.HeadingSymbol.Text = linePatchIndex + "_" + fillPatchIndex;
+                    pLegendClassFormat.DescriptionSymbol.Text = linePatchIndex + "_" + fillPatchIndex;
                 }
 
                 item.LegendClassFormat = pLegendClassFormat;
@@ -376,19 +376,19 @@ namespace WelleNo.Arcgis.Controls.View {
                         // Any other description text fails to parse and falls back to index 0 for
                         // both patches.
                         try {
-                            var num = Convert.ToInt16(
+                            var linePatchIndex = Convert.ToInt16(
                                 pLegendClassFormat.DescriptionSymbol.Text.Substring(0,
                                     pLegendClassFormat.DescriptionSymbol.Text
                                         .IndexOf("_"))); 
-                            var num2 = Convert.ToInt16(
+                            var fillPatchIndex = Convert.ToInt16(
                                 pLegendClassFormat.DescriptionSymbol.Text.Substring(
                                     pLegendClassFormat.DescriptionSymbol.Text.IndexOf("_") + 1));
-                            lineAndPolyonSymbolTab.Rows[0][allLayerName] = num;
-                            lineAndPolyonSymbolTab.Rows[1][allLayerName] = num2;
+                            lineAndPolyonSymbolTab.Rows[0][allLayerName] = linePatchIndex;
+                            lineAndPolyonSymbolTab.Rows[1][allLayerName] = fillPatchIndex;
                             modelLine.AxSymbologyControl
-                                .GetStyleClass(modelLine.AxSymbologyControl.StyleClass).SelectItem(num);
+                                .GetStyleClass(modelLine.AxSymbologyControl.StyleClass).SelectItem(linePatchIndex);
                             modelPolygon.AxSymbologyControl
-                                .GetStyleClass(modelPolygon.AxSymbologyControl.StyleClass).SelectItem(num2);
+                                .GetStyleClass(modelPolygon.AxSymbologyControl.StyleClass).SelectItem(fillPatchIndex);
                         } catch {
                             lineAndPolyonSymbolTab.Rows[0][allLayerName] = 0;
                             lineAndPolyonSymbolTab.Rows[1][allLayerName] = 0;
@@ -454,10 +454,10 @@ namespace WelleNo.Arcgis.Controls.View {
             }
 
             var name = LineAndPolygonLayerList.SelectedItem.ToString();
-            var num = Convert.ToInt16(lineAndPolyonSymbolTab.Rows[0][name]);
-            var num2 = Convert.ToInt16(lineAndPolyonSymbolTab.Rows[1][name]);
-            modelLine.AxSymbologyControl.GetStyleClass(modelLine.AxSymbologyControl.StyleClass).SelectItem(num);
-            modelPolygon.AxSymbologyControl.GetStyleClass(modelPolygon.AxSymbologyControl.StyleClass).SelectItem(num2);
+            var linePatchIndex = Convert.ToInt16(lineAndPolyonSymbolTab.Rows[0][name]);
+            var fillPatchIndex = Convert.ToInt16(lineAndPolyonSymbolTab.Rows[1][name]);
+            modelLine.AxSymbologyControl.GetStyleClass(modelLine.AxSymbologyControl.StyleClass).SelectItem(linePatchIndex);
+            modelPolygon.AxSymbologyControl.GetStyleClass(modelPolygon.AxSymbologyControl.StyleClass).SelectItem(fillPatchIndex);
         }
 
         private void ModelBorder_OnItemSelected(object sender, ISymbologyControlEvents_OnItemSelectedEvent e) {
@@ -644,18 +644,18 @@ namespace WelleNo.Arcgis.Controls.View {
             }
 
             foreach (var selectedItem in LegendLayerList.SelectedItems) {
-                var num = LegendLayerList.Items.IndexOf(selectedItem);
+                var index = LegendLayerList.Items.IndexOf(selectedItem);
                 tempLegendLayerList.Insert(0, selectedItem);
-                legendLayerPosition.Insert(0, num);
+                legendLayerPosition.Insert(0, index);
                 tempLegendLayerList2.Add(selectedItem);
-                legendLayerPosition2.Add(num);
+                legendLayerPosition2.Add(index);
                 // An item at either end disables only the moves toward that end. Other selected
                 // items can still move.
-                if (num == 0) {
+                if (index == 0) {
                     MoveTop.IsEnabled = false;
                     MoveUp.IsEnabled = false;
                 }
-                else if (num == LegendLayerList.Items.Count - 1) {
+                else if (index == LegendLayerList.Items.Count - 1) {
                     MoveDown.IsEnabled = false;
                     MoveBottom.IsEnabled = false;
                 }
@@ -756,8 +756,8 @@ namespace WelleNo.Arcgis.Controls.View {
             foreach (var j in Enumerable.Range(0, tempLegendLayerList.Count).OrderBy(k => legendLayerPosition[k])) {
                 LegendLayerList.Items.Remove(tempLegendLayerList[j]);
                 // Each item moves one place up from its snapshot index, stopping at 0.
-                var num = legendLayerPosition[j] - 1 >= 0 ? legendLayerPosition[j] - 1 : 0;
-                LegendLayerList.Items.Insert(num, tempLegendLayerList[j]);
+                var newIndex = legendLayerPosition[j] - 1 >= 0 ? legendLayerPosition[j] - 1 : 0;
+                LegendLayerList.Items.Insert(newIndex, tempLegendLayerList[j]);
             }
 
             foreach (var legendLayer in tempLegendLayerList) {
@@ -775,10 +775,10 @@ namespace WelleNo.Arcgis.Controls.View {
                 LegendLayerList.Items.Remove(tempLegendLayerList[j]);
                 // Each item moves one place down from its snapshot index. If that runs past the
                 // end after removal, it goes to the end.
-                var num = legendLayerPosition[j] + 1 < LegendLayerList.Items.Count
+                var newIndex = legendLayerPosition[j] + 1 < LegendLayerList.Items.Count
                     ? legendLayerPosition[j] + 1
                     : LegendLayerList.Items.Count;
-                LegendLayerList.Items.Insert(num, tempLegendLayerList[j]);
+                LegendLayerList.Items.Insert(newIndex, tempLegendLayerList[j]);
             }
 
             foreach (var legendLayer in tempLegendLayerList) {
@@ -796,13 +796,13 @@ namespace WelleNo.Arcgis.Controls.View {
                 // Every item is shifted to the last index, handled from the top down so the
                 // selection keeps its order at the bottom. Any exception leaves the list as it
                 // stands, and the selection is rebuilt by changeState.
-                var num = LegendLayerList.Items.Count;
+                var count = LegendLayerList.Items.Count;
                 foreach (var j in Enumerable.Range(0, tempLegendLayerList.Count).OrderBy(k => legendLayerPosition[k])) {
                     LegendLayerList.Items.Remove(tempLegendLayerList[j]);
-                    var num2 = legendLayerPosition[j] + num < LegendLayerList.Items.Count
-                        ? legendLayerPosition[j] + num
+                    var newIndex = legendLayerPosition[j] + count < LegendLayerList.Items.Count
+                        ? legendLayerPosition[j] + count
                         : LegendLayerList.Items.Count;
-                    LegendLayerList.Items.Insert(num2, tempLegendLayerList[j]);
+                    LegendLayerList.Items.Insert(newIndex, tempLegendLayerList[j]);
                 }
 
                 foreach (var legendLayer in tempLegendLayerList) {
