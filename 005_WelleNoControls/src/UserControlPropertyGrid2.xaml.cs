@@ -180,7 +180,7 @@ namespace WelleNo.Controls
         {
             get
             {
-                return (object)this.GetValue(ValueProperty);
+                return this.GetValue(ValueProperty);
             }
             set
             {
@@ -194,7 +194,7 @@ namespace WelleNo.Controls
         {
             get
             {
-                return (object)this.GetValue(SourceProperty);
+                return this.GetValue(SourceProperty);
             }
             set
             {

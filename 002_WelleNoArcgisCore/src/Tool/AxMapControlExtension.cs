@@ -547,7 +547,7 @@ namespace WelleNo.Arcgis.Core.Tool
                     // by half a band. For x = 114, floor((114+1.5-102)/3) = 4, so the code is
                     // 4547.
                     int zone = (Convert.ToInt16(Math.Floor((xmean + 1.5 - 102) / 3)) + 4543);
-                    IProjectedCoordinateSystem projectedCoordinateSystem = SpatialReferenceFactory.CreateProjectedCoordinateSystem(zone) as IProjectedCoordinateSystem;
+                    IProjectedCoordinateSystem projectedCoordinateSystem = SpatialReferenceFactory.CreateProjectedCoordinateSystem(zone);
                     // The control's reference is changed only for this measurement and put back
                     // just after. An exception between the two lines leaves the projected
                     // reference in place.

@@ -50,7 +50,7 @@ namespace WelleNo.Arcgis.Core.Utility
             }
             IPolygon pUnionPolygon = new PolygonClass();
             (pUnionPolygon as ITopologicalOperator).ConstructUnion(pGeometryBag as IEnumGeometry);
-            return pUnionPolygon as IPolygon;
+            return pUnionPolygon;
         }
 
         /// <summary>

@@ -131,13 +131,13 @@ namespace WelleNo.Arcgis.Core.Utility
             rotationMatrix[2, 4] = -y0;
             rotationMatrix[2, 5] = x0;
 
-            positionAndPara[0, 0] = (double)(sevenPara.DX);
-            positionAndPara[1, 0] = (double)(sevenPara.DY);
-            positionAndPara[2, 0] = (double)(sevenPara.DZ);
-            positionAndPara[3, 0] = (double)(sevenPara.M);
-            positionAndPara[4, 0] = (double)(sevenPara.Rx);
-            positionAndPara[5, 0] = (double)(sevenPara.Ry);
-            positionAndPara[6, 0] = (double)(sevenPara.Rz);
+            positionAndPara[0, 0] = sevenPara.DX;
+            positionAndPara[1, 0] = sevenPara.DY;
+            positionAndPara[2, 0] = sevenPara.DZ;
+            positionAndPara[3, 0] = sevenPara.M;
+            positionAndPara[4, 0] = sevenPara.Rx;
+            positionAndPara[5, 0] = sevenPara.Ry;
+            positionAndPara[6, 0] = sevenPara.Rz;
 
 
             // Linearized form: X' = X + DX + M·X − Ry·Z + Rz·Y, and likewise for Y and Z. M is the
@@ -149,9 +149,9 @@ namespace WelleNo.Arcgis.Core.Utility
             return new PointModel()
             {
                 PointName = point3D.PointName,
-                X = (double)(calculateMatrix[0, 0]),
-                Y = (double)(calculateMatrix[1, 0]),
-                H = (double)(calculateMatrix[2, 0])
+                X = calculateMatrix[0, 0],
+                Y = calculateMatrix[1, 0],
+                H = calculateMatrix[2, 0]
             };
         }
     }
