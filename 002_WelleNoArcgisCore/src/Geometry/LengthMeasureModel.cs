@@ -197,7 +197,7 @@ namespace WelleNo.Arcgis.Core.Geometry
                 pDisplayFeedback = null;
                 measureDistance = 0;
                 DistanceSegment = 0;
-                ((IGraphicsContainer)(m_hookHelper.ActiveView as IGraphicsContainer)).DeleteAllElements();
+                (m_hookHelper.ActiveView as IGraphicsContainer).DeleteAllElements();
                 m_hookHelper.ActiveView.Refresh();
                 m_hookHelper.ActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, m_hookHelper.ActiveView.Extent);
             }
