@@ -66,9 +66,9 @@ namespace WelleNo.Controls
                     // whatever it held before.
                     try
                     {
-                        // Holds the previous Value (an instance, despite the name); its type is
-                        // compared below to decide whether queued data sources still apply.
-                        var oldValueType = (s as UserControlPropertyGrid2).Value;
+                        // Holds the previous Value; its type is compared below to decide whether
+                        // queued data sources still apply.
+                        var oldValue = (s as UserControlPropertyGrid2).Value;
                         //设置value
                         (s as UserControlPropertyGrid2).Value =
                         e.NewValue is System.Type t ?
@@ -85,7 +85,7 @@ namespace WelleNo.Controls
                         }
                         else
                         {
-                            if (oldValueType?.GetType() != (s as UserControlPropertyGrid2).Value.GetType()) //类型改变，清空Lazy缓存
+                            if (oldValue?.GetType() != (s as UserControlPropertyGrid2).Value.GetType()) //类型改变，清空Lazy缓存
                             {
                                 (s as UserControlPropertyGrid2).changeDataSourceLazyDic.Clear();
                             }
