@@ -94,7 +94,7 @@ namespace WelleNo.Business
                         await Task.Delay(startupPageOption.CloseDelay);
                         StartupPageGenericWarpper<TWindow>.Window?.Dispatcher.Invoke(() =>
                         {
-                            (StartupPageGenericWarpper<TWindow>.Window as Window)?.Close();
+                            StartupPageGenericWarpper<TWindow>.Window?.Close();
                             StartupPageGenericWarpper<TWindow>.Window = null;
                         });
                         System.Windows.Application.Current.Dispatcher.Invoke(() => System.Windows.Application.Current.MainWindow?.Activate());

@@ -87,11 +87,11 @@ namespace WelleNo.Business.View
                 var speechValue = Value - lastValue;
                 lastValue = (long)Value;
                 if (speechValue / 1024 < 1)
-                    SpeechTextblock.Text = Math.Round((double)speechValue, 2) + " byte/s";
+                    SpeechTextblock.Text = Math.Round(speechValue, 2) + " byte/s";
                 else if (speechValue / 1024 / 1024 < 1)
-                    SpeechTextblock.Text = Math.Round((double)speechValue / 1024, 2) + " k/s";
+                    SpeechTextblock.Text = Math.Round(speechValue / 1024, 2) + " k/s";
                 else
-                    SpeechTextblock.Text = Math.Round((double)speechValue / 1024 / 1024, 2) + " m/s";
+                    SpeechTextblock.Text = Math.Round(speechValue / 1024 / 1024, 2) + " m/s";
             }
         }
     }
