@@ -21,10 +21,10 @@ namespace WelleNo.Business.Service
             // The query runs on a thread-pool thread so the UI thread is not blocked.
             return await Task.Run(() =>
             {
-                var sqlBackroot = new SysDatasource();
-                var oql = OQL.From(sqlBackroot)
+                var datasource = new SysDatasource();
+                var oql = OQL.From(datasource)
                     .Select()
-                    .OrderBy(sqlBackroot.Sortvalue, "DESC")
+                    .OrderBy(datasource.Sortvalue, "DESC")
                     .END;
                 var result = DbHelper.QueryList<SysDatasource>(oql);
                 return result;

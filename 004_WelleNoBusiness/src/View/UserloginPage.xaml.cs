@@ -35,13 +35,13 @@ namespace WelleNo.Business.View
             {
                 // A null image gives a plain white background. Otherwise the image fills RootGrid
                 // with UniformToFill, which keeps the aspect ratio and crops any overflow.
-                var findStoryboard = (s as UserloginPage)?.RootGrid;
-                if (findStoryboard != null)
+                var rootGrid = (s as UserloginPage)?.RootGrid;
+                if (rootGrid != null)
                 {
                     if (e.NewValue == null)
-                        findStoryboard.Background = new SolidColorBrush(Colors.White);
+                        rootGrid.Background = new SolidColorBrush(Colors.White);
                     else
-                        findStoryboard.Background = new ImageBrush(e.NewValue as ImageSource)
+                        rootGrid.Background = new ImageBrush(e.NewValue as ImageSource)
                         {
                             Stretch = Stretch.UniformToFill
                         };
