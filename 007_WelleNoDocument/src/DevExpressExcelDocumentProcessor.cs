@@ -1102,14 +1102,14 @@ namespace WelleNo.Document
 
         private void SetCellStyle(DevExpress.Spreadsheet.Cell cell, Type typeInfo, object sender)
         {
-            var cellBorder = typeInfo?.GetCustomAttributes()?.ToArray() ?? Array.Empty<Attribute>();
-            SetCellStyleInternal(cell, cellBorder, sender);
+            var attributes = typeInfo?.GetCustomAttributes()?.ToArray() ?? Array.Empty<Attribute>();
+            SetCellStyleInternal(cell, attributes, sender);
         }
 
         private void SetCellStyle(DevExpress.Spreadsheet.Cell cell, PropertyInfo propertyInfo, object sender)
         {
-            var cellBorder = propertyInfo?.GetCustomAttributes()?.ToArray() ?? Array.Empty<Attribute>();
-            SetCellStyleInternal(cell, cellBorder, sender);
+            var attributes = propertyInfo?.GetCustomAttributes()?.ToArray() ?? Array.Empty<Attribute>();
+            SetCellStyleInternal(cell, attributes, sender);
         }
 
         /// <summary>
@@ -1241,10 +1241,10 @@ namespace WelleNo.Document
         private void SetAutoGeneritorOrderColumn(DevExpress.Spreadsheet.Worksheet sheet, Type type)
         {
             string title;
-            var excelTotalSummaryAttribute = type?.GetCustomAttribute<AutoGeneritorOrderColumnAttribute>();
-            if (excelTotalSummaryAttribute != null)
+            var orderColumnAttribute = type?.GetCustomAttribute<AutoGeneritorOrderColumnAttribute>();
+            if (orderColumnAttribute != null)
             {
-                title = excelTotalSummaryAttribute.ColumnName;
+                title = orderColumnAttribute.ColumnName;
             }
             else if (!GetSettingFromOptions("ExcelAutoGeneritorOrderColumn", out title))
             {
@@ -1275,18 +1275,18 @@ namespace WelleNo.Document
 
         private void SetFreezeView(DevExpress.Spreadsheet.Worksheet sheet, Type type = null)
         {
-            var frameworkView = type?.GetCustomAttribute<ExcelFreezeViewAttribute>();
-            if (frameworkView != null)
+            var freezeView = type?.GetCustomAttribute<ExcelFreezeViewAttribute>();
+            if (freezeView != null)
             {
                 // -1 or lower means leave that direction unfrozen. A type attribute replaces both
                 // options entirely.
-                if (frameworkView.Columns > -1)
+                if (freezeView.Columns > -1)
                 {
-                    sheet.FreezeColumns(frameworkView.Columns);
+                    sheet.FreezeColumns(freezeView.Columns);
                 }
-                if (frameworkView.Rows > -1)
+                if (freezeView.Rows > -1)
                 {
-                    sheet.FreezeRows(frameworkView.Rows);
+                    sheet.FreezeRows(freezeView.Rows);
                 }
 
                 return;
