@@ -643,14 +643,14 @@ internal class DevExpressWordDocumentProcessor<T> : DocumentProcessorBase<T>
             if (img.Size.Width >= img.Size.Height)
             {
                 var scaleX = img.Size.Height / img.Size.Width;
-                var width = size.MaxWidth * scaleX;
-                var height = size.MaxWidth;
-                if (width > size.MaxHeight)
+                var height = size.MaxWidth * scaleX;
+                var width = size.MaxWidth;
+                if (height > size.MaxHeight)
                 {
-                    width = size.MaxHeight;
-                    height = width / scaleX;
+                    height = size.MaxHeight;
+                    width = height / scaleX;
                 }
-                img.Size = new SizeF(height, width);
+                img.Size = new SizeF(width, height);
             }
             else
             {
