@@ -364,7 +364,7 @@ namespace WelleNo.Plugin
             }
             // A temporary PluginProvider is built over the current collection to read ISetting, so
             // ISetting must already be registered before this call.
-            var configRoot = ((IPluginProvider)new PluginProvider(builder.Plugins)).Get<ISetting>();
+            var configRoot = new PluginProvider(builder.Plugins).Get<ISetting>();
             ElkLoggerOption.Ip = configRoot.Get("ELK:LogstashTcpIp");
             // The address is checked before the port is read. A missing address throws, while the
             // port value comes straight from configuration.

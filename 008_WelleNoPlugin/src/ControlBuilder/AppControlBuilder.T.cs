@@ -33,7 +33,7 @@ namespace WelleNo.Plugin.ControlBuilder
         }
 
         public AppControlBuilder(RequestControlDelegate<T> requestControly)
-          : this((RequestControlTypeDelegate)null, (RequestControlDelegate<T>)requestControly)
+          : this((RequestControlTypeDelegate)null, requestControly)
         {
         }
 
@@ -43,7 +43,7 @@ namespace WelleNo.Plugin.ControlBuilder
         }
 
         public AppControlBuilder(RequestControlTypeDelegate requestControlType, RequestControlDelegate<T> requestControly)
-          : this(requestControlType, (RequestControlDelegate<T>)requestControly, (SetControlPropertyDelegate<T>)null)
+          : this(requestControlType, requestControly, (SetControlPropertyDelegate<T>)null)
         {
         }
 

@@ -43,7 +43,7 @@ namespace WelleNo.Plugin.ControlBuilder
         public object CreateControl()
         {
             RequestControlDelegate requestControl = this.requestControl;
-            return requestControl != null ? requestControl() : (object)null;
+            return requestControl != null ? requestControl() : null;
         }
 
         /// <summary>
