@@ -243,8 +243,7 @@ internal class Configuration2 : Configuration
                 // so no control instance has to be built.
                 if (controlBuilder.GetType().IsGenericType)
                 {
-                    var type2 = controlBuilder.GetType().GetGenericArguments().First();
-                    type = type2;
+                    type = controlBuilder.GetType().GetGenericArguments().First();
                     controlTypeCache[controlBuilder.CanCreateControlType] = type;
                 }
                 else
