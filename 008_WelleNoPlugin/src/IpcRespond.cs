@@ -22,7 +22,7 @@ namespace WelleNo.Plugin
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public bool IsSuccessStatusCode()
         {
-            return Status == -1 || Status == 1 || Status == 2;
+            return Status == IpcStatus.Break || Status == IpcStatus.Success || Status == IpcStatus.Exception;
         }
 
 

@@ -131,7 +131,7 @@ namespace WelleNo.Plugin.Control
         {
             double height = ((TextBlock)sender).ActualHeight > iconEllipse.ActualHeight ? ((TextBlock)sender).ActualHeight : iconEllipse.ActualHeight;
             height += 80;
-            Height = height > MaxHeight ? 600 : height;
+            Height = height > MaxHeight ? MaxHeight : height;
            
         }
 

@@ -25,7 +25,7 @@ namespace WelleNo.Plugin.Ipc.Pipe
             {
                 Tag = logType,
                 Data = msg?.ToString(),
-                Status = 0
+                Status = (int)IpcResponseStatus.Logger
             };
             var ms = respond.ToMemoryStream();
             // Write failures are swallowed, so a broken pipe never turns a log call into an error.
