@@ -872,7 +872,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
 										default:
 											break;
 									}
-									((IEnumerable<string>)mergeFiles).ForEach(p => File.Delete(p));
+									mergeFiles.ForEach(p => File.Delete(p));
 									break;
 								case 1:
 									var crse = dt.ToList<CheckGeochegrse>();
@@ -976,14 +976,14 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
 									// parts are then deleted.
 									var mergeFiles81 = await BuildMergeWordFilesAsync<CheckGPS>(templateFile81, dt);
 									MergeWordFileAndLaunch(mergeFiles81, templateFileName81);
-									((IEnumerable<string>)mergeFiles81).ForEach(p => File.Delete(p));
+									mergeFiles81.ForEach(p => File.Delete(p));
 									break;
 								case 9:
 									string templateFile91 = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "templates\\" + (localization.CurrentLanguageName.Contains("zh") ? "采样变更说明表" : "en\\Sample location alternative") + ".docx");
 									string templateFileName91 = Path.GetFileNameWithoutExtension(templateFile91);
 									var mergeFiles91 = await BuildMergeWordFilesAsync<DiscripAdddiscard>(templateFile91, dt);
 									MergeWordFileAndLaunch(mergeFiles91, templateFileName91);
-									((IEnumerable<string>)mergeFiles91).ForEach(p => File.Delete(p));
+									mergeFiles91.ForEach(p => File.Delete(p));
 									break;
 									#endregion
 							}

@@ -416,7 +416,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             {
                 if (item != null)
                 {
-                    var layer = item as IFeatureLayer;
+                    var layer = item;
                     if (layer != null)
                     {
                         // Only point layers from the map are offered at start-up; shapefiles added

@@ -257,7 +257,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             // This sets ScaleText on the caller's text element as a side effect. Only its symbol
             // is passed on to the label engine.
             text.ScaleText = true;
-            pLableEngine.Symbol = (ITextSymbol)text.Symbol;
+            pLableEngine.Symbol = text.Symbol;
             pLableEngine.BasicOverposterLayerProperties = pBasicOverposterLayerProperties as IBasicOverposterLayerProperties;
             pLabelProps.Add((IAnnotateLayerProperties)pLableEngine);
             pGeoLayer.DisplayAnnotation = true;

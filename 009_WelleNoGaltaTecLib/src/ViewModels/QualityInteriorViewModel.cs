@@ -2086,7 +2086,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 List<GpxModel> onlyPoints = ListGpxModel.FindAll(p => p.IfSample == true);
                 List<GpxModel> linsAndTrackPoint = ListGpxModel.FindAll(p => p.IfSample == false);
                 ISpatialReference spatialReference = CoorTransformUtility.GetSpatialReferenceByWkid(4326);
-                IFeatureLayer onlyPointsFault = DocumentUtility.CreateShpByList(onlyPoints, "Sample", spatialReference, esriGeometryType.esriGeometryPoint, true) as IFeatureLayer;
+                IFeatureLayer onlyPointsFault = DocumentUtility.CreateShpByList(onlyPoints, "Sample", spatialReference, esriGeometryType.esriGeometryPoint, true);
 
                 IFeatureLayer sampleLayer = setSymbol(onlyPointsFault, new CharacterMarkerSymbolClass()
                 {
@@ -2154,7 +2154,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             // Labels come from the Sid field of the generated shapefile.
             layerEngineLayerProperties.Expression = "[Sid]";
             text.ScaleText = true;
-            layerEngineLayerProperties.Symbol = (ITextSymbol)text.Symbol;
+            layerEngineLayerProperties.Symbol = text.Symbol;
             layerEngineLayerProperties.BasicOverposterLayerProperties = (IBasicOverposterLayerProperties)basicOverposterLayerProperties;
             annotationPropertiesCollection.Add(layerEngineLayerProperties as IAnnotateLayerProperties);
             //开启图层标注显示

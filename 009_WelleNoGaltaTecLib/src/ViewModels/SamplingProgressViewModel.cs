@@ -582,7 +582,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             {
                 if (layer != null)
                 {
-                    IFeatureLayer flayer = layer as IFeatureLayer;
+                    IFeatureLayer flayer = layer;
                     if (flayer != null)
                     {
                         if (flayer.FeatureClass?.ShapeType == esriGeometryType.esriGeometryPoint)

@@ -37,7 +37,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
         {
             //判断是否是组件MapControl
 
-            AxMapControl axMapControl = ((MapControlPage)AppHost.Current.PluginProvider.Get<MapControlPage>()).MapControl;
+            AxMapControl axMapControl = AppHost.Current.PluginProvider.Get<MapControlPage>().MapControl;
 
             // Reference comparison: only events raised by the page's own map control update the
             // texts; any other sender, or a null or non-AxMapControl sender, clears both.
@@ -47,7 +47,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 // e.g. 12.3456789 becomes "12.345679".
                 CoosysInfo = " X=" + e.mapX.ToString("F6") + "，Y=" + e.mapY.ToString("F6");
                 // Scale is rounded to a whole number, e.g. 25000.4 shows as "Scale=1:25000".
-                ScaleInfo = "Scale=1:" + Math.Round(((AxMapControl)axMapControl).MapScale, 0).ToString();
+                ScaleInfo = "Scale=1:" + Math.Round(axMapControl.MapScale, 0).ToString();
             }
             else
             {

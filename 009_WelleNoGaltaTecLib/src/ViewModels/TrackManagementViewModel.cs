@@ -176,7 +176,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             characterMarkerSymbol.Size = 15;
             characterMarkerSymbol.CharacterIndex = 35;
             samplingPointSymbol = characterMarkerSymbol as ISymbol;
-            SamplingPointBox.Image = SymbolHelper.GetImageFromSymbol(samplingPointSymbol, (int)SamplingPointBox.Width, (int)SamplingPointBox.Height);
+            SamplingPointBox.Image = SymbolHelper.GetImageFromSymbol(samplingPointSymbol, SamplingPointBox.Width, SamplingPointBox.Height);
             SamplingPointBox.SizeMode = PictureBoxSizeMode.CenterImage;
 
             ISimpleMarkerSymbol pMarkerSymbol = new SimpleMarkerSymbolClass();
@@ -184,13 +184,13 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             pMarkerSymbol.Size = 4;
             pMarkerSymbol.Style = esriSimpleMarkerStyle.esriSMSCircle;
             trackPointSymbol = pMarkerSymbol as ISymbol;
-            TrackPointBox.Image = SymbolHelper.GetImageFromSymbol(trackPointSymbol, (int)TrackPointBox.Width, (int)TrackPointBox.Height);
+            TrackPointBox.Image = SymbolHelper.GetImageFromSymbol(trackPointSymbol, TrackPointBox.Width, TrackPointBox.Height);
             TrackPointBox.SizeMode = PictureBoxSizeMode.CenterImage;
             ICartographicLineSymbol polylineSymbol = new CartographicLineSymbolClass();
             polylineSymbol.Color = new RgbColorClass() { Red = 255, Green = 97, Blue = 0 };
             polylineSymbol.Width = 4;
             trackLineSymbol = polylineSymbol as ISymbol;
-            TrackLineBox.Image = SymbolHelper.GetImageFromSymbol(trackLineSymbol, (int)TrackLineBox.Width, (int)TrackLineBox.Height);
+            TrackLineBox.Image = SymbolHelper.GetImageFromSymbol(trackLineSymbol, TrackLineBox.Width, TrackLineBox.Height);
             TrackLineBox.SizeMode = PictureBoxSizeMode.CenterImage;
             // The preview text defaults to 8 point bold, and the WPF TextBlock is set to the same
             // values so both previews match from the start.
