@@ -1339,7 +1339,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             {
                 try
                 {
-                    if ((int)NowCheckType == 0)
+                    if (NowCheckType == CheckType.Check2)
                     {
                         if (Check2LndoorgcTable == null)
                         {
@@ -1399,7 +1399,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                     // && binds tighter than ||, so this reads as "(level 2 and its table is empty)
                     // or (level 3 and its table is empty)". A null table here throws, and the
                     // catch below reports it as a storage failure.
-                    if ((int)NowCheckType == 0 && Check2LndoorgcTable.Count == 0 || NowCheckType == CheckType.Check3 && Check3LndoorgcTable.Count == 0)
+                    if (NowCheckType == CheckType.Check2 && Check2LndoorgcTable.Count == 0 || NowCheckType == CheckType.Check3 && Check3LndoorgcTable.Count == 0)
                     {
                         MessageService.ShowMessage(localization.GetString("PleaseSelectDataAndGenerateChecklistBeforeEnteringTheDatabaseString"));
                         return;
@@ -1415,7 +1415,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         return;
                     }
                     WaitHelper.StartWaiting();
-                    if ((int)NowCheckType == 0)
+                    if (NowCheckType == CheckType.Check2)
                     {
                         // The loop runs over a ToList copy, so removing rows from the observable
                         // table inside it does not disturb the iteration.
