@@ -66,7 +66,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                     // The ordinary sample kinds key the first sheet on column 7 instead.
                     try
                     {
-                        ExcceldataTable[0].PrimaryKey = new[] { ExcceldataTable[0].Columns[7] };
+                        ExcceldataTable[0].PrimaryKey = new[] { ExcceldataTable[0].Columns[SAMPLE_ID_EXECL_INDEX] };
                     }
                     catch (Exception ex)
                     {
