@@ -229,15 +229,15 @@ namespace WelleNo.GaltaTec.Lib.Utility
                         PointClass ppMax = new PointClass();
                         PointClass pMax = new PointClass();
                         pmin.PutCoords(lon, lat);
-                        pmin.SpatialReference = (ISpatialReference)WGS1984;
+                        pmin.SpatialReference = WGS1984;
                         pmax.PutCoords(lon2, lat);
-                        pmax.SpatialReference = (ISpatialReference)WGS1984;
+                        pmax.SpatialReference = WGS1984;
                         ppMin.PutCoords(lon, lat);
-                        ppMin.SpatialReference = (ISpatialReference)WGS1984;
+                        ppMin.SpatialReference = WGS1984;
                         ppMax.PutCoords(lon2, lat);
-                        ppMax.SpatialReference = (ISpatialReference)WGS1984;
+                        ppMax.SpatialReference = WGS1984;
                         pMax.PutCoords(lon2, lat2);
-                        pMax.SpatialReference = (ISpatialReference)WGS1984;
+                        pMax.SpatialReference = WGS1984;
 
                         //Project to current coordinate system.
                         ppMin.Project(cs);
@@ -263,8 +263,8 @@ namespace WelleNo.GaltaTec.Lib.Utility
                     // after the scale because scaling moves that corner.
                     double x_scale = (Math.Abs(lon2 - lon)) / (r.Extent.Height);
                     double y_scale = (Math.Abs(lat2 - lat)) / (r.Extent.Width);
-                    r.ReScale((double)x_scale, (double)y_scale);
-                    r.Shift((double)(lon - r.Extent.XMin), (double)(lat - r.Extent.YMax));
+                    r.ReScale(x_scale, y_scale);
+                    r.Shift(lon - r.Extent.XMin, lat - r.Extent.YMax);
                     r.Name = file2;
                     return r;
                 }

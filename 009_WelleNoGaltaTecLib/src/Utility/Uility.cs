@@ -483,7 +483,7 @@ namespace WelleNo.GaltaTec.Lib.Utility
         {
 
             ObjectCopy objectCopy = new ObjectCopyClass();
-            object objectDest = (object)objectCopy.Copy((object)obj);
+            object objectDest = objectCopy.Copy((object)obj);
             System.Runtime.InteropServices.Marshal.ReleaseComObject(objectCopy);
             // Only the ObjectCopy helper is released; the copied object is returned for the caller
             // to use.
