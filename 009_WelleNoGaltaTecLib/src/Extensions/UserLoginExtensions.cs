@@ -21,7 +21,7 @@ namespace WelleNo.GaltaTec.Lib.Extensions
             (plugins.FirstOrDefault(p => p.ImplementationInstance is IAppHostBuilder).ImplementationInstance as IAppHostBuilder)
               .ConfigHost(HostRunStatus.AppStarted, (s, p) =>
               {
-                  var items = (AppHost.Current.FindControl<RibbonControl>() as RibbonControl).PageHeaderItems;
+                  var items = AppHost.Current.FindControl<RibbonControl>().PageHeaderItems;
                   var staticBar = new BarStaticItem()
                   {
                       Content = SystemLoader.CurrentUser.Realname,
