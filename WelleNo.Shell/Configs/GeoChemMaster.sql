@@ -3,7 +3,7 @@
 -- parses sqlite_master.sql line by line. Column names, order, types and lengths follow the entity classes
 -- (getProperty<T> types, setProperty lengths); keys are caller-assigned strings (GUIDs), never identities.
 
--- ===== 006_WelleNoDbModels: system tables (users, organisations, roles, privileges, logs, data sources) =====
+-- ===== WelleNo.DbModels: system tables (users, organisations, roles, privileges, logs, data sources) =====
 
 -- SysUserinfo (SysUserinfo.cs)
 CREATE TABLE "sys_userinfo" (
@@ -185,7 +185,7 @@ CREATE TABLE "systemconfig" (
 );
 
 
--- ===== 001_WelleNoArcgisControls: map bookmarks =====
+-- ===== WelleNo.Arcgis.Controls: map bookmarks =====
 
 -- PrjBookmark (Model/PrjBookmark.cs)
 CREATE TABLE "prj_bookmark" (
@@ -201,7 +201,7 @@ CREATE TABLE "prj_bookmark" (
   "createtime" DATETIME
 );
 
--- ===== 009_WelleNoGaltaTecLib: field-sampling tables (from 009's DbModels/*.cs) =====
+-- ===== WelleNo.GaltaTec.Lib: field-sampling tables (from 009's DbModels/*.cs) =====
 -- data_transfer_summary, data_transfer_result and team_item (Schema "dbo") belong to the remote
 -- SQL Server; they stand here too so that a local copy holds every entity's table.
 

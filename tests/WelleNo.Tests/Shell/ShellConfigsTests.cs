@@ -154,7 +154,7 @@ namespace WelleNo.Tests.Shell
                 .Select(m => m.Groups.Cast<Group>().Skip(1).First(g => g.Success).Value);
 
         private static IEnumerable<string> PartSources(string extension) =>
-            Directory.GetDirectories(Root, "0*").SelectMany(folder => Directory.GetFiles(folder, "*" + extension, SearchOption.AllDirectories))
+            Directory.GetDirectories(Root, "WelleNo.*").SelectMany(folder => Directory.GetFiles(folder, "*" + extension, SearchOption.AllDirectories))
                 .Where(f => !f.Contains(Path.DirectorySeparatorChar + "obj" + Path.DirectorySeparatorChar)).Select(File.ReadAllText);
 
         /// <summary>
