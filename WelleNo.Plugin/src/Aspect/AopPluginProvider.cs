@@ -112,7 +112,7 @@ namespace WelleNo.Plugin.Aspect
                             }
                         }
                     }
-                    values.AddRange(Gets(typeParam));
+                    values.AddRange(Gets(typeParam).Where(p => p != null && typeParam.IsAssignableFrom(p.GetType())));
                 }
                 else
                     values = Gets(typeParam)?.ToList();
