@@ -12,10 +12,14 @@ namespace WelleNo.Arcgis.Controls.View
     public partial class NorthArrowSelector : IDisposable
     {
         /// <summary>
-        /// Stays -1 unless a NorthArrows0..NorthArrowsN element is found on the layout. Otherwise
-        /// it holds the style index of the first match.
+        /// Stays -1 unless an element named "NorthArrows" plus a loaded item's ID minus one is found
+        /// on the layout. Otherwise it holds the style index of the first match.
         /// </summary>
         public int initialId = -1;
+        /// <summary>
+        /// True when a north arrow is on the layout at open but matches no item of the loaded style.
+        /// </summary>
+        public bool unmatchedArrow;
         internal NorthArrowSelectorViewModel ViewModel { get; }
         private readonly AxPageLayoutControl pLayoutControl;
         public NorthArrowSelector(AxPageLayoutControl axPageLayout)
@@ -41,6 +45,13 @@ namespace WelleNo.Arcgis.Controls.View
                         initialId = i;
                         break;
                     }
+                }
+                if (initialId == -1)
+                {
+                    IGraphicsContainer container = pLayoutControl.PageLayout as IGraphicsContainer;
+                    container.Reset();
+                    for (IElement element = container.Next(); element != null && !unmatchedArrow; element = container.Next())
+                        unmatchedArrow = element is IMapSurroundFrame && ((element as IElementProperties)?.Name?.StartsWith("NorthArrows") ?? false);
                 }
             }
             catch

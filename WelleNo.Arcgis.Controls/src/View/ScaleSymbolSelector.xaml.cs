@@ -18,8 +18,8 @@ namespace WelleNo.Arcgis.Controls.View
     public partial class ScaleSymbolSelector : IDisposable
     {
         /// <summary>
-        /// Stays -1 unless a ScaleBar0..ScaleBarN element is found on the layout. Otherwise it
-        /// holds the style index of the first match.
+        /// Stays -1 unless an element named "ScaleBar" plus a loaded item's ID minus one is found on
+        /// the layout. Otherwise it holds the style index of the first match.
         /// </summary>
         public int initialId = -1;
         internal ScaleSymbolSelectorViewModel ViewModel { get; }

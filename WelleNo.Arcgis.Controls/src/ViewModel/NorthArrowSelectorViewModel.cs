@@ -97,6 +97,12 @@ namespace WelleNo.Arcgis.Controls.ViewModel
             //模拟取消事件
             CancelCmd = new DelegateCommand(() =>
             {
+                // An arrow that matched no loaded item at open is left on the layout as it is.
+                if (window.initialId == -1 && window.unmatchedArrow)
+                {
+                    window.Close();
+                    return;
+                }
                 // An initialId of -1 means nothing was selected when the dialog opened, so cancel
                 // clears the selection. AddNorthArrow then removes the arrow instead of placing
                 // one.
