@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using WelleNo.GaltaTec.Lib.Api;
 using WelleNo.GaltaTec.Lib.DbModels;
 using WelleNo.Plugin;
@@ -20,6 +21,14 @@ namespace WelleNo.Tests.Plugin
             groups.Add(group);
             throw new InvalidOperationException("save failed");
         }
+
+        [DbTransaction]
+        public virtual async Task SaveLater(SampleGroup group)
+        {
+            groups.Add(group);
+            await Task.Delay(50);
+            throw new InvalidOperationException("save failed");
+        }
     }
 
     [Collection("DbHelper.DbInfo")]
@@ -38,6 +47,22 @@ namespace WelleNo.Tests.Plugin
 
                 // The default database's helper has left the transaction: a plain write goes on.
                 Assert.True(groups.Add(new SampleGroup { GroupId = 8, GroupName = "H" }));
+            }
+        }
+
+        [Fact]
+        public async Task AFailedAsyncSaveIsRolledBack()
+        {
+            using (var host = new GaltaTecHost())
+            {
+                host.Provider.PluginDescriptors.AddTransient<FailingGroupSave>();
+                var groups = host.Get<IService<SampleGroup>>();
+
+                await Assert.ThrowsAsync<InvalidOperationException>(() => host.Get<FailingGroupSave>().SaveLater(new SampleGroup { GroupId = 7, GroupName = "G" }));
+                // The transaction ends in the task's continuation; until then its write is visible.
+                for (var i = 0; i < 50 && groups.GetAll().Count > 0; i++)
+                    await Task.Delay(100);
+                Assert.Empty(groups.GetAll());
             }
         }
     }

@@ -51,6 +51,13 @@ namespace WelleNo.Plugin.Aspect.Attributes
             if (invocation.ReturnValue is Task task&&!task.IsCompleted)
             {
                 task.ContinueWith(p => {
+                    // A faulted or cancelled task leaves nothing of its writes behind either.
+                    if (p.IsFaulted || p.IsCanceled)
+                    {
+                        defalutDb.Rollback();
+                        Log($"[AOP][{invocation.TargetType}.{invocation.MethodInvocationTarget.Name}]回滚数据库事务");
+                        return;
+                    }
                     defalutDb.Commit();
                     Log($"[AOP][{invocation.TargetType}.{invocation.MethodInvocationTarget.Name}]提交数据库事务");
                 });
