@@ -180,7 +180,7 @@ namespace WelleNo.Plugin.Aspect
             where TSource : class
             where TProxy : Interceptor
         {
-            return Of(typeof(TSource)) as TSource;
+            return Of(typeof(TSource), Array.Empty<object>(), typeof(TProxy)) as TSource;
         }
 
         /// <summary>

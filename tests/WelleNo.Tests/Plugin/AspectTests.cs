@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using WelleNo.Plugin;
+using WelleNo.Plugin.Aspect;
 using WelleNo.Plugin.Aspect.Attributes;
 using Xunit;
 
@@ -19,6 +20,12 @@ namespace WelleNo.Tests.Plugin
 
         [Diagnosis]
         public virtual int Add(int a, int b) => a + b;
+    }
+
+    /// <summary>No interceptor attributes: only an interceptor asked for by type proxies it.</summary>
+    public class AopPlainService
+    {
+        public virtual string Name() => "plain";
     }
 
     [Collection("WelleNo.Plugin")]
@@ -50,6 +57,15 @@ namespace WelleNo.Tests.Plugin
             {
                 builder.UseHostOptions(o => o.ReceivedLog -= received);
             }
+        }
+
+        [Fact]
+        public void OfWithAnInterceptorTypeProxiesAnUnmarkedClass()
+        {
+            var service = AopProxy.Of<AopPlainService, TryCatchAttribute>();
+
+            Assert.NotEqual(typeof(AopPlainService), service.GetType());
+            Assert.Equal("plain", service.Name());
         }
     }
 }
