@@ -85,7 +85,7 @@ namespace WelleNo.Business.Service
 
         }
         /// <summary>
-        /// Turns a filter string into a query: clauses joined by "and" (any case), each clause in
+        /// Turns a filter string into a query: clauses joined by the word "and" (any case), each clause in
         /// the form "x.Field IN ('a','b')".
         /// </summary>
         internal static async Task<IReadOnlyList<SysLoginfo>> StrConverterCmp(string filter)
@@ -106,7 +106,7 @@ namespace WelleNo.Business.Service
                     // Square brackets around field names are dropped so the name can be matched
                     // against entity properties.
                     filter = filter.Replace("[", "").Replace("]", "");
-                    var strNond = Regex.Split(filter, @"and", RegexOptions.IgnoreCase);
+                    var strNond = Regex.Split(filter, @"\band\b", RegexOptions.IgnoreCase);
                     cmp2= GetOQLCompare(log, cmp, strNond[0]);
                     for (int i = 1; i < strNond.Count(); i++)
                     {

@@ -41,7 +41,8 @@ namespace WelleNo.Tests.Business
                 page.NextPageEvent();
                 Assert.Equal("登录", page.TempInfos.Single().Loginfo.Operationtype);
 
-                page.FilterText = "[x].[Operationtype] IN ('登录','删除')";
+                // A value holding the letters "and" inside a word is no clause joiner.
+                page.FilterText = "[x].[Operationtype] IN ('登录','删除','Standby')";
                 page.GetFilterDataEvent();
                 BusinessDb.WaitFor(() => page.AllRecords == 2);
                 Assert.Equal(new[] { "删除", "登录" }, page.LogInfos.Select(l => l.Loginfo.Operationtype).OrderBy(t => t, StringComparer.Ordinal));
