@@ -28,9 +28,9 @@ namespace WelleNo.GaltaTec.Lib.Models
             get => value;
             set
             {
-                // Compares by reference for boxed objects: two equal boxed numbers count as
-                // changed.
-                if (this.value != value)
+                // Compares by value, as SetProperty does: two equal boxed numbers count as
+                // unchanged.
+                if (!Equals(this.value, value))
                 {
                     // The event fires before the field is updated, so handlers that read Value
                     // still see the old value.
