@@ -29,14 +29,14 @@ namespace WelleNo.Arcgis.Core.Tool
             {
                 return false;
             }
-            // The handler is detached on each check so that it is not attached twice when Execute
-            // runs the check and then attaches it again.
-            control.OnMouseDown -= Control_OnMouseDown;
             return true;
         }
 
         protected override bool OnExecute(AxPageLayoutControl control)
         {
+            // The handler is detached first so that it is not attached twice when the tool runs
+            // again on the same control; a check alone (as the UI repeats it) leaves it attached.
+            control.OnMouseDown -= Control_OnMouseDown;
             control.OnMouseDown += Control_OnMouseDown;
             this.control = control;
             return true;

@@ -2,6 +2,8 @@ using ESRI.ArcGIS.Carto;
 using ESRI.ArcGIS.Controls;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geometry;
+using System.Reflection;
+using System.Windows.Forms;
 using WelleNo.Arcgis.Core.Geometry;
 using WelleNo.Arcgis.Core.Tool;
 using Xunit;
@@ -70,6 +72,28 @@ namespace WelleNo.Tests.ArcgisCore
         /// A box zoom to a 10 km square in a 1000 × 500 px window shows it 20 km wide, fitted to the window
         /// about its centre: the scale the status bar shows is 1:75,591 at 96 dpi and a pixel is 20 m both ways.
         /// </summary>
+        [Fact]
+        public void DrawPoint_ClicksAddPoints_AfterTheUiChecksTheCommandAgain()
+        {
+            var control = new AxPageLayoutControl();
+            var tool = new DrawPointLayoutTool();
+            tool.Execute(control);
+            Assert.True(tool.CanExecute(control));
+            try
+            {
+                typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 100, 100, 0) });
+                var elements = (IGraphicsContainer)control.ActiveView;
+                elements.Reset();
+                Assert.IsType<MapFrame>(elements.Next());
+                Assert.IsType<MarkerElementClass>(elements.Next());
+            }
+            finally
+            {
+                tool.Cancel();
+            }
+        }
+
         [Fact]
         public void BoxZoom_FitsTheExtentToTheWindow_SoScaleAndPixelsAgree()
         {
