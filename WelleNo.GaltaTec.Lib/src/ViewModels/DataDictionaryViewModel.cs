@@ -1012,14 +1012,14 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
 
         /// <summary>
         /// Writes every staged change for both sides and then clears both maps, so a change that is
-        /// skipped is dropped, not retried. Rows with a blank Field are skipped for every action,
-        /// deletes included.
+        /// skipped is dropped, not retried. Rows with a blank Field are skipped for adds and
+        /// updates; their deletes are written.
         /// </summary>
         public void Savedata(object sender, System.ComponentModel.CancelEventArgs e)
         {
             foreach (var row in DataDictionarySurveyMethodsUpdatelist)
             {
-                if (!string.IsNullOrWhiteSpace(row.Value.Field))
+                if (!string.IsNullOrWhiteSpace(row.Value.Field) || row.Key.Contains("del"))
                 {
                     // A staged add or update is skipped when another row in the open grid has the
                     // same Field. A row staged while a different table was shown is checked
@@ -1042,7 +1042,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
 
             foreach (var row in DataDictionaryOtherUpdatelist)
             {
-                if (!string.IsNullOrWhiteSpace(row.Value.Field))
+                if (!string.IsNullOrWhiteSpace(row.Value.Field) || row.Key.Contains("del"))
                 {
                     if (row.Key.Contains("Add") && DataDictionaryOtherDataDictionaryTable.FirstOrDefault(p => p != row.Value && p.Field == row.Value.Field) == null)
                     {
