@@ -45,7 +45,7 @@ namespace WelleNo.GaltaTec.Lib.Extensions
                           if (e.Password != user.Password)
                           {
                               var temp = SecurityHelper.Md5Sum(e.Password);
-                              if (AppHost.Current.PluginProvider.Get<IUserManagement>().GetAll().Where(U => U.UserId != e.UserId).FirstOrDefault(u => u.Password == temp) != null)
+                              if (AppHost.Current.PluginProvider.Get<IUserManagement>().GetAll().Where(U => U.UserId != e.UserId).FirstOrDefault(u => u.UserName == e.UserName && u.Password == temp) != null)
                               {
                                   MessageService.ShowError(AppHost.Current.PluginProvider.Get<ILocalization>().GetString("PasswordCannotBeDuplicatedWithOthersString"));
                                   return false;
