@@ -63,8 +63,7 @@ namespace WelleNo.Arcgis.Controls.Model.Command
                     // this parent or create several levels at once.
                     var path = Path.Combine((storageItem.Source as DirectoryInfo)?.FullName ?? (storageItem.Source as DriveInfo).Name, textBox.Text);
                     // A name already used by either a folder or a file is rejected before
-                    // creating. Only UnauthorizedAccessException from CreateDirectory is caught,
-                    // so an invalid name or other IO error propagates.
+                    // creating. A name CreateDirectory refuses, or another IO error, is shown.
                     if (Directory.Exists(path))
                     {
                         MessageService.ShowError("文件夹已存在");
@@ -82,6 +81,10 @@ namespace WelleNo.Arcgis.Controls.Model.Command
                     catch (UnauthorizedAccessException)
                     {
                         MessageService.ShowError("因权限不足，无法在该此处创建文件夹");
+                    }
+                    catch (Exception ex) when (ex is IOException || ex is ArgumentException || ex is NotSupportedException)
+                    {
+                        MessageService.ShowError(ex.Message);
                     }
                 }
             }
