@@ -453,10 +453,10 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         q = q.Select().END;
                         return WelleNo.Utility.Db.DbHelper.QueryList<SysLoginfo>(q);
                     }
-                    // Square brackets are removed, and the text is split into clauses on "and" in
-                    // any letter case. All clauses are combined with AND.
+                    // Square brackets are removed, and the text is split into clauses on the word
+                    // "and" in any letter case. All clauses are combined with AND.
                     filter = filter.Replace("[", "").Replace("]", "");
-                    string[] filters = Regex.Split(filter, "and", RegexOptions.IgnoreCase);
+                    string[] filters = Regex.Split(filter, @"\band\b", RegexOptions.IgnoreCase);
                     finalFilter = GetOQLCompare(info, cmp, filters[0]);
                     for (int i = 1; i < filters.Length; i++)
                     {

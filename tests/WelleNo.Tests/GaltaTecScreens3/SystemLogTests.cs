@@ -53,8 +53,8 @@ namespace WelleNo.Tests.GaltaTecScreens3
                 Assert.Equal(1, vm.AllPages);
                 Assert.Equal(28, vm.TempInfos.Count);
 
-                // Every listed value counts, not only the first.
-                vm.FilterText = "[Loginfo].[Operationtype] in ('更新数据','退出')";
+                // Every listed value counts, not only the first; "and" inside a value joins no clauses.
+                vm.FilterText = "[Loginfo].[Operationtype] in ('更新数据','退出','Standby')";
                 vm.GetFilterDataEvent();
                 BusinessDb.WaitFor(() => vm.AllRecords == 13);
                 Assert.All(vm.LogInfos, p => Assert.Equal("退出", p.Loginfo.Operationtype));
