@@ -85,8 +85,8 @@ namespace WelleNo.Business.Service
 
         }
         /// <summary>
-        /// Turns a filter string into a query: clauses joined by the word "and" (any case), each clause in
-        /// the form "x.Field IN ('a','b')".
+        /// Turns a filter string into a query: clauses joined by the word "and" (any case), each
+        /// clause in the form "x.Field IN ('a','b')".
         /// </summary>
         internal static async Task<IReadOnlyList<SysLoginfo>> StrConverterCmp(string filter)
         {

@@ -68,10 +68,6 @@ namespace WelleNo.Tests.ArcgisCore
             Assert.IsType<ControlsMapZoomOutToolClass>(control.CurrentTool);
         }
 
-        /// <summary>
-        /// A box zoom to a 10 km square in a 1000 × 500 px window shows it 20 km wide, fitted to the window
-        /// about its centre: the scale the status bar shows is 1:75,591 at 96 dpi and a pixel is 20 m both ways.
-        /// </summary>
         [Fact]
         public void DrawPoint_ClicksAddPoints_AfterTheUiChecksTheCommandAgain()
         {
@@ -94,6 +90,10 @@ namespace WelleNo.Tests.ArcgisCore
             }
         }
 
+        /// <summary>
+        /// A box zoom to a 10 km square in a 1000 × 500 px window shows it 20 km wide, fitted to the window
+        /// about its centre: the scale the status bar shows is 1:75,591 at 96 dpi and a pixel is 20 m both ways.
+        /// </summary>
         [Fact]
         public void BoxZoom_FitsTheExtentToTheWindow_SoScaleAndPixelsAgree()
         {
