@@ -59,9 +59,9 @@ namespace WelleNo.Tests.Plugin
                 var groups = host.Get<IService<SampleGroup>>();
 
                 await Assert.ThrowsAsync<InvalidOperationException>(() => host.Get<FailingGroupSave>().SaveLater(new SampleGroup { GroupId = 7, GroupName = "G" }));
-                // The transaction ends in the task's continuation; until then its write is visible.
-                for (var i = 0; i < 50 && groups.GetAll().Count > 0; i++)
-                    await Task.Delay(100);
+                // The transaction ends in the task's continuation, on another thread: the table is
+                // read once that has run, not while it may be running on the same connection.
+                await Task.Delay(1000);
                 Assert.Empty(groups.GetAll());
             }
         }
