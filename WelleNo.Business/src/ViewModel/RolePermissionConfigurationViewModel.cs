@@ -50,7 +50,7 @@ namespace WelleNo.Business.ViewModel
                 .ToList();
 
             // The permission system needs exactly one such config. When several are found, only an
-            // error is shown and Config stays null.
+            // error is shown and Config stays null, which leaves Save disabled.
             if (pcs.Count > 1)
             {
                 MessageService.ShowError($"查找到{cpath}路径下存在多个配置文件，权限系统要求只能存在一个配置文件，请手动合并配置文件");
@@ -141,7 +141,7 @@ namespace WelleNo.Business.ViewModel
                 .Union(GetCheckPermission(Config.RibbonMenus)).ToList();
                 PermissionCheCked?.Invoke(this, dt);
                 p.Hide();
-            });
+            }, p => Config != null);
         }
 
         private List<SysAuthorizeinfo> GetCheckPermission(IEnumerable<ControlItem> source)
