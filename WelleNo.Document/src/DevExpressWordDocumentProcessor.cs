@@ -214,9 +214,8 @@ internal class DevExpressWordDocumentProcessor<T> : DocumentProcessorBase<T>
 
         // Texts of all merge columns are added to each row's key, so a cell merges only while the
         // whole group stays the same.
-        List<int> cellIndex = bookmarkList.Select(b => GetTableCellFromRange(documentServer, b.Range))
-            .Where(r => r != null)
-            .Select(r => r.Index).ToList();
+        List<TableCell> cellIndex = bookmarkList.Select(b => GetTableCellFromRange(documentServer, b.Range))
+            .Where(r => r != null).ToList();
         if (cellIndex.Count == 0)
         {
             cellIndex = null;
@@ -227,7 +226,8 @@ internal class DevExpressWordDocumentProcessor<T> : DocumentProcessorBase<T>
             foreach (var table in documentServer.Document.Tables)
             {
                 var tableCell = GetTableCellFromRange(documentServer, bookmark.Range);
-                if (tableCell == null)
+                // Only the table that holds the bookmark's cell is merged.
+                if (tableCell == null || tableCell.Table.Range.Start != table.Range.Start)
                 {
                     continue;
                 }
@@ -240,7 +240,7 @@ internal class DevExpressWordDocumentProcessor<T> : DocumentProcessorBase<T>
                 for (var i = startRowIndex; i < table.Rows.Count; i++)
                 {
                     var sourceText = documentServer.Document.GetText(table.Rows[i][margeCellIndex].Range);
-                    var otherText = cellIndex == null ? null : cellIndex.Select(c => documentServer.Document.GetText(table.Rows[i][c].Range)).Aggregate((x, y) => x + y);
+                    var otherText = cellIndex == null ? null : cellIndex.Where(c => c.Table.Range.Start == table.Range.Start).Select(c => documentServer.Document.GetText(table.Rows[i][c.Index].Range)).Aggregate((x, y) => x + y);
                     var text = sourceText + otherText;
                     if (sample == null)
                     {

@@ -35,6 +35,15 @@ namespace DevExpress.XtraRichEdit.API.Native
 
         public TableRowCollection Rows => new TableRowCollection(this);
 
+        public DocumentRange Range
+        {
+            get
+            {
+                var span = Document.Map.Spans[Element];
+                return new DocumentRange(Document, span.Start, span.End);
+            }
+        }
+
         /// <summary>
         /// Merges the cells of one column from the first cell's row to the last's: the content of the lower cells
         /// moves into the first one, and Word shows them as one cell.
