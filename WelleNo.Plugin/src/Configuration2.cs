@@ -508,14 +508,20 @@ internal class Configuration2 : Configuration
                 prop.Add(new XAttribute(nameof(cp.IsVisible), cp.IsVisible.ToString()));
                 prop.Add(new XAttribute(nameof(cp.Tag), cp.Tag?.ToString() ?? ""));
                 parantNode.Add(prop);
+                // Properties and events are written as child entries, which are read back whatever
+                // the control type, so a type without a builder keeps them too.
+                var properties = new XElement(nameof(cp.ControlProperties));
                 cp.ControlProperties.ForEach(gcp =>
                 {
-                    prop.Add(new XAttribute(gcp.Property, gcp.Value));
+                    properties.Add(new XElement(nameof(ControlProperty), new XAttribute(nameof(gcp.Property), gcp.Property), new XAttribute(nameof(gcp.Value), gcp.Value)));
                 });
+                prop.Add(properties);
+                var events = new XElement(nameof(cp.ControlEvents));
                 cp.ControlEvents.ForEach(gcp =>
                 {
-                    prop.Add(new XAttribute(gcp.Event, gcp.Handler));
+                    events.Add(new XElement(nameof(ControlEvent), new XAttribute(nameof(gcp.Event), gcp.Event), new XAttribute(nameof(gcp.Handler), gcp.Handler)));
                 });
+                prop.Add(events);
                 CreateControlsXmlNode(prop, cp.SubControls);
             });
         }
