@@ -40,9 +40,9 @@ namespace WelleNo.Plugin.DataBinding
             {
                 switch (matchedHandler.MemberType)
                 {
-                    // A property handler does not attach the command directly: one shared lambda
-                    // is attached, and it finds the command again through the control's Tag at
-                    // raise time.
+                    // A property handler does not attach the command directly: a lambda for this
+                    // event is attached, and it finds the command again through the control's Tag
+                    // at raise time.
                     case MemberTypes.Property:
                         // 通常我们会使用DataContext里的Command，但是有些模块是继续自原来的窗体，并没有用到MVVM，这个时候我们通过搜索事件的Handler中是包括我们定义的事件
                         // 也可以执行相应的操作，只是需要多检索几次
@@ -51,20 +51,16 @@ namespace WelleNo.Plugin.DataBinding
                             object eventDataContext = ExpressionAccessor.GetValue(s, "DataContext");
                             ControlItem controlItem = ExpressionAccessor.GetValue(s, "Tag") as ControlItem;
 
-                            // The call stack text is searched for the configured event name to
-                            // learn which event fired, because the same lambda serves every event
-                            // of the control.
-                            string stackDesc = new StackTrace().ToString();
-
                             // Tag must hold a ControlItem here; the lambda reads its ControlEvents
-                            // without a null check.
-                            ControlEvent controlEvent = controlItem.ControlEvents.FirstOrDefault(cev => stackDesc.Contains(cev.Event));
+                            // without a null check. The event that fired is the one this lambda
+                            // was attached to.
+                            ControlEvent controlEvent = controlItem.ControlEvents.FirstOrDefault(cev => cev.Event == eventName);
                             if (controlEvent == null)
                             {
                                 try
                                 {
                                     // Fallback for routed events: the event name is read from
-                                    // RoutedEventArgs when the stack text gave no match; any
+                                    // RoutedEventArgs when no configured event matched; any
                                     // failure just leaves controlEvent null.
                                     object routedEvent = ExpressionAccessor.GetValue(e, "RoutedEvent");
                                     if (routedEvent != null)
@@ -117,11 +113,11 @@ namespace WelleNo.Plugin.DataBinding
                             }
                         };
 
-                        // The lambda's method is bound with a null target and converted to the
+                        // The lambda's method is bound to its own target and converted to the
                         // event's own handler type so it can be attached to any event signature.
                         Delegate dataContextEvent = Delegate.CreateDelegate(
                             matchedEvent.EventHandlerType,
-                            null,
+                            eventAction1.Target,
                             eventAction1.Method);
 
                         matchedEvent.AddEventHandler(control, dataContextEvent);
