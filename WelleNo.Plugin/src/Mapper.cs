@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.IO;
 
 namespace WelleNo.Plugin
@@ -30,6 +31,13 @@ namespace WelleNo.Plugin
             //基础类型直接返回对象
             if (CanDirectCopy(source.GetType()) && source.GetType() == typeof(T))
                 return source as T;
+            // An object met again in the graph being copied (a child pointing back at its parent)
+            // gets the copy already made for it, so a cycle is not followed without end.
+            if (copies != null && copies.TryGetValue(source, out var copy) && copy is T)
+                return (T)copy;
+            var outermost = copies == null;
+            if (outermost)
+                copies = new ConditionalWeakTable<object, object>();
             T result;
             try
             {
@@ -63,6 +71,11 @@ namespace WelleNo.Plugin
                     throw new InvalidCastException($"不支持{source.GetType()}到{typeof(T)}的映射");
                 var json = serializeObjectMethod.Invoke(null, new object[] { source }) as string;
                 result = (T)deserializeObjectMethod.Invoke(null, new object[] { json, typeof(T) });
+            }
+            finally
+            {
+                if (outermost)
+                    copies = null;
             }
             return result;
         }
@@ -107,6 +120,8 @@ namespace WelleNo.Plugin
                 return (T)typeof(System.Linq.Enumerable).GetMethod("ToArray", BindingFlags.Public | BindingFlags.Static).MakeGenericMethod(sourceListItemSystemType).Invoke(null, new object[] { targetList });
             }
             var target = Activator.CreateInstance<T>();
+            copies.Remove(source);
+            copies.Add(source, target);
             // Castle proxy targets map nested members to their proxy types, so children are
             // proxied too.
             var newPropIsProxy = typeof(T).FullName.StartsWith("Castle") && typeof(T).FullName.EndsWith("Proxy");
@@ -184,28 +199,28 @@ namespace WelleNo.Plugin
                 dynamic target = Activator.CreateInstance<T>();
                 foreach (dynamic item in source as IEnumerable)
                 {
-                    // Keys and values are tested by their runtime types. A null Value throws here,
-                    // which sends the whole dictionary to the JSON fallback.
+                    // Keys and values are tested by their runtime types. A null Value is added as
+                    // it is.
                     if (CanDirectCopy(item.Key.GetType()))
                     {
                         //Key为基础类型
-                        if (CanDirectCopy(item.Value.GetType()))
+                        if (item.Value == null || CanDirectCopy(item.Value.GetType()))
                             //Value为基础类型
                             target.Add(item.Key, item.Value);
                         else
                             //Value不为基础类型
-                            target.Add(item.Key, GetType().GetMethod("Map").MakeGenericMethod(typeof(T).GetGenericArguments().Last()).Invoke(this, new object[] { item.Value }));
+                            target.Add(item.Key, (dynamic)GetType().GetMethod("Map").MakeGenericMethod(typeof(T).GetGenericArguments().Last()).Invoke(this, new object[] { item.Value }));
                     }
                     else
                     {
                         // A key that is not a value type or string is mapped into the target key
                         // type before it is added.
-                        var val = GetType().GetMethod("Map").MakeGenericMethod(typeof(T).GetGenericArguments().First()).Invoke(this, new object[] { item.Key });
-                        if (CanDirectCopy(item.Value.GetType()))
+                        dynamic val = GetType().GetMethod("Map").MakeGenericMethod(typeof(T).GetGenericArguments().First()).Invoke(this, new object[] { item.Key });
+                        if (item.Value == null || CanDirectCopy(item.Value.GetType()))
                             target.Add(val, item.Value);
                         else
                         {
-                            target.Add(val, GetType().GetMethod("Map").MakeGenericMethod(typeof(T).GetGenericArguments().Last()).Invoke(this, new object[] { item.Value }));
+                            target.Add(val, (dynamic)GetType().GetMethod("Map").MakeGenericMethod(typeof(T).GetGenericArguments().Last()).Invoke(this, new object[] { item.Value }));
                         }
                     }
                 }
@@ -243,6 +258,10 @@ namespace WelleNo.Plugin
 
         MethodInfo serializeObjectMethod;
         MethodInfo deserializeObjectMethod;
+
+        /// <summary>The copies made so far by the outermost Map call on this thread, by their source.</summary>
+        [ThreadStatic]
+        private static ConditionalWeakTable<object, object> copies;
     }
     #endregion
 }

@@ -20,6 +20,18 @@ namespace WelleNo.Tests.Plugin
             public string CODE { get; set; }
             public Point Location { get; set; }
         }
+        public class Node
+        {
+            public Node Parent { get; set; }
+            public List<Node> Children { get; set; } = new List<Node>();
+        }
+        public class Box
+        {
+            private int hidden;
+            public Box() { }
+            public Box(int hidden) { this.hidden = hidden; }
+            public int Hidden => hidden;
+        }
 
         [Fact]
         public void CopiesDeeplyAndMatchesNamesIgnoringCase()
@@ -46,6 +58,25 @@ namespace WelleNo.Tests.Plugin
             var view = (SampleView)mapper.Map(source, typeof(SampleView));
             Assert.Equal("S-01", view.CODE);
             Assert.Equal(1, view.Location.X);
+        }
+
+        [Fact]
+        public void CopiesABackReferenceAsTheCopyAndAnEmptyDictionaryValueAsEmpty()
+        {
+            PluginTestHost.CreateBuilder(out var plugins);
+            var mapper = new PluginProvider(plugins).Get<IMapper>();
+            var root = new Node();
+            root.Children.Add(new Node { Parent = root });
+
+            var copy = mapper.Map<Node>(root);
+            Assert.NotSame(root, copy);
+            Assert.Same(copy, copy.Children[0].Parent);
+
+            // The boxes are still copied member by member, private field included (a JSON round
+            // trip would lose it).
+            var boxes = mapper.Map<Dictionary<string, Box>>(new Dictionary<string, Box> { { "full", new Box(5) }, { "empty", null } });
+            Assert.Equal(5, boxes["full"].Hidden);
+            Assert.Null(boxes["empty"]);
         }
     }
 }
