@@ -1070,17 +1070,16 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
         {
             if (ParentNodeName != null)
             {
-                // These literals are compared exactly. The English one differs from the "Survey
-                // method" text used in initdata, so an English parent name only matches when it is
-                // spelled this way.
-                if (ParentNodeName.Equals("调查方法") || ParentNodeName.Equals("Suevey method"))
+                // These literals are compared exactly: the method root's names, as initdata
+                // matches them.
+                if (ParentNodeName.Equals("调查方法") || ParentNodeName.Equals("Survey method"))
                 {
                     return true;
                 }
             }
             if (ParentNodeName == null)
             {
-                if (thisNodeName == "调查方法" || thisNodeName == "Suevey method")
+                if (thisNodeName == "调查方法" || thisNodeName == "Survey method")
                 {
                     return true;
                 }
