@@ -318,7 +318,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
         /// When editing is off, a password dialog is shown and the user's role is checked.
         /// Cancelling the dialog, or lacking permission, unticks the box and leaves editing off.
         /// editUser is set only while editing is on. SaveCardEditInfo reads it as the author of
-        /// each change.
+        /// each change, so pending edits are offered for saving before editing is turned off.
         /// </summary>
         public DelegateCommand<CheckBox> ChangeEditModeCommand => new DelegateCommand<CheckBox>((c) =>
         {
@@ -326,6 +326,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             {
                 AllowEditing = false;
                 AllowOutput = true;
+                CheckEditHistory();
                 editUser = null;
             }
             else

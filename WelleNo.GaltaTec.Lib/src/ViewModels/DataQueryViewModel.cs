@@ -651,6 +651,10 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                             WaitHelper.CloseWaiting();
                         }
                     }
+                    else
+                    {
+                        WaitHelper.CloseWaiting();
+                    }
                 });
             }
         }
@@ -785,11 +789,13 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 return new DelegateCommand<CheckBox>(c =>
                 {
                     // Leaving edit mode also forgets the user who unlocked it, so re-entering
-                    // requires the password again.
+                    // requires the password again. Pending edits are offered for saving first,
+                    // while that user is still known.
                     if (AllowEditing)
                     {
                         AllowEditing = false;
                         AllowOutput = true;
+                        CheckEditHistory();
                         editUser = null;
                     }
                     else
@@ -1000,7 +1006,9 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                     }
                     else
                     {
-                        AllowEditing = editUser != null;
+                        // Editing stays refused on an external database file, as when it is
+                        // unlocked.
+                        AllowEditing = editUser != null && !IsExternalDatabaseEnabled;
                         AllowOutput = !AllowEditing;
                     }
                     ((CheckBox)control.Tag).IsChecked = false;
