@@ -71,8 +71,8 @@ namespace WelleNo.GaltaTec.Lib.Extensions
         {
             System.Windows.Application.Current!.MainWindow!.Closing += (s, e) =>
             {
-                // Any failure while asking or saving is swallowed, letting the window close rather
-                // than stay stuck open.
+                // A failure while asking or saving is shown and the window stays open, so the map
+                // changes are not lost unseen; answering No then closes it without saving.
                 try
                 {
                     var result = MessageService.ShowQueryMessage(
@@ -86,9 +86,10 @@ namespace WelleNo.GaltaTec.Lib.Extensions
                         BaseMapHelper.SaveMxd();
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    // ignored
+                    MessageService.ShowError(ex.Message);
+                    e.Cancel = true;
                 }
             };
             return plugins;
