@@ -437,8 +437,10 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         editRecordService.Add((object)currentEditCardModel, id, item.Key.FeidName, item.Value.Key, item.Value.Value, editUser.UserName);
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    // The spreadsheet is saved already; a failed database write is shown.
+                    MessageService.ShowError(ex.Message);
                 }
             }
             else
