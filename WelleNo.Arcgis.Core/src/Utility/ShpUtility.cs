@@ -73,12 +73,10 @@ namespace WelleNo.Arcgis.Core.Utility
             try
             {
 
-                // The class is built in an in-memory workspace and then dropped, so a true result
-                // only means the schema was valid; no shapefile is written to shpFullFilePath.
-                IWorkspaceFactory workspaceFactory = new InMemoryWorkspaceFactory();
-                IWorkspaceName workspaceName = workspaceFactory.Create("", "Temp", null, 0);
-                IName name = (IName)workspaceName;
-                IWorkspace workspace = (IWorkspace)name.Open();
+                // The class is created in the shapefile workspace of the file's folder, so the
+                // shapefile is written to shpFullFilePath.
+                IWorkspaceFactory workspaceFactory = new ShapefileWorkspaceFactoryClass();
+                IWorkspace workspace = workspaceFactory.OpenFromFile(Path.GetDirectoryName(shpFullFilePath), 0);
 
                 IFields fs = new Fields();
                 IFieldsEdit fse = fs as IFieldsEdit;
