@@ -379,16 +379,19 @@ namespace WelleNo.Business.ViewModel
             }
             else
             {
-                // The filter narrows the list that is currently shown, not the full set, so a
-                // second filter only searches what is left after the first. The full list comes
-                // back only when the filter is empty. Case is ignored by upper-casing both sides,
-                // and a null Datasourcename throws here.
-                var l = DataSourceModels.Where(p => p.DatasourceInfo.Datasourcename.ToUpper().Contains(Filter.ToUpper())).ToList();
-                DataSourceModels.Clear();
-                l.ForEach(p =>
-                {
-                    DataSourceModels.Add(p);
-                });
+                // The filter searches every source again, so a shorter filter brings back the
+                // sources that a longer one hid. Case is ignored by upper-casing both sides, and a
+                // null Datasourcename throws here.
+                if (DbHelper.DbInfo != null)
+                    DataSourceService.GetInfoAsync().ContinueWith(r =>
+                    {
+                        var l = r.Result.Select(p => (DataSourceModel)p).Where(p => p.DatasourceInfo.Datasourcename.ToUpper().Contains(Filter.ToUpper())).ToList();
+                        DataSourceModels.Clear();
+                        l.ForEach(p =>
+                        {
+                            DataSourceModels.Add(p);
+                        });
+                    }, System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext());
             }
         }
         private void RegisterDataSourceViewModel_UpdateDataSource(object sender, DataSourceModel e)

@@ -424,8 +424,8 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
         }
         private void SearchEvent()
         {
-            // An empty filter reloads every source from the database. A non-empty filter narrows
-            // only what the list holds now.
+            // An empty filter reloads every source from the database. A non-empty filter shows
+            // the sources in the database whose name holds it.
             if (string.IsNullOrEmpty(Filter))
             {
                 if (DbHelper.DbInfo != null)
@@ -444,15 +444,20 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
             else
             {
                 // The match ignores case by upper-casing both sides. For example, filter "road"
-                // matches "Roads_2D". Because it filters the current contents, typing "ro" and
-                // then "rox" narrows twice. Removing text does not bring rows back until the
-                // filter is empty.
-                List<DataSourceModel> temp = DataSourceModels.Where(p => p.DatasourceInfo.Datasourcename.ToUpper().Contains(Filter.ToUpper())).ToList();
-                DataSourceModels.Clear();
-                temp.ForEach(p =>
+                // matches "Roads_2D". Every source is searched again, so removing text brings back
+                // the rows that the longer filter hid.
+                if (DbHelper.DbInfo != null)
                 {
-                    DataSourceModels.Add(p);
-                });
+                    DataSourceService.GetInfoAsync().ContinueWith(r =>
+                    {
+                        List<DataSourceModel> temp = r.Result.Select(p => (DataSourceModel)p).Where(p => p.DatasourceInfo.Datasourcename.ToUpper().Contains(Filter.ToUpper())).ToList();
+                        DataSourceModels.Clear();
+                        temp.ForEach(p =>
+                        {
+                            DataSourceModels.Add(p);
+                        });
+                    }, TaskScheduler.FromCurrentSynchronizationContext());
+                }
             }
         }
 

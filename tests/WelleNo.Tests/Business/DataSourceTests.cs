@@ -49,6 +49,13 @@ namespace WelleNo.Tests.Business
                     // RegisterDataSource lists the rows and saves what the edit page hands back.
                     var register = new RegisterDataSourceViewModel();
                     BusinessDb.WaitFor(() => register.DataSourceModels.Count == 1);
+                    // Its filter searches every source again, so a shorter filter brings a hidden one back.
+                    register.Filter = "本地库2";
+                    register.SearchCommand.Execute(null);
+                    BusinessDb.WaitFor(() => register.DataSourceModels.Count == 0);
+                    register.Filter = "本地库";
+                    register.SearchCommand.Execute(null);
+                    BusinessDb.WaitFor(() => register.DataSourceModels.Count == 1);
                     var model = register.DataSourceModels[0];
                     var edit = new AddDataSourceViewModel(model, model.DatasourceInfo);
                     edit.UpdateEditSource += (EventHandler<DataSourceModel>)Delegate.CreateDelegate(typeof(EventHandler<DataSourceModel>), register,

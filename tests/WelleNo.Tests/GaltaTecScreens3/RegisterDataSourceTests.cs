@@ -37,12 +37,18 @@ namespace WelleNo.Tests.GaltaTecScreens3
                 Assert.Equal(new[] { "Office MariaDB", "Field Postgres" }, vm.DataSourceModels.Select(p => p.DatasourceInfo.Datasourcename));
                 Assert.Same(vm.DataSourceModels[0], vm.SelectedModel);
 
-                vm.Filter = "postGRES";
+                vm.Filter = "fiE";
                 vm.SearchCommand.Execute(null);
+                BusinessDb.WaitFor(() => vm.DataSourceModels.Count == 1);
                 Assert.Equal(new[] { "Field Postgres" }, vm.DataSourceModels.Select(p => p.DatasourceInfo.Datasourcename));
-                vm.Filter = "";
+                // A shorter filter searches every source again: "fi" is in "Office" too.
+                vm.Filter = "fi";
                 vm.FilterChangedCommand.Execute(null);
                 BusinessDb.WaitFor(() => vm.DataSourceModels.Count == 2);
+                var shown = vm.DataSourceModels[0];
+                vm.Filter = "";
+                vm.FilterChangedCommand.Execute(null);
+                BusinessDb.WaitFor(() => vm.DataSourceModels.Count == 2 && !vm.DataSourceModels.Contains(shown));
 
                 // What AddDataSource's save raises once it has inserted the row.
                 var added = Source("Local SQLite", "SQLite", 2, 1);
