@@ -82,7 +82,8 @@ namespace WelleNo.Plugin
         /// <returns></returns>
         public AssemblyTypeOption Except<T>()
         {
-            typeList.Where(p => typeof(T).IsAssignableFrom(p.ImplementationType)).ForEach(p => { plugins.Remove(p); });
+            // Every registration of the type goes, including those AsImplementedInterfaces made.
+            typeList.Where(p => typeof(T).IsAssignableFrom(p.ImplementationType)).ForEach(p => { plugins.Where(d => d.ImplementationType == p.ImplementationType).ToList().ForEach(d => plugins.Remove(d)); });
             return this;
         }
 
@@ -94,7 +95,7 @@ namespace WelleNo.Plugin
         {
             typeList.Where(p => type.IsGenericType && type.IsGenericTypeDefinition ?
                                    p.ImplementationType.IsGenericType && (p.ImplementationType.IsGenericTypeDefinition ? type.IsAssignableFrom(p.ImplementationType) : type.IsAssignableFrom(p.ImplementationType.GetGenericTypeDefinition())) :
-                                   type.IsAssignableFrom(p.ImplementationType)).ForEach(p => { plugins.Remove(p); });
+                                   type.IsAssignableFrom(p.ImplementationType)).ForEach(p => { plugins.Where(d => d.ImplementationType == p.ImplementationType).ToList().ForEach(d => plugins.Remove(d)); });
 
             return this;
         }

@@ -56,5 +56,14 @@ namespace WelleNo.Tests.Plugin
             Assert.Equal("fixed", provider.Get<IClock>().Name);
             Assert.Equal(new[] { "fixed", "system" }, provider.Gets<IClock>().Select(c => c.Name).ToArray());
         }
+
+        [Fact]
+        public void AssemblyScanExceptAfterAsImplementedInterfacesDropsTheExcludedType()
+        {
+            var provider = PluginProvider.Build(p => p.AddTransient(typeof(SystemClock).Assembly, t => t == typeof(SystemClock) || t == typeof(FixedClock))
+                .AsImplementedInterfaces().Except<FixedClock>());
+
+            Assert.Equal(new[] { "system" }, provider.Gets<IClock>().Select(c => c.Name).ToArray());
+        }
     }
 }
