@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -25,6 +26,11 @@ namespace WelleNo.Plugin.Aspect
         /// keyed by type, so registering the same interceptor again replaces its predicate.
         /// </summary>
         internal static Dictionary<Type, Func<Type, bool>> GlobalInterceptors { get; } = new Dictionary<Type, Func<Type, bool>>();
+
+        /// <summary>
+        /// The adapter type built for each interceptor type.
+        /// </summary>
+        private static ConcurrentDictionary<Type, Type> ProxyTypes { get; } = new ConcurrentDictionary<Type, Type>();
 
         /// <summary>
         /// Castle.Core is reached only through reflection, so these members hold the generator
@@ -417,19 +423,22 @@ namespace WelleNo.Plugin.Aspect
                 throw new ArgumentException(msg);
             }
 
+            if (ProxyTypes.TryGetValue(sourceType, out var proxyType))
+                return proxyType;
+
             var asmName = sourceType.Name + "ProxyAssembly";
             var moduleName = sourceType.Name + "ProxyModule";
             var typeName = sourceType.Name + "Proxy";
 
             var aName = new AssemblyName(asmName);
             var domain = AppDomain.CurrentDomain;
-            // Every call defines a new run-only dynamic assembly, so repeated calls for the same
-            // interceptor produce distinct adapter types.
+            // A run-only dynamic assembly is defined once per interceptor type; later calls reuse
+            // its adapter type.
             var ab = domain.DefineDynamicAssembly(aName, AssemblyBuilderAccess.Run);
             var modBuilder = ab.DefineDynamicModule(moduleName);
             var typeBuilder = modBuilder.DefineType(typeName, TypeAttributes.Public, sourceType);
             SetTypeBuilder(typeBuilder, sourceType);
-            return typeBuilder.CreateType();
+            return ProxyTypes.GetOrAdd(sourceType, typeBuilder.CreateType());
         }
 
         /// <summary>

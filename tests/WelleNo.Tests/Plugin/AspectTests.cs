@@ -66,6 +66,10 @@ namespace WelleNo.Tests.Plugin
 
             Assert.NotEqual(typeof(AopPlainService), service.GetType());
             Assert.Equal("plain", service.Name());
+
+            // The interceptor's adapter type is built once, however many proxies use it.
+            AopProxy.Of<AopPlainService, TryCatchAttribute>();
+            Assert.Single(AppDomain.CurrentDomain.GetAssemblies(), a => a.GetName().Name == "TryCatchAttributeProxyAssembly");
         }
     }
 }
