@@ -187,7 +187,12 @@ namespace WelleNo.Plugin.Ipc.WebService
                         ipcRespond.Data = XmlDeserialize(xmlstr, resType);
                     }
                 }
-                catch (Exception) { }
+                catch (Exception ex)
+                {
+                    // A reply that can't be read as the result type is an error, not an empty result.
+                    ipcRespond.Status = IpcStatus.Exception;
+                    ipcRespond.Data = ex.Message;
+                }
                 return ipcRespond;
             }
         }
