@@ -543,7 +543,8 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         page.InteriorGridControl3.ItemsSource = Check3LndoorgcTable = readJson<ObservableCollection<Check3_lndoorgc>> (AppDomain.CurrentDomain.BaseDirectory + "\\" + nameof(Check3LndoorgcTable));
                         break;
                 }
-                page.endDate.SelectedDate = readJson<DateTime>(AppDomain.CurrentDomain.BaseDirectory + "\\endDate");
+                // The end date is stored as a nullable date; when none is stored it stays now.
+                page.endDate.SelectedDate = readJson<DateTime?>(AppDomain.CurrentDomain.BaseDirectory + "\\endDate") ?? DateTime.Now;
             }
             catch (Exception error)
             {
@@ -1436,9 +1437,9 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                                 Check2LndoorgcTable.Remove(p);
                             }
                         });
-                        // The table is emptied even when some rows failed both Add and Update, so
-                        // those rows are dropped from the screen.
-                        Check2LndoorgcTable.Clear();
+                        // Rows that failed both Add and Update stay in the table, and the storage
+                        // is reported as failed.
+                        if (Check2LndoorgcTable.Count > 0) throw new InvalidOperationException();
                     }
                     else
                     {
@@ -1452,7 +1453,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                                 Check3LndoorgcTable.Remove(p);
                             }
                         });
-                        Check3LndoorgcTable.Clear();
+                        if (Check3LndoorgcTable.Count > 0) throw new InvalidOperationException();
                     }
                     // Refreshing the filter after storing updates the checked counts and the
                     // status filter against the new records.
@@ -1462,6 +1463,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 }
                 catch (System.Exception)
                 {
+                    WaitHelper.CloseWaiting();
                     MessageService.ShowError(StringManagerDic["errorIntoDataBaseString"]);
                 }
             });
