@@ -175,8 +175,8 @@ namespace WelleNo.Business.ViewModel
                 {
                     if (TreeView?.ItemsSource is ObservableCollection<OrganNode> nodes)
                     {
-                        // Walks the whole tree and removes the node from every child list, so the
-                        // node goes away at whatever depth it sits.
+                        // Walks the whole tree and removes the node from the root list and every
+                        // child list, so the node goes away at whatever depth it sits.
                         void remove(ObservableCollection<OrganNode> list)
                         {
                             foreach (var i in list)
@@ -185,6 +185,7 @@ namespace WelleNo.Business.ViewModel
                                 remove(i.Nodes);
                             }
                         };
+                        nodes.Remove(p);
                         remove(nodes);
                     }
                     // The unit is removed from the tree before it is deleted from the database,
@@ -294,7 +295,8 @@ namespace WelleNo.Business.ViewModel
         /// </summary>
         private async void SetUserDepartment(IEnumerable<UserModel> users)
         {
-            foreach (var item in users)
+            // A copy is walked, because the page can change while a lookup is awaited.
+            foreach (var item in users.ToList())
                 if (item.Department == null)
                 {
                     var organ = await UserManagement.GetUserOrganinfoAsync(item.Id);
