@@ -80,6 +80,10 @@ namespace WelleNo.Business.ViewModel
         private string currentPage = "1";
 
         public ObservableCollection<RoleModel> AllRoles { get; }
+        /// <summary>
+        /// The roles that paging walks: those whose name contains the search text, or all of them.
+        /// </summary>
+        private List<RoleModel> SearchedRoles => AllRoles.Where(p => string.IsNullOrEmpty(SearchText) || p.RoleName.Contains(SearchText)).ToList();
         public ObservableCollection<RoleModel> Roles { get; }
         public ObservableCollection<string> Pages { get; }
 
@@ -187,12 +191,18 @@ namespace WelleNo.Business.ViewModel
                Pages.Clear();
                Roles.Clear();
                CurrentPage = 1;
-               var filtered = AllRoles.Where(p => p.RoleName.Contains(text)).ToList();
-               // Search uses a fixed 50 rows per page, not DisplayNumber. For example 120 matches
-               // give pages 1 to 3, and 0 matches still give page 1. Matching is by RoleName with
-               // ordinal, case-sensitive Contains.
-               Enumerable.Range(1, filtered.Count / 50 + 1).ForEach(p => Pages.Add(p.ToString()));
-               filtered.Take(50).ForEach(p => Roles.Add(p));
+               // The text is kept, so the paging commands below walk only the matches.
+               SearchText = text;
+               var filtered = SearchedRoles;
+               // Search pages by DisplayNumber, as the paging commands do. For example 120 matches
+               // at 50 per page give pages 1 to 3, and 0 matches still give page 1. Matching is by
+               // RoleName with ordinal, case-sensitive Contains.
+               Enumerable.Range(1, filtered.Count / DisplayNumber + 1).ForEach(p => Pages.Add(p.ToString()));
+               filtered.Take(DisplayNumber).ForEach(p => Roles.Add(p));
+               if (filtered.Count < DisplayNumber)
+                   AllPages = 1;
+               else
+                   AllPages = filtered.Count % DisplayNumber == 0 ? filtered.Count / DisplayNumber : filtered.Count / DisplayNumber + 1;
            });
 
             // Editing opens a non-modal window on the given role, and this list is not refreshed
@@ -263,17 +273,19 @@ namespace WelleNo.Business.ViewModel
 
             FirstPageCommand = new DelegateCommand(() =>
             {
+                var roles = SearchedRoles;
                 if (CurrentPage == 1 || AllPages == 1)
                     return;
                 CurrentPage = 1;
                 Roles.Clear();
                 // Takes up to DisplayNumber items from the start, stopping at the end of
-                // AllRoles.
-                for (int i = 0; i < DisplayNumber && i < AllRoles.Count; i++)
-                    Roles.Add(AllRoles[i]);
+                // the searched roles.
+                for (int i = 0; i < DisplayNumber && i < roles.Count; i++)
+                    Roles.Add(roles[i]);
             });
             LastPageCommand = new DelegateCommand(() =>
             {
+                var roles = SearchedRoles;
                 if (CurrentPage == AllPages)
                     return;
                 CurrentPage = AllPages;
@@ -281,23 +293,25 @@ namespace WelleNo.Business.ViewModel
                 // 25 per page start at index 50 and show 10 rows.
                 int index = DisplayNumber * (AllPages - 1);
                 Roles.Clear();
-                for (int i = index; i < AllRoles.Count; i++)
-                    Roles.Add(AllRoles[i]);
+                for (int i = index; i < roles.Count; i++)
+                    Roles.Add(roles[i]);
             });
             PreviousPageCommand = new DelegateCommand(() =>
             {
+                var roles = SearchedRoles;
                 if (CurrentPage == 1)
                     return;
                 CurrentPage -= 1;
                 // Fills up to a full page from the start index, stopping at the end of
-                // AllRoles.
+                // the searched roles.
                 int index = DisplayNumber * (CurrentPage - 1);
                 Roles.Clear();
-                for (int i = index; i < index + DisplayNumber && i < AllRoles.Count; i++)
-                    Roles.Add(AllRoles[i]);
+                for (int i = index; i < index + DisplayNumber && i < roles.Count; i++)
+                    Roles.Add(roles[i]);
             });
             NextPageCommand = new DelegateCommand(() =>
             {
+                var roles = SearchedRoles;
                 if (CurrentPage == AllPages)
                     return;
                 CurrentPage += 1;
@@ -305,35 +319,37 @@ namespace WelleNo.Business.ViewModel
                 Roles.Clear();
                 for (int i = index; i < index + DisplayNumber; i++)
                 {
-                    // Stops at the end of AllRoles so a short last page fills only part of the
-                    // list.
-                    if (i > AllRoles.Count - 1)
+                    // Stops at the end of the searched roles so a short last page fills only
+                    // part of the list.
+                    if (i > roles.Count - 1)
                         return;
-                    Roles.Add(AllRoles[i]);
+                    Roles.Add(roles[i]);
                 }
             });
             CurrentPageChangedCommand = new DelegateCommand(() =>
             {
+                var roles = SearchedRoles;
                 int index = DisplayNumber * (CurrentPage - 1);
                 Roles.Clear();
                 for (int i = index; i < index + DisplayNumber; i++)
                 {
-                    if (i > AllRoles.Count - 1)
+                    if (i > roles.Count - 1)
                         return;
-                    Roles.Add(AllRoles[i]);
+                    Roles.Add(roles[i]);
                 }
             });
             DisplayNumberChangedCommand = new DelegateCommand(() =>
             {
+                var roles = SearchedRoles;
                 Roles.Clear();
                 // A new page size resets to page 1 and recomputes the page count with the same
                 // ceiling rule as the initial load.
-                AllRoles.Take(DisplayNumber).ForEach(p => Roles.Add(p));
+                roles.Take(DisplayNumber).ForEach(p => Roles.Add(p));
                 CurrentPage = 1;
-                if (AllRoles.Count < DisplayNumber)
+                if (roles.Count < DisplayNumber)
                     AllPages = 1;
                 else
-                    AllPages = AllRoles.Count % DisplayNumber == 0 ? AllRoles.Count / DisplayNumber : AllRoles.Count / DisplayNumber + 1;
+                    AllPages = roles.Count % DisplayNumber == 0 ? roles.Count / DisplayNumber : roles.Count / DisplayNumber + 1;
             });
         }
 

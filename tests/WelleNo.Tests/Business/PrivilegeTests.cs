@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using WelleNo.Business;
 using WelleNo.Business.Service;
+using WelleNo.Business.ViewModel;
 using WelleNo.DbModels;
 using WelleNo.Utility.Common;
 using WelleNo.Utility.Db;
@@ -70,6 +71,27 @@ namespace WelleNo.Tests.Business
                 Relate(deleted, "u1", 5);
                 Relate(kept, "u1", 5);
                 Assert.Equal(new[] { kept }, PrivilegeManagement.GetRoleInfoByUserIdAsync("u1").Result.Select(r => r.Id));
+            }
+        }
+
+        [Fact]
+        public void TheRoleWindowsSearch_IsWhatItsPagesWalk()
+        {
+            using (new BusinessDb())
+            {
+                SystemLoader.LoadAsync("地球化学采样", "GeoChem").Wait();
+                for (int i = 0; i < 27; i++)
+                    Add(new SysRoleinfo { Rolename = "巡检" + i, Type = "功能角色", Status = 1 }, (e, id) => e.Id = id);
+                Add(new SysRoleinfo { Rolename = "行政", Type = "行政类角色", Status = 1 }, (e, id) => e.Id = id);
+                var vm = new PrivilegeManagementViewModel();
+                BusinessDb.WaitFor(() => vm.CurrentPage == 1 && vm.AllRoles.All(r => r.EffectRange != null));
+
+                vm.SearchCommand.Execute("巡检");
+                Assert.Equal(25, vm.Roles.Count);
+                Assert.Equal(2, vm.AllPages);
+                vm.NextPageCommand.Execute();
+                Assert.Equal(2, vm.Roles.Count);
+                Assert.All(vm.Roles, r => Assert.StartsWith("巡检", r.RoleName));
             }
         }
     }
