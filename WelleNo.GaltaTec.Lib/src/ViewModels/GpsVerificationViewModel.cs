@@ -181,8 +181,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                         return;
                     }
                     WaitHelper.StartWaiting();
-                    // The paths are joined with ';' in selection order, and DoubleClick splits
-                    // them back by position.
+                    // The paths are joined with ';' in selection order.
                     LocalGpsFile = fileDialog.FileNames.Aggregate((x, y) => x + ";" + y);
                     GpsList.Clear();
                     GpsFiles.Clear();
@@ -241,6 +240,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                             res.ForEach(p =>
                             {
                                 GpsList.Add(new CheckModel { Id = id.ToString(CultureInfo.InvariantCulture), Content = p.GpsDevice });
+                                gpsListFiles[id.ToString(CultureInfo.InvariantCulture)] = item;
                                 ++id;
                             });
                         }
@@ -271,6 +271,11 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
         private bool isMetre;
 
         private IReadOnlyList<CheckGPS> dataResult;
+
+        /// <summary>
+        /// The file each GpsList row was read from, by row Id.
+        /// </summary>
+        private readonly Dictionary<string, string> gpsListFiles = [];
 
         public bool IsGpsFileSelectAll
         {
@@ -442,6 +447,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 list.ForEach(p =>
                 {
                     GpsList.Add(new CheckModel { Id = id.ToString(CultureInfo.InvariantCulture), Content = p.GpsDevice });
+                    gpsListFiles[id.ToString(CultureInfo.InvariantCulture)] = file;
                     ++id;
                 });
                 return list;
@@ -731,10 +737,8 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                             return;
                         }
 
-                        // The 1-based row Id is used as an index into the selected paths. It
-                        // points at the right file only while each file contributes exactly one
-                        // record, since ids advance per record.
-                        Process.Start(LocalGpsFile.Split(';')[int.Parse(model.Id) - 1]);
+                        // The row's Id gives the file it was read from.
+                        Process.Start(gpsListFiles[model.Id]);
                         return;
                     }
                 });
