@@ -236,7 +236,7 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 return new DelegateCommand<TreeListControl>((treeListCtl) =>
                 {
                     var item = treeListCtl.SelectedItem;
-                    var ss = item.ToString();
+                    var ss = item?.ToString();
                 });
             }
 
@@ -455,13 +455,12 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                                 return;
                             }
                             var previous = DataDictionarySurveyMethodsDataDictionaryTable[index - 1];
-                            // The two SortValues are shifted by one in opposite directions, which
-                            // swaps them when they are consecutive. For example, 5 and 6 become 6
-                            // and 5. If they are not consecutive, the pair only moves closer
-                            // together.
-                            previous.SortValue++;
+                            // The two SortValues are swapped. For example, 5 and 58 become 58
+                            // and 5.
+                            var sortValue = previous.SortValue;
+                            previous.SortValue = selected.SortValue;
                             _APIDataDictionarySurveyMethods.Update(previous);
-                            selected.SortValue--;
+                            selected.SortValue = sortValue;
                             _APIDataDictionarySurveyMethods.Update(selected);
                             DataDictionarySurveyMethodsDataDictionaryTable.RemoveAt(index);
                             index--;
@@ -479,9 +478,10 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                                 return;
                             }
                             var previous = DataDictionaryOtherDataDictionaryTable[index - 1];
-                            previous.SortValue++;
+                            var sortValue = previous.SortValue;
+                            previous.SortValue = selected.SortValue;
                             _APIDataDictionaryOther.Update(previous);
-                            selected.SortValue--;
+                            selected.SortValue = sortValue;
                             _APIDataDictionaryOther.Update(selected);
                             DataDictionaryOtherDataDictionaryTable.RemoveAt(index);
                             index--;
@@ -702,9 +702,10 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                                 return;
                             }
                             var next = DataDictionarySurveyMethodsDataDictionaryTable[index + 1];
-                            next.SortValue--;
+                            var sortValue = next.SortValue;
+                            next.SortValue = selected.SortValue;
                             _APIDataDictionarySurveyMethods.Update(next);
-                            selected.SortValue++;
+                            selected.SortValue = sortValue;
                             _APIDataDictionarySurveyMethods.Update(selected);
                             DataDictionarySurveyMethodsDataDictionaryTable.RemoveAt(index);
                             index++;
@@ -720,9 +721,10 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                                 return;
                             }
                             var next = DataDictionaryOtherDataDictionaryTable[index + 1];
-                            next.SortValue--;
+                            var sortValue = next.SortValue;
+                            next.SortValue = selected.SortValue;
                             _APIDataDictionaryOther.Update(next);
-                            selected.SortValue++;
+                            selected.SortValue = sortValue;
                             _APIDataDictionaryOther.Update(selected);
                             DataDictionaryOtherDataDictionaryTable.RemoveAt(index);
                             index++;
