@@ -553,9 +553,10 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                             // codes "X" and "Y" this gives "0_X" and "1_Y".
                             workbook.Worksheets.Add(i + "_" + code_250Ks[i]);
                         }
-                        // Removing the workbook's initial blank sheet only after adding the others
-                        // keeps the workbook from ever being without a sheet.
-                        workbook.Worksheets.RemoveAt(0);
+                        // Removing the workbook's initial blank sheet only after adding the others,
+                        // and only when others were added, keeps the workbook from ever being
+                        // without a sheet.
+                        if (workbook.Worksheets.Count > 1) workbook.Worksheets.RemoveAt(0);
                         var data = models.Select(s => new { s.Sample_No, s.Normal_No, s.Code_250K }).ToList().GroupBy(g => g.Code_250K);
                         for (int i = 0; i < data.ToList().Count; i++)
                         {
