@@ -820,8 +820,9 @@ namespace WelleNo.Document
                 {
                     // BitmapImage belongs to the thread that created it, so its sources are read
                     // on that thread's dispatcher. This call blocks the export task until the
-                    // dispatcher runs it.
-                    imageSource.Dispatcher.Invoke(new Action(() =>
+                    // dispatcher runs it. A frozen one has no dispatcher and is read on this
+                    // thread.
+                    Action addPicture = () =>
                     {
                         try
                         {
@@ -848,7 +849,8 @@ namespace WelleNo.Document
                         {
                             log?.Error(ex);
                         }
-                    }));
+                    };
+                    if (imageSource.Dispatcher != null) imageSource.Dispatcher.Invoke(addPicture); else addPicture();
                 }
                 else if (value is Stream stream)
                 {

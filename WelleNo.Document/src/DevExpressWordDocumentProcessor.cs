@@ -543,7 +543,8 @@ internal class DevExpressWordDocumentProcessor<T> : DocumentProcessorBase<T>
             if (value is BitmapImage imageSource)
             {
                 // A BitmapImage belongs to its UI thread, so it is read through its Dispatcher.
-                imageSource.Dispatcher.Invoke(() =>
+                // A frozen one has none and is read on this thread.
+                Action insertImage = () =>
                 {
                     try
                     {
@@ -563,7 +564,8 @@ internal class DevExpressWordDocumentProcessor<T> : DocumentProcessorBase<T>
                     {
                         log?.Error(e);
                     }
-                });
+                };
+                if (imageSource.Dispatcher != null) imageSource.Dispatcher.Invoke(insertImage); else insertImage();
             }
             else
             {
