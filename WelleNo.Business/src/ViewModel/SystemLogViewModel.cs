@@ -1,6 +1,7 @@
 namespace WelleNo.Business.ViewModel
 {
     using DevExpress.Mvvm;
+    using WelleNo.Plugin;
     using WelleNo.Plugin.Extension;
     using System.Windows.Input;
     using System.Collections.ObjectModel;
@@ -200,6 +201,8 @@ namespace WelleNo.Business.ViewModel
                 // Replaces the full list with the filtered result and restarts at page 1, keeping
                 // the current page size; AllRecords then counts the filtered entries.
                 Service.SystemLogService.StrConverterCmp(FilterText).ContinueWith(r => {
+                    // A filter that fails is shown, and the list stays as it was.
+                    if (r.IsFaulted) { MessageService.ShowError(r.Exception.GetBaseException().Message); return; }
                     LogInfos.Clear();
                     TempInfos.Clear();
                     r.Result.ForEach(p => LogInfos.Add((LogInfoModel)p));

@@ -1,4 +1,5 @@
 using DevExpress.Mvvm;
+using WelleNo.Plugin;
 using WelleNo.Plugin.Extension;
 using PWMIS.DataMap.Entity;
 using WelleNo.Business.Model;
@@ -292,6 +293,13 @@ namespace WelleNo.GaltaTec.Lib.ViewModels
                 SystemLogService.StrConverterCmp(FilterText)
                 .ContinueWith(r =>
                 {
+                    // A filter that fails (an unreadable clause, a database error) is shown, and
+                    // the list stays as it was.
+                    if (r.IsFaulted)
+                    {
+                        MessageService.ShowError(r.Exception.GetBaseException().Message);
+                        return;
+                    }
                     // The filtered result replaces the whole list. Paging and the record count are
                     // reset to match it.
                     LogInfos.Clear();
