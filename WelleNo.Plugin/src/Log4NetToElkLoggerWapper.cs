@@ -64,14 +64,14 @@ namespace WelleNo.Plugin
                     if (method != null)
                     {
                         method.Invoke(null, new object[] { msgInternal, null });
-                        // Messages are sent as raw UTF-8 with no delimiter or length prefix, so
-                        // the receiver cannot split them apart reliably.
-                        this.socket.Send(Encoding.UTF8.GetBytes(msgInternal));
+                        // Each message is sent as UTF-8 ending in a line feed, so the collector
+                        // splits them by line.
+                        this.socket.Send(Encoding.UTF8.GetBytes(msgInternal + "\n"));
                     }
                     else
                     {
                         HostOptions.Current.Log(msgInternal);
-                        this.socket.Send(Encoding.UTF8.GetBytes(msgInternal));
+                        this.socket.Send(Encoding.UTF8.GetBytes(msgInternal + "\n"));
                     }
                 }
                 else
@@ -80,12 +80,12 @@ namespace WelleNo.Plugin
                     if (method != null)
                     {
                         method.Invoke(null, new object[] { msgInternal, null });
-                        this.socket.Send(Encoding.UTF8.GetBytes(msgInternal));
+                        this.socket.Send(Encoding.UTF8.GetBytes(msgInternal + "\n"));
                     }
                     else
                     {
                         HostOptions.Current.Log(msgInternal);
-                        this.socket.Send(Encoding.UTF8.GetBytes(msgInternal));
+                        this.socket.Send(Encoding.UTF8.GetBytes(msgInternal + "\n"));
                     }
                 }
             }
@@ -137,12 +137,12 @@ namespace WelleNo.Plugin
                     if (method != null)
                     {
                         method.Invoke(null, new object[] { msgInternal, null });
-                        this.socket.Send(Encoding.UTF8.GetBytes(msgInternal));
+                        this.socket.Send(Encoding.UTF8.GetBytes(msgInternal + "\n"));
                     }
                     else
                     {
                         HostOptions.Current.Log(msgInternal);
-                        this.socket.Send(Encoding.UTF8.GetBytes(msgInternal));
+                        this.socket.Send(Encoding.UTF8.GetBytes(msgInternal + "\n"));
                     }
                 }
                 else
@@ -151,12 +151,12 @@ namespace WelleNo.Plugin
                     if (method != null)
                     {
                         method.Invoke(null, new object[] { msgInternal, null });
-                        this.socket.Send(Encoding.UTF8.GetBytes(msgInternal));
+                        this.socket.Send(Encoding.UTF8.GetBytes(msgInternal + "\n"));
                     }
                     else
                     {
                         HostOptions.Current.Log(msgInternal);
-                        this.socket.Send(Encoding.UTF8.GetBytes(msgInternal));
+                        this.socket.Send(Encoding.UTF8.GetBytes(msgInternal + "\n"));
                     }
                 }
             }

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using WelleNo.Plugin;
 using Xunit;
 
@@ -22,6 +24,32 @@ namespace WelleNo.Tests.Plugin
             var text = File.ReadAllText(Path.Combine(dir, DateTime.Now.ToString("yyyy-MM-dd") + ".txt"));
             Assert.Contains("[Warn] sample 17 has no GPS fix", text);
             Assert.Contains("[Error][" + typeof(LoggingTests) + "] upload failed", text);
+        }
+
+        [Fact]
+        public void ElkLoggerSendsEachMessageToTheCollectorAsALine()
+        {
+            var collector = new TcpListener(IPAddress.Loopback, 0);
+            collector.Start();
+            try
+            {
+                PluginTestHost.CreateBuilder(out var plugins);
+                plugins.AddElkLogger("127.0.0.1", ((IPEndPoint)collector.LocalEndpoint).Port);
+                var logger = new PluginProvider(plugins).Get<ILogger>();
+                using (var connection = collector.AcceptTcpClient())
+                using (var reader = new StreamReader(connection.GetStream()))
+                {
+                    connection.ReceiveTimeout = 5000;
+                    logger.Warn("sample 17 has no GPS fix");
+                    logger.Info("sample 18 stored");
+                    Assert.EndsWith("[Warn] sample 17 has no GPS fix", reader.ReadLine());
+                    Assert.EndsWith("[Info] sample 18 stored", reader.ReadLine());
+                }
+            }
+            finally
+            {
+                collector.Stop();
+            }
         }
     }
 }
