@@ -174,9 +174,8 @@ namespace WelleNo.Arcgis.Core.Geometry
                         else
                         {
                             IPoint selPoint = pointCollection.get_Point(pointCollection.PointCount - 1);
-                            // This is a planar Euclidean distance in map units. In degree maps it
-                            // is in degrees, although labelled "米". For example, from (0,0) to
-                            // (3,4) the distance is 5.
+                            // This is a planar Euclidean distance in map units, so in degree maps
+                            // it is in degrees. For example, from (0,0) to (3,4) the distance is 5.
                             double curDist = Math.Sqrt((point.X - selPoint.X) * (point.X - selPoint.X) + (point.Y - selPoint.Y) * (point.Y - selPoint.Y));
                             sumLen += curDist;
                             DrawText(point, MapControl, curDist.ToString("#0.000") + GetMapUnit(MapControl));
@@ -458,8 +457,8 @@ namespace WelleNo.Arcgis.Core.Geometry
                     Area = pArea.Area;
                     Area = Math.Abs(Area);
 
-                    // Areas are not rescaled for degrees, yet decimal degrees are labelled "米". An
-                    // unknown unit gives a bare number.
+                    // Areas are in the map's units, so decimal degrees give "平方度". An unknown
+                    // unit gives a bare number.
                     string mapUnit = GetMapUnit(mapContol);
                     if (mapUnit != "")
                     {
@@ -502,7 +501,7 @@ namespace WelleNo.Arcgis.Core.Geometry
                 case ESRI.ArcGIS.esriSystem.esriUnits.esriMeters:
                     return "米";
                 case ESRI.ArcGIS.esriSystem.esriUnits.esriDecimalDegrees:
-                    return "米";
+                    return "度";
                 default:
                     return "";
             }
